@@ -1,0 +1,9 @@
+/*
+ * Declares a synchronous call that lists content types.
+ */
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.ContentTypes;
+
+public interface IContentTypeService
+{
+    ListContentTypesResponse List();
+}

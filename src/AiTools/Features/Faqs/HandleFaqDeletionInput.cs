@@ -1,0 +1,10 @@
+/*
+ * A deletion-handling request names its FAQ only through the route Id.
+ */
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
+
+public class HandleFaqDeletionInput : InputBase
+{
+    [JsonIgnore]
+    public Guid Id { get; set; }
+}

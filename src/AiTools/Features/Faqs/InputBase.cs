@@ -1,0 +1,13 @@
+/*
+ * A missing ContentIssueId fails Required validation rather than binding as an empty Guid.
+ */
+using System.Diagnostics.CodeAnalysis;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
+
+public class InputBase
+{
+    [Required]
+    [NotNull]
+    public Guid? ContentIssueId { get; set; }
+}

@@ -1,0 +1,11 @@
+/*
+ * A lock request sets the Locked flag; its Id also comes from the route.
+ */
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
+
+public class LockFaqInput : InputBase
+{
+    [JsonIgnore]
+    public Guid Id { get; set; }
+    public bool Locked { get; set; }
+}

@@ -1,0 +1,12 @@
+/*
+ * Deletion handling and restore both return the full FAQ list as view models.
+ */
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
+
+public class HandleFaqDeletionResponse : ListResponse<FaqViewModel>
+{
+}
+
+public class RestoreFaqResponse : ListResponse<FaqViewModel>
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * Update returns only the changed FAQ, as one view model.
+ */
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
+
+public class UpdateFaqResponse : ResultDataResponse<FaqViewModel>
+{
+}

@@ -1,0 +1,21 @@
+/*
+ * One point in a demographic trend, pairing a period and a dimension value with that value's
+ * metric for the period.
+ */
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
+
+public record DemographicTrendApiItem
+{
+    /// <summary>
+    /// Stays null until the creator assigns it.
+    /// </summary>
+    public DateRange DateRange { get; set; } = null!;
+
+    [Obsolete("Use DateRange instead.")]
+    public DateTime Date { get; set; }
+
+    public string DimensionValue { get; set; } = string.Empty;
+    public decimal Value { get; set; }
+}

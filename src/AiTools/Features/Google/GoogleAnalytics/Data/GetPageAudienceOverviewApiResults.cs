@@ -1,0 +1,13 @@
+/*
+ * Holds page audience overview results as metric rows; Items starts empty, so an unfilled result
+ * enumerates nothing.
+ */
+using System.Collections.Generic;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Shared;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
+
+public record GetPageAudienceOverviewApiResults : GoogleAnalyticsDataApiResults
+{
+    public IEnumerable<PageAudienceMetricsApiItem> Items { get; set; } = [];
+}

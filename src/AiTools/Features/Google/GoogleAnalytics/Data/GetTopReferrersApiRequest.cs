@@ -1,0 +1,21 @@
+/*
+ * Top referrers request for one date range plus a Limit.
+ */
+using Google.Analytics.Data.V1Beta;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
+
+public record GetTopReferrersApiRequest : GetGoogleAnalyticsPropertyApiRequest
+{
+    /// <summary>
+    /// A null DateRange still yields one entry, and that entry is null.
+    /// </summary>
+    public override IEnumerable<string> CacheEndDates => new[]
+    {
+        DateRange?.EndDate
+    };
+
+    public DateRange DateRange { get; set; } = new DateRange();
+
+    public int Limit { get; set; }
+}

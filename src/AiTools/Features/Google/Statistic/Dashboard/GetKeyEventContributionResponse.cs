@@ -1,0 +1,13 @@
+/*
+ * Wraps KeyEventContributionModel in the shared result-data response base, with no members of its
+ * own.
+ */
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
+using Dorvatix.CMS.AiAssistant.Models.Responses;
+using Dorvatix.CMS.AiAssistant.Models.ViewModels;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
+
+public class GetKeyEventContributionResponse : GoogleAnalyticsResultDataResponse<KeyEventContributionModel>
+{
+}

@@ -1,0 +1,17 @@
+/*
+ * Tightens the inherited paging input so page numbers start at 1 and each page holds 1 to 100
+ * items.
+ */
+using System.ComponentModel.DataAnnotations;
+using Dorvatix.CMS.AiAssistant.Models.Requests;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
+
+public abstract class GoogleAnalyticsPagedInput : ListInput
+{
+    [Range(1, 21474837)]
+    public override int Page { get; set; }
+
+    [Range(1, 100)]
+    public override int ItemsPerPage { get; set; }
+}

@@ -1,0 +1,3 @@
+using System.Text.Json.Serialization;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic;

@@ -1,0 +1,14 @@
+/*
+ * Applies the shared length check to meta descriptions, using the criteria held in its
+ * LengthCriteria property.
+ */
+using Dorvatix.CMS.AiAssistant.Data.Types;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.TextIssueValidators;
+
+internal class MetaDescriptionIssueValidator : MetadataIssueValidatorBase, IMetaDescriptionIssueValidator
+{
+    public override int Priority => 100;
+    public override ContentIssueType ContentIssueType => ContentIssueType.MetaDescription;
+    protected override IEnumerable<LengthCriterion> LengthCriteria { get; set; }
+}

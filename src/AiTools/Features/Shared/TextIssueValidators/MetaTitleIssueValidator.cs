@@ -1,0 +1,14 @@
+/*
+ * Applies the shared length check to meta titles, using whatever criteria its LengthCriteria
+ * property holds.
+ */
+using Dorvatix.CMS.AiAssistant.Data.Types;
+
+namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.TextIssueValidators;
+
+internal class MetaTitleIssueValidator : MetadataIssueValidatorBase, IMetaTitleIssueValidator
+{
+    public override int Priority => 100;
+    public override ContentIssueType ContentIssueType => ContentIssueType.MetaTitle;
+    protected override IEnumerable<LengthCriterion> LengthCriteria { get; set; }
+}

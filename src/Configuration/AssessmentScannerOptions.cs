@@ -1,0 +1,7 @@
+namespace Dorvatix.CMS.AiAssistant.Configuration
+{
+    public class AssessmentScannerOptions
+    {
+        public int RescanAfterDays { get; set; } = 7;
+    }
+}

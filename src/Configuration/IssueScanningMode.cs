@@ -1,0 +1,11 @@
+/*
+ * Three issue scanning modes: attributes, property settings, or both together.
+ */
+namespace Dorvatix.CMS.AiAssistant.Configuration;
+
+public enum IssueScanningMode
+{
+    UseAttributes,
+    UsePropertySettings,
+    UseAttributesAndPropertySettings
+}

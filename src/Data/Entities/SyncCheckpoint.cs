@@ -1,0 +1,18 @@
+/*
+ * A row tying one site mapping to a date range, a period type and a service type, kept in the sync
+ * checkpoint table.
+ */
+using System;
+
+namespace Dorvatix.CMS.AiAssistant.Data.Entities;
+
+public class SyncCheckpoint : BaseEntity
+{
+    public const string TableName = "tblDorvatixAiToolsSyncCheckpoint";
+
+    public Guid SiteMappingId { get; set; }
+    public DateTime StartDate { get; set; }
+    public DateTime EndDate { get; set; }
+    public int PeriodType { get; set; }
+    public int ServiceType { get; set; }
+}

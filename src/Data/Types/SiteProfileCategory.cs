@@ -1,0 +1,22 @@
+using System.ComponentModel;
+
+namespace Dorvatix.CMS.AiAssistant.Data.Types;
+
+/// <summary>
+/// Site profile categories; each carries a human-readable label in a System.ComponentModel
+/// Description attribute.
+/// </summary>
+public enum SiteProfileCategory
+{
+    [Description("Alt text")]
+    AltText,
+
+    [Description("Metadata")]
+    Metadata,
+
+    [Description("FAQ")]
+    Faq,
+
+    [Description("Assessment")]
+    Assessment
+}

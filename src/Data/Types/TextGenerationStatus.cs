@@ -1,0 +1,10 @@
+namespace Dorvatix.CMS.AiAssistant.Data.Types;
+
+public enum TextGenerationStatus
+{
+    NotStarted,
+    Waiting,
+    Running,
+    Completed,
+    Cancelled
+}

@@ -1,0 +1,18 @@
+/*
+ * Plain FAQ entry. Question and Answer start empty, and each new instance gets a fresh random,
+ * non-editable Id.
+ */
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace Dorvatix.CMS.AiAssistant.Faqs;
+
+public class Faq : IFaq
+{
+    [Editable(false)]
+    public virtual Guid Id { get; set; } = Guid.NewGuid();
+
+    public virtual string Question { get; set; } = string.Empty;
+
+    public virtual string Answer { get; set; } = string.Empty;
+}

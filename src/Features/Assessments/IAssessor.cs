@@ -1,0 +1,16 @@
+/*
+ * Runs assessment for a context either sequentially or in parallel. It returns a double alongside
+ * results grouped first by category, then by Guid, into lists of results.
+ */
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Dorvatix.CMS.AiAssistant.Data.Types;
+
+namespace Dorvatix.CMS.AiAssistant.Features.Assessments;
+
+public interface IAssessor<in TAssessmentContext> where TAssessmentContext : IAssessmentContext
+{
+    Task<(double, Dictionary<AssessmentCategory, Dictionary<Guid, List<AssessmentResult>>>)> AssessAsync(TAssessmentContext context, CancellationToken cancellationToken);
+    Task<(double, Dictionary<AssessmentCategory, Dictionary<Guid, List<AssessmentResult>>>)> AssessInParallelAsync(TAssessmentContext context, CancellationToken cancellationToken);
+}

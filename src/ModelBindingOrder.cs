@@ -1,0 +1,4 @@
+using System.Text.Json.Serialization;
+using EPiServer.Core;
+
+namespace Dorvatix.CMS.AiAssistant;

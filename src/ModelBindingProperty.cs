@@ -1,0 +1,3 @@
+using EPiServer.SpecializedProperties;
+
+namespace Dorvatix.CMS.AiAssistant;

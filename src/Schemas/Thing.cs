@@ -1,0 +1,11 @@
+/*
+ * Base schema node with no data; ParseThing uses it for untyped objects.
+ */
+#nullable enable
+
+namespace Dorvatix.CMS.AiAssistant.Schemas
+{
+    public class Thing : IThing
+    {
+    }
+}
