@@ -1,0 +1,8 @@
+// Stand-in for the remote services the add-on calls; see README.md ("Stand-ins").
+// Each service's endpoints live in their own file as a Map... extension on WebApplication.
+var builder = WebApplication.CreateBuilder(args);
+var app = builder.Build();
+
+app.MapGet("/", () => "Dorvatix stand-in services");
+
+app.Run();
