@@ -218,7 +218,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     {
         // The trend report is cached under a key built from the request, so identical requests
         // within the lifetime reuse the result.
-        var cacheKey = emz.CreateLandingPageTrendCacheKey(request);
+        var cacheKey = _cacheKeyHelper.CreateLandingPageTrendCacheKey(request);
         return ExecuteCachedReportAsync(
             request,
             cacheKey,
@@ -237,10 +237,10 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (request.Limit <= 0)
         {
             return Result<GetLandingPageDistributionApiResults>.Failure(
-                enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageDistribution));
+                _localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageDistribution));
         }
 
-        var cacheKey = emz.CreateLandingPageDistributionCacheKey(request);
+        var cacheKey = _cacheKeyHelper.CreateLandingPageDistributionCacheKey(request);
         return await ExecuteCachedReportAsync(
             request,
             cacheKey,

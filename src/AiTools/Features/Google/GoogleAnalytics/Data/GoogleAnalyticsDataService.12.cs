@@ -183,7 +183,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // and breakdown keys built from the same request.
         return ExecutePageRealtimeReportAsync<GetPageRealtimeOverviewApiRequest, GetPageRealtimeOverviewApiResults>(
             request,
-            emz.CreatePageRealtimeCacheKey(request, "overview", string.Empty),
+            _cacheKeyHelper.CreatePageRealtimeCacheKey(request, "overview", string.Empty),
             (client, token) => RunPageRealtimeOverviewAsync(request, client, token),
             cancellationToken);
     }
@@ -195,7 +195,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     {
         return ExecutePageRealtimeReportAsync<GetPageRealtimeTrendApiRequest, GetPageRealtimeTrendApiResults>(
             request,
-            emz.CreatePageRealtimeCacheKey(request, "trend", string.Empty),
+            _cacheKeyHelper.CreatePageRealtimeCacheKey(request, "trend", string.Empty),
             (client, token) => RunPageRealtimeTrendAsync(request, client, token),
             cancellationToken);
     }
@@ -208,7 +208,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // Dimension and limit change the result, so they join the key, for example "country:5".
         return ExecutePageRealtimeReportAsync<GetPageRealtimeBreakdownApiRequest, GetPageRealtimeBreakdownApiResults>(
             request,
-            emz.CreatePageRealtimeCacheKey(request, "breakdown", $"{request.Dimension}:{request.Limit}"),
+            _cacheKeyHelper.CreatePageRealtimeCacheKey(request, "breakdown", $"{request.Dimension}:{request.Limit}"),
             (client, token) => RunPageRealtimeBreakdownAsync(request, client, token),
             cancellationToken);
     }
@@ -420,7 +420,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         {
             // Invalid requests fail at once, before any cache lookup or API call.
             return Task.FromResult(Result<GetRealtimeBreakdownApiResults>.Failure(
-                enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRealtimeBreakdown)));
+                _localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRealtimeBreakdown)));
         }
 
         // Trimming happens after validation, so " France " becomes "France" before it reaches the
@@ -431,7 +431,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // metrics or country padding share an entry.
         return ExecuteCachedReportAsync(
             request,
-            emz.CreateRealtimeBreakdownCacheKey(request),
+            _cacheKeyHelper.CreateRealtimeBreakdownCacheKey(request),
             (client, token) => RunRealtimeBreakdownAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRealtimeBreakdown,
             cancellationToken,

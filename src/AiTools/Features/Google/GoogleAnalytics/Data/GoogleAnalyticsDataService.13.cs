@@ -94,9 +94,9 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // With no date range, a translated failure is returned without touching the cache or the
         // API.
         if (!request.DateRanges.Any())
-            return Task.FromResult(Result<GetRetentionOverviewApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention)));
+            return Task.FromResult(Result<GetRetentionOverviewApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention)));
 
-        var cacheKey = emz.CreateRetentionOverviewCacheKey(request);
+        var cacheKey = _cacheKeyHelper.CreateRetentionOverviewCacheKey(request);
 
         // The report lambda captures the request and only runs when ExecuteCachedReportAsync calls
         // it with a client, so building the cache key needs no API call.
@@ -111,7 +111,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
     public Task<Result<GetRetentionOverviewTrendApiResults>> GetRetentionOverviewTrendAsync(GetRetentionOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
     {
-        var cacheKey = emz.CreateRetentionOverviewTrendCacheKey(request);
+        var cacheKey = _cacheKeyHelper.CreateRetentionOverviewTrendCacheKey(request);
 
         return ExecuteCachedReportAsync(
             request,
@@ -124,7 +124,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
     public Task<Result<GetRetentionUserMixTrendApiResults>> GetRetentionUserMixTrendAsync(GetRetentionUserMixApiRequest request, CancellationToken cancellationToken = default)
     {
-        var cacheKey = emz.CreateRetentionUserMixTrendCacheKey(request);
+        var cacheKey = _cacheKeyHelper.CreateRetentionUserMixTrendCacheKey(request);
 
         return ExecuteCachedReportAsync(
             request,
@@ -140,9 +140,9 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         request.DateRanges = request.DateRanges.ToList();
 
         if (!request.DateRanges.Any())
-            return Task.FromResult(Result<GetRetentionUserMixOverviewApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention)));
+            return Task.FromResult(Result<GetRetentionUserMixOverviewApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention)));
 
-        var cacheKey = emz.CreateRetentionUserMixOverviewCacheKey(request);
+        var cacheKey = _cacheKeyHelper.CreateRetentionUserMixOverviewCacheKey(request);
 
         return ExecuteCachedReportAsync(
             request,
@@ -155,7 +155,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
     public Task<Result<GetRetentionCohortApiResults>> GetRetentionCohortAsync(GetRetentionCohortApiRequest request, CancellationToken cancellationToken = default)
     {
-        var cacheKey = emz.CreateRetentionCohortCacheKey(request);
+        var cacheKey = _cacheKeyHelper.CreateRetentionCohortCacheKey(request);
 
         return ExecuteCachedReportAsync(
             request,

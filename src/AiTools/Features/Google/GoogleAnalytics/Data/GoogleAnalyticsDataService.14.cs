@@ -166,11 +166,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // The cache key takes the selected sources as well as the request, so two requests that
         // differ only in top-source results never share an entry.
-        var cacheKey = emz.CreateSocialTrafficTrendCacheKey(request, selectedSources);
+        var cacheKey = _cacheKeyHelper.CreateSocialTrafficTrendCacheKey(request, selectedSources);
 
         // On a cache hit no trend report runs, so the stored quota is replaced by the quota from
         // this call's source selection alone; with no limit that merge has only a null input.
-        if (enh.Get(cacheKey) is GetSocialTrafficTrendApiResults cachedResults)
+        if (_cache.Get(cacheKey) is GetSocialTrafficTrendApiResults cachedResults)
         {
             return cachedResults with
             {
@@ -184,7 +184,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // Checked again after the lock is taken: a caller that waited may find the result that the
         // lock holder has just stored.
-        if (enh.Get(cacheKey) is GetSocialTrafficTrendApiResults lockedResults)
+        if (_cache.Get(cacheKey) is GetSocialTrafficTrendApiResults lockedResults)
         {
             return lockedResults with
             {
@@ -262,7 +262,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         };
         // Stored with a size of 4096 and an expiry of cacheDurationSeconds, so the entry counts
         // toward any size limit on the cache.
-        enh.SetWithSize(cacheKey, results, 4096L, TimeSpan.FromSeconds(cacheDurationSeconds));
+        _cache.SetWithSize(cacheKey, results, 4096L, TimeSpan.FromSeconds(cacheDurationSeconds));
 
         return results;
     }

@@ -41,7 +41,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         var cacheKey = _cacheKeyHelper.CreateSocialTrafficByNetworkCacheKey(totalsRequest);
 
         GetSocialTrafficByNetworkApiResults totals;
-        if (_memoryCache.Get(cacheKey) is GetSocialTrafficByNetworkApiResults cached)
+        if (_cache.Get(cacheKey) is GetSocialTrafficByNetworkApiResults cached)
         {
             // A cached result spent no quota in this call, so its quota is cleared rather than
             // reported again.
@@ -53,7 +53,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             // then reuse the first caller's stored result instead of each calling the API.
             using (await GoogleAnalyticsCacheLock.AcquireAsync(cacheKey, cancellationToken))
             {
-                if (_memoryCache.Get(cacheKey) is GetSocialTrafficByNetworkApiResults recached)
+                if (_cache.Get(cacheKey) is GetSocialTrafficByNetworkApiResults recached)
                 {
                     totals = recached with { PropertyQuota = null };
                 }
@@ -67,7 +67,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
                     // The entry is stored with a size of 262144 and the computed duration, and
                     // later callers with the same key read it from the cache instead of calling
                     // the API.
-                    _memoryCache.SetWithSize(cacheKey, totals, 262144L, TimeSpan.FromSeconds(cacheDurationSeconds));
+                    _cache.SetWithSize(cacheKey, totals, 262144L, TimeSpan.FromSeconds(cacheDurationSeconds));
                 }
             }
         }

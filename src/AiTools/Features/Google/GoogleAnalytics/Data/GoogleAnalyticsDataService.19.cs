@@ -1361,15 +1361,6 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 cancellationToken);
         }
 
-        /// <summary>
-        /// Runs a standard report. Every single-report method routes through this helper, while
-        /// batch and realtime calls use the client directly.
-        /// </summary>
-        private static async Task<RunReportResponse> RunReportAsync(
-            BetaAnalyticsDataClient client, RunReportRequest request, CancellationToken cancellationToken)
-        {
-            return await client.RunReportAsync(request, cancellationToken).ConfigureAwait(false);
-        }
 
         /// <summary>
         /// Returns the report at a given position in a batch response. A missing position is
@@ -1455,39 +1446,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             }
         }
 
-        /// <summary>
-        /// Sorts by a dimension's string value, ascending unless told otherwise. Alphanumeric
-        /// ordering compares characters, so "10" sorts before "9", and numeric dimension values are
-        /// not ordered by size.
-        /// </summary>
-        private static OrderBy CreateDimensionOrderBy(string dimensionName, bool sortDescending = false)
-        {
-            return new OrderBy
-            {
-                Desc = sortDescending,
-                Dimension = new OrderBy.Types.DimensionOrderBy
-                {
-                    DimensionName = dimensionName,
-                    OrderType = OrderBy.Types.DimensionOrderBy.Types.OrderType.Alphanumeric
-                }
-            };
-        }
 
-        /// <summary>
-        /// Sorts by a metric's value. The direction must always be stated, and every report in this
-        /// class ranks descending by its main metric.
-        /// </summary>
-        private static OrderBy CreateMetricOrderBy(string metricName, bool sortDescending)
-        {
-            return new OrderBy
-            {
-                Desc = sortDescending,
-                Metric = new OrderBy.Types.MetricOrderBy
-                {
-                    MetricName = metricName
-                }
-            };
-        }
 
         /// <summary>
         /// Maps the single row of the location performance report to an item by fixed positions 0

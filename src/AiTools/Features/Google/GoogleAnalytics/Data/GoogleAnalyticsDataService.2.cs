@@ -269,9 +269,9 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // An invalid request returns a failure result straight away, without building a cache key
         // or calling the API.
         if (string.IsNullOrWhiteSpace(request.PagePath) || !request.DateRanges.Any())
-            return Task.FromResult(Result<GetPageAudienceOverviewApiResults>.Failure(enf.Translate(() => FailToGetPageInsights)));
+            return Task.FromResult(Result<GetPageAudienceOverviewApiResults>.Failure(_localizationService.Translate(() => FailToGetPageInsights)));
 
-        string cacheKey = emz.CreatePageAudienceOverviewCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreatePageAudienceOverviewCacheKey(request);
 
         return ExecuteCachedReportAsync(
             request,
@@ -298,10 +298,10 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (!string.Equals(request.SortBy, "activeUsers", StringComparison.OrdinalIgnoreCase) &&
              !string.Equals(request.SortBy, "value", StringComparison.OrdinalIgnoreCase)))
         {
-            return Task.FromResult(Result<GetPageAudienceBreakdownApiResults>.Failure(enf.Translate(() => FailToGetPageInsights)));
+            return Task.FromResult(Result<GetPageAudienceBreakdownApiResults>.Failure(_localizationService.Translate(() => FailToGetPageInsights)));
         }
 
-        string cacheKey = emz.CreatePageAudienceBreakdownCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreatePageAudienceBreakdownCacheKey(request);
 
         return ExecuteCachedReportAsync(
             request,

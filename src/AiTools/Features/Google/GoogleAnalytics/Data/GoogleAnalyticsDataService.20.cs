@@ -105,8 +105,8 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // Largest values come first. Ties are ordered by location name ascending: two countries
         // with 10 sessions each appear alphabetically.
-        runReportRequest.OrderBys.Add(CreateMetricOrderBy(request.Metric, isDescending: true));
-        runReportRequest.OrderBys.Add(CreateDimensionOrderBy(request.Level, isDescending: false));
+        runReportRequest.OrderBys.Add(CreateMetricOrderBy(request.Metric, desc: true));
+        runReportRequest.OrderBys.Add(CreateDimensionOrderBy(request.Level, desc: false));
 
         var response = await RunReportAsync(client, runReportRequest, cancellationToken)
             .ConfigureAwait(false);
@@ -168,8 +168,8 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // Channels with equal sessions are ordered by channel name, which keeps the output the
         // same from one run to the next.
-        runReportRequest.OrderBys.Add(CreateMetricOrderBy("sessions", isDescending: true));
-        runReportRequest.OrderBys.Add(CreateDimensionOrderBy("sessionDefaultChannelGroup", isDescending: false));
+        runReportRequest.OrderBys.Add(CreateMetricOrderBy("sessions", desc: true));
+        runReportRequest.OrderBys.Add(CreateDimensionOrderBy("sessionDefaultChannelGroup", desc: false));
 
         var response = await RunReportAsync(client, runReportRequest, cancellationToken)
             .ConfigureAwait(false);
@@ -227,8 +227,8 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             Limit = 250000
         };
 
-        runReportRequest.OrderBys.Add(CreateMetricOrderBy("activeUsers", isDescending: true));
-        runReportRequest.OrderBys.Add(CreateDimensionOrderBy("deviceCategory", isDescending: false));
+        runReportRequest.OrderBys.Add(CreateMetricOrderBy("activeUsers", desc: true));
+        runReportRequest.OrderBys.Add(CreateDimensionOrderBy("deviceCategory", desc: false));
 
         var response = await RunReportAsync(client, runReportRequest, cancellationToken)
             .ConfigureAwait(false);

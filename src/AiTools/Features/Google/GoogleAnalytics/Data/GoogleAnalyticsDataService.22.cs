@@ -39,7 +39,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // Sessions descending decides the order, and the dimension value breaks ties so rows with
         // equal session counts still come back in a fixed order.
-        reportRequest.OrderBys.Add(CreateMetricOrderBy("sessions", descending: true));
+        reportRequest.OrderBys.Add(CreateMetricOrderBy("sessions", desc: true));
         reportRequest.OrderBys.Add(CreateDimensionOrderBy(dimension));
 
         var response = await RunReportAsync(client, reportRequest, cancellationToken);
@@ -91,7 +91,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // Orders by the raw request.Metric name while the request's metric comes from
         // CreateDemographicMetric. Both must resolve to the same API name for this ordering to
         // match the returned column.
-        reportRequest.OrderBys.Add(CreateMetricOrderBy(request.Metric, descending: true));
+        reportRequest.OrderBys.Add(CreateMetricOrderBy(request.Metric, desc: true));
         reportRequest.OrderBys.Add(CreateDimensionOrderBy(dimension));
 
         var response = await RunReportAsync(client, reportRequest, cancellationToken);
@@ -132,7 +132,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             Limit = request.Limit
         };
 
-        reportRequest.OrderBys.Add(CreateMetricOrderBy("sessions", descending: true));
+        reportRequest.OrderBys.Add(CreateMetricOrderBy("sessions", desc: true));
         reportRequest.OrderBys.Add(CreateDimensionOrderBy("landingPage"));
 
         var response = await RunReportAsync(client, reportRequest, cancellationToken);
@@ -174,7 +174,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         AddLast30MinutesRange(reportRequest);
         reportRequest.MetricAggregations.Add(MetricAggregation.Total);
         reportRequest.Limit = request.Limit;
-        reportRequest.OrderBys.Add(CreateMetricOrderBy("activeUsers", descending: true));
+        reportRequest.OrderBys.Add(CreateMetricOrderBy("activeUsers", desc: true));
         reportRequest.OrderBys.Add(CreateDimensionOrderBy(dimensions[0]));
 
         // The throttle supplies its own token to the client call, while the caller's token is

@@ -309,7 +309,7 @@ internal partial class GoogleAnalyticsDataService
         int cacheDurationSeconds = 86400)
         where T : GoogleAnalyticsDataApiResults
     {
-        if (_memoryCache.Get(cacheKey) is T cachedResult)
+        if (_cache.Get(cacheKey) is T cachedResult)
         {
             // `with` on the base-typed value clones the runtime type, so the cast back to T
             // succeeds. Clearing the quota on the copy leaves the cached instance untouched.
@@ -320,7 +320,7 @@ internal partial class GoogleAnalyticsDataService
 
         using var reportGate = await GoogleAnalyticsCacheLock.AcquireAsync(cacheKey, cancellationToken);
         
-        if (_memoryCache.Get(cacheKey) is T locallyCachedResult)
+        if (_cache.Get(cacheKey) is T locallyCachedResult)
         {
             var locallyCachedResultCopy = (T)((GoogleAnalyticsDataApiResults)locallyCachedResult with { });
             locallyCachedResultCopy.PropertyQuota = null;
@@ -339,7 +339,7 @@ internal partial class GoogleAnalyticsDataService
             operation,
             failureMessage,
             cancellationToken,
-            result => _memoryCache.SetWithSize(
+            result => _cache.SetWithSize(
                 cacheKey,
                 result,
                 GetReportCacheSizeKilobytes<T>(),
@@ -471,7 +471,7 @@ internal partial class GoogleAnalyticsDataService
         string propertyTimeZone;
         try
         {
-            propertyTimeZone = await _googleAnalyticsAdminService.GetMappedPropertyTimeZoneAsync(
+            propertyTimeZone = await _adminService.GetMappedPropertyTimeZoneAsync(
                 request.UserId,
                 request.Email,
                 request.PropertyId,

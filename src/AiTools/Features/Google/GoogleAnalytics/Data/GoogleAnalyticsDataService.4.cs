@@ -406,14 +406,14 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     public GoogleAnalyticsDataService(GoogleAnalyticsDataCacheKeyHelper cacheHelper, DorvatixOptions options, AiAssistantHttpClientFactory httpClientFactory, IGoogleConnectionService googleConnectionService, IGoogleConnectionLoader googleConnectionLoader, IGoogleAnalyticsDataServiceFactory googleAnalyticsDataServiceFactory, IGoogleServiceAccountLoader googleServiceAccountLoader, ILocalizationService localizationService, IGoogleAnalyticsAdminService googleAnalyticsAdminService, IAiAssistantMemoryCache memoryCache)
         : base(options, httpClientFactory)
     {
-        emz = cacheHelper;
-        ena = googleConnectionService;
-        enb = googleConnectionLoader;
-        enc = googleAnalyticsDataServiceFactory;
-        ene = googleServiceAccountLoader;
-        enf = localizationService;
-        eng = googleAnalyticsAdminService;
-        enh = memoryCache;
+        _cacheKeyHelper = cacheHelper;
+        _connectionService = googleConnectionService;
+        _connectionLoader = googleConnectionLoader;
+        _dataServiceFactory = googleAnalyticsDataServiceFactory;
+        _serviceAccountLoader = googleServiceAccountLoader;
+        _localizationService = localizationService;
+        _adminService = googleAnalyticsAdminService;
+        _cache = memoryCache;
         _options = options;
     }
 
@@ -431,7 +431,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             return new ListGoogleAnalyticsPropertyCountriesResponse
             {
                 IsSuccess = false,
-                Message = enf.Translate(() => LocalizationResources.User.CannotGetUserId)
+                Message = _localizationService.Translate(() => LocalizationResources.User.CannotGetUserId)
             };
         }
         // The executor receives the user id and email together with the country query and the key

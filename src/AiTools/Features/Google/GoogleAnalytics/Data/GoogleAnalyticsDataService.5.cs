@@ -2,10 +2,10 @@
  * Each public method checks or normalizes its request and then passes a report delegate, a lambda
  * choosing the localized failure message and the token to a shared runner. That runner is either
  * ExecuteGoogleAnalyticsReportAsync, which does not cache, or ExecuteCachedReportAsync, which also
- * takes a key from emz and a lifetime in seconds. The runner supplies the client and token to the
+ * takes a key from _cacheKeyHelper and a lifetime in seconds. The runner supplies the client and token to the
  * delegate. The delegate calls a private overload, which builds a RunReportRequest, runs it
  * through RunReportAsync and maps each row into a model by dimension and metric position. A
- * request that fails a check returns a Result failure translated through enf, and the API is never
+ * request that fails a check returns a Result failure translated through _localizationService, and the API is never
  * contacted.
  */
 using System.Globalization;
@@ -79,7 +79,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     /// </summary>
     public Task<Result<GetRealtimeStatisticsApiResults>> GetRealtimeStatisticsAsync(GetGoogleAnalyticsPropertyApiRequest request, CancellationToken cancellationToken)
     {
-        string key = emz.CreateRealtimeCacheKey(request, "statistics");
+        string key = _cacheKeyHelper.CreateRealtimeCacheKey(request, "statistics");
 
         return ExecuteCachedReportAsync<GetRealtimeStatisticsApiResults>(
             request,
@@ -96,7 +96,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     /// </summary>
     public Task<Result<GetRealtimeTrafficApiResults>> GetRealtimeTrafficAsync(GetGoogleAnalyticsPropertyApiRequest request, CancellationToken cancellationToken)
     {
-        string key = emz.CreateRealtimeCacheKey(request, "traffic");
+        string key = _cacheKeyHelper.CreateRealtimeCacheKey(request, "traffic");
 
         return ExecuteCachedReportAsync<GetRealtimeTrafficApiResults>(
             request,
@@ -113,7 +113,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     /// </summary>
     public async Task<Result<GetFirstUserSourcesApiResults>> GetFirstUserSourcesAsync(GetFirstUserSourcesApiRequest request, CancellationToken cancellationToken)
     {
-        string key = emz.CreateFirstUserSourcesCacheKey(request);
+        string key = _cacheKeyHelper.CreateFirstUserSourcesCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetFirstUserSourcesApiResults>(
             request,
@@ -148,13 +148,13 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (!request.DateRanges.Any() || request.ChannelGroups == null || !request.ChannelGroups.Any())
         {
             return Result<GetTrafficAcquisitionTrendApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisitionTrend));
         }
 
         // The key is built after normalization, so it reflects the cleaned channel list and not
         // the raw input.
-        string key = emz.CreateTrafficAcquisitionTrendCacheKey(request);
+        string key = _cacheKeyHelper.CreateTrafficAcquisitionTrendCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetTrafficAcquisitionTrendApiResults>(
             request,
@@ -176,11 +176,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (!request.DateRanges.Any())
         {
             return Result<GetTrafficAcquisitionConversionRateApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisitionConversionRate));
         }
 
-        string key = emz.CreateTrafficAcquisitionConversionRateCacheKey(request);
+        string key = _cacheKeyHelper.CreateTrafficAcquisitionConversionRateCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetTrafficAcquisitionConversionRateApiResults>(
             request,
@@ -201,11 +201,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (!request.DateRanges.Any())
         {
             return Result<GetLandingPageOverviewApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageOverview));
         }
 
-        string key = emz.CreateLandingPageOverviewCacheKey(request);
+        string key = _cacheKeyHelper.CreateLandingPageOverviewCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetLandingPageOverviewApiResults>(
             request,
@@ -220,7 +220,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     {
         // Unlike the overview, the trend request goes straight to key creation without any check
         // here.
-        string key = emz.CreateLandingPageOverviewTrendCacheKey(request);
+        string key = _cacheKeyHelper.CreateLandingPageOverviewTrendCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetLandingPageOverviewTrendApiResults>(
             request,
@@ -238,7 +238,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (request.Limit <= 0 || request.Offset < 0)
         {
             return Result<GetLandingPagePerformanceApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPagePerformance));
         }
 
@@ -263,11 +263,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             string.IsNullOrWhiteSpace(request.DateRange.EndDate))
         {
             return Result<GetPageTopEventsApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights));
         }
 
-        string key = emz.CreatePageTopEventsCacheKey(request);
+        string key = _cacheKeyHelper.CreatePageTopEventsCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetPageTopEventsApiResults>(
             request,
@@ -292,11 +292,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             request.Limit > 100000 / request.DateRanges.Count())
         {
             return Result<GetPageTopEventsApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights));
         }
 
-        string key = emz.CreatePageTopEventsComparisonCacheKey(request);
+        string key = _cacheKeyHelper.CreatePageTopEventsComparisonCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetPageTopEventsApiResults>(
             request,
@@ -314,11 +314,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (string.IsNullOrWhiteSpace(request.PagePath))
         {
             return Result<GetPageDeviceCategoriesApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights));
         }
 
-        string key = emz.CreatePageDeviceCategoriesCacheKey(request);
+        string key = _cacheKeyHelper.CreatePageDeviceCategoriesCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetPageDeviceCategoriesApiResults>(
             request,
@@ -336,11 +336,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (request.Limit <= 0)
         {
             return Result<GetTrafficSourcesApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficSources));
         }
 
-        string key = emz.CreateTrafficSourcesCacheKey(request);
+        string key = _cacheKeyHelper.CreateTrafficSourcesCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetTrafficSourcesApiResults>(
             request,
@@ -362,11 +362,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (request.Limit <= 0)
         {
             return Result<GetTopReferrersApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTopReferrers));
         }
 
-        string key = emz.CreateTopReferrersCacheKey(request);
+        string key = _cacheKeyHelper.CreateTopReferrersCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetTopReferrersApiResults>(
             request,
@@ -384,11 +384,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (request.Limit <= 0)
         {
             return Result<GetTopSearchEnginesApiResults>.Failure(
-                enf.Translate(
+                _localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTopSearchEngines));
         }
 
-        string key = emz.CreateTopSearchEnginesCacheKey(request);
+        string key = _cacheKeyHelper.CreateTopSearchEnginesCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetTopSearchEnginesApiResults>(
             request,

@@ -31,14 +31,14 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     {
         try
         {
-            var client = await enc.CreateFromAccessTokenAsync(connection.AccessToken, cancellationToken);
+            var client = await _dataServiceFactory.CreateFromAccessTokenAsync(connection.AccessToken, cancellationToken);
 
             return await operation(client, cancellationToken);
         }
         catch (RpcException exception) when (retry && exception.StatusCode == StatusCode.Unauthenticated)
         {
             Logger.Log(Level.Critical, exception.Message);
-            var hasValidToken = await ena.RefreshConnectionAsync(connection, cancellationToken);
+            var hasValidToken = await _connectionService.RefreshConnectionAsync(connection, cancellationToken);
             if (!string.IsNullOrWhiteSpace(hasValidToken))
             {
                 throw;
@@ -58,7 +58,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         CancellationToken cancellationToken
     )
     {
-        var client = await enc.CreateFromServiceAccountAsync(clientEmail, cancellationToken);
+        var client = await _dataServiceFactory.CreateFromServiceAccountAsync(clientEmail, cancellationToken);
 
         return await operation(client, cancellationToken);
     }

@@ -2,7 +2,7 @@
  * Answers the assistant's Google Analytics report requests for visitor demographics and event
  * activity. Each public method checks its request, returning a translated failure before any call
  * is made. It then hands a report delegate to ExecuteGoogleAnalyticsReportAsync, or to
- * ExecuteCachedReportAsync with a key from emz when the result is cached. The private Run methods
+ * ExecuteCachedReportAsync with a key from _cacheKeyHelper when the result is cached. The private Run methods
  * build RunReportRequest objects from shared filter, metric and order helpers, call
  * RunReportAsync, and map the rows into result items. The demographic trend report makes two calls
  * in sequence: the first picks the top values and the second fetches their per-period figures.
@@ -155,7 +155,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             if (request.DateRanges is null || !request.DateRanges.Any())
             {
                 return Result<GetDemographicOverviewApiResults>.Failure(
-                    enf.Translate(
+                    _localizationService.Translate(
                         () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance));
             }
 
@@ -193,13 +193,13 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             if (!isValidRequest)
             {
                 return Result<GetDemographicTrendApiResults>.Failure(
-                    enf.Translate(
+                    _localizationService.Translate(
                         () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance));
             }
 
             // The key is made from the request, so requests whose key fields match share one
             // cached result.
-            string cacheKey = emz.CreateDemographicTrendCacheKey(request);
+            string cacheKey = _cacheKeyHelper.CreateDemographicTrendCacheKey(request);
 
             return await ExecuteCachedReportAsync(
                 request,
@@ -223,11 +223,11 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             if (!isValidRequest)
             {
                 return Result<GetDemographicDistributionApiResults>.Failure(
-                    enf.Translate(
+                    _localizationService.Translate(
                         () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance));
             }
 
-            string cacheKey = emz.CreateDemographicDistributionCacheKey(request);
+            string cacheKey = _cacheKeyHelper.CreateDemographicDistributionCacheKey(request);
 
             return await ExecuteCachedReportAsync(
                 request,
@@ -248,11 +248,11 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 request.Limit > 20)
             {
                 return Result<GetDemographicPerformanceApiResults>.Failure(
-                    enf.Translate(
+                    _localizationService.Translate(
                         () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance));
             }
 
-            string cacheKey = emz.CreateDemographicPerformanceCacheKey(request);
+            string cacheKey = _cacheKeyHelper.CreateDemographicPerformanceCacheKey(request);
 
             return await ExecuteCachedReportAsync(
                 request,
@@ -598,12 +598,12 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             if (!request.DateRanges.Any())
             {
                 return Result<GetEventOverviewApiResults>.Failure(
-                    enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventOverview));
+                    _localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventOverview));
             }
 
             // The key is built after the list is materialised, so it is derived from those same
             // date ranges.
-            string cacheKey = emz.CreateEventOverviewCacheKey(request);
+            string cacheKey = _cacheKeyHelper.CreateEventOverviewCacheKey(request);
 
             return await ExecuteCachedReportAsync(
                 request,
@@ -620,7 +620,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
         /// </summary>
         public async Task<Result<GetEventOverviewTrendApiResults>> GetEventOverviewTrendAsync(GetEventOverviewTrendApiRequest request, CancellationToken cancellationToken)
         {
-            string cacheKey = emz.CreateEventOverviewTrendCacheKey(request);
+            string cacheKey = _cacheKeyHelper.CreateEventOverviewTrendCacheKey(request);
 
             return await ExecuteCachedReportAsync(
                 request,
@@ -640,7 +640,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             if (request.Limit <= 0)
             {
                 return Result<GetEventPerformanceApiResults>.Failure(
-                    enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventPerformance));
+                    _localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventPerformance));
             }
 
             return await ExecuteGoogleAnalyticsReportAsync(
@@ -669,12 +669,12 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             if (!isValidRequest)
             {
                 return Result<GetEventBreakdownApiResults>.Failure(
-                    enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventBreakdown));
+                    _localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventBreakdown));
             }
 
             // Only requests that pass the checks above get a cache key, so invalid requests never
             // reach the cache.
-            string cacheKey = emz.CreateEventBreakdownCacheKey(request);
+            string cacheKey = _cacheKeyHelper.CreateEventBreakdownCacheKey(request);
 
             return await ExecuteCachedReportAsync(
                 request,
@@ -693,13 +693,13 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
         {
             if (request.Limit <= 0)
             {
-                return Result<GetKeyEventContributionApiResults>.Failure(enf.Translate(
+                return Result<GetKeyEventContributionApiResults>.Failure(_localizationService.Translate(
                     () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetKeyEventContribution));
             }
 
             // The cache key comes from the request after the limit check, so every cached key
             // belongs to a request with a positive limit.
-            string cacheKey = emz.CreateKeyEventContributionCacheKey(request);
+            string cacheKey = _cacheKeyHelper.CreateKeyEventContributionCacheKey(request);
 
             return await ExecuteCachedReportAsync(
                 request,

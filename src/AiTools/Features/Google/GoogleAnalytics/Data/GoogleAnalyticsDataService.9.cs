@@ -2,7 +2,7 @@
  * Builds Google Analytics Data API report requests for geographic and event reports and maps the
  * responses into the tool's result models. The public geographic methods check request values
  * first. When a check fails they return an already completed failure Result with a translated
- * message and never touch the cache or the API. Otherwise they build a cache key with emz and pass
+ * message and never touch the cache or the API. Otherwise they build a cache key with _cacheKeyHelper and pass
  * a report delegate to ExecuteCachedReportAsync. The private event methods each build one
  * RunReportRequest, send it through RunReportAsync and turn rows into items, skipping rows with
  * fewer dimension or metric values than the request asked for. Small helpers build the filters and
@@ -25,7 +25,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     /// 60 × 60, one day.
     /// </summary>
     public async Task<Result<GetGeographicCoverageApiResults>> GetGeographicCoverageAsync(GetGeographicCoverageApiRequest request, CancellationToken cancellationToken) {
-        string cacheKey = emz.CreateGeographicCoverageCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateGeographicCoverageCacheKey(request);
 
         return await ExecuteCachedReportAsync<GetGeographicCoverageApiResults>(request, cacheKey, (client, token) => GetGeographicCoverageAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
@@ -43,10 +43,10 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             || !GoogleAnalyticsConstants.Metrics.GeographicDistributionMetricFields.Contains(request.Metric)
             || (!string.IsNullOrWhiteSpace(request.ParentScopeLevel)
                 && !GoogleAnalyticsConstants.Dimensions.GeographicLocationDimensions.Contains(request.ParentScopeLevel))) {
-            return Task.FromResult(Result<GetGeographicDistributionApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview)));
+            return Task.FromResult(Result<GetGeographicDistributionApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview)));
         }
 
-        string cacheKey = emz.CreateGeographicDistributionCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateGeographicDistributionCacheKey(request);
 
         return ExecuteCachedReportAsync<GetGeographicDistributionApiResults>(request, cacheKey, (client, token) => GetGeographicDistributionAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
@@ -60,10 +60,10 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // distribution report.
         if (request.Limit <= 0 || request.Offset < 0 || !GoogleAnalyticsConstants.Dimensions.GeographicLocationDimensions.Contains(request.Level)
             || (!string.IsNullOrWhiteSpace(request.ParentScopeLevel) && !GoogleAnalyticsConstants.Dimensions.GeographicLocationDimensions.Contains(request.ParentScopeLevel))) {
-            return Task.FromResult(Result<GetGeographicLocationPerformanceApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance)));
+            return Task.FromResult(Result<GetGeographicLocationPerformanceApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance)));
         }
 
-        string cacheKey = emz.CreateGeographicLocationPerformanceCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateGeographicLocationPerformanceCacheKey(request);
 
         return ExecuteCachedReportAsync<GetGeographicLocationPerformanceApiResults>(request, cacheKey, (client, token) => GetGeographicLocationPerformanceAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
@@ -81,10 +81,10 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (!request.DateRanges.Any()
             || !GoogleAnalyticsConstants.Dimensions.GeographicLocationDimensions.Contains(request.LocationScopeLevel)
             || string.IsNullOrWhiteSpace(request.LocationScopeValue)) {
-            return Task.FromResult(Result<GetGeographicLocationDetailOverviewApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview)));
+            return Task.FromResult(Result<GetGeographicLocationDetailOverviewApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview)));
         }
 
-        string cacheKey = emz.CreateGeographicLocationDetailOverviewCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateGeographicLocationDetailOverviewCacheKey(request);
 
         return ExecuteCachedReportAsync<GetGeographicLocationDetailOverviewApiResults>(request, cacheKey, (client, token) => GetGeographicLocationDetailOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
@@ -95,7 +95,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     public Task<Result<GetGeographicLocationAcquisitionMixApiResults>> GetGeographicLocationAcquisitionMixAsync(GetGeographicLocationAcquisitionMixApiRequest request, CancellationToken cancellationToken) {
         // Like the device report below, the acquisition mix goes straight to the cached report
         // without checking its request values.
-        string cacheKey = emz.CreateGeographicLocationAcquisitionMixCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateGeographicLocationAcquisitionMixCacheKey(request);
 
         return ExecuteCachedReportAsync<GetGeographicLocationAcquisitionMixApiResults>(request, cacheKey, (client, token) => GetGeographicLocationAcquisitionMixAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
@@ -104,7 +104,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     }
 
     public Task<Result<GetGeographicLocationDevicePerformanceApiResults>> GetGeographicLocationDevicePerformanceAsync(GetGeographicLocationDevicePerformanceApiRequest request, CancellationToken cancellationToken) {
-        string cacheKey = emz.CreateGeographicLocationDevicePerformanceCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateGeographicLocationDevicePerformanceCacheKey(request);
 
         return ExecuteCachedReportAsync<GetGeographicLocationDevicePerformanceApiResults>(request, cacheKey, (client, token) => GetGeographicLocationDevicePerformanceAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,

@@ -213,10 +213,10 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (!request.DateRanges.Any())
         {
             // An empty date range list fails here, before any cache lookup or API call.
-            return Result<GetTrafficAcquisitionOverviewApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition));
+            return Result<GetTrafficAcquisitionOverviewApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition));
         }
 
-        string cacheKey = emz.CreateTrafficAcquisitionOverviewCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionOverviewCacheKey(request);
 
         // The last argument, 86400, is the cache lifetime (24 × 60 × 60 seconds). The message
         // selector is passed unevaluated and is used only when the report fails.
@@ -225,7 +225,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
     public Task<Result<GetTrafficAcquisitionOverviewTrendApiResults>> GetTrafficAcquisitionOverviewTrendAsync(GetTrafficAcquisitionOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
     {
-        string cacheKey = emz.CreateTrafficAcquisitionOverviewTrendCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionOverviewTrendCacheKey(request);
 
         return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficAcquisitionOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }
@@ -236,38 +236,38 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // completed task, so no cache key is built and no report runs.
         if (!GoogleAnalyticsConstants.Metrics.TrafficTimeDistributionMetricFields.Contains(request.Metric))
         {
-            return Task.FromResult(Result<GetTrafficTimeDistributionApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition)));
+            return Task.FromResult(Result<GetTrafficTimeDistributionApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition)));
         }
 
-        string cacheKey = emz.CreateTrafficTimeDistributionCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficTimeDistributionCacheKey(request);
 
         return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficTimeDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }
 
     public Task<Result<GetTrafficAcquisitionChannelOverviewTrendApiResults>> GetTrafficAcquisitionChannelOverviewTrendAsync(GetTrafficAcquisitionChannelOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
     {
-        string cacheKey = emz.CreateTrafficAcquisitionChannelOverviewTrendCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionChannelOverviewTrendCacheKey(request);
 
         return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunChannelOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }
 
     public Task<Result<GetTrafficAcquisitionSourceMediumOverviewTrendApiResults>> GetTrafficAcquisitionSourceMediumOverviewTrendAsync(GetTrafficAcquisitionSourceMediumOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
     {
-        string cacheKey = emz.CreateTrafficAcquisitionSourceMediumOverviewTrendCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionSourceMediumOverviewTrendCacheKey(request);
 
         return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunSourceMediumOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }
 
     public Task<Result<GetTrafficAcquisitionChannelPerformanceApiResults>> GetTrafficAcquisitionChannelPerformanceAsync(GetTrafficAcquisitionChannelPerformanceApiRequest request, CancellationToken cancellationToken = default)
     {
-        string cacheKey = emz.CreateTrafficAcquisitionChannelPerformanceCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionChannelPerformanceCacheKey(request);
 
         return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunChannelPerformanceAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }
 
     public Task<Result<GetTrafficAcquisitionSourceMediumPerformanceApiResults>> GetTrafficAcquisitionSourceMediumPerformanceAsync(GetTrafficAcquisitionSourceMediumPerformanceApiRequest request, CancellationToken cancellationToken = default)
     {
-        string cacheKey = emz.CreateTrafficAcquisitionSourceMediumPerformanceCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionSourceMediumPerformanceCacheKey(request);
 
         return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunSourceMediumPerformanceAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }
@@ -277,10 +277,10 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // A limit of zero or less fails before the cache key is built.
         if (request.Limit <= 0)
         {
-            return Result<GetTrafficAcquisitionSourceMediumDistributionApiResults>.Failure(enf.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition));
+            return Result<GetTrafficAcquisitionSourceMediumDistributionApiResults>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition));
         }
 
-        string cacheKey = emz.CreateTrafficAcquisitionSourceMediumDistributionCacheKey(request);
+        string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionSourceMediumDistributionCacheKey(request);
 
         return await ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficAcquisitionSourceMediumDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }

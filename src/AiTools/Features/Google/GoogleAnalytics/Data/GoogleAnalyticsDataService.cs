@@ -464,4 +464,48 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         return new(selectedSources, ToPropertyQuota(response.PropertyQuota));
     }
+
+    /// <summary>
+    /// Runs a standard report. Every single-report method routes through this helper, while
+    /// batch and realtime calls use the client directly.
+    /// </summary>
+    private static async Task<RunReportResponse> RunReportAsync(
+        BetaAnalyticsDataClient client, RunReportRequest request, CancellationToken cancellationToken)
+    {
+        return await client.RunReportAsync(request, cancellationToken).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Sorts by a dimension's string value, ascending unless told otherwise. Alphanumeric
+    /// ordering compares characters, so "10" sorts before "9", and numeric dimension values are
+    /// not ordered by size.
+    /// </summary>
+    private static OrderBy CreateDimensionOrderBy(string dimensionName, bool desc = false)
+    {
+        return new OrderBy
+        {
+            Desc = desc,
+            Dimension = new OrderBy.Types.DimensionOrderBy
+            {
+                DimensionName = dimensionName,
+                OrderType = OrderBy.Types.DimensionOrderBy.Types.OrderType.Alphanumeric
+            }
+        };
+    }
+
+    /// <summary>
+    /// Sorts by a metric's value. The direction must always be stated, and every report in this
+    /// class ranks descending by its main metric.
+    /// </summary>
+    private static OrderBy CreateMetricOrderBy(string metricName, bool desc)
+    {
+        return new OrderBy
+        {
+            Desc = desc,
+            Metric = new OrderBy.Types.MetricOrderBy
+            {
+                MetricName = metricName
+            }
+        };
+    }
 }
