@@ -3,7 +3,6 @@
  * paged, sorted and searchable, with the search text also feeding the cache key.
  */
 using System.Collections.Generic;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Shared;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

@@ -3,7 +3,6 @@
  * alongside it.
  */
 using System.Collections.Generic;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Shared;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Google.Analytics.Data.V1Beta;
 

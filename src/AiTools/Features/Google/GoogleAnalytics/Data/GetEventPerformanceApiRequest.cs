@@ -3,7 +3,6 @@
  * date range; the search text feeds the cache key next to the end date.
  */
 using System.Collections.Generic;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Shared;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

@@ -2,7 +2,6 @@
  * Describes one location and device performance query over a single window, scoped by a location
  * level, value and path.
  */
-using Dorvatix.CMS.AiAssistant.Features.Data.GoogleAnalytics;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

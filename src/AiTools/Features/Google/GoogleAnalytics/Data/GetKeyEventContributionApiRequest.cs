@@ -3,7 +3,6 @@
  * a result limit.
  */
 using System.Collections.Generic;
-using Dorvatix.CMS.AiAssistant.AiTools.Models;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

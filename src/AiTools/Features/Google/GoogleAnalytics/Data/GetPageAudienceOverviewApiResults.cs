@@ -3,7 +3,6 @@
  * enumerates nothing.
  */
 using System.Collections.Generic;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Shared;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 

@@ -2,7 +2,6 @@
  * Requests conversion rates per traffic source over several windows, grouped by period.
  */
 using Dorvatix.CMS.AiAssistant.Data.Types;
-using Dorvatix.CMS.AiAssistant.Features.Data.GoogleAnalytics;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

@@ -1,7 +1,6 @@
 /*
  * Requests a traffic source overview for one channel group, compared across several windows.
  */
-using Dorvatix.CMS.AiAssistant.Features.Data.GoogleAnalytics;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

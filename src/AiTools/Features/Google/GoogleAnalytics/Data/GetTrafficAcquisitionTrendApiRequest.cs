@@ -3,7 +3,6 @@
  * groups.
  */
 using Dorvatix.CMS.AiAssistant.Data.Types;
-using Dorvatix.CMS.AiAssistant.Features.Data.GoogleAnalytics;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

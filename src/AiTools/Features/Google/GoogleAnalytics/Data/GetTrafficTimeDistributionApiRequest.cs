@@ -2,7 +2,6 @@
  * Requests how traffic spreads across times of day within one window, measuring sessions unless
  * another metric name is given.
  */
-using Dorvatix.CMS.AiAssistant.Features.Data.GoogleAnalytics;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

@@ -7,7 +7,6 @@
  * metrics and dimensions by header name rather than by position, and methods that send two reports
  * merge both property quotas into the one result.
  */
-using Dorvatix.CMS.AiAssistant.AiTools.Features.GoogleAnalytics.Shared;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;

@@ -10,16 +10,8 @@
  * stores the result.
  */
 using System.Threading.Channels;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Exceptions;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Admin;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data.Models.Dtos;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Dtos;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Models;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Shared;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Utilities;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.Security;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.Utilities.Extensions;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Caching;
 using Google.Analytics.Data.V1Beta;
 using Microsoft.Extensions.Caching.Memory;

@@ -8,10 +8,6 @@
  * skipped rather than throwing.
  */
 using Google.Analytics.Data.V1Beta;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Options;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleBase;
-using Dorvatix.CMS.AiAssistant.Chat.Services;
-using Dorvatix.CMS.AiAssistant.DependencyInjection;
 using Google.Protobuf.Collections;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

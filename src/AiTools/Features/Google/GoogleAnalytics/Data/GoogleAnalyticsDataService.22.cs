@@ -9,7 +9,6 @@
  * the dimension or metric values it reads, so indexing into a row cannot throw.
  */
 using Dorvatix.CMS.AiAssistant.AiTools;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleSearchConsole.ConnectionVerification;
 using EPiServer.Logging;
 using Google.Analytics.Data.V1Beta;
 

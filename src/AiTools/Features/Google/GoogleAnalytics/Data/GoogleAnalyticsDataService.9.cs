@@ -11,7 +11,6 @@
 using System.Text.Json;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
-using Dorvatix.CMS.AiAssistant.Infrastructure.PlugIn;
 using Google.Analytics.Data.V1Beta;
 using Google.Protobuf.WellKnownTypes;
 using GoogleAnalyticsData = global::Google.Analytics.Data.V1Beta;

@@ -5,7 +5,6 @@
  */
 using EPiServer.Logging;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
-using Dorvatix.CMS.AiAssistant.Core.Helpers;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Google.Analytics.Admin.V1Beta;
 using Google.Analytics.Data.V1Beta;

@@ -3,8 +3,6 @@
  * events leave key events uncounted, a final "Other" entry.
  */
 using Dorvatix.CMS.AiAssistant.Data.Types;
-using Dorvatix.CMS.AiAssistant.Models.Contracts;
-using Dorvatix.CMS.AiAssistant.Models.ViewModels;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 using System.ComponentModel.DataAnnotations;
 

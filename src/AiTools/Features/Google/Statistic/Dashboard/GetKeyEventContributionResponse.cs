@@ -4,7 +4,6 @@
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
-using Dorvatix.CMS.AiAssistant.Models.ViewModels;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 

@@ -8,7 +8,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
 using EPiServer.ServiceLocation;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
-using Dorvatix.CMS.AiAssistant.Data.Google.Options;
 using Dorvatix.CMS.AiAssistant.Services;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;

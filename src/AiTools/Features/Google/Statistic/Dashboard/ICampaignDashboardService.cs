@@ -3,7 +3,6 @@
  * returning its Response directly. The UTM read shares GetCampaignPerformanceInput and
  * GetCampaignPerformanceResponse with the plain one, so a change to either type alters both.
  */
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Shared;
 using System.Text.Json.Serialization;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;

@@ -4,7 +4,6 @@
  * IGoogleAnalyticsDataService, which also offers a demographic overview trend with no counterpart
  * here.
  */
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Shared;
 using System.Text.Json.Serialization;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;

@@ -12,7 +12,6 @@
 using EPiServer.ServiceLocation;
 using Dorvatix.CMS.AiAssistant.Data.Entities;
 using Dorvatix.CMS.AiAssistant.Data.Types;
-using Dorvatix.CMS.AiAssistant.Annotations;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Admin;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

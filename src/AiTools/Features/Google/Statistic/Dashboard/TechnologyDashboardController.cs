@@ -8,7 +8,6 @@
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Controllers;
 using Dorvatix.CMS.AiAssistant.AiTools.Filters;
-using Dorvatix.CMS.AiAssistant.AiTools.Models.Responses;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 using Microsoft.AspNetCore.Mvc;
 
