@@ -2,6 +2,10 @@
  * Admin API endpoint that returns the OAuth2 settings from IGoogleOAuth2ConfigurationService.
  * Success or failure travels in the response object, and ToActionResult maps it.
  */
+using Dorvatix.CMS.AiAssistant.AiTools.Controllers;
+using Dorvatix.CMS.AiAssistant.Models.Responses;
+using Microsoft.AspNetCore.Mvc;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Configuration;
 
 public class GoogleConfigurationController(IGoogleOAuth2ConfigurationService service) : AiToolsAdminApiControllerBase

@@ -5,6 +5,11 @@
  * localized message: a non-success status, a body that deserializes to null, or an exception.
  */
 using System.Linq.Expressions;
+using Dorvatix.CMS.AiAssistant.Configuration;
+using Dorvatix.CMS.AiAssistant.Infrastructure;
+using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
+using Dorvatix.CMS.AiAssistant.Json;
+using EPiServer.Logging;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Configuration;
 

@@ -124,7 +124,7 @@ internal class GoogleSearchAnalyticService : GoogleServiceBase, IGoogleSearchAna
 
             return result;
         }
-        catch (Google.GoogleApiException ex)
+        catch (global::Google.GoogleApiException ex)
         {
             Logger.Log(Level.Error, ex.Message);
 

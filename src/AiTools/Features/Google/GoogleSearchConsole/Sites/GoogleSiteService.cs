@@ -141,7 +141,7 @@ internal class GoogleSiteService : GoogleServiceBase, IGoogleSiteService
             IEnumerable<string> properties = await GetPropertiesAsync(service, cancellationToken);
             return properties;
         }
-        catch (Google.GoogleApiException exception)
+        catch (global::Google.GoogleApiException exception)
         {
             // Only the message is logged here; if the exception is rethrown, ListSitesAsync logs
             // it again with the exception attached.

@@ -16,6 +16,7 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Configuration;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
+using Dorvatix.CMS.AiAssistant.Data.Types;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 
