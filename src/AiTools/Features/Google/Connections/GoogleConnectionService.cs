@@ -161,7 +161,7 @@ internal class GoogleConnectionService(
                 ? await adminServiceFactory.CreateFromAccessTokenAsync(connection.AccessToken, cancellationToken)
                 : await adminServiceFactory.CreateFromServiceAccountAsync(clientEmail!, cancellationToken);
             var hasAccount = false;
-            await foreach (var _ in admin.ListAccountSummariesAsync(new ListAccountSummariesRequest()).WithCancellation(cancellationToken))
+            await foreach (var _ in admin.ListAccountsAsync(new ListAccountsRequest()).WithCancellation(cancellationToken))
             {
                 hasAccount = true;
                 break;
