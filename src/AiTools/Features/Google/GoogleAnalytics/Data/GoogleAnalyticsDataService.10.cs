@@ -244,7 +244,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return await ExecuteCachedReportAsync(
             request,
             cacheKey,
-            (client, token) => RunLandingPageDistributionAsync(request, client, token),
+            (client, token) => GetLandingPageDistributionAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageDistribution,
             cancellationToken,
             86400);

@@ -209,7 +209,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecutePageRealtimeReportAsync<GetPageRealtimeBreakdownApiRequest, GetPageRealtimeBreakdownApiResults>(
             request,
             _cacheKeyHelper.CreatePageRealtimeCacheKey(request, "breakdown", $"{request.Dimension}:{request.Limit}"),
-            (client, token) => RunPageRealtimeBreakdownAsync(request, client, token),
+            (client, token) => GetPageRealtimeBreakdownAsync(request, client, token),
             cancellationToken);
     }
 

@@ -232,7 +232,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             return await ExecuteCachedReportAsync(
                 request,
                 cacheKey,
-                (client, token) => RunDemographicDistributionAsync(request, client, token),
+                (client, token) => GetDemographicDistributionAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
                 cancellationToken,
                 86400);
@@ -257,7 +257,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             return await ExecuteCachedReportAsync(
                 request,
                 cacheKey,
-                (client, token) => RunDemographicPerformanceAsync(request, client, token),
+                (client, token) => GetDemographicPerformanceAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
                 cancellationToken,
                 86400);

@@ -282,7 +282,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionSourceMediumDistributionCacheKey(request);
 
-        return await ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficAcquisitionSourceMediumDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return await ExecuteCachedReportAsync(request, cacheKey, (client, token) => GetTrafficAcquisitionSourceMediumDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
     }
 
     /// <summary>

@@ -28,6 +28,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAnalyticsDataService
 {
     private const string DateRangeDimensionName = "dateRange";
+    private const int MaxMetricsPerReport = 10;
 
     private GoogleAnalyticsDataCacheKeyHelper _cacheKeyHelper;
     private IGoogleConnectionService _connectionService;
@@ -467,12 +468,34 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
     /// <summary>
     /// Runs a standard report. Every single-report method routes through this helper, while
-    /// batch and realtime calls use the client directly.
+    /// batch and realtime calls use the client directly. Each call goes through the property
+    /// throttle. The Data API takes at most 10 metrics per report, so a longer metric list is split
+    /// by SplitMetrics (the metrics sorted on are repeated in every part, so the parts page and
+    /// sort alike) and the parts are merged back by MergeRunReportResponses.
     /// </summary>
     private static async Task<RunReportResponse> RunReportAsync(
         BetaAnalyticsDataClient client, RunReportRequest request, CancellationToken cancellationToken)
     {
-        return await client.RunReportAsync(request, cancellationToken).ConfigureAwait(false);
+        if (request.Metrics.Count <= MaxMetricsPerReport)
+        {
+            return await GoogleAnalyticsPropertyThrottle.RunAsync(request.Property, token => client.RunReportAsync(request, token), cancellationToken).ConfigureAwait(false);
+        }
+
+        var requiredMetricNames = request.OrderBys
+            .Select(orderBy => orderBy.Metric?.MetricName)
+            .Concat(GetMetricFilterFieldNames(request.MetricFilter))
+            .Where(name => !string.IsNullOrWhiteSpace(name))
+            .Cast<string>();
+        var parts = SplitMetrics(request.Metrics, requiredMetricNames, MaxMetricsPerReport).Select(metrics =>
+        {
+            var part = request.Clone();
+            part.Metrics.Clear();
+            part.Metrics.AddRange(metrics);
+            return GoogleAnalyticsPropertyThrottle.RunAsync(part.Property, token => client.RunReportAsync(part, token), cancellationToken);
+        });
+        var responses = await Task.WhenAll(parts).ConfigureAwait(false);
+
+        return MergeRunReportResponses(responses, request.Metrics.Select(metric => metric.Name).ToList());
     }
 
     /// <summary>
