@@ -1,8 +1,8 @@
 /*
  * Settings for the assistant's remote services and local behavior: relative endpoint paths, the
  * API key, sync intervals, SEO length rules, database and scan tuning, cache size and role lists.
- * The service base addresses cannot be set directly; they are derived from Environment and
- * UseTls12.
+ * The service base addresses are derived from Environment and UseTls12; IntegrationApiBaseUrl
+ * overrides the integration API's.
  */
 using System;
 using System.Collections.Generic;
@@ -32,11 +32,16 @@ public class AiAssistantOptions
     public string ModelProfileApiUrl { get; set; } = "api/1/ModelProfile";
     public string Environment { get; set; } = EnvironmentNames.Production;
     /// <summary>
+    /// When set, the integration API base address (ApiBasePath) is this value instead of the host
+    /// derived from Environment and UseTls12.
+    /// </summary>
+    public string IntegrationApiBaseUrl { get; set; } = string.Empty;
+    /// <summary>
     /// Two switches pick one of four hosts: an integration environment uses the staging pair and
     /// any other uses production, then UseTls12 picks the north host over the south one. For
     /// example, Production with UseTls12 false gives the production south host.
     /// </summary>
-    public string ApiBasePath => EnvironmentNames.IsIntegration(Environment) ? UseTls12 ? "https://staging.svc-north.example" : "https://staging.svc-south.example" : UseTls12 ? "https://svc-north.example" : "https://svc-south.example";
+    public string ApiBasePath => !string.IsNullOrWhiteSpace(IntegrationApiBaseUrl) ? IntegrationApiBaseUrl : EnvironmentNames.IsIntegration(Environment) ? UseTls12 ? "https://staging.svc-north.example" : "https://staging.svc-south.example" : UseTls12 ? "https://svc-north.example" : "https://svc-south.example";
     /// <summary>
     /// Unlike ApiBasePath, this ignores UseTls12 and depends only on the environment.
     /// </summary>
