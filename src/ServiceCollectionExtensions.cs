@@ -13,7 +13,6 @@ using Dorvatix.CMS.AiAssistant.Features.Assessments;
 using Dorvatix.CMS.AiAssistant.Formats;
 using Dorvatix.CMS.AiAssistant.Infrastructure;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Activation;
-using Dorvatix.CMS.AiAssistant.Infrastructure.Licensing;
 using Dorvatix.CMS.AiAssistant.Lengths;
 using Dorvatix.CMS.AiAssistant.Prompts;
 using Dorvatix.CMS.AiAssistant.Tones;

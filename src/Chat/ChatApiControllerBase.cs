@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace Dorvatix.CMS.AiAssistant.Chat;
 
-[AiAssistantAuthorize(false)]
+[AiAssistantAuthorizeAttribute(false)]
 [ApiController]
 [ApiExplorerSettings(IgnoreApi = true)]
 [ApiVersionNeutral]

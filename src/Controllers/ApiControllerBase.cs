@@ -10,7 +10,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace Dorvatix.CMS.AiAssistant.Controllers;
 
-[AiAssistantAuthorize(false)]
+[AiAssistantAuthorizeAttribute(false)]
 [ApiController]
 [ApiExplorerSettings(IgnoreApi = true)]
 [ApiVersionNeutral]
