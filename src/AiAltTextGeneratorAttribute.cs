@@ -3,7 +3,7 @@ using Dorvatix.CMS.AiAssistant.Prompts;
 namespace Dorvatix.CMS.AiAssistant;
 
 [AttributeUsage(AttributeTargets.Property)]
-public class AiAltTextGeneratorAttribute : AiAssistantAttribute
+public class AiAltTextGeneratorAttribute : AiAssistantAttribute, IAiAltTextGeneratorAttribute
 {
     public AiAltTextGeneratorAttribute()
     {

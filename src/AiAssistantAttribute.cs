@@ -8,7 +8,7 @@ namespace Dorvatix.CMS.AiAssistant;
 /// Marks a property for AI suggestions; Prompt holds the prompt type to use.
 /// </summary>
 [AttributeUsage(AttributeTargets.Property)]
-public class AiAssistantAttribute : Attribute, IDisplayMetadataProvider, IMetadataDetailsProvider
+public class AiAssistantAttribute : Attribute, IAiAssistantAttribute, IDisplayMetadataProvider, IMetadataDetailsProvider
 {
     public Type Prompt { get; set; }
     public string Tone { get; set; }
@@ -16,7 +16,18 @@ public class AiAssistantAttribute : Attribute, IDisplayMetadataProvider, IMetada
     public string Length { get; set; }
     public int MaxLength { get; set; }
     public string Text { get; set; }
-    public string SourcePropertyName { get; set; }
+    /// <summary>
+    /// The source names as one comma-separated string; kept in SourcePropertyNames, which the
+    /// editor metadata and the issue scanner read.
+    /// </summary>
+    public string SourcePropertyName
+    {
+        get => SourcePropertyNames is null ? null : string.Join(",", SourcePropertyNames);
+        set => SourcePropertyNames = value?.Split(',', StringSplitOptions.RemoveEmptyEntries);
+    }
+    public string[] SourcePropertyNames { get; set; }
+    public PropertyCombinationType SourcePropertyCombinationType { get; set; }
+    public string Language { get; set; }
 
     public void CreateDisplayMetadata(DisplayMetadataProviderContext context)
     {

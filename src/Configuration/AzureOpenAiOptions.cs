@@ -25,12 +25,16 @@ public class AzureOpenAiOptions
     [Required]
     public string ApiKey { [return: NotNull] get; set; }
 
+    /// <summary>
+    /// Derived from AzureResourceName unless set (e.g. to a local stand-in).
+    /// </summary>
     public string ApiBaseUrl
     {
         get
         {
-            return "https://" + AzureResourceName + ".openai.azure.com/";
+            return string.IsNullOrWhiteSpace(field) ? "https://" + AzureResourceName + ".openai.azure.com/" : field;
         }
+        set => field = value;
     }
 
     public string ApiPrefix

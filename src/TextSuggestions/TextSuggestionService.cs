@@ -63,7 +63,7 @@ public sealed class TextSuggestionService(
         var promptContext = _promptContextBuilder.BuildPromptContext(aiRequestModel);
 
         // The rendered text is the result; nothing is sent to a connector on this path.
-        return _promptRenderer.Render(promptContext, prettify: true);
+        return _promptRenderer.Render(promptContext, renderForDisplay: true);
     }
 
     /// <summary>

@@ -590,9 +590,9 @@ namespace Dorvatix.CMS.AiAssistant.OpenAI.Services
             if (!Uri.TryCreate(Options.OpenAi.ApiBaseUrl, UriKind.Absolute, out var baseUri))
                 throw new AiAssistantException(localizationService.Translate(() => LocalizationResources.AiService.InvalidApiBaseUrl));
 
-            // The factory is asked to apply its default retry policy, and the base address and
+            // The factory hands out the redirect-following client, and the base address and
             // bearer key are then set on the returned client.
-            var client = HttpClientFactory.Create(applyDefaultRetryPolicy: true);
+            var client = HttpClientFactory.Create(allowAutoRedirect: true);
             client.BaseAddress = baseUri;
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Options.OpenAi.ApiKey);
 

@@ -1,0 +1,9 @@
+/*
+ * Marks an AI assistant attribute that generates the FAQ list of the property it sits on;
+ * AiAttributeTypesResolver finds its implementations by this interface.
+ */
+namespace Dorvatix.CMS.AiAssistant;
+
+public interface IAiFaqsGeneratorAttribute : IAiAssistantAttribute
+{
+}
