@@ -8,8 +8,24 @@
  * through the resolved converters, each with a stable id. Public methods take content the caller
  * has already loaded and load only what is still null.
  */
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.Properties;
+using Dorvatix.CMS.AiAssistant.Data.Entities;
+using Dorvatix.CMS.AiAssistant.Data.Types;
+using Dorvatix.CMS.AiAssistant.Exceptions;
+using Dorvatix.CMS.AiAssistant.Faqs;
 using Dorvatix.CMS.AiAssistant.Helpers;
+using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
 using Dorvatix.CMS.AiAssistant.Json;
+using Dorvatix.CMS.AiAssistant.Pages;
+using Dorvatix.CMS.AiAssistant.PropertyLoaders;
+using EPiServer;
+using EPiServer.Core;
+using EPiServer.Web;
+using EPiServer.Web.Routing;
+using HtmlAgilityPack;
+using Microsoft.AspNetCore.Http;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.ContentIssues;
 

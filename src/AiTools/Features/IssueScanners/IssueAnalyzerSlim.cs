@@ -26,6 +26,7 @@ using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.Logging;
 using EPiServer.ServiceLocation;
+using AltTextIssue = Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.Properties.Analyzers.AltTextIssue;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
 {
@@ -131,7 +132,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
                 ILogCollector? logger = ServiceLocator.Current.GetInstance<ILogCollector>();
                 logger?.AppendLine(message);
                 
-                LogManager.GetLogger(typeof(IssueAnalyzer))
+                LogManager.GetLogger(typeof(IssueAnalyzerSlim))
                     .Error(message, e);
             }
         }
@@ -325,7 +326,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
                         string message = $"Failed to analyze usage for the content {content.ContentLink}: {e.Message}.<br>";
                         ILogCollector? logger = ServiceLocator.Current.GetInstance<ILogCollector>();
                         logger?.AppendLine(message);
-                        LogManager.GetLogger(typeof(IssueAnalyzer))
+                        LogManager.GetLogger(typeof(IssueAnalyzerSlim))
                             .Error(message, e);
                     }
                 }
@@ -459,6 +460,9 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
                     }
                 }
 
+                // Image URLs are routed once per container analysis.
+                RoutedImageUrlCache routedImageUrls = new();
+
                 // Each pair links the source properties for one owner to an optional target
                 // property, resolved through the search path.
                 IEnumerable<PropertyDataPair> propertyDataPairs = _propertyLoader.GetSourceTargetPropertyDataPairs(targetContent, containerContent, contentIssueProperty, sourceSearchContents);
@@ -506,7 +510,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
                         
                         // The analyzer's count is added whether or not any of the returned issues
                         // is recorded.
-                        IEnumerable<AltTextIssue> altTextIssues = _altTextPropertyIssueAnalyzer.ReportIssues(sourceProperty, targetPropertyData, out int issuesCount);
+                        IEnumerable<AltTextIssue> altTextIssues = _altTextPropertyIssueAnalyzer.ReportIssues(sourceProperty, targetPropertyData, routedImageUrls, out int issuesCount);
                         itemCount += issuesCount;
                         foreach (AltTextIssue altTextIssue in altTextIssues)
                         {
@@ -554,7 +558,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
             {
                 context.MarkAnalysisError(e);
                 
-                LogManager.GetLogger(typeof(IssueAnalyzer))
+                LogManager.GetLogger(typeof(IssueAnalyzerSlim))
                     .Error(e.Message, e);
                 itemCount = 0;
             }

@@ -1,7 +1,7 @@
 /*
  * Shared check for text metadata: null, whitespace or non-string values are Empty, and otherwise
- * the length is matched against the subclass's criteria. Compliant and Warning lengths count as
- * Resolved. Any other severity, or no matching criterion, gives InvalidLength with that severity.
+ * the length is matched against the subclass's criteria. Optimal (correct) and Moderate (warning)
+ * lengths count as Resolved. Any other severity, or no matching criterion, gives InvalidLength with that severity.
  */
 using Dorvatix.CMS.AiAssistant.Data.Types;
 
@@ -22,7 +22,7 @@ internal abstract class MetadataIssueValidatorBase : IIssueValidator
         }
         
         var severity = GetSeverity(stringValue.Length);
-        return severity is ComplianceSeverity.Compliant or ComplianceSeverity.Warning
+        return severity is ComplianceSeverity.Optimal or ComplianceSeverity.Moderate
             ? new IssueValidationResult { Type = IssueValidationType.Resolved, Severity = severity }
             : new IssueValidationResult { Type = IssueValidationType.InvalidLength, Severity = severity };
     }

@@ -61,7 +61,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.Properties.Analyzers
                 };
             }
 
-            if (validationResult.Type == IssueValidationType.NoIssue)
+            if (validationResult.Type == IssueValidationType.Resolved)
             {
                 itemCount = 1;
 
