@@ -11,6 +11,6 @@ namespace Dorvatix.CMS.AiAssistant.Features.Assessments;
 
 public interface IAssessor<in TAssessmentContext> where TAssessmentContext : IAssessmentContext
 {
-    Task<(double, Dictionary<AssessmentCategory, Dictionary<Guid, List<AssessmentResult>>>)> AssessAsync(TAssessmentContext context, CancellationToken cancellationToken);
-    Task<(double, Dictionary<AssessmentCategory, Dictionary<Guid, List<AssessmentResult>>>)> AssessInParallelAsync(TAssessmentContext context, CancellationToken cancellationToken);
+    Task<(double totalScore, Dictionary<AssessmentCategory, Dictionary<Guid, List<AssessmentResult>>> results)> AssessAsync(TAssessmentContext context, CancellationToken cancellationToken);
+    Task<(double totalScore, Dictionary<AssessmentCategory, Dictionary<Guid, List<AssessmentResult>>> results)> AssessInParallelAsync(TAssessmentContext context, CancellationToken cancellationToken);
 }
