@@ -60,7 +60,7 @@ internal static class MetricFormulas
     public static MetricType TypeOf(string name) =>
         name.Contains("Revenue", StringComparison.Ordinal) || name.StartsWith("advertiserAdCost", StringComparison.Ordinal) ? MetricType.TypeCurrency
         : name.Contains("Duration", StringComparison.Ordinal) || name.StartsWith("averageEngagementTime", StringComparison.Ordinal) ? MetricType.TypeSeconds
-        : Formulas.ContainsKey(name) ? MetricType.TypeFloat
+        : Formulas.ContainsKey(name) || name == "expression" ? MetricType.TypeFloat
         : MetricType.TypeInteger;
 
     /// <summary>Integers as whole numbers, everything else in invariant round-trip form.</summary>

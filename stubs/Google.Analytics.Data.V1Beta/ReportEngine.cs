@@ -18,7 +18,8 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
     private const long MaxLimit = 250000;
 
     private readonly DateOnly _today = property.Today(utcNow);
-    private readonly AnalyticsProperty _property = property;
+
+    internal AnalyticsProperty Property => property;
 
     public RunReportResponse RunReport(RunReportRequest request)
     {
@@ -329,8 +330,8 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
                 "minutesAgo" => row.MinutesAgo.ToString("00", CultureInfo.InvariantCulture),
                 "firstSessionDate" => row.FirstSessionDate(engine._today).ToString("yyyyMMdd", CultureInfo.InvariantCulture),
                 "isKeyEvent" => engine.IsKeyEvent(row) ? "true" : "false",
-                "streamId" => engine._property.DataStreams.FirstOrDefault()?.Id ?? "(not set)",
-                "hostName" => Uri.TryCreate(engine._property.DataStreams.FirstOrDefault()?.DefaultUri, UriKind.Absolute, out var uri) ? uri.Host : "(not set)",
+                "streamId" => engine.Property.DataStreams.FirstOrDefault()?.Id ?? "(not set)",
+                "hostName" => Uri.TryCreate(engine.Property.DataStreams.FirstOrDefault()?.DefaultUri, UriKind.Absolute, out var uri) ? uri.Host : "(not set)",
                 "sessionSourceMedium" => $"{Dimension("sessionSource")} / {Dimension("sessionMedium")}",
                 "landingPage" or "landingPagePlusQueryString" or "pagePathPlusQueryString" => row.Dimensions.GetValueOrDefault("pagePath", "(not set)"),
                 "unifiedScreenName" => row.Dimensions.GetValueOrDefault("pageTitle", "(not set)"),
@@ -466,11 +467,18 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
     {
         var row = new Row();
         row.DimensionValues.Add(group.Values.Select(v => new DimensionValue { Value = v }));
-        row.MetricValues.Add(metrics.Select(m => new MetricValue { Value = MetricFormulas.Format(m.Name, group.Metric(m)) }));
+        row.MetricValues.Add(metrics.Select(m => new MetricValue { Value = Format(m, group.Metric(m)) }));
         return row;
     }
 
-    private static MetricHeader Header(Metric metric) => new() { Name = metric.Name, Type = MetricFormulas.TypeOf(metric.Name) };
+    private static MetricHeader Header(Metric metric) => new()
+    {
+        Name = metric.Name,
+        Type = string.IsNullOrEmpty(metric.Expression) ? MetricFormulas.TypeOf(metric.Name) : MetricType.TypeFloat,
+    };
+
+    private static string Format(Metric metric, double value) =>
+        MetricFormulas.Format(string.IsNullOrEmpty(metric.Expression) ? metric.Name : "expression", value);
 
     private static void AddAggregations(
         IList<MetricAggregation> aggregations, List<Group> rows, List<string> dimensions, List<Metric> metrics,
@@ -504,7 +512,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
                 row.DimensionValues.Add(values.Select(v => new DimensionValue { Value = v }));
                 row.MetricValues.Add(metrics.Select(m => new MetricValue
                 {
-                    Value = MetricFormulas.Format(m.Name, aggregation switch
+                    Value = Format(m, aggregation switch
                     {
                         MetricAggregation.Maximum => range.Max(g => g.Metric(m)),
                         MetricAggregation.Minimum => range.Min(g => g.Metric(m)),
