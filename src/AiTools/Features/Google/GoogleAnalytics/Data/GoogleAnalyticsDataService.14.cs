@@ -10,16 +10,8 @@
  * stores the result.
  */
 using System.Threading.Channels;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Exceptions;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Admin;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data.Models.Dtos;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Dtos;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Models;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Shared;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Utilities;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.Security;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.Utilities.Extensions;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Caching;
 using Google.Analytics.Data.V1Beta;
 using Microsoft.Extensions.Caching.Memory;
@@ -166,11 +158,11 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // The cache key takes the selected sources as well as the request, so two requests that
         // differ only in top-source results never share an entry.
-        var cacheKey = emz.CreateSocialTrafficTrendCacheKey(request, selectedSources);
+        var cacheKey = _cacheKeyHelper.CreateSocialTrafficTrendCacheKey(request, selectedSources);
 
         // On a cache hit no trend report runs, so the stored quota is replaced by the quota from
         // this call's source selection alone; with no limit that merge has only a null input.
-        if (enh.Get(cacheKey) is GetSocialTrafficTrendApiResults cachedResults)
+        if (_cache.Get(cacheKey) is GetSocialTrafficTrendApiResults cachedResults)
         {
             return cachedResults with
             {
@@ -184,7 +176,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // Checked again after the lock is taken: a caller that waited may find the result that the
         // lock holder has just stored.
-        if (enh.Get(cacheKey) is GetSocialTrafficTrendApiResults lockedResults)
+        if (_cache.Get(cacheKey) is GetSocialTrafficTrendApiResults lockedResults)
         {
             return lockedResults with
             {
@@ -262,7 +254,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         };
         // Stored with a size of 4096 and an expiry of cacheDurationSeconds, so the entry counts
         // toward any size limit on the cache.
-        enh.SetWithSize(cacheKey, results, 4096L, TimeSpan.FromSeconds(cacheDurationSeconds));
+        _cache.SetWithSize(cacheKey, results, 4096L, TimeSpan.FromSeconds(cacheDurationSeconds));
 
         return results;
     }
