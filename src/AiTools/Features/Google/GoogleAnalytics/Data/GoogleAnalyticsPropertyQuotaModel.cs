@@ -1,9 +1,11 @@
 /*
- * The GA4 property quota a report consumed, per quota category.
+ * Usage quota for an analytics property, held as six consumed/remaining counters for tokens,
+ * concurrency, server errors and thresholded requests; every counter starts as a new zeroed
+ * instance, so readers never get null.
  */
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 
-public class GoogleAnalyticsPropertyQuotaModel
+public record GoogleAnalyticsPropertyQuotaModel
 {
     public GoogleAnalyticsQuotaStatusModel TokensPerDay { get; set; } = new();
     public GoogleAnalyticsQuotaStatusModel TokensPerHour { get; set; } = new();
@@ -11,13 +13,4 @@ public class GoogleAnalyticsPropertyQuotaModel
     public GoogleAnalyticsQuotaStatusModel ConcurrentRequests { get; set; } = new();
     public GoogleAnalyticsQuotaStatusModel ServerErrorsPerProjectPerHour { get; set; } = new();
     public GoogleAnalyticsQuotaStatusModel PotentiallyThresholdedRequestsPerHour { get; set; } = new();
-}
-
-/// <summary>
-/// Consumed and remaining units of one quota category.
-/// </summary>
-public class GoogleAnalyticsQuotaStatusModel
-{
-    public int Consumed { get; set; }
-    public int Remaining { get; set; }
 }

@@ -8,7 +8,6 @@ using Dorvatix.CMS.AiAssistant.Data.Entities;
 using Google.Apis.Auth.OAuth2;
 using Google.Analytics.Data.V1Beta;
 using Microsoft.Extensions.Logging;
-using GoogleAccessToken = Dorvatix.CMS.AiAssistant.Data.Entities.AccessToken;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 
