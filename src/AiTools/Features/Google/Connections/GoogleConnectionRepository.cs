@@ -43,7 +43,7 @@ internal class GoogleConnectionRepository(ISettingRepository settingRepository) 
     {
         try
         {
-            await settingRepository.UpsertAsync(new Settings
+            await settingRepository.UpsertAsync(new global::Dorvatix.CMS.AiAssistant.Data.Entities.Settings
             {
                 Key = ModuleConstants.GoogleConnectionsSettingKey,
                 String = UnifiedJsonSerializer.Serialize(connections)
