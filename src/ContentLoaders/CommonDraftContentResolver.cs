@@ -6,7 +6,6 @@
  */
 using EPiServer;
 using EPiServer.Core;
-using Dorvatix.CMS.AiAssistant.ContentLoaders.Abstractions;
 
 namespace Dorvatix.CMS.AiAssistant.ContentLoaders;
 

@@ -84,7 +84,7 @@ internal class FaqGadgetService : IFaqGadgetService
     public Task<FaqGadgetResponse> GenerateAsync(FaqGadgetGenerateInput input, CancellationToken cancellationToken) =>
         RespondAsync(async () =>
         {
-            var list = _targets.ResolveTrusted(input, resolveCommonDraft: false);
+            var list = _targets.ResolveTrusted(input, requireWritable: false);
             // A read-only list is not an error. The caller gets the stored rows with IsWritable
             // false and no AI call is made.
             if (!list.IsWritable)
@@ -112,7 +112,7 @@ internal class FaqGadgetService : IFaqGadgetService
     public Task<FaqGadgetResponse> RegenerateAsync(FaqGadgetRegenerateInput input, CancellationToken cancellationToken) =>
         RespondAsync(async () =>
         {
-            var list = _targets.ResolveTrusted(input, resolveCommonDraft: false);
+            var list = _targets.ResolveTrusted(input, requireWritable: false);
             if (!list.IsWritable)
             {
                 return ReadOnlyAnswer(list);
@@ -155,7 +155,7 @@ internal class FaqGadgetService : IFaqGadgetService
     public Task<FaqGadgetResponse> TranslateAsync(FaqGadgetTranslateInput input, CancellationToken cancellationToken) =>
         RespondAsync(async () =>
         {
-            var list = _targets.ResolveTrusted(input, resolveCommonDraft: false);
+            var list = _targets.ResolveTrusted(input, requireWritable: false);
             if (!list.IsWritable)
             {
                 return ReadOnlyAnswer(list);
@@ -170,9 +170,9 @@ internal class FaqGadgetService : IFaqGadgetService
     public Task<FaqGadgetResponse> SaveDraftAsync(FaqGadgetSaveDraftInput input) =>
         Task.FromResult(Respond(() =>
         {
-            // Saving is the only operation that resolves the common draft. The save also runs
+            // Saving is the only operation that requires a writable list. The save also runs
             // before the try, so its own failures are not reported as reload failures.
-            var resolved = _targets.ResolveTrusted(input, resolveCommonDraft: true);
+            var resolved = _targets.ResolveTrusted(input, requireWritable: true);
             _saver.Save(resolved, input.Faqs, input.BaselineFaqs);
             try
             {
@@ -232,7 +232,7 @@ internal class FaqGadgetService : IFaqGadgetService
 
     private FaqGadgetData Load(string contextContentId, string propertyPath, string language)
     {
-        var list = _targets.Resolve(contextContentId, propertyPath, language, resolveCommonDraft: false);
+        var list = _targets.Resolve(contextContentId, propertyPath, language, requireWritable: false);
         var faqs = ReadRows(list).Select(row => row.ToItem()).ToList();
         return CreateData(list, faqs);
     }

@@ -12,5 +12,11 @@ public enum FaqGenerationPromptType
     RewriteExistingAnswer = 3,
     RegenerateAll = 4,
     Translate = 5,
-    GenerateAdditional = 6 // Generates additional answer, e.g. bullet points for existing question & answer
+    GenerateAdditional = 6, // Generates additional answer, e.g. bullet points for existing question & answer
+    // The FAQ gadget's single-row regeneration modes (FaqGadgetService.RegenerateAsync) and "no
+    // FAQ section" (AiToolsAiRequestModelBuilder).
+    TranslateExisting = 7,
+    GenerateWithExistingRephrased = 8,
+    GenerateWithNoneRephrased = 9,
+    None = -1
 }

@@ -24,7 +24,6 @@ using Dorvatix.CMS.AiAssistant.Configuration;
 using Dorvatix.CMS.AiAssistant.Exceptions;
 using Dorvatix.CMS.AiAssistant.Infrastructure;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
-using Dorvatix.CMS.AiAssistant.Interfaces;
 using Dorvatix.CMS.AiAssistant.OpenAI.Models.Responses;
 using Dorvatix.CMS.AiAssistant.ServiceConnectors;
 using Dorvatix.CMS.AiAssistant.TextSuggestions;
