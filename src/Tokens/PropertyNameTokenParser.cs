@@ -27,7 +27,7 @@ public class PropertyNameTokenParser : ITokenParser
 
     public int Order => 10;
 
-    public IEnumerable<(string text, string value)> Parse(
+    public IEnumerable<(string Token, string ReplaceWith)> Parse(
         string text,
         ContentReference contentReference,
         string language,
