@@ -5,5 +5,6 @@ var app = builder.Build();
 
 app.MapGet("/", () => "Dorvatix stand-in services");
 app.MapIntegrationApi();
+app.MapAiServices();
 
 app.Run();
