@@ -3,6 +3,10 @@
  * response into an action result. It covers listing with query input, suggesting a text, editing,
  * and publishing many issues at once.
  */
+using Dorvatix.CMS.AiAssistant.AiTools.Controllers;
+using Dorvatix.CMS.AiAssistant.Models.Responses;
+using Microsoft.AspNetCore.Mvc;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.ContentIssues;
 
 /// <summary>

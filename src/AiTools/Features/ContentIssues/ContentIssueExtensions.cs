@@ -2,6 +2,9 @@
  * Decides which content issue types may use the rendered page as their source text when no source
  * property is named.
  */
+using Dorvatix.CMS.AiAssistant.Data.Entities;
+using Dorvatix.CMS.AiAssistant.Data.Types;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.ContentIssues;
 
 public static class ContentIssueExtensions

@@ -5,6 +5,10 @@
  * from the body. The request's cancellation token goes to every service call, so an aborted
  * request can stop the work. No state is kept beyond the injected service.
  */
+using Dorvatix.CMS.AiAssistant.AiTools.Controllers;
+using Dorvatix.CMS.AiAssistant.Models.Responses;
+using Microsoft.AspNetCore.Mvc;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 
 public class FaqController(IFaqService service) : AiToolsApiControllerBase

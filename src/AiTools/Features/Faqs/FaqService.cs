@@ -19,8 +19,6 @@ using Dorvatix.CMS.AiAssistant.AiTools.Exceptions;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.ContentIssues;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Licenses;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.TextGenerators;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.SitePages.DraftContent;
-using Dorvatix.CMS.AiAssistant.AiTools.Prompts;
 using Dorvatix.CMS.AiAssistant.Data.Entities;
 using Dorvatix.CMS.AiAssistant.Data.Repositories;
 using Dorvatix.CMS.AiAssistant.Data.Types;

@@ -1,6 +1,8 @@
 /*
  * A deletion-handling request names its FAQ only through the route Id.
  */
+using System.Text.Json.Serialization;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 
 public class HandleFaqDeletionInput : InputBase

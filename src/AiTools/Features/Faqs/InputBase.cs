@@ -1,6 +1,7 @@
 /*
  * A missing ContentIssueId fails Required validation rather than binding as an empty Guid.
  */
+using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;

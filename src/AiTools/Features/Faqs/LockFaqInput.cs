@@ -1,6 +1,8 @@
 /*
  * A lock request sets the Locked flag; its Id also comes from the route.
  */
+using System.Text.Json.Serialization;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 
 public class LockFaqInput : InputBase

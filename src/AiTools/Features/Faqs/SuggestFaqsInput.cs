@@ -2,6 +2,9 @@
  * Input for suggesting the whole list or a single FAQ; the single FAQ's Id comes only from the
  * route.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
+using System.Text.Json.Serialization;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 
 public class SuggestFaqsInput : InputBase

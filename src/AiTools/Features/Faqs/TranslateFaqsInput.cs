@@ -1,6 +1,7 @@
 /*
  * A translation request needs a second required content issue id besides ContentIssueId.
  */
+using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;

@@ -1,6 +1,7 @@
 /*
  * Question and Answer must be present but may be empty, because AllowEmptyStrings is true.
  */
+using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;

@@ -7,7 +7,6 @@
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Controllers;
 using Dorvatix.CMS.AiAssistant.AiTools.Filters;
-using Dorvatix.CMS.AiAssistant.AiTools.Models;
 using Dorvatix.CMS.AiAssistant.Controllers;
 using Dorvatix.CMS.AiAssistant.Extensions;
 using Dorvatix.CMS.AiAssistant.Models.Responses;

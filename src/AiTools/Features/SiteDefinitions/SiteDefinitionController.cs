@@ -2,6 +2,8 @@
  * Exposes two GET endpoints. Each binds its input from the query string, passes it to the site
  * definition service, and converts the response with ToActionResult.
  */
+using Dorvatix.CMS.AiAssistant.Models.Responses;
+using Microsoft.AspNetCore.Mvc;
 using Dorvatix.CMS.AiAssistant.AiTools.Controllers;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.SiteDefinitions;

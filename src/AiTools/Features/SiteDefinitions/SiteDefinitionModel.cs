@@ -2,6 +2,8 @@
  * Carries a site's id and name, the query inputs for the two listing endpoints, and the list
  * response wrapping the site models.
  */
+using Dorvatix.CMS.AiAssistant.Models.Responses;
+
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.SiteDefinitions;
 
 public class SiteDefinitionModel
