@@ -6,7 +6,9 @@ namespace Dorvatix.CMS.AiAssistant.Models.Responses;
 
 public abstract class ApiResponse
 {
-    public bool IsSuccess { get; set; }
+    // True unless a service says otherwise: most services set IsSuccess = false on failure only
+    // (about 200 places) and leave it unset on success (ContentTypeService, SiteDefinitionService...).
+    public bool IsSuccess { get; set; } = true;
 
     public string? Message { get; set; }
 }
