@@ -208,6 +208,7 @@ public static class AiToolsBuilderExtensions
             .AddScoped<IContentTypePropertyService, ContentTypePropertyService>()
             .AddScoped<IPropertySettingService, PropertySettingService>()
             .AddScoped<ITextGeneratorService, TextGeneratorService>()
+            .AddScoped<IBulkTextGenerator, BulkTextGenerator>()
             .AddScoped<ISiteProfileService, SiteProfileService>()
 
             .AddScoped<IIssuePageService, IssuePageService>()
