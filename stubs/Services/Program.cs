@@ -6,5 +6,6 @@ var app = builder.Build();
 app.MapGet("/", () => "Dorvatix stand-in services");
 app.MapIntegrationApi();
 app.MapAiServices();
+app.MapProductUpdates();
 
 app.Run();
