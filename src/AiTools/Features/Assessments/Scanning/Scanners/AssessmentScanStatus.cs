@@ -35,7 +35,7 @@ public class AssessmentScanStatus
     public string? ErrorContentEditorialUrl { get; set; }
 
     public bool IsRunning { get; set; }
-    public AssessmentRunStatus Status { get; set; } = AssessmentRunStatus.NotStarted;
+    public AssessmentRunStatus Status { get; set; } = AssessmentRunStatus.Queued;
 
     public AssessmentType? CurrentAssessmentType { get; set; }
     public AssessmentScanPage? CurrentPage { get; set; }
