@@ -38,11 +38,17 @@ public class AiAssistantOptions
     /// </summary>
     public string ApiBasePath => EnvironmentNames.IsIntegration(Environment) ? UseTls12 ? "https://staging.svc-north.example" : "https://staging.svc-south.example" : UseTls12 ? "https://svc-north.example" : "https://svc-south.example";
     /// <summary>
-    /// Unlike ApiBasePath, this ignores UseTls12 and depends only on the environment.
+    /// Unlike ApiBasePath, this ignores UseTls12 and depends only on the environment, unless a
+    /// base address is set (Dorvatix:AiAssistantOptions:AnalyzerApiBasePath), e.g. a local stand-in.
     /// </summary>
-    public string AnalyzerApiBasePath => EnvironmentNames.IsIntegration(Environment)
+    public string AnalyzerApiBasePath
+    {
+        get => !string.IsNullOrWhiteSpace(_analyzerApiBasePath) ? _analyzerApiBasePath : EnvironmentNames.IsIntegration(Environment)
                                              ? "https://staging.svc-east.example"
                                              : "https://svc-east.example";
+        set => _analyzerApiBasePath = value;
+    }
+    private string? _analyzerApiBasePath;
     public string ApiKey { get; set; } = string.Empty;
     /// <summary>
     /// Both sync intervals are nullable, so leaving them unset differs from setting them to zero.

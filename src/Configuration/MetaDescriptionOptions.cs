@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using Dorvatix.CMS.AiAssistant.Data.Enums;
 using Dorvatix.CMS.AiAssistant.Data.Types;
+using Dorvatix.CMS.AiAssistant.Features.Assessments;
 
 namespace Dorvatix.CMS.AiAssistant.Configuration;
 
@@ -40,36 +41,36 @@ public class MetaDescriptionOptions
         new()
         {
             // Min is null here, so this band has no lower limit.
-            LengthType = LengthType.TooShort,
-            Severity = Severity.Error,
+            LengthType = (int)LengthConditionType.TooShort,
+            Severity = (int)Severity.Error,
             Min = null,
             Max = 50
         },
         new()
         {
-            LengthType = LengthType.TooShort,
-            Severity = Severity.Warning,
+            LengthType = (int)LengthConditionType.TooShort,
+            Severity = (int)Severity.Warning,
             Min = 51,
             Max = 99
         },
         new()
         {
-            LengthType = LengthType.Length,
-            Severity = Severity.Correct,
+            LengthType = (int)LengthConditionType.Range,
+            Severity = (int)Severity.Correct,
             Min = 100,
             Max = 160
         },
         new()
         {
-            LengthType = LengthType.TooLong,
-            Severity = Severity.Warning,
+            LengthType = (int)LengthConditionType.TooLong,
+            Severity = (int)Severity.Warning,
             Min = 161,
             Max = 220
         },
         new()
         {
-            LengthType = LengthType.TooLong,
-            Severity = Severity.Error,
+            LengthType = (int)LengthConditionType.TooLong,
+            Severity = (int)Severity.Error,
             Min = 221,
             Max = null
         }

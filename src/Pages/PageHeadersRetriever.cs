@@ -5,6 +5,7 @@
  */
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading.Tasks;
 
 namespace Dorvatix.CMS.AiAssistant.Pages

@@ -9,7 +9,6 @@
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Attributes;
-using Dorvatix.CMS.AiAssistant.Constants;
 using Dorvatix.CMS.AiAssistant.Controllers;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Assessors;
@@ -17,6 +16,12 @@ using Dorvatix.CMS.AiAssistant.Helpers;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 using Dorvatix.CMS.AiAssistant.Pages;
+using System.ComponentModel.DataAnnotations;
+using EPiServer;
+using EPiServer.Core;
+using EPiServer.Logging;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Apis;
 
@@ -122,7 +127,8 @@ public class GeneralSeoAssessmentService
                     previewUrl,
                     publicUrl,
                     statusCode,
-                    htmlContent);
+                    htmlContent,
+                    true);
 
             // The cancellation token reaches only this call; the HTML fetch above does not receive
             // it.

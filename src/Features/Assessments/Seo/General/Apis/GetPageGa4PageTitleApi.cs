@@ -3,6 +3,7 @@
  * input is checked by GetPageGa4Input.ValidatePageFields on top of its Required attributes.
  * PageTitle defaults to empty.
  */
+using System.ComponentModel.DataAnnotations;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Apis;

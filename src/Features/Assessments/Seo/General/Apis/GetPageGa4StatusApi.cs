@@ -2,6 +2,7 @@
  * Defines the request and response for asking whether Google Analytics is configured for a page.
  * The input is checked by GetPageGa4Input.ValidatePageFields on top of its Required attributes.
  */
+using System.ComponentModel.DataAnnotations;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Apis;

@@ -8,6 +8,7 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Keyword;
 using Dorvatix.CMS.AiAssistant.AiTools.Filters;
 using Dorvatix.CMS.AiAssistant.Controllers;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
+using Microsoft.AspNetCore.Mvc;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Apis;
 

@@ -4,6 +4,7 @@
  * responses pair a current-period count with a nullable previous-period count, and responses add
  * totals on top of the listed items.
  */
+using System.ComponentModel.DataAnnotations;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 

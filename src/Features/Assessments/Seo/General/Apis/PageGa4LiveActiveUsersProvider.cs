@@ -4,6 +4,7 @@
  * PageTitle to the content id and language. The breakdown input extends it with a dimension and a
  * limit from 1 to 20.
  */
+using System.ComponentModel.DataAnnotations;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 

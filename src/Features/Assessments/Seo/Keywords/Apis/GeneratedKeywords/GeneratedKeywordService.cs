@@ -22,8 +22,6 @@ using Dorvatix.CMS.AiAssistant.Data;
 using Dorvatix.CMS.AiAssistant.Data.Entities;
 using Dorvatix.CMS.AiAssistant.Data.Repositories;
 using Dorvatix.CMS.AiAssistant.Data.Types;
-using Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.Keywords.Base;
-using Dorvatix.CMS.AiAssistant.Features.Css;
 using Dorvatix.CMS.AiAssistant.Helpers;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
 using Dorvatix.CMS.AiAssistant.Json;

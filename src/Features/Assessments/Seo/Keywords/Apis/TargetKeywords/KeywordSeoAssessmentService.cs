@@ -53,7 +53,7 @@ public class KeywordSeoAssessmentService(
             var pageHtml = await pageHtmlRetriever.GetPagePreviewHtmlAsync(previewUrl, httpRequest);
 
             var context = new TargetKeywordPageAssessmentContext(
-                contentReference, request.Language, previewUrl, publicUrl, pageHtml.pageHtml, request.Keyword);
+                contentReference, request.Language, previewUrl, publicUrl, pageHtml.Result, request.Keyword);
 
             // Whitespace-only keywords count as blank, giving an empty category map and a
             // TotalScore of 0.

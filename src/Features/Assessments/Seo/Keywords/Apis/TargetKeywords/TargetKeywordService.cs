@@ -17,7 +17,6 @@ using EPiServer.Core;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Dorvatix.CMS.AiAssistant.Infrastructure.Localization.Extensions;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.Keywords.Apis.TargetKeywords;
 

@@ -7,7 +7,6 @@
 using EPiServer.Framework.Localization;
 using EPiServer.Shell.Security;
 using Dorvatix.CMS.AiAssistant.Helpers;
-using Dorvatix.CMS.AiAssistant.Repositories;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

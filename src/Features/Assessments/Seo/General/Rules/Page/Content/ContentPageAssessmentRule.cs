@@ -3,6 +3,7 @@
  * handing the injected checkers to GeneralPageSeoAssessmentRuleBase without overriding
  * RunAllCheckers.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.Framework.Localization;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Content;

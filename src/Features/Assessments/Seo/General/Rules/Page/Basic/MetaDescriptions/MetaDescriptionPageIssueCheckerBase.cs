@@ -47,7 +47,7 @@ internal abstract class MetaDescriptionPageIssueCheckerBase : GeneralPageSeoIssu
         // is kept, and later matches are ignored.
         foreach (LengthCriterion criterion in options.AiAssistantOptions.MetaDescription.LengthCriteria)
         {
-            if (criterion.LengthType is LengthConditionType.Range)
+            if ((LengthConditionType)criterion.LengthType is LengthConditionType.Range)
             {
                 if (criterion.Min.HasValue)
                 {

@@ -3,6 +3,7 @@
  * code in its details, and every other code, redirects included, passes with the valid key and no
  * details.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using System.Net;
 using System.Threading.Tasks;
 

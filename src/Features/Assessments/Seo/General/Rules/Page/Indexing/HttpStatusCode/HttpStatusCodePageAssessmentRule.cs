@@ -2,6 +2,7 @@
  * Declares the HTTP status code rule in the SEO indexing category with critical impact and the
  * valid success key, handing the injected checkers to GeneralPageSeoAssessmentRuleBase.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.Framework.Localization;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Indexing.HttpStatusCode;

@@ -3,6 +3,7 @@
  * details; a page with no such tag, or with one that lacks nofollow, passes. The lookup repeats
  * NoindexChecker's, but here it is private and static.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using HtmlAgilityPack;
 using System;
 using System.Threading.Tasks;

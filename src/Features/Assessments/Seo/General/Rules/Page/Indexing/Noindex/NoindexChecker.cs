@@ -2,6 +2,7 @@
  * Fails a page whose robots or googlebot meta tag asks for noindex, returning an error with
  * details, and passes every other page, including one with no such tag.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using HtmlAgilityPack;
 using System;
 using System.Threading.Tasks;

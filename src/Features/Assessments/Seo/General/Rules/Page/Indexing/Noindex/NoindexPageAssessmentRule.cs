@@ -3,6 +3,7 @@
  * success key. RunAllCheckers is not overridden, and the injected checkers go to
  * GeneralPageSeoAssessmentRuleBase.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.Framework.Localization;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Indexing.Noindex;

@@ -2,6 +2,7 @@
  * Declares the redirect rule in the SEO indexing category with critical impact, handing the
  * injected checkers to GeneralPageSeoAssessmentRuleBase.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.Framework.Localization;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Indexing.Redirect;

@@ -3,6 +3,7 @@
  * details when it is absent, a pass when it is found. CheckAsync first returns the null result
  * when no redirect chain was recorded, and only then asks IsPageInSitemap.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.Framework.Localization;
 using HtmlAgilityPack;
 using System;

@@ -2,6 +2,7 @@
  * Declares the sitemap presence rule in the SEO indexing category with high impact and the valid
  * success key, passing the injected checkers to GeneralPageSeoAssessmentRuleBase.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.Framework.Localization;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Indexing.Sitemap;

@@ -81,14 +81,14 @@ internal class MetaDescriptionLengthChecker : MetaDescriptionPageIssueCheckerBas
         // below.
         if (matchingCriterion is not null)
         {
-            switch (matchingCriterion.LengthType)
+            switch ((LengthConditionType)matchingCriterion.LengthType)
             {
                 case LengthConditionType.TooShort:
                 {
                     // For example, a 200-character description matching a TooLong criterion with
                     // Error severity gives Error "tooLong". Any other severity gives Warning
                     // "long".
-                    bool isError = matchingCriterion.Severity is LengthSeverity.Error;
+                    bool isError = (LengthSeverity)matchingCriterion.Severity is LengthSeverity.Error;
                     AssessmentSeverity severity = isError ? AssessmentSeverity.Error : AssessmentSeverity.Warning;
                     string localizationKey = isError ? "tooShort" : "short";
                     IEnumerable<AssessmentDetail> details = CreateAssessmentDetails(context, localizationKey, detailsMessageData);
@@ -97,7 +97,7 @@ internal class MetaDescriptionLengthChecker : MetaDescriptionPageIssueCheckerBas
 
                 case LengthConditionType.TooLong:
                 {
-                    bool isError = matchingCriterion.Severity is LengthSeverity.Error;
+                    bool isError = (LengthSeverity)matchingCriterion.Severity is LengthSeverity.Error;
                     AssessmentSeverity severity = isError ? AssessmentSeverity.Error : AssessmentSeverity.Warning;
                     string localizationKey = isError ? "tooLong" : "long";
                     IEnumerable<AssessmentDetail> details = CreateAssessmentDetails(context, localizationKey, detailsMessageData);

@@ -66,7 +66,7 @@ internal class TitleLengthChecker : TitlePageIssueCheckerBase
         // also matches.
         foreach (LengthCriterion criterion in _options.AiAssistantOptions.MetaTitle.LengthCriteria)
         {
-            if (criterion.LengthType is LengthConditionType.Range)
+            if ((LengthConditionType)criterion.LengthType is LengthConditionType.Range)
             {
                 if (criterion.Min.HasValue)
                 {
@@ -105,14 +105,14 @@ internal class TitleLengthChecker : TitlePageIssueCheckerBase
 
         if (matchingCriterion is not null)
         {
-            switch (matchingCriterion.LengthType)
+            switch ((LengthConditionType)matchingCriterion.LengthType)
             {
                 case LengthConditionType.TooShort:
                 {
                     // Error severity yields the key "tooShort". Any other severity yields a
                     // warning with the key "short". For example, a 30-character title matching a
                     // TooShort criterion of Warning severity gives Warning "short".
-                    bool isError = matchingCriterion.Severity is LengthSeverity.Error;
+                    bool isError = (LengthSeverity)matchingCriterion.Severity is LengthSeverity.Error;
                     AssessmentSeverity severity = isError ? AssessmentSeverity.Error : AssessmentSeverity.Warning;
                     string localizationKey = isError ? "tooShort" : "short";
                     IEnumerable<AssessmentDetail> details = CreateAssessmentDetails(context, localizationKey, detailsMessageData);
@@ -121,7 +121,7 @@ internal class TitleLengthChecker : TitlePageIssueCheckerBase
 
                 case LengthConditionType.TooLong:
                 {
-                    bool isError = matchingCriterion.Severity is LengthSeverity.Error;
+                    bool isError = (LengthSeverity)matchingCriterion.Severity is LengthSeverity.Error;
                     AssessmentSeverity severity = isError ? AssessmentSeverity.Error : AssessmentSeverity.Warning;
                     string localizationKey = isError ? "tooLong" : "long";
                     IEnumerable<AssessmentDetail> details = CreateAssessmentDetails(context, localizationKey, detailsMessageData);

@@ -3,6 +3,7 @@
  * three or more is an error, and both failing cases carry the count in their details. No chain
  * gives no result at all.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -3,6 +3,7 @@
  * details, and passes any other recorded chain; an empty or missing chain gives the null result.
  * Its ExecutionOrder of 20 is above RedirectCountChecker's 10 under the same redirect rule.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.Framework.Localization;
 using System.Linq;
 using System.Threading.Tasks;
