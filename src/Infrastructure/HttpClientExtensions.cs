@@ -55,7 +55,7 @@ public static class HttpClientExtensions
         };
     }
 
-    public static HttpContent CreateJsonContent(object content)
+    public static HttpContent CreateJsonContent(this object content)
     {
         // Serializes with the shared camel-case options and labels the body as UTF-8 JSON.
         return new StringContent(UnifiedJsonSerializer.Serialize(content), Encoding.UTF8, "application/json");
