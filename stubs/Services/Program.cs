@@ -4,5 +4,6 @@ var builder = WebApplication.CreateBuilder(args);
 var app = builder.Build();
 
 app.MapGet("/", () => "Dorvatix stand-in services");
+app.MapAnalyzer();
 
 app.Run();
