@@ -150,11 +150,11 @@ internal abstract class IssueCheckerBase : IIssueChecker
     /// enumerated, and each enumeration builds a fresh AssessmentDetail.
     /// </summary>
     protected IEnumerable<AssessmentDetail> CreateAssessmentDetails(string messageLocalizationKey,
-                                                                    string propertyPath,
-                                                                    string contentEditorialUrl,
-                                                                    Dictionary<string, object> additionalData = null)
+                                                                    string propertyPath = null,
+                                                                    string contentEditorialUrl = null,
+                                                                    Dictionary<string, object> messageData = null)
     {
-        yield return CreateAssessmentDetail(messageLocalizationKey, propertyPath, contentEditorialUrl, additionalData);
+        yield return CreateAssessmentDetail(messageLocalizationKey, propertyPath, contentEditorialUrl, messageData);
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.A
                 ["ratio"] = ratio,
                 ["threshold"] = threshold
             };
-            return CreateAssessmentDetails(localizationKey, extraInfo: extraInfo);
+            return CreateAssessmentDetails(localizationKey, messageData: extraInfo);
         }
     }
 }

@@ -45,7 +45,7 @@ internal class HttpStatusCodeChecker : HttpStatusCodePageIssueCheckerBase
         // CreateAssessmentResultTask.
         if(assessmentSeverity != AssessmentSeverity.Pass)
         {
-            details = CreateAssessmentDetails(statusTranslationKey, data: new Dictionary<string, object?> { ["statusCode"] = statusCode });
+            details = CreateAssessmentDetails(statusTranslationKey, messageData: new Dictionary<string, object?> { ["statusCode"] = statusCode });
         }
 
         return CreateAssessmentResultTask(assessmentSeverity, statusTranslationKey, totalMaxScore, normalizedPercentage, null, details);

@@ -41,7 +41,7 @@ internal class RedirectCountChecker : RedirectPageIssueCheckerBase
             var translateKey = context.RedirectChains.Count >= 3 ? AssessmentTranslationKeys.High : AssessmentTranslationKeys.Low;
             var assessmentSeverity = context.RedirectChains.Count >= 3 ? AssessmentSeverity.Error : AssessmentSeverity.Warning;
 
-            return CreateAssessmentResultTask(assessmentSeverity, translateKey, totalMaxScore, normalizedPercentage, null, CreateAssessmentDetails(translateKey, data: data));
+            return CreateAssessmentResultTask(assessmentSeverity, translateKey, totalMaxScore, normalizedPercentage, null, CreateAssessmentDetails(translateKey, messageData: data));
         }
 
         return CreateAssessmentResultTask(AssessmentSeverity.Pass, AssessmentTranslationKeys.Optimal, totalMaxScore, normalizedPercentage);}
