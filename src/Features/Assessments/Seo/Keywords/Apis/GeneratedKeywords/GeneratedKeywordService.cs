@@ -127,12 +127,12 @@ internal class GeneratedKeywordService : KeywordServiceBase, IGeneratedKeywordSe
         {
             ContentId = auditPage.PageId.ToString(),
             Language = auditPage.Language,
-            InstructionType = TextGenerationInstructionTypes.AiSuggestionFromSources,
+            InstructionType = AiInstructionTypes.SuggestionFromSources,
             Instruction = "Keyword",
             Text = text,
             AdditionalData = new()
             {
-                [AiSuggestionFromSourcesKeys.KeywordPlacementKey] = input.KeywordPlacement
+                [Prompts.KeywordsPrompt.KeywordPlacementKey] = input.KeywordPlacement
             }
         };
 
@@ -140,7 +140,7 @@ internal class GeneratedKeywordService : KeywordServiceBase, IGeneratedKeywordSe
         if (input.KeywordPlacement == KeywordPlacement.MetaDescription && !string.IsNullOrWhiteSpace(context.Title))
         {
 
-            assistantRequest.AdditionalData[AiSuggestionFromSourcesKeys.AdditionalPromptSections] = new[]
+            assistantRequest.AdditionalData[AiRequestModelBuilder.AdditionalPromptSectionsKey] = new[]
             {
                 new PromptSection
                 {
@@ -152,7 +152,7 @@ internal class GeneratedKeywordService : KeywordServiceBase, IGeneratedKeywordSe
 
             // Gives the main text section a different name, so the meta description text is
             // labelled as such next to the added Title section.
-            assistantRequest.AdditionalData[AiSuggestionFromSourcesKeys.AlternateMainContentSectionName] = "Meta Description";
+            assistantRequest.AdditionalData[AiRequestModelBuilder.AlternateMainContentSectionNameKey] = "Meta Description";
         }
 
         // On failure the service's own ErrorMessage is returned as is, without localization.
