@@ -7,5 +7,6 @@ app.MapGet("/", () => "Dorvatix stand-in services");
 app.MapIntegrationApi();
 app.MapAiServices();
 app.MapProductUpdates();
+app.MapAnalyzer();
 
 app.Run();
