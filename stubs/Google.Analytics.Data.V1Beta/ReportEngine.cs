@@ -42,7 +42,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
         var metrics = request.Metrics.ToList();
         var rows = groups
             .Where(g => Matches(request.MetricFilter, name => MetricFormulas.Format(name, g.Value(name))))
-            .Where(g => request.KeepEmptyRows || metrics.Any(m => g.Metric(m) != 0))
+            .Where(g => request.KeepEmptyRows || HasData(g, metrics))
             .ToList();
         rows = Order(rows, request.OrderBys, dimensions);
 
@@ -92,7 +92,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
         var metrics = request.Metrics.ToList();
         var rows = GroupBy(sources, dimensions)
             .Where(g => Matches(request.MetricFilter, name => MetricFormulas.Format(name, g.Value(name))))
-            .Where(g => metrics.Any(m => g.Metric(m) != 0))
+            .Where(g => HasData(g, metrics))
             .ToList();
         rows = Order(rows, request.OrderBys, dimensions);
 
@@ -121,7 +121,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
         var metrics = request.Metrics.ToList();
         var groups = GroupBy(sources, fieldNames)
             .Where(g => Matches(request.MetricFilter, name => MetricFormulas.Format(name, g.Value(name))))
-            .Where(g => request.KeepEmptyRows || metrics.Any(m => g.Metric(m) != 0))
+            .Where(g => request.KeepEmptyRows || HasData(g, metrics))
             .ToList();
 
         // Each pivot keeps its own top combinations of its field values, ordered by its order-bys;
@@ -396,6 +396,11 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
             .GroupBy(s => Key(dimensions.Select(s.Dimension)), StringComparer.Ordinal)
             .Select(g => new Group(dimensions, dimensions.Select(g.First().Dimension).ToArray(), g.ToList()))
             .ToList();
+
+    /// <summary>Rows whose metrics are all 0 are left out (KeepEmptyRows keeps them); a report
+    /// without metrics keeps every row.</summary>
+    private static bool HasData(Group group, List<Metric> metrics) =>
+        metrics.Count == 0 || metrics.Any(m => group.Metric(m) != 0);
 
     private static string Key(IEnumerable<string> values) =>
         string.Join('\u001f', values.Select(v => v.Length.ToString(CultureInfo.InvariantCulture) + ":" + v));

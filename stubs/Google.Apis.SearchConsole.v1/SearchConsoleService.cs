@@ -134,6 +134,11 @@ public class SearchanalyticsResource
 
             var today = DateOnly.FromDateTime(DateTime.UtcNow);
             var dataState = _body.DataState ?? "final";
+            if (dataState is not ("final" or "all" or "hourly_all"))
+            {
+                throw Error(HttpStatusCode.BadRequest, $"Invalid dataState '{dataState}'.");
+            }
+
             var firstIncomplete = today.AddDays(-FinalDataLagDays + 1);
             var lastDate = dataState == "final" ? firstIncomplete.AddDays(-1) : today;
 
