@@ -332,6 +332,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
                 "isKeyEvent" => engine.IsKeyEvent(row) ? "true" : "false",
                 "streamId" => engine.Property.DataStreams.FirstOrDefault()?.Id ?? "(not set)",
                 "hostName" => Uri.TryCreate(engine.Property.DataStreams.FirstOrDefault()?.DefaultUri, UriKind.Absolute, out var uri) ? uri.Host : "(not set)",
+                "sessionManualCampaignName" or "campaignName" => row.Dimensions.GetValueOrDefault("sessionCampaignName", "(not set)"),
                 "sessionSourceMedium" => $"{Dimension("sessionSource")} / {Dimension("sessionMedium")}",
                 "landingPage" or "landingPagePlusQueryString" or "pagePathPlusQueryString" => row.Dimensions.GetValueOrDefault("pagePath", "(not set)"),
                 "unifiedScreenName" => row.Dimensions.GetValueOrDefault("pageTitle", "(not set)"),
