@@ -38,8 +38,8 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
             }
         }
 
-        var groups = GroupBy(sources, dimensions);
         var metrics = request.Metrics.ToList();
+        var groups = GroupBy(sources, dimensions, metrics);
         var rows = groups
             .Where(g => Matches(request.MetricFilter, name => MetricFormulas.Format(name, g.Value(name))))
             .Where(g => request.KeepEmptyRows || HasData(g, metrics))
@@ -90,7 +90,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
 
         sources = sources.Where(s => Matches(request.DimensionFilter, name => s.Dimension(name))).ToList();
         var metrics = request.Metrics.ToList();
-        var rows = GroupBy(sources, dimensions)
+        var rows = GroupBy(sources, dimensions, metrics)
             .Where(g => Matches(request.MetricFilter, name => MetricFormulas.Format(name, g.Value(name))))
             .Where(g => HasData(g, metrics))
             .ToList();
@@ -119,7 +119,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
             .Where(s => Matches(request.DimensionFilter, name => s.Dimension(name)))
             .ToList();
         var metrics = request.Metrics.ToList();
-        var groups = GroupBy(sources, fieldNames)
+        var groups = GroupBy(sources, fieldNames, metrics)
             .Where(g => Matches(request.MetricFilter, name => MetricFormulas.Format(name, g.Value(name))))
             .Where(g => request.KeepEmptyRows || HasData(g, metrics))
             .ToList();
@@ -134,7 +134,12 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
             offset += pivot.FieldNames.Count;
             var parts = groups
                 .GroupBy(g => Key(indexes.Select(i => g.Values[i])))
-                .Select(part => new Group(pivot.FieldNames.ToList(), indexes.Select(i => part.First().Values[i]).ToArray(), part.SelectMany(g => g.Sources).ToList()) { Children = part.ToList(), ChildDimensions = fieldNames })
+                .Select(part => new Group(pivot.FieldNames.ToList(), indexes.Select(i => part.First().Values[i]).ToArray(), part.SelectMany(g => g.Sources).ToList())
+                {
+                    Children = part.ToList(),
+                    ChildDimensions = fieldNames,
+                    Expressions = part.First().Expressions,
+                })
                 .ToList();
             parts = Order(parts, pivot.OrderBys, pivot.FieldNames.ToList());
             ranks.Add(Page(parts, pivot.Offset, pivot.Limit)
@@ -369,7 +374,13 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
             return index >= 0 ? values[index] : "";
         }
 
-        public double Value(string metricName) => MetricFormulas.Compute(metricName, Sums);
+        /// <summary>The request's metrics defined by an expression, by name.</summary>
+        public IReadOnlyDictionary<string, string>? Expressions { get; init; }
+
+        public double Value(string metricName) =>
+            Expressions is not null && Expressions.TryGetValue(metricName, out var expression)
+                ? MetricFormulas.Evaluate(expression, Sums)
+                : MetricFormulas.Compute(metricName, Sums);
 
         public double Metric(Metric metric) => string.IsNullOrEmpty(metric.Expression)
             ? Value(metric.Name)
@@ -392,11 +403,17 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
         }
     }
 
-    private static List<Group> GroupBy(List<Source> sources, List<string> dimensions) =>
-        sources
+    private static List<Group> GroupBy(List<Source> sources, List<string> dimensions, IEnumerable<Metric> metrics)
+    {
+        var expressions = metrics
+            .Where(m => !string.IsNullOrEmpty(m.Expression))
+            .GroupBy(m => m.Name, StringComparer.Ordinal)
+            .ToDictionary(g => g.Key, g => g.First().Expression, StringComparer.Ordinal);
+        return sources
             .GroupBy(s => Key(dimensions.Select(s.Dimension)), StringComparer.Ordinal)
-            .Select(g => new Group(dimensions, dimensions.Select(g.First().Dimension).ToArray(), g.ToList()))
+            .Select(g => new Group(dimensions, dimensions.Select(g.First().Dimension).ToArray(), g.ToList()) { Expressions = expressions })
             .ToList();
+    }
 
     /// <summary>Rows whose metrics are all 0 are left out (KeepEmptyRows keeps them); a report
     /// without metrics keeps every row.</summary>
@@ -411,7 +428,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
         if (orderBys.Count == 0)
         {
             // No order requested: a stable order by the dimension values.
-            return groups.OrderBy(g => Key(g.Values), StringComparer.Ordinal).ToList();
+            return groups.OrderBy(g => string.Join('\u001f', g.Values), StringComparer.Ordinal).ToList();
         }
 
         IOrderedEnumerable<Group>? ordered = null;
@@ -460,7 +477,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
                 && child.Values[index] == selection.DimensionValue))
             .SelectMany(child => child.Sources)
             .ToList();
-        return new Group(dimensions, Array.Empty<string>(), selected).Value(pivot.MetricName);
+        return new Group(dimensions, Array.Empty<string>(), selected) { Expressions = part.Expressions }.Value(pivot.MetricName);
     }
 
     private static double ParseNumber(string value) =>
@@ -513,7 +530,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
             foreach (var range in byRange)
             {
                 var values = dimensions.Select((name, i) => i == rangeIndex ? range.Key : label).ToArray();
-                var total = new Group(dimensions, values, range.SelectMany(g => g.Sources).ToList());
+                var total = new Group(dimensions, values, range.SelectMany(g => g.Sources).ToList()) { Expressions = range.First().Expressions };
                 var row = new Row();
                 row.DimensionValues.Add(values.Select(v => new DimensionValue { Value = v }));
                 row.MetricValues.Add(metrics.Select(m => new MetricValue
