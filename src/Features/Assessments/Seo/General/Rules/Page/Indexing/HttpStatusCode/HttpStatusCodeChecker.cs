@@ -3,6 +3,7 @@
  * code in its details, and every other code, redirects included, passes with the valid key and no
  * details.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -44,7 +45,7 @@ internal class HttpStatusCodeChecker : HttpStatusCodePageIssueCheckerBase
         // CreateAssessmentResultTask.
         if(assessmentSeverity != AssessmentSeverity.Pass)
         {
-            details = CreateAssessmentDetails(statusTranslationKey, data: new Dictionary<string, object?> { ["statusCode"] = statusCode });
+            details = CreateAssessmentDetails(statusTranslationKey, messageData: new Dictionary<string, object?> { ["statusCode"] = statusCode });
         }
 
         return CreateAssessmentResultTask(assessmentSeverity, statusTranslationKey, totalMaxScore, normalizedPercentage, null, details);

@@ -3,6 +3,7 @@
  * three or more is an error, and both failing cases carry the count in their details. No chain
  * gives no result at all.
  */
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -40,7 +41,7 @@ internal class RedirectCountChecker : RedirectPageIssueCheckerBase
             var translateKey = context.RedirectChains.Count >= 3 ? AssessmentTranslationKeys.High : AssessmentTranslationKeys.Low;
             var assessmentSeverity = context.RedirectChains.Count >= 3 ? AssessmentSeverity.Error : AssessmentSeverity.Warning;
 
-            return CreateAssessmentResultTask(assessmentSeverity, translateKey, totalMaxScore, normalizedPercentage, null, CreateAssessmentDetails(translateKey, data: data));
+            return CreateAssessmentResultTask(assessmentSeverity, translateKey, totalMaxScore, normalizedPercentage, null, CreateAssessmentDetails(translateKey, messageData: data));
         }
 
         return CreateAssessmentResultTask(AssessmentSeverity.Pass, AssessmentTranslationKeys.Optimal, totalMaxScore, normalizedPercentage);}
