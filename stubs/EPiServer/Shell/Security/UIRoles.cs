@@ -1,0 +1,13 @@
+// Part of the CMS stand-in (EPiServer.*): the role names of the CMS edit and admin UI.
+namespace EPiServer.Shell.Security;
+
+public static class UIRoles
+{
+    public const string CmsAdmins = "CmsAdmins";
+
+    public const string CmsEditors = "CmsEditors";
+
+    public const string WebAdmins = "WebAdmins";
+
+    public const string WebEditors = "WebEditors";
+}

@@ -1,0 +1,37 @@
+// Part of the CMS stand-in (EPiServer.*): the edit UI's own endpoints (the menu).
+using EPiServer.Shell.Navigation;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace EPiServer.Shell.Web.Mvc;
+
+public static class ShellEndpointRouteBuilderExtensions
+{
+    /// <summary>
+    /// Maps GET /EPiServer/Shell/Menu: the items of every menu provider the signed-in user may see
+    /// (those whose AuthorizationPolicy the user meets), ordered by path and sort index.
+    /// </summary>
+    public static IEndpointRouteBuilder MapCmsShell(this IEndpointRouteBuilder endpoints)
+    {
+        endpoints.MapGet("/EPiServer/Shell/Menu", async (HttpContext context, MenuAssembler menu, IAuthorizationService authorization) =>
+        {
+            var visible = new List<object>();
+            foreach (var item in menu.GetMenuItems())
+            {
+                if (!string.IsNullOrEmpty(item.AuthorizationPolicy)
+                    && !(await authorization.AuthorizeAsync(context.User, item.AuthorizationPolicy)).Succeeded)
+                {
+                    continue;
+                }
+
+                visible.Add(new { item.Text, item.Path, item.Url, item.SortIndex });
+            }
+
+            return Results.Ok(visible);
+        }).RequireAuthorization();
+        return endpoints;
+    }
+}

@@ -1,0 +1,10 @@
+// Part of the CMS stand-in (EPiServer.*): the mode a request or URL is made for.
+namespace EPiServer.Web;
+
+public enum ContextMode
+{
+    Undefined,
+    Default,
+    Edit,
+    Preview,
+}
