@@ -134,6 +134,8 @@ namespace Dorvatix.CMS.AiAssistant.Data
                 DateTime dateTime => CreateDateTimeParameter(name, dateTime),
                 TvpData tvpData => CreateTvpParameter(name, tvpData),
                 byte[] byteArray => CreateBinaryParameter(name, byteArray),
+                // Enum columns are stored as int, so enum values go as their number, not their name.
+                Enum enumValue => CreateIntParameter(name, Convert.ToInt32(enumValue, CultureInfo.InvariantCulture)),
                 _ => CreateStringParameter(name, value?.ToString() ?? string.Empty)
             };
         }

@@ -16,6 +16,9 @@ using Dorvatix.CMS.AiAssistant.Data.Tvp;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Features.Assessments;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
+using AssessmentPageEntity = Dorvatix.CMS.AiAssistant.Data.Entities.IssuePage;
+using AssessmentPageAssessment = Dorvatix.CMS.AiAssistant.Data.Entities.IssuePageAssessment;
+using SiteCategory = Dorvatix.CMS.AiAssistant.Data.Types.SiteProfileCategory;
 
 namespace Dorvatix.CMS.AiAssistant.Data.Repositories;
 
@@ -172,7 +175,7 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                                PARTITION BY ap.{nameof(AssessmentPageEntity.SiteProfileId)}, ap.{nameof(AssessmentPageEntity.Language)}, ap.{nameof(AssessmentPageEntity.ContentReferenceId)}, ap.{nameof(AssessmentPageEntity.ProviderName)}
                                ORDER BY ap.{nameof(AssessmentPageEntity.Id)} DESC
                            ) AS RowNumber
-                       FROM {EntityStore.GetTableName<AssessmentPageEntity>()} ap
+                       FROM {AssessmentPageEntity.TableName} ap
                    )
                    SELECT cr.*
                    FROM {TableName} cr
@@ -278,7 +281,7 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                                PARTITION BY ap.{nameof(AssessmentPageEntity.SiteProfileId)}, ap.{nameof(AssessmentPageEntity.Language)}, ap.{nameof(AssessmentPageEntity.ContentReferenceId)}, ap.{nameof(AssessmentPageEntity.ProviderName)}
                                ORDER BY ap.{nameof(AssessmentPageEntity.Id)} DESC
                            ) AS RowNumber
-                       FROM {EntityStore.GetTableName<AssessmentPageEntity>()} ap
+                       FROM {AssessmentPageEntity.TableName} ap
                    ), siteScores AS (
                        SELECT
                            cr.{nameof(AssessmentCheckResult.SiteProfileId)},
@@ -330,8 +333,8 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                            WHEN COUNT(cr.{nameof(AssessmentCheckResult.SiteProfileId)}) = 0
                                AND NOT EXISTS (
                                    SELECT 1
-                                   FROM {EntityStore.GetTableName<AssessmentPageEntity>()} ap
-                                   INNER JOIN {EntityStore.GetTableName<AssessmentPageAssessment>()} assessment
+                                   FROM {AssessmentPageEntity.TableName} ap
+                                   INNER JOIN {AssessmentPageAssessment.TableName} assessment
                                    ON assessment.{nameof(AssessmentPageAssessment.IssuePageId)} = ap.{nameof(AssessmentPageEntity.Id)}
                                    WHERE ap.{nameof(AssessmentPageEntity.SiteProfileId)} = sp.{nameof(SiteProfile.Id)}
                                    AND {scannedColumnSelect} IS NOT NULL
@@ -340,7 +343,7 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                            WHEN COALESCE(MAX(cr.{nameof(AssessmentCheckResult.MaxScore)}), 0) = 0 THEN 0
                            ELSE CAST(ROUND(MAX(cr.Score) / MAX(cr.MaxScore) * 100, 0) AS int)
                        END AS {nameof(AssessmentScoreProjected.Score)}
-                   FROM {EntityStore.GetTableName<SiteProfile>()} sp
+                   FROM {SiteProfile.TableName} sp
                    CROSS JOIN AssessmentTypes assessmentTypes
                    LEFT JOIN selectedScores cr
                    ON cr.{nameof(AssessmentCheckResult.SiteProfileId)} = sp.{nameof(SiteProfile.Id)}
@@ -384,14 +387,14 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                                PARTITION BY ap.SiteProfileId, ap.Language, ap.ContentReferenceId, ap.ProviderName
                                ORDER BY ap.Id DESC
                            ) AS RowNumber
-                       FROM {EntityStore.GetTableName<AssessmentPageEntity>()} ap
+                       FROM {AssessmentPageEntity.TableName} ap
                    )
                    SELECT
                        cr.IssueCheckerId AS IssueCheckerId,
                        CAST(CASE WHEN cr.IssuePageId IS NULL THEN 0 ELSE 1 END AS bit) AS IsPageIssue,
                        COUNT(*) AS IssueCount
                    FROM {TableName} cr
-                   INNER JOIN {EntityStore.GetTableName<SiteProfile>()} sp
+                   INNER JOIN {SiteProfile.TableName} sp
                    ON sp.Id = cr.SiteProfileId
                    LEFT JOIN latestAssessmentPages latest
                    ON latest.Id = cr.IssuePageId
@@ -480,7 +483,7 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                            cr.{nameof(AssessmentCheckResult.IssuePageId)},
                            MAX(cr.{nameof(AssessmentCheckResult.Severity)}) AS {nameof(AssessmentCheckerCountProjected.Severity)}
                        FROM {TableName} cr
-                       INNER JOIN {EntityStore.GetTableName<SiteProfile>()} sp
+                       INNER JOIN {SiteProfile.TableName} sp
                        ON sp.{nameof(SiteProfile.Id)} = cr.{nameof(AssessmentCheckResult.SiteProfileId)}
                        WHERE {string.Join(" AND ", whereClauses)}
                        GROUP BY
@@ -624,11 +627,11 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                                          WHEN {(int)AssessmentType.Search} THEN assessment.{nameof(AssessmentPageAssessment.SearchScanned)}
                                      END) AS {nameof(IssueCheckerAffectedAssessmentPageProjected.LastCheck)}
                                  FROM {TableName} cr
-                                 INNER JOIN {EntityStore.GetTableName<AssessmentPageEntity>()} ap
+                                 INNER JOIN {AssessmentPageEntity.TableName} ap
                                  ON ap.{nameof(AssessmentPageEntity.Id)} = cr.{nameof(AssessmentCheckResult.IssuePageId)}
-                                 LEFT JOIN {EntityStore.GetTableName<AssessmentPageAssessment>()} assessment
+                                 LEFT JOIN {AssessmentPageAssessment.TableName} assessment
                                  ON assessment.{nameof(AssessmentPageAssessment.IssuePageId)} = ap.{nameof(AssessmentPageEntity.Id)}
-                                 INNER JOIN {EntityStore.GetTableName<SiteProfile>()} sp
+                                 INNER JOIN {SiteProfile.TableName} sp
                                  ON sp.{nameof(SiteProfile.Id)} = cr.{nameof(AssessmentCheckResult.SiteProfileId)}
                                  WHERE {string.Join(" AND ", whereClauses)}
                                  GROUP BY
@@ -742,10 +745,10 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                                AND {isCriticalExpression} THEN 1
                                ELSE 0
                            END) AS IsCritical
-                       FROM {EntityStore.GetTableName<AssessmentPageEntity>()} ap
-                       INNER JOIN {EntityStore.GetTableName<SiteProfile>()} sp
+                       FROM {AssessmentPageEntity.TableName} ap
+                       INNER JOIN {SiteProfile.TableName} sp
                        ON sp.{nameof(SiteProfile.Id)} = ap.{nameof(AssessmentPageEntity.SiteProfileId)}
-                       LEFT JOIN {EntityStore.GetTableName<AssessmentPageAssessment>()} assessment
+                       LEFT JOIN {AssessmentPageAssessment.TableName} assessment
                        ON assessment.{nameof(AssessmentPageAssessment.IssuePageId)} = ap.{nameof(AssessmentPageEntity.Id)}
                        LEFT JOIN {TableName} cr
                        ON cr.{nameof(AssessmentCheckResult.IssuePageId)} = ap.{nameof(AssessmentPageEntity.Id)}
@@ -876,11 +879,11 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                                      WHEN {(int)AssessmentType.Search} THEN assessment.{nameof(AssessmentPageAssessment.SearchScanned)}
                                  END) AS {nameof(AffectedAssessmentPageProjected.LastCheck)}
                              FROM {TableName} cr
-                             INNER JOIN {EntityStore.GetTableName<AssessmentPageEntity>()} ap
+                             INNER JOIN {AssessmentPageEntity.TableName} ap
                              ON ap.{nameof(AssessmentPageEntity.Id)} = cr.{nameof(AssessmentCheckResult.IssuePageId)}
-                             LEFT JOIN {EntityStore.GetTableName<AssessmentPageAssessment>()} assessment
+                             LEFT JOIN {AssessmentPageAssessment.TableName} assessment
                              ON assessment.{nameof(AssessmentPageAssessment.IssuePageId)} = ap.{nameof(AssessmentPageEntity.Id)}
-                             INNER JOIN {EntityStore.GetTableName<SiteProfile>()} sp
+                             INNER JOIN {SiteProfile.TableName} sp
                              ON sp.{nameof(SiteProfile.Id)} = cr.{nameof(AssessmentCheckResult.SiteProfileId)}
                              WHERE {string.Join(" AND ", whereClauses)}
                              GROUP BY

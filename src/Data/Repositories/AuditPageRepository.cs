@@ -17,6 +17,7 @@ using Dorvatix.CMS.AiAssistant.Data.Tvp;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Models.Requests;
 using Microsoft.Data.SqlClient;
+using TargetKeywordPriority = Dorvatix.CMS.AiAssistant.Data.Types.KeywordPriority;
 
 namespace Dorvatix.CMS.AiAssistant.Data.Repositories;
 

@@ -9,5 +9,13 @@ public enum ContentIssueType
     MetaTitle,
     MetaDescription,
     Introduction,
-    Faq
+    Faq,
+    Title,
+    Missing,
+    Translation,
+    Dynamic,
+    CoreWebVitals,
+    Img,
+    ContentManipulation,
+    EditorialGuidelinesConsistency
 }

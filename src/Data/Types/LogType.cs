@@ -10,5 +10,6 @@ public enum LogType
     AssessmentPerformance,
     AssessmentAccessibility,
     AssessmentSecurity,
-    AssessmentSearch
+    AssessmentSearch,
+    SiteProfileAssessment
 }

@@ -18,5 +18,18 @@ public enum SiteProfileCategory
     Faq,
 
     [Description("Assessment")]
-    Assessment
+    Assessment,
+
+    // The name the site profile service and its totals use for the alt-text category.
+    [Description("Alt text")]
+    Altit = AltText,
+
+    [Description("Content")]
+    Content,
+
+    [Description("Broken links")]
+    BrokenLinks,
+
+    [Description("Stale")]
+    Stale
 }

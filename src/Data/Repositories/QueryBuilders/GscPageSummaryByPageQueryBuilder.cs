@@ -11,6 +11,7 @@ using System.Text;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Data.Entities;
 using Dorvatix.CMS.AiAssistant.Data.Types;
+using GscPageSummaryProjected = Dorvatix.CMS.AiAssistant.Data.Entities.PageStatisticSummaryProjected;
 
 namespace Dorvatix.CMS.AiAssistant.Data.Repositories.QueryBuilders;
 

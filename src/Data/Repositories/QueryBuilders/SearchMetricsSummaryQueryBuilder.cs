@@ -13,6 +13,8 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Data.Entities;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Helpers;
+using GscKeywordProjected = Dorvatix.CMS.AiAssistant.Data.Entities.GscPageKeyword;
+using GscTotalSummaryProjected = Dorvatix.CMS.AiAssistant.Data.Entities.SearchMetricsSummaryProjected;
 
 namespace Dorvatix.CMS.AiAssistant.Data.Repositories.QueryBuilders;
 
