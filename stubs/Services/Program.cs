@@ -5,5 +5,6 @@ var app = builder.Build();
 
 app.MapGet("/", () => "Dorvatix stand-in services");
 app.MapAnalyzer();
+app.MapIntegrationApi();
 
 app.Run();
