@@ -4,7 +4,9 @@ var builder = WebApplication.CreateBuilder(args);
 var app = builder.Build();
 
 app.MapGet("/", () => "Dorvatix stand-in services");
-app.MapAnalyzer();
 app.MapIntegrationApi();
+app.MapAiServices();
+app.MapProductUpdates();
+app.MapAnalyzer();
 
 app.Run();
