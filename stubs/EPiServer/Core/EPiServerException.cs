@@ -1,0 +1,10 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+
+namespace EPiServer.Core;
+
+public class EPiServerException : Exception
+{
+    public EPiServerException() { }
+    public EPiServerException(string message) : base(message) { }
+    public EPiServerException(string message, Exception inner) : base(message, inner) { }
+}

@@ -1,0 +1,20 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+
+namespace EPiServer.Core;
+
+public enum PropertyDataType
+{
+    Number = 0,
+    FloatNumber = 1,
+    PageType = 2,
+    PageReference = 3,
+    Date = 4,
+    String = 5,
+    LongString = 6,
+    Category = 7,
+    LinkCollection = 8,
+    ContentReference = 9,
+    Block = 10,
+    Json = 11,
+    Boolean = 12,
+}

@@ -1,0 +1,20 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+
+namespace EPiServer.Framework.Cache;
+
+public class CacheEvictionPolicy
+{
+    public static CacheEvictionPolicy Empty { get; } = new();
+
+    public CacheEvictionPolicy() { }
+
+    public CacheEvictionPolicy(TimeSpan expiration, CacheTimeoutType timeoutType = CacheTimeoutType.Absolute)
+    {
+        Expiration = expiration;
+        TimeoutType = timeoutType;
+    }
+
+    public TimeSpan? Expiration { get; }
+
+    public CacheTimeoutType TimeoutType { get; }
+}

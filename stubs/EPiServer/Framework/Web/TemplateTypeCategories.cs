@@ -1,0 +1,16 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+
+namespace EPiServer.Framework.Web;
+
+[Flags]
+public enum TemplateTypeCategories
+{
+    None = 0,
+    MvcController = 1,
+    MvcView = 2,
+    MvcPartialController = 4,
+    MvcPartialView = 8,
+    MvcPartialComponent = 16,
+    MvcPartial = MvcPartialController | MvcPartialView | MvcPartialComponent,
+    Mvc = MvcController | MvcView | MvcPartial,
+}
