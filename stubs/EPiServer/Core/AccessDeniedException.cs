@@ -1,0 +1,9 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+
+namespace EPiServer.Core;
+
+public class AccessDeniedException : EPiServerException
+{
+    public AccessDeniedException() { }
+    public AccessDeniedException(string message) : base(message) { }
+}
