@@ -1,0 +1,8 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.Core;
+
+public class PageReference : ContentReference
+{
+    public PageReference() { }
+    public PageReference(int pageId) : base(pageId) { }
+}

@@ -1,0 +1,11 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.Core;
+
+public enum PageShortcutType
+{
+    Normal,
+    Shortcut,
+    External,
+    Inactive,
+    FetchData
+}

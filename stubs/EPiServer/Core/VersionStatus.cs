@@ -1,0 +1,14 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.Core;
+
+public enum VersionStatus
+{
+    NotCreated,
+    Rejected,
+    CheckedOut,
+    CheckedIn,
+    Published,
+    PreviouslyPublished,
+    DelayedPublish,
+    AwaitingApproval
+}

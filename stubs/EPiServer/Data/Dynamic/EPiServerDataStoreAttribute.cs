@@ -1,0 +1,10 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.Data.Dynamic;
+
+[AttributeUsage(AttributeTargets.Class)]
+public class EPiServerDataStoreAttribute : Attribute
+{
+    public bool AutomaticallyCreateStore { get; set; }
+    public bool AutomaticallyRemapStore { get; set; }
+    public string? StoreName { get; set; }
+}

@@ -1,0 +1,11 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+using System.Globalization;
+namespace EPiServer.DataAbstraction;
+
+public interface ILanguageBranchRepository
+{
+    IList<LanguageBranch> ListEnabled();
+    IList<LanguageBranch> ListAll();
+    LanguageBranch? Load(string languageId);
+    LanguageBranch? Load(CultureInfo culture);
+}

@@ -1,0 +1,14 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+using System.Globalization;
+using EPiServer.Core;
+namespace EPiServer.DataAbstraction;
+
+public class ReferenceInformation
+{
+    public ContentReference OwnerID { get; set; } = ContentReference.EmptyReference;
+    public ContentReference ReferencedID { get; set; } = ContentReference.EmptyReference;
+    public CultureInfo? OwnerLanguage { get; set; }
+    public CultureInfo? ReferencedLanguage { get; set; }
+    public string? OwnerName { get; set; }
+    public int ReferenceType { get; set; }
+}

@@ -1,0 +1,14 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.DataAbstraction;
+
+public enum ScheduledIntervalType
+{
+    None,
+    Seconds,
+    Minutes,
+    Hours,
+    Days,
+    Weeks,
+    Months,
+    Years
+}

@@ -1,0 +1,14 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.DataAnnotations;
+
+[AttributeUsage(AttributeTargets.Property)]
+public class AllowedTypesAttribute : Attribute
+{
+    public AllowedTypesAttribute() { }
+
+    public AllowedTypesAttribute(params Type[] allowedTypes) => AllowedTypes = allowedTypes;
+
+    public Type[]? AllowedTypes { get; set; }
+
+    public Type[]? RestrictedTypes { get; set; }
+}

@@ -1,0 +1,11 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.DataAnnotations;
+
+/// <summary>Marks a site class as a content type the CMS creates content of.</summary>
+[AttributeUsage(AttributeTargets.Class)]
+public class ContentTypeAttribute : Attribute
+{
+    public string? GUID { get; set; }
+    public string? DisplayName { get; set; }
+    public string? Description { get; set; }
+}

@@ -1,0 +1,10 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.Framework.Initialization;
+
+/// <summary>The module that sets up the service container; others depend on it to run after it.</summary>
+[InitializableModule]
+public class ServiceContainerInitialization : IInitializableModule
+{
+    public void Initialize(InitializationEngine context) { }
+    public void Uninitialize(InitializationEngine context) { }
+}

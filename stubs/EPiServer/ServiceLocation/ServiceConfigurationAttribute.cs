@@ -1,0 +1,17 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer.ServiceLocation;
+
+/// <summary>Registers the class in the container at start (the stand-in registers these when the add-on's assembly is scanned).</summary>
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public class ServiceConfigurationAttribute : Attribute
+{
+    public ServiceConfigurationAttribute() { }
+
+    public ServiceConfigurationAttribute(Type serviceType) => ServiceType = serviceType;
+
+    public Type? ServiceType { get; set; }
+
+    public ServiceInstanceScope Lifecycle { get; set; } = ServiceInstanceScope.Transient;
+
+    public ServiceInstanceScope Lifetime { get => Lifecycle; set => Lifecycle = value; }
+}

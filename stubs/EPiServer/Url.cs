@@ -1,0 +1,15 @@
+// Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
+namespace EPiServer;
+
+public class Url
+{
+    private readonly string _url;
+
+    public Url(string url) => _url = url ?? string.Empty;
+
+    public bool IsAbsoluteUri => Uri.TryCreate(_url, UriKind.Absolute, out _);
+
+    public bool IsEmpty() => string.IsNullOrEmpty(_url);
+
+    public override string ToString() => _url;
+}
