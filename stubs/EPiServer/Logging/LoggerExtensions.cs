@@ -4,13 +4,6 @@ namespace EPiServer.Logging;
 
 public static class LoggerExtensions
 {
-    public static void Trace(this ILogger logger, string message, Exception? exception = null) => logger.Log(Level.Trace, message, exception);
-    public static void Debug(this ILogger logger, string message, Exception? exception = null) => logger.Log(Level.Debug, message, exception);
-    public static void Information(this ILogger logger, string message, Exception? exception = null) => logger.Log(Level.Information, message, exception);
-    public static void Warning(this ILogger logger, string message, Exception? exception = null) => logger.Log(Level.Warning, message, exception);
-    public static void Error(this ILogger logger, string message, Exception? exception = null) => logger.Log(Level.Error, message, exception);
-    public static void Critical(this ILogger logger, string message, Exception? exception = null) => logger.Log(Level.Critical, message, exception);
-
     public static void Trace(this ILogger logger, string format, params object[] args) => logger.Log(Level.Trace, string.Format(format, args), null);
     public static void Debug(this ILogger logger, string format, params object[] args) => logger.Log(Level.Debug, string.Format(format, args), null);
     public static void Information(this ILogger logger, string format, params object[] args) => logger.Log(Level.Information, string.Format(format, args), null);
