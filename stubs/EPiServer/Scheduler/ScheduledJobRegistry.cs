@@ -1,5 +1,6 @@
-// Part of the CMS stand-in (EPiServer.*): finds the [ScheduledJob] classes of the loaded assemblies.
+// Part of the CMS stand-in (EPiServer.*): finds the [ScheduledJob] classes of the site and its add-ons.
 using System.Reflection;
+using EPiServer.StandIn;
 
 namespace EPiServer.Scheduler;
 
@@ -16,7 +17,7 @@ public class ScheduledJobRegistry
 
     private static IReadOnlyList<ScheduledJobDescriptor> Discover()
     {
-        return AppDomain.CurrentDomain.GetAssemblies()
+        return AppAssemblies.List.Concat(AppDomain.CurrentDomain.GetAssemblies()).Distinct()
             .Where(a => !a.IsDynamic)
             .SelectMany(TypesOf)
             .Where(t => t is { IsClass: true, IsAbstract: false } && typeof(ScheduledJobBase).IsAssignableFrom(t)

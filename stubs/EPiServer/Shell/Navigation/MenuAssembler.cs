@@ -1,5 +1,6 @@
 // Part of the CMS stand-in (EPiServer.*): gathers the menu from every [MenuProvider] class.
 using System.Reflection;
+using EPiServer.StandIn;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace EPiServer.Shell.Navigation;
@@ -14,7 +15,7 @@ public class MenuAssembler(IServiceProvider serviceProvider)
     {
         var providers = serviceProvider.GetServices<IMenuProvider>().ToList();
         var registered = providers.Select(p => p.GetType()).ToHashSet();
-        foreach (var type in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(SafeTypes))
+        foreach (var type in AppAssemblies.List.Concat(AppDomain.CurrentDomain.GetAssemblies()).Distinct().Where(a => !a.IsDynamic).SelectMany(SafeTypes))
         {
             if (type is { IsClass: true, IsAbstract: false } && typeof(IMenuProvider).IsAssignableFrom(type)
                 && type.GetCustomAttribute<MenuProviderAttribute>() != null && !registered.Contains(type))
