@@ -382,7 +382,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             // The date values are sorted as numbers in ascending order, so the items come out
             // oldest first, with rows from different ranges interleaved by day.
             gaRequest.OrderBys.Add(CreateNumericDimensionOrderBy("date",
-                                                                 descending: false));
+                                                                 desc: false));
 
             var response = await RunReportAsync(client, gaRequest, cancellationToken);
             var metricIndexes = CreateMetricIndexes(response);
