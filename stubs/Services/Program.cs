@@ -5,5 +5,8 @@ var app = builder.Build();
 
 app.MapGet("/", () => "Dorvatix stand-in services");
 app.MapIntegrationApi();
+app.MapAiServices();
+app.MapProductUpdates();
+app.MapAnalyzer();
 
 app.Run();
