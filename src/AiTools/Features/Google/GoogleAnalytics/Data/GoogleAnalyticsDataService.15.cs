@@ -150,7 +150,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
     /// <summary>
     /// Limit must be at least 1, Offset at least 0, and Dimension inside the
-    /// Device..ScreenResolution range. This rejects values cast from integers outside the enum's
+    /// Browser..ScreenResolution range. This rejects values cast from integers outside the enum's
     /// range. This path goes through ExecuteGoogleAnalyticsReportAsync and builds no cache key
     /// here.
     /// </summary>
@@ -158,7 +158,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         GetTechnologyPerformanceApiRequest request, CancellationToken cancellationToken)
     {
         if (request.Limit <= 0 || request.Offset < 0 ||
-            request.Dimension is < TechnologyPerformanceDimension.Device or >
+            request.Dimension is < TechnologyPerformanceDimension.Browser or >
             TechnologyPerformanceDimension.ScreenResolution)
             return Result<GetTechnologyPerformanceApiResults>.Failure(
                 _localizationService.Translate(() =>
