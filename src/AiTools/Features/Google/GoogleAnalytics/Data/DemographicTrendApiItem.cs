@@ -9,9 +9,9 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 public record DemographicTrendApiItem
 {
     /// <summary>
-    /// Stays null until the creator assigns it.
+    /// Stays the default range until the creator assigns it.
     /// </summary>
-    public DateRange DateRange { get; set; } = null!;
+    public DateRange DateRange { get; set; } = default!;
 
     [Obsolete("Use DateRange instead.")]
     public DateTime Date { get; set; }

@@ -117,7 +117,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // scope.
         var filter = CombineDimensionFilters(
             CreatePageContentFilter(request),
-            CreateStringDimensionFilter("eventName", request.EventName, exactMatch: true));
+            CreateStringDimensionFilter("eventName", request.EventName, caseSensitive: true));
 
         if (!request.OutboundOnly)
         {
@@ -128,7 +128,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // Google Analytics reports outbound link activity as a click event with an outbound value.
         return CombineDimensionFilters(
             filter,
-            CreateStringDimensionFilter("outbound", "true", exactMatch: false));
+            CreateStringDimensionFilter("outbound", "true", caseSensitive: false));
     }
 
     /// <summary>
@@ -160,7 +160,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             CombineDimensionFilters(
                 CreateDimensionFilter(dataStreamId, countryId),
                 CreatePagePathFilter(pagePath)),
-            string.IsNullOrWhiteSpace(hostName) ? null : CreateStringDimensionFilter("hostName", hostName, exactMatch: false));
+            string.IsNullOrWhiteSpace(hostName) ? null : CreateStringDimensionFilter("hostName", hostName, caseSensitive: false));
     }
 
     /// <summary>
@@ -379,7 +379,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             CreateStringDimensionFilter(
                 "unifiedScreenName",
                 pageTitle,
-                exactMatch: true));
+                caseSensitive: true));
     }
 
     /// <summary>
@@ -459,7 +459,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             : CreateStringDimensionFilter(
                 "country",
                 request.Country,
-                exactMatch: false);
+                caseSensitive: false);
 
         if (countryFilter != null)
         {

@@ -10,6 +10,7 @@
  */
 using Dorvatix.CMS.AiAssistant.Infrastructure.Caching;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
+using Microsoft.Extensions.Caching.Memory;
 using Google.Analytics.Data.V1Beta;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;

@@ -45,9 +45,9 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             DimensionFilter = CombineDimensionFilters(
                 CreateDimensionFilter(request.DataStreamId, request.CountryId),
                 CreateStringDimensionFilter(
-                    FieldName: "isKeyEvent",
-                    Value: "true",
-                    IsCaseSensitive: false)),
+                    dimension: "isKeyEvent",
+                    value: "true",
+                    caseSensitive: false)),
             DateRanges =
             {
                 request.DateRange

@@ -464,7 +464,7 @@ internal partial class GoogleAnalyticsDataService
             return Ga4ReportCacheDurationHelper.GetCacheDurationSeconds(
                 request,
                 reportingTimeZone: TimeZoneInfo.Utc,
-                nowUtc: DateTimeOffset.UtcNow,
+                now: DateTimeOffset.UtcNow,
                 defaultCacheDurationSeconds);
         }
 
@@ -506,7 +506,7 @@ internal partial class GoogleAnalyticsDataService
         return Ga4ReportCacheDurationHelper.GetCacheDurationSeconds(
             request,
             reportingTimeZone,
-            nowUtc: DateTimeOffset.UtcNow,
+            now: DateTimeOffset.UtcNow,
             defaultCacheDurationSeconds);
     }
 

@@ -29,7 +29,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return await ExecuteCachedReportAsync<GetGeographicCoverageApiResults>(request, cacheKey, (client, token) => GetGeographicCoverageAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            createdCacheDurationSeconds: 86400);
+            cacheDurationSeconds: 86400);
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicDistributionApiResults>(request, cacheKey, (client, token) => GetGeographicDistributionAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            createdCacheDurationSeconds: 86400);
+            cacheDurationSeconds: 86400);
     }
 
     public Task<Result<GetGeographicLocationPerformanceApiResults>> GetGeographicLocationPerformanceAsync(GetGeographicLocationPerformanceApiRequest request, CancellationToken cancellationToken) {
@@ -67,7 +67,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationPerformanceApiResults>(request, cacheKey, (client, token) => GetGeographicLocationPerformanceAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            createdCacheDurationSeconds: 86400);
+            cacheDurationSeconds: 86400);
     }
 
     public Task<Result<GetGeographicLocationDetailOverviewApiResults>> GetGeographicLocationDetailOverviewAsync(GetGeographicLocationDetailOverviewApiRequest request, CancellationToken cancellationToken) {
@@ -88,7 +88,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationDetailOverviewApiResults>(request, cacheKey, (client, token) => GetGeographicLocationDetailOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            createdCacheDurationSeconds: 86400);
+            cacheDurationSeconds: 86400);
     }
 
     public Task<Result<GetGeographicLocationAcquisitionMixApiResults>> GetGeographicLocationAcquisitionMixAsync(GetGeographicLocationAcquisitionMixApiRequest request, CancellationToken cancellationToken) {
@@ -99,7 +99,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationAcquisitionMixApiResults>(request, cacheKey, (client, token) => GetGeographicLocationAcquisitionMixAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            createdCacheDurationSeconds: 86400);
+            cacheDurationSeconds: 86400);
     }
 
     public Task<Result<GetGeographicLocationDevicePerformanceApiResults>> GetGeographicLocationDevicePerformanceAsync(GetGeographicLocationDevicePerformanceApiRequest request, CancellationToken cancellationToken) {
@@ -108,7 +108,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationDevicePerformanceApiResults>(request, cacheKey, (client, token) => GetGeographicLocationDevicePerformanceAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            createdCacheDurationSeconds: 86400);
+            cacheDurationSeconds: 86400);
     }
 
     /// <summary>
@@ -275,7 +275,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         var expressions = new List<GoogleAnalyticsData.FilterExpression>();
 
         if (request.IsKeyEvent) {
-            expressions.Add(CreateStringDimensionFilter("isKeyEvent", "true", matchExactly: false));
+            expressions.Add(CreateStringDimensionFilter("isKeyEvent", "true", caseSensitive: false));
         }
 
         if (!string.IsNullOrWhiteSpace(request.SearchText)) {
@@ -296,7 +296,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     private static GoogleAnalyticsData.FilterExpression? CreateEventOverviewDimensionFilter(string dataStreamId, string countryId, string eventName) {
         return CombineDimensionFilters(
             CreateDimensionFilter(dataStreamId, countryId),
-            string.IsNullOrWhiteSpace(eventName) ? null : CreateStringDimensionFilter("eventName", eventName, matchExactly: true));
+            string.IsNullOrWhiteSpace(eventName) ? null : CreateStringDimensionFilter("eventName", eventName, caseSensitive: true));
     }
 
     /// <summary>
@@ -305,7 +305,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     /// contains-filter on the breakdown dimension.
     /// </summary>
     private static GoogleAnalyticsData.FilterExpression? CreateEventBreakdownFilter(GetEventBreakdownApiRequest request) {
-        var expressions = new List<GoogleAnalyticsData.FilterExpression> { CreateStringDimensionFilter("eventName", request.EventName, matchExactly: true) };
+        var expressions = new List<GoogleAnalyticsData.FilterExpression> { CreateStringDimensionFilter("eventName", request.EventName, caseSensitive: true) };
 
         if (!string.IsNullOrWhiteSpace(request.SearchText)) {
             var orGroup = new GoogleAnalyticsData.FilterExpression { OrGroup = new GoogleAnalyticsData.FilterExpressionList() };

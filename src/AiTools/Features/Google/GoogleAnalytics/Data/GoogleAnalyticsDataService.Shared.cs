@@ -70,7 +70,7 @@ internal partial class GoogleAnalyticsDataService
             }
 
             throw new GoogleAnalyticsPropertyQuotaExceededException(
-                _localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalytics.GoogleAnalyticsPropertyQuotaExceeded),
+                _localizationService.Translate(() => LocalizationResources.SeoManager.GoogleAnalyticsPropertyQuotaExceeded),
                 exception,
                 skipExceptionFilterLogging: true);
         }
@@ -298,5 +298,57 @@ internal partial class GoogleAnalyticsDataService
         reportRequest.OrderBys.Add(CreateDimensionOrderBy("sessionSource"));
 
         return RunReportAsync(client, reportRequest, cancellationToken);
+    }
+
+    /// <summary>
+    /// Users by the source of their first visit (firstUserSource), the largest first, with the
+    /// share of users who scrolled, the key events per user and the engagement time per user.
+    /// </summary>
+    private static async Task<GetFirstUserSourcesApiResults> GetFirstUserSourcesAsync(
+        GetFirstUserSourcesApiRequest request, BetaAnalyticsDataClient client, CancellationToken cancellationToken)
+    {
+        var reportRequest = new RunReportRequest
+        {
+            Property = ToProperty(request.PropertyId),
+            Dimensions = { new Dimension { Name = "firstUserSource" } },
+            Metrics =
+            {
+                new Metric { Name = "activeUsers" },
+                new Metric { Name = "newUsers" },
+                new Metric { Name = "scrolledUsers" },
+                new Metric { Name = "keyEvents" },
+                new Metric { Name = "userKeyEventRate" },
+                new Metric { Name = "userEngagementDuration" }
+            },
+            DimensionFilter = CreateDimensionFilter(request.DataStreamId, request.CountryId),
+            DateRanges = { request.DateRange }
+        };
+        reportRequest.OrderBys.Add(CreateMetricOrderBy("activeUsers", desc: true));
+        reportRequest.OrderBys.Add(CreateDimensionOrderBy("firstUserSource"));
+
+        var response = await RunReportAsync(client, reportRequest, cancellationToken);
+        return new GetFirstUserSourcesApiResults
+        {
+            PropertyQuota = ToPropertyQuota(response.PropertyQuota),
+            Sources = response.Rows
+                .Where(row => row.DimensionValues.Count > 0 && row.MetricValues.Count >= 6)
+                .Select(row =>
+                {
+                    var activeUsers = ParseIntMetric(row.MetricValues[0].Value);
+                    var scrolledUsers = ParseIntMetric(row.MetricValues[2].Value);
+                    return new FirstUserSourceModel
+                    {
+                        Source = row.DimensionValues[0].Value,
+                        ActiveUsers = activeUsers,
+                        NewUsers = ParseIntMetric(row.MetricValues[1].Value),
+                        ScrolledUsers = scrolledUsers,
+                        ScrollRate = activeUsers == 0 ? 0 : (decimal)scrolledUsers / activeUsers,
+                        KeyEvents = ParseIntMetric(row.MetricValues[3].Value),
+                        UserKeyEventRate = ParseDecimalMetric(row.MetricValues[4].Value),
+                        AverageEngagementDurationSeconds = activeUsers == 0 ? 0 : ParseDecimalMetric(row.MetricValues[5].Value) / activeUsers
+                    };
+                })
+                .ToList()
+        };
     }
 }

@@ -467,6 +467,167 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
     }
 
     /// <summary>
+    /// Returns sessions per source along with the overall session total. The total aggregation
+    /// is requested, so the caller can work out each source's share from Sessions divided by
+    /// TotalSessions.
+    /// </summary>
+    private static async Task<GetAiTrafficSourceShareApiResults> GetAiTrafficSourceShareAsync(
+        GetAiTrafficSourceShareApiRequest request, BetaAnalyticsDataClient client, CancellationToken cancellationToken)
+    {
+        var report = new RunReportRequest
+        {
+            Property = ToProperty(request.PropertyId),
+            Dimensions = { new Dimension { Name = "sessionSource" } },
+            Metrics = { new Metric { Name = "sessions" } },
+            DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
+            DateRanges = { request.DateRange },
+            MetricAggregations = { MetricAggregation.Total },
+            Limit = 250000,
+            OrderBys =
+            {
+                CreateMetricOrderBy("sessions", desc: true),
+                CreateDimensionOrderBy("sessionSource")
+            }
+        };
+
+        var response = await RunReportAsync(client, report, cancellationToken).ConfigureAwait(false);
+
+        // There is only one metric (sessions), so the first value of the first totals row is the
+        // total session count across all matching sources. For example, if sources have 30 and
+        // 10 sessions, TotalSessions is 40 and the first source's share is 0.75.
+        return new GetAiTrafficSourceShareApiResults
+        {
+            PropertyQuota = ToPropertyQuota(response.PropertyQuota),
+            TotalSessions = ParseIntMetric(response.Totals.FirstOrDefault()?.MetricValues.FirstOrDefault()?.Value),
+            Items = [.. response.Rows
+                .Where(row => row.DimensionValues.Count > 0 && row.MetricValues.Count > 0)
+                .Select(row => new AiTrafficSourceShareApiItem
+                {
+                    Source = row.DimensionValues[0].Value,
+                    Sessions = ParseIntMetric(row.MetricValues[0].Value)
+                })]
+        };
+    }
+
+    /// <summary>
+    /// Returns one page of landing pages with the source performance metrics. Paging uses
+    /// request.Limit and request.Offset, and sorting by sessions or by landing page can go in
+    /// either direction.
+    /// </summary>
+    private static async Task<GetAiTrafficTopPagesApiResults> GetAiTrafficTopPagesAsync(
+        GetAiTrafficTopPagesApiRequest request, BetaAnalyticsDataClient client, CancellationToken cancellationToken)
+    {
+        var reportMetrics = CreateAiTrafficSourcePerformanceMetrics();
+        // The dimension name is written as a literal here and must match the literal used in the
+        // order-by expressions below. Otherwise the API rejects the ordering.
+        var report = new RunReportRequest
+        {
+            Property = ToProperty(request.PropertyId),
+            Dimensions = { new Dimension { Name = "landingPage" } },
+            MetricAggregations = { MetricAggregation.Total },
+            DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
+            DateRanges = { request.DateRange },
+            Limit = request.Limit,
+            Offset = request.Offset
+        };
+        report.Metrics.AddRange(reportMetrics);
+        var orderBys = report.OrderBys;
+        // SortBy must be exactly one of the two supported strings, and the comparison is
+        // case-sensitive. Any other value throws an ArgumentException inside the operation, which
+        // the report executor turns into the failure result.
+        orderBys.Add(request.SortBy switch
+        {
+            "sessions" => CreateMetricOrderBy("sessions", request.SortDesc),
+            "landingPage" => CreateDimensionOrderBy("landingPage", request.SortDesc),
+            _ => throw new ArgumentException(
+                $"Unsupported AI traffic top pages sort field: {request.SortBy}",
+                nameof(request.SortBy))
+        });
+
+        // When sorting by sessions, the landing page is added as a second key in the same
+        // direction. Pages with equal sessions then keep a fixed order, so moving through pages
+        // with Offset neither repeats nor skips rows.
+        if (request.SortBy != "landingPage")
+        {
+            report.OrderBys.Add(CreateDimensionOrderBy("landingPage", request.SortDesc));
+        }
+
+        var response = await RunReportAsync(client, report, cancellationToken).ConfigureAwait(false);
+
+        // RowCount gives the total number of matching rows, so the caller can tell how many pages
+        // exist for the current Limit. For example, a RowCount of 45 with a limit of 20 means
+        // offsets 0, 20 and 40.
+        return new GetAiTrafficTopPagesApiResults
+        {
+            PropertyQuota = ToPropertyQuota(response.PropertyQuota),
+            RowCount = response.RowCount,
+            TotalSessions = ParseIntMetric(response.Totals.FirstOrDefault()?.MetricValues.FirstOrDefault()?.Value),
+            Items = [.. response.Rows
+                .Where(row => row.DimensionValues.Count > 0 && row.MetricValues.Count > 0)
+                .Select(row =>
+                {
+                    var item = new AiTrafficTopPageApiItem
+                    {
+                        LandingPage = row.DimensionValues[0].Value
+                    };
+                    PopulateAiTrafficTopMetrics(item, row, reportMetrics);
+                    return item;
+                })]
+        };
+    }
+
+    /// <summary>
+    /// Ranks countries by sessions. Because the total aggregation is requested, the response also
+    /// carries a totals row that sums every matching row, including rows beyond the returned page.
+    /// </summary>
+    private static async Task<GetAiTrafficTopCountriesApiResults> GetAiTrafficTopCountriesAsync(
+        GetAiTrafficTopCountriesApiRequest request, BetaAnalyticsDataClient client, CancellationToken cancellationToken)
+    {
+        var reportMetrics = CreateAiTrafficSourcePerformanceMetrics();
+        // MetricAggregation.Total is what makes response.Totals non-empty. The TotalSessions value
+        // read below depends on it.
+        var report = new RunReportRequest
+        {
+            Property = ToProperty(request.PropertyId),
+            Dimensions = { new Dimension { Name = "country" } },
+            Metrics = { reportMetrics },
+            MetricAggregations = { MetricAggregation.Total },
+            DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
+            DateRanges = { request.DateRange },
+            Limit = 250000,
+            OrderBys =
+            {
+                CreateMetricOrderBy("sessions", desc: true),
+                CreateDimensionOrderBy("country")
+            }
+        };
+
+        var response = await RunReportAsync(client, report, cancellationToken).ConfigureAwait(false);
+
+        // RowCount is the API's count of all rows that match the query, not the number returned.
+        // It can exceed Items.Count when there are more countries than the limit allows.
+        return new GetAiTrafficTopCountriesApiResults
+        {
+            PropertyQuota = ToPropertyQuota(response.PropertyQuota),
+            RowCount = response.RowCount,
+            TotalSessions = ParseIntMetric(response.Totals.FirstOrDefault()?.MetricValues.FirstOrDefault()?.Value),
+            Items = [.. response.Rows
+                .Where(row => row.DimensionValues.Count > 0 && row.MetricValues.Count > 0)
+                .Select(row =>
+                {
+                    // PopulateAiTrafficTopMetrics is given the metric list the request was built
+                    // from, so it can match row values to metrics in the same order.
+                    var item = new AiTrafficTopCountryApiItem
+                    {
+                        Country = row.DimensionValues[0].Value
+                    };
+                    PopulateAiTrafficTopMetrics(item, row, reportMetrics);
+                    return item;
+                })]
+        };
+    }
+
+    /// <summary>
     /// Runs a standard report. Every single-report method routes through this helper, while
     /// batch and realtime calls use the client directly. Each call goes through the property
     /// throttle. The Data API takes at most 10 metrics per report, so a longer metric list is split
