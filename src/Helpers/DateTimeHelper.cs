@@ -189,7 +189,7 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
             return missingRanges;
         }
 
-        public static global::Google.Analytics.Data.V1Beta.DateRange CreateDateRange(DateTime start, DateTime end)
+        public static global::Google.Analytics.Data.V1Beta.DateRange CreateDateRange(this DateTime start, DateTime end)
             => new()
                {
                    StartDate = GoogleAnalyticsDateTimeHelper.FormatGoogleInputDate(start),

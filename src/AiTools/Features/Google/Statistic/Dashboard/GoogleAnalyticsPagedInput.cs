@@ -4,6 +4,7 @@
  */
 using System.ComponentModel.DataAnnotations;
 using Dorvatix.CMS.AiAssistant.Models.Requests;
+using Dorvatix.CMS.AiAssistant.Models.Responses;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 
@@ -14,4 +15,13 @@ public abstract class GoogleAnalyticsPagedInput : ListInput
 
     [Range(1, 100)]
     public override int ItemsPerPage { get; set; }
+
+    /// <summary>
+    /// The report offset and row limit of the requested page.
+    /// </summary>
+    public int Skip => (Page - 1) * ItemsPerPage;
+
+    public int Take => ItemsPerPage;
+
+    public PaginationData ToPaginationData(long totalCount) => new() { Page = Page, ItemsPerPage = ItemsPerPage, TotalCount = totalCount };
 }

@@ -4,7 +4,7 @@
  * new-versus-returning mix with summaries and a trend. Each response type wraps one model in the
  * shared Google Analytics result response. Collections start as empty arrays and nested summaries
  * as new instances, so an unset model holds empty values instead of nulls. DateRange properties
- * start as null! and must be assigned by whatever builds the model.
+ * start as default! and must be assigned by whatever builds the model.
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Data.Types;
@@ -25,7 +25,7 @@ public class RetentionOverviewMetricsModel : TrafficOverviewMetricsModel
 /// </summary>
 public class RetentionOverviewTrendItemModel : RetentionOverviewMetricsModel
 {
-    public Shared.DateRange DateRange { get; set; } = null!;
+    public Shared.DateRange DateRange { get; set; } = default!;
 
     /// <summary>
     /// Marked obsolete in favour of DateRange, so new code should read DateRange.
@@ -41,7 +41,7 @@ public class RetentionOverviewTrendItemModel : RetentionOverviewMetricsModel
 public class RetentionCurveItemModel
 {
     public int Offset { get; set; }
-    public Shared.DateRange DateRange { get; set; } = null!;
+    public Shared.DateRange DateRange { get; set; } = default!;
     public int CohortActiveUsers { get; set; }
     public int CohortTotalUsers { get; set; }
     public decimal RetentionRate { get; set; }
@@ -54,14 +54,14 @@ public class RetentionCurveItemModel
 public class RetentionCohortSeriesModel
 {
     public string Name { get; set; } = string.Empty;
-    public Shared.DateRange DateRange { get; set; } = null!;
+    public Shared.DateRange DateRange { get; set; } = default!;
     public int TotalUsers { get; set; }
     public IEnumerable<RetentionCurveItemModel> Retention { get; set; } = Array.Empty<RetentionCurveItemModel>();
 }
 
 public class RetentionUserMixItemModel
 {
-    public Shared.DateRange DateRange { get; set; } = null!;
+    public Shared.DateRange DateRange { get; set; } = default!;
 
     [Obsolete("Use DateRange instead.")]
     public DateTime Date { get; set; }
@@ -97,7 +97,7 @@ public class RetentionCohortModel
 {
     public PeriodLength Period { get; set; }
     public GscPeriodType PeriodType { get; set; }
-    public Shared.DateRange DateRange { get; set; } = null!;
+    public Shared.DateRange DateRange { get; set; } = default!;
     public IEnumerable<RetentionCohortSeriesModel> Cohorts { get; set; } = Array.Empty<RetentionCohortSeriesModel>();
 }
 

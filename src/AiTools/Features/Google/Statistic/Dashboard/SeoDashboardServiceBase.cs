@@ -78,11 +78,11 @@ internal abstract class SeoDashboardServiceBase
         _localizationService.Translate(memberSelector);
 
     /// <summary>
-    /// Returns the py and cur ranges that the helper derives from the period, the property time
+    /// Returns the previous and current ranges that the helper derives from the period, the property time
     /// zone and the current UTC instant. Each call costs one admin-service lookup for the time
     /// zone.
     /// </summary>
-    protected async Task<(DateRange py, DateRange cur)> GetGa4DateRangesFromPeriodLengthAsync(
+    protected async Task<(DateRange PreviousPeriod, DateRange CurrentPeriod)> GetGa4DateRangesFromPeriodLengthAsync(
         PeriodLength period,
         SiteMapping siteMapping,
         CancellationToken cancellationToken)
