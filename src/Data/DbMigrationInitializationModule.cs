@@ -40,7 +40,9 @@ public class DbMigrationInitializationModule : IInitializableModule
 
         try
         {
-            IDbMigrationManager svc = context.Services.GetService<IDbMigrationManager>();
+            // The manager and its executor are scoped, so they are resolved from a scope of their own.
+            using var scope = context.Services.CreateScope();
+            IDbMigrationManager svc = scope.ServiceProvider.GetService<IDbMigrationManager>();
 
             // A missing registration means nothing to migrate, so it exits quietly.
             if (svc is null)

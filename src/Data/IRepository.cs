@@ -43,7 +43,7 @@ public interface IRepository<TEntity> where TEntity : BaseEntity
     /// The order clause is passed apart from the query. pageIndex defaults to 1, not 0, and
     /// pageSize to 10.
     /// </summary>
-    Task<(List<TEntity> Entities, PaginationData Pagination)> PaginateAsync(
+    Task<(List<TEntity> Items, PaginationData Pagination)> PaginateAsync(
         string sqlQuery,
         string sqlOrderBy,
         Dictionary<string, object> parameters,

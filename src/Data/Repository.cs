@@ -167,7 +167,7 @@ internal abstract class Repository<TEntity> : RepositoryBase, IRepository<TEntit
         // TOP 1 means at most one row comes back even if several rows share the Id; no match
         // yields null.
         var sql = "SELECT TOP 1 * FROM " + TableName + " WHERE Id = @Id; ";
-        var dt = await DbExecutor.ExecuteQueryAsync(sql, CommandType.Text, [SqlParameterHelper.CreateGuidParameter("id", id)], cancellationToken);
+        var dt = await DbExecutor.ExecuteQueryAsync(sql, CommandType.Text, [SqlParameterHelper.CreateGuidParameter("Id", id)], cancellationToken);
 
         return dt.Rows.Count > 0 ? MapToObject<TEntity>(dt.Rows[0]) : null!;
     }
@@ -458,7 +458,7 @@ internal abstract class Repository<TEntity> : RepositoryBase, IRepository<TEntit
     {
         var sql = "DELETE FROM " + TableName + " WHERE Id = @id";
         // Returns the affected row count, which is 0 when no row has that Id.
-        return await DbExecutor.ExecuteNonQueryAsync(sql, CommandType.Text, [SqlParameterHelper.CreateGuidParameter("id", id)], cancellationToken);
+        return await DbExecutor.ExecuteNonQueryAsync(sql, CommandType.Text, [SqlParameterHelper.CreateGuidParameter("Id", id)], cancellationToken);
     }
 
     /// <summary>

@@ -85,8 +85,8 @@ END";
         using var connection = _dbExecutor.CreateConnection();
         connection.Open();
 
-        // A false result from Install or UpdateDbVersion rolls back that step and ends the run, so
-        // the stored version stays at the last committed migrator.
+        // A false result from Install or UpdateDbVersion, or an exception, rolls back that step and
+        // ends the run, so the stored version stays at the last committed migrator.
         foreach (var migrator in GetDbMigrators(version))
         {
             using var transaction = connection.BeginTransaction();
@@ -107,6 +107,7 @@ END";
             {
                 Logger.Log(Level.Error, ex.Message);
                 transaction.Rollback();
+                return;
             }
         }
     }

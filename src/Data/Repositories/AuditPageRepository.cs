@@ -43,7 +43,7 @@ internal class AuditPageRepository : Repository<AuditPage>, IAuditPageRepository
         return await ProjectOneAsync<AuditPage>(query.ToString(), parameters, cancellationToken);
     }
 
-    public Task<(List<AuditPageProjected> Items, Models.Responses.PaginationData PaginationData)> PaginateTargetKeywordAuditPagesAsync(
+    public Task<(List<AuditPageProjected> Entities, Models.Responses.PaginationData Pagination)> PaginateTargetKeywordAuditPagesAsync(
         string language,
         ListInput listInput,
         IEnumerable<ContentReference>? filteredPageReferences,

@@ -41,10 +41,10 @@ internal class AuditPageVersionRepository : Repository<AuditPageVersion>, IAudit
     /// </summary>
     public async Task<AuditPageVersionProjected?> GetProjectedAsync(Guid auditPageId, int versionId, CancellationToken cancellationToken = default)
     {
-        var query = new StringBuilder("SELECT TOP 1 p.AuditPageId, ");
-        query.AppendLine("p.Id as AuditPageVersionId, ");
-        query.AppendLine("p.VersionId, ");
-        query.AppendLine("p.SeoScore ");
+        var query = new StringBuilder("SELECT TOP 1 pv.AuditPageId, ");
+        query.AppendLine("pv.Id as AuditPageVersionId, ");
+        query.AppendLine("pv.VersionId, ");
+        query.AppendLine("pv.SeoScore ");
         query.AppendLine("FROM tblDorvatixAiAuditPage p ");
         query.AppendLine($"JOIN {TableName} pv ");
         query.AppendLine("ON p.Id = pv.AuditPageId ");

@@ -554,7 +554,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
         /// Pages issues of the requested language and category. The site profile join adds no
         /// condition of its own but drops issues whose SiteProfileId matches no profile.
         /// </summary>
-        public Task<(List<ContentIssue> items, PaginationData pagination)> PaginateByLanguageAsync(ListContentIssuesInput input, bool excludeEmptySuggestedText, bool includeResolved, bool includeExisting)
+        public Task<(List<ContentIssue> Items, PaginationData PaginationData)> PaginateByLanguageAsync(ListContentIssuesInput input, bool excludeEmptySuggestedText, bool includeResolved, bool includeExisting)
         {
             var query = new StringBuilder("SELECT i.* FROM tblDorvatixAiToolsContentIssue i ");
 
@@ -620,7 +620,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
         /// Same filters as PaginateByLanguageAsync, narrowed to one site through the site profile's
         /// SiteDefinitionId.
         /// </summary>
-        public Task<(List<ContentIssue> items, PaginationData pagination)> PaginateByLanguageAndSiteAsync(ListContentIssuesInput input, bool excludeEmptySuggestedText, bool includeResolved, bool includeExisting)
+        public Task<(List<ContentIssue> Items, PaginationData PaginationData)> PaginateByLanguageAndSiteAsync(ListContentIssuesInput input, bool excludeEmptySuggestedText, bool includeResolved, bool includeExisting)
         {
             var query = new StringBuilder("SELECT i.* FROM tblDorvatixAiToolsContentIssue i ");
 

@@ -377,7 +377,7 @@ FROM (VALUES
     /// ProjectedPaginateAsync pages the data and returns a summary whose MatchingGroups serves as
     /// the total count.
     /// </summary>
-    public async Task<(List<GscKeywordAggregate> Data, PaginationData Pagination)> GetKeywordAggregatesAsync(
+    public async Task<(List<GscKeywordAggregate> data, PaginationData pagination)> GetKeywordAggregatesAsync(
         DateRange currentRange,
         DateRange previousRange,
         GscPeriodType periodType,
@@ -504,7 +504,7 @@ FROM (VALUES
     /// builder returns the count text and its alias separately, and they are handed to
     /// ProjectedPaginateAsync in that order.
     /// </summary>
-    public async Task<(List<GscPageAggregate> Data, PaginationData Pagination)> GetPageAggregatesAsync(
+    public async Task<(List<GscPageAggregate> data, PaginationData pagination)> GetPageAggregatesAsync(
         Guid siteMappingId,
         PeriodLength period,
         GscPeriodType periodType,

@@ -364,7 +364,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
             ["positiondiff"] = nameof(GscKeywordAggregate.PositionDifference)
         };
 
-        public async Task<(List<GscKeywordAggregate> Items, PaginationData Pagination)> GetKeywordAggregatesAsync(
+        public async Task<(List<GscKeywordAggregate> data, PaginationData pagination)> GetKeywordAggregatesAsync(
             DateRange currentRange,
             DateRange previousRange,
             Guid siteMappingId,
@@ -512,7 +512,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
         // -------------------------------------
         // PAGE AGGREGATES
         // -------------------------------------
-        public async Task<(List<GscPageAggregate> Items, PaginationData Pagination)> GetPageAggregatesAsync(
+        public async Task<(List<GscPageAggregate> data, PaginationData pagination)> GetPageAggregatesAsync(
             Guid siteMappingId,
             PeriodLength period,
             string searchText,

@@ -63,9 +63,9 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
             // of type dbo.SiteUrlListType.
             await ExecuteTvpAsync(
                 procedureName: "dbo.spDorvatixAiToolsSyncGscPages",
-                tableParameterName: "@Urls",
+                parameterName: "@Urls",
                 typeName: "dbo.SiteUrlListType",
-                tvpTable: urlTable);
+                table: urlTable);
         }
         
         private static DataTable BuildPageTable(Guid siteMappingId, HashSet<string> urls)

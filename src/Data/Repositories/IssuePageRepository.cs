@@ -159,7 +159,7 @@ internal class IssuePageRepository(IDbExecutor dbExecutor) : Repository<IssuePag
         return this.ProjectOneAsync<IssuePageProjected>(sqlQuery.ToString(), parameters);
     }
 
-    public async Task<(List<IssuePageProjected> items, PaginationData paginationData)> PaginateIssuePagesAsync(
+    public async Task<(List<IssuePageProjected> Data, PaginationData Pagination)> PaginateIssuePagesAsync(
     string language,
     ListInput listInput,
     ContentIssueType[] contentIssueTypes,

@@ -71,7 +71,7 @@ internal class SyncCheckpointRepository : Repository<SyncCheckpoint>, ISyncCheck
             }
             else
             {
-                StringBuilder whereInSql = BuildSqlWhereIn(propertyName: "PeriodType", parameterValues: periodTypes.Select(x => (int)x).ToList(), out Dictionary<string, object> whereInValues);
+                StringBuilder whereInSql = BuildSqlWhereIn(columnName: "PeriodType", values: periodTypes.Select(x => (int)x).ToList(), out Dictionary<string, object> whereInValues);
                 sql.AppendLine($"AND {whereInSql}");
                 values.Merge(whereInValues);
             }
@@ -116,7 +116,7 @@ internal class SyncCheckpointRepository : Repository<SyncCheckpoint>, ISyncCheck
             }
             else
             {
-                StringBuilder whereInSql = BuildSqlWhereIn(propertyName: "PeriodType", parameterValues: periodTypes.Select(x => (int)x).ToList(), out Dictionary<string, object> whereInValues);
+                StringBuilder whereInSql = BuildSqlWhereIn(columnName: "PeriodType", values: periodTypes.Select(x => (int)x).ToList(), out Dictionary<string, object> whereInValues);
                 sql.AppendLine($"AND {whereInSql}");
                 values.Merge(whereInValues);
             }
