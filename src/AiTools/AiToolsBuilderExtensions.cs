@@ -193,7 +193,9 @@ public static class AiToolsBuilderExtensions
             .AddScoped<IAltTextPropertyIssueAnalyzer, AltTextPropertyIssueAnalyzer>()
             .AddScoped<ExternalContentLister>()
             .AddScoped<ContentOfContentTypeLister>()
-            .AddScoped<IIssueAnalyzer, IssueAnalyzer>()
+            .AddScoped<IIssueAnalyzer, IssueAnalyzerSlim>()
+            .AddScoped<IContentModelUsageRepository, ContentModelUsageRepositorySlim>()
+            .AddScoped<IContentUsageRepositorySlim, ContentUsageRepositorySlim>()
             .AddScoped<IContentIssuePropertyLoader, ContentIssuePropertyLoader>()
             .AddScoped<IIssueScanLock, SqlIssueScanLock>()
             .AddScoped<IssueScanner>()
@@ -206,6 +208,7 @@ public static class AiToolsBuilderExtensions
             .AddScoped<IContentTypePropertyService, ContentTypePropertyService>()
             .AddScoped<IPropertySettingService, PropertySettingService>()
             .AddScoped<ITextGeneratorService, TextGeneratorService>()
+            .AddScoped<IBulkTextGenerator, BulkTextGenerator>()
             .AddScoped<ISiteProfileService, SiteProfileService>()
 
             .AddScoped<IIssuePageService, IssuePageService>()

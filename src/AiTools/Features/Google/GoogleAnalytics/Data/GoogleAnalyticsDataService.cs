@@ -28,6 +28,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAnalyticsDataService
 {
     private const string DateRangeDimensionName = "dateRange";
+    private const int MaxMetricsPerReport = 10;
 
     private GoogleAnalyticsDataCacheKeyHelper _cacheKeyHelper;
     private IGoogleConnectionService _connectionService;
@@ -463,5 +464,71 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         _cache.SetWithSize(cacheKey, selectedSources, 262144L, TimeSpan.FromSeconds(cacheDurationSeconds));
 
         return new(selectedSources, ToPropertyQuota(response.PropertyQuota));
+    }
+
+    /// <summary>
+    /// Runs a standard report. Every single-report method routes through this helper, while
+    /// batch and realtime calls use the client directly. Each call goes through the property
+    /// throttle. The Data API takes at most 10 metrics per report, so a longer metric list is split
+    /// by SplitMetrics (the metrics sorted on are repeated in every part, so the parts page and
+    /// sort alike) and the parts are merged back by MergeRunReportResponses.
+    /// </summary>
+    private static async Task<RunReportResponse> RunReportAsync(
+        BetaAnalyticsDataClient client, RunReportRequest request, CancellationToken cancellationToken)
+    {
+        if (request.Metrics.Count <= MaxMetricsPerReport)
+        {
+            return await GoogleAnalyticsPropertyThrottle.RunAsync(request.Property, token => client.RunReportAsync(request, token), cancellationToken).ConfigureAwait(false);
+        }
+
+        var requiredMetricNames = request.OrderBys
+            .Select(orderBy => orderBy.Metric?.MetricName)
+            .Concat(GetMetricFilterFieldNames(request.MetricFilter))
+            .Where(name => !string.IsNullOrWhiteSpace(name))
+            .Cast<string>();
+        var parts = SplitMetrics(request.Metrics, requiredMetricNames, MaxMetricsPerReport).Select(metrics =>
+        {
+            var part = request.Clone();
+            part.Metrics.Clear();
+            part.Metrics.AddRange(metrics);
+            return GoogleAnalyticsPropertyThrottle.RunAsync(part.Property, token => client.RunReportAsync(part, token), cancellationToken);
+        });
+        var responses = await Task.WhenAll(parts).ConfigureAwait(false);
+
+        return MergeRunReportResponses(responses, request.Metrics.Select(metric => metric.Name).ToList());
+    }
+
+    /// <summary>
+    /// Sorts by a dimension's string value, ascending unless told otherwise. Alphanumeric
+    /// ordering compares characters, so "10" sorts before "9", and numeric dimension values are
+    /// not ordered by size.
+    /// </summary>
+    private static OrderBy CreateDimensionOrderBy(string dimensionName, bool desc = false)
+    {
+        return new OrderBy
+        {
+            Desc = desc,
+            Dimension = new OrderBy.Types.DimensionOrderBy
+            {
+                DimensionName = dimensionName,
+                OrderType = OrderBy.Types.DimensionOrderBy.Types.OrderType.Alphanumeric
+            }
+        };
+    }
+
+    /// <summary>
+    /// Sorts by a metric's value. The direction must always be stated, and every report in this
+    /// class ranks descending by its main metric.
+    /// </summary>
+    private static OrderBy CreateMetricOrderBy(string metricName, bool desc)
+    {
+        return new OrderBy
+        {
+            Desc = desc,
+            Metric = new OrderBy.Types.MetricOrderBy
+            {
+                MetricName = metricName
+            }
+        };
     }
 }
