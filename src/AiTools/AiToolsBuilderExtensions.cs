@@ -324,7 +324,9 @@ public static class AiToolsBuilderExtensions
             .AddScoped<IIssuePageRepository, IssuePageRepository>()
             .AddScoped<IContentIssueRepository, ContentIssueRepository>()
             .AddScoped<ISiteProfileRepository, SiteProfileRepository>()
-            .AddScoped<IPropertySettingRepository, PropertySettingRepository>();
+            .AddScoped<IPropertySettingRepository, PropertySettingRepository>()
+            .AddScoped<IAssessmentCheckResultRepository, AssessmentCheckResultRepository>()
+            .AddScoped<IIssuePageAssessmentRepository, IssuePageAssessmentRepository>();
     }
 
     internal static void AddHttpClientFactory(this AiAssistantBuilder builder)
