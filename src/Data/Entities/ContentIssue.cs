@@ -14,6 +14,15 @@ public class ContentIssue : BaseEntity
 {
     public const string TableName = "tblDorvatixAiToolsContentIssue";
 
+    /// <summary>
+    /// Column names for SQL text, each equal to its property name.
+    /// </summary>
+    public static class Columns
+    {
+        public const string Id = nameof(ContentIssue.Id);
+        public const string ContentIssueType = nameof(ContentIssue.ContentIssueType);
+    }
+
     public string SourceContent { get; set; }
 
     public int OwnerContentId { get; set; }

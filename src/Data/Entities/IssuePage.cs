@@ -11,6 +11,19 @@ public class IssuePage : BaseEntity
 {
     public const string TableName = "tblDorvatixAiToolsIssuePage";
 
+    /// <summary>
+    /// Column names for SQL text, each equal to its property name.
+    /// </summary>
+    public static class Columns
+    {
+        public const string Id = nameof(IssuePage.Id);
+        public const string ContentReferenceId = nameof(IssuePage.ContentReferenceId);
+        public const string Language = nameof(IssuePage.Language);
+        public const string PageName = nameof(IssuePage.PageName);
+        public const string ProviderName = nameof(IssuePage.ProviderName);
+        public const string SiteProfileId = nameof(IssuePage.SiteProfileId);
+    }
+
     public int ContentReferenceId { get; set; }
     public string Language { get; set; } = string.Empty;
     public string PageName { get; set; } = string.Empty;

@@ -11,6 +11,14 @@ public class IssuePageContentIssue : BaseEntity
 {
     public const string TableName = "tblDorvatixAiToolsIssuePageContentIssue";
 
+    /// <summary>
+    /// Column names for SQL text, each equal to its property name.
+    /// </summary>
+    public static class Columns
+    {
+        public const string IssuePageId = nameof(IssuePageContentIssue.IssuePageId);
+    }
+
     public Guid ContentIssueId { get; set; }
     public Guid IssuePageId { get; set; }
     public bool IsResolved { get; set; }

@@ -10,6 +10,15 @@ public class SiteProfile : BaseEntity
 {
     public const string TableName = "tblDorvatixAiToolsSiteProfile";
 
+    /// <summary>
+    /// Column names for SQL text, each equal to its property name.
+    /// </summary>
+    public static class Columns
+    {
+        public const string Id = nameof(SiteProfile.Id);
+        public const string SiteDefinitionId = nameof(SiteProfile.SiteDefinitionId);
+    }
+
     public Guid SiteDefinitionId { get; set; }
     public string Language { get; set; } = string.Empty;
     public bool IsMainLanguage { get; set; }
