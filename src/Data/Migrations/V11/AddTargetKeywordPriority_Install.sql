@@ -1,0 +1,6 @@
+-- Version 11: the priority of a target keyword (0 primary, 1 secondary).
+-- Runs in the migrator's transaction; batches are separated by GO lines.
+
+ALTER TABLE [dbo].[tblDorvatixAiTargetKeyword] ADD
+    [Priority] tinyint NOT NULL CONSTRAINT [DF_tblDorvatixAiTargetKeyword_Priority] DEFAULT (0);
+GO

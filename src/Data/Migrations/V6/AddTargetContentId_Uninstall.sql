@@ -1,0 +1,5 @@
+-- Undoes: Version 6: the content a content issue targets when it differs from its owner.
+-- Runs in the migrator's transaction; batches are separated by GO lines.
+
+ALTER TABLE [dbo].[tblDorvatixAiToolsContentIssue] DROP COLUMN [TargetContentId];
+GO
