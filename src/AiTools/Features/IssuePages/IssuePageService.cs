@@ -29,6 +29,7 @@ using EPiServer;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.Framework.Localization;
+using LocalizationService = EPiServer.Framework.Localization.LocalizationService;
 using EPiServer.Security;
 using Microsoft.Extensions.Logging;
 
