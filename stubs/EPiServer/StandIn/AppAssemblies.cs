@@ -1,10 +1,11 @@
 // Part of the CMS stand-in (EPiServer.* is not served here): the assemblies the CMS scans (the site's and the add-ons').
 using System.Reflection;
+using System.Reflection.PortableExecutable;
 
 namespace EPiServer.StandIn;
 
-/// <summary>The entry assembly and every assembly it references, directly or not, that is built
-/// against the CMS (references the stand-in), plus the stand-in itself.</summary>
+/// <summary>The stand-in itself, the entry assembly and every assembly in the application's folder
+/// that is built against the CMS (references the stand-in), as the CMS scans its bin folder.</summary>
 public static class AppAssemblies
 {
     private static readonly Lazy<IReadOnlyList<Assembly>> All = new(Find);
@@ -20,23 +21,38 @@ public static class AppAssemblies
     private static IReadOnlyList<Assembly> Find()
     {
         var cms = typeof(AppAssemblies).Assembly;
+        var cmsName = cms.GetName().Name!;
         var found = new List<Assembly> { cms };
-        var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { cms.GetName().Name! };
-        var queue = new Queue<Assembly>();
-        if (Assembly.GetEntryAssembly() is { } entry && seen.Add(entry.GetName().Name!)) { found.Add(entry); queue.Enqueue(entry); }
-        while (queue.Count > 0)
+        if (Assembly.GetEntryAssembly() is { } entry && entry != cms) found.Add(entry);
+        foreach (var file in Directory.EnumerateFiles(AppContext.BaseDirectory, "*.dll").Order(StringComparer.Ordinal))
         {
-            foreach (var name in queue.Dequeue().GetReferencedAssemblies())
+            if (!References(file, cmsName)) continue;
+            try
             {
-                if (!seen.Add(name.Name!) || name.Name!.StartsWith("System", StringComparison.Ordinal) || name.Name.StartsWith("Microsoft", StringComparison.Ordinal)) continue;
-                Assembly assembly;
-                try { assembly = Assembly.Load(name); }
-                catch (Exception) { continue; }
-                if (!assembly.GetReferencedAssemblies().Any(r => r.Name == cms.GetName().Name)) continue;
-                found.Add(assembly);
-                queue.Enqueue(assembly);
+                var assembly = Assembly.Load(AssemblyName.GetAssemblyName(file));
+                if (!found.Contains(assembly)) found.Add(assembly);
+            }
+            catch (Exception)
+            {
+                // Not loadable here: the CMS skips it too.
             }
         }
         return found;
+    }
+
+    private static bool References(string file, string assemblyName)
+    {
+        try
+        {
+            using var stream = File.OpenRead(file);
+            using var reader = new PEReader(stream);
+            if (!reader.HasMetadata) return false;
+            var metadata = System.Reflection.Metadata.PEReaderExtensions.GetMetadataReader(reader);
+            return metadata.IsAssembly && metadata.AssemblyReferences.Any(h => metadata.GetString(metadata.GetAssemblyReference(h).Name) == assemblyName);
+        }
+        catch (Exception)
+        {
+            return false;
+        }
     }
 }
