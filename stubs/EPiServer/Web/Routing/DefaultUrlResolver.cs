@@ -173,7 +173,7 @@ public class DefaultUrlResolver(
             {
                 segments.Reverse();
                 var prefix = string.IsNullOrEmpty(language) ? "/" : $"/{language}/";
-                return prefix + string.Concat(segments.Select(s => s + "/"));
+                return prefix + string.Concat(segments.Select(s => Uri.EscapeDataString(s) + "/"));
             }
 
             segments.Add(Segment(contentLoader.TryGet<IContent>(link, Selector(language), out var item) ? item.Name : string.Empty));
