@@ -36,5 +36,5 @@ CREATE TABLE [dbo].[tblDorvatixAiToolsIssuePageAssessment]
     CONSTRAINT [PK_tblDorvatixAiToolsIssuePageAssessment] PRIMARY KEY CLUSTERED ([Id])
 );
 GO
-CREATE UNIQUE NONCLUSTERED INDEX [UX_tblDorvatixAiToolsIssuePageAssessment_IssuePageId] ON [dbo].[tblDorvatixAiToolsIssuePageAssessment] ([IssuePageId]);
+CREATE NONCLUSTERED INDEX [IX_tblDorvatixAiToolsIssuePageAssessment_IssuePageId] ON [dbo].[tblDorvatixAiToolsIssuePageAssessment] ([IssuePageId]);
 GO
