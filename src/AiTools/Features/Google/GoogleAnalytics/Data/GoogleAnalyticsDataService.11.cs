@@ -233,7 +233,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                             (client, token) => RunPageContentEventBreakdownAsync(request, client, token),
                                             static () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
                                             cancellationToken,
-                                            absoluteExpirationInSeconds: 60 * 60 * 24);
+                                            cacheDurationSeconds: 60 * 60 * 24);
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                             runReport,
                                             static () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
                                             cancellationToken,
-                                            absoluteExpirationInSeconds: 60 * 60 * 24);
+                                            cacheDurationSeconds: 60 * 60 * 24);
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             // The date values are sorted as numbers in ascending order, so the items come out
             // oldest first, with rows from different ranges interleaved by day.
             gaRequest.OrderBys.Add(CreateNumericDimensionOrderBy("date",
-                                                                 descending: false));
+                                                                 desc: false));
 
             var response = await RunReportAsync(client, gaRequest, cancellationToken);
             var metricIndexes = CreateMetricIndexes(response);
