@@ -6,6 +6,9 @@ using Dorvatix.CMS.AiAssistant.Data.Entities;
 
 namespace Dorvatix.CMS.AiAssistant.Data.Repositories;
 
+// The namespace ~.Settings would hide the entity, so the name is bound to it here.
+using Settings = Dorvatix.CMS.AiAssistant.Data.Entities.Settings;
+
 interface ISettingRepository : IRepository<Settings>
 {
     Task<List<Settings>> GetManyAsync(params string[] keys);

@@ -15,6 +15,9 @@ using Dorvatix.CMS.AiAssistant.Data.Entities;
 
 namespace Dorvatix.CMS.AiAssistant.Data.Repositories;
 
+// The namespace ~.Settings would hide the entity, so the name is bound to it here.
+using Settings = Dorvatix.CMS.AiAssistant.Data.Entities.Settings;
+
 internal class SettingRepository(IDbExecutor dbExecutor)
     : Repository<Settings>(dbExecutor), ISettingRepository
 {
