@@ -57,9 +57,9 @@ public sealed class TextSuggestionService(
         // and the builders.
         _contentAccessGuard.EnsureCanRead(suggestTextRequest);
 
-        // Passed explicitly as non-interactive; the suggestion methods below rely on the builder's
-        // default instead.
-        var aiRequestModel = await _modelBuilder.BuildAiRequestModelAsync(suggestTextRequest, isInteractive: false);
+        // Passed explicitly without source validation (no image load, blank source allowed); the
+        // suggestion methods below rely on the builder's default instead.
+        var aiRequestModel = await _modelBuilder.BuildAiRequestModelAsync(suggestTextRequest, validateSourceContent: false);
         var promptContext = _promptContextBuilder.BuildPromptContext(aiRequestModel);
 
         // The rendered text is the result; nothing is sent to a connector on this path.
