@@ -48,6 +48,9 @@ public class EditorTeaserBlock : BlockData
 /// Additional contexts are kept in memory (they live in SQL Server otherwise). The calling test
 /// runs as a signed-in editor.
 /// </summary>
+[CollectionDefinition(nameof(EditorSite))]
+public class EditorSiteCollection;
+
 internal static class EditorSite
 {
     public const int ArticleId = 5;
@@ -90,7 +93,8 @@ internal static class EditorSite
         }
     }
 
-    public static IServiceProvider Start(Action<DorvatixOptions>? configure = null, Action<IServiceCollection>? services = null)
+    public static IServiceProvider Start(Action<DorvatixOptions>? configure = null, Action<IServiceCollection>? services = null,
+        Action<AiAssistantBuilder>? hooks = null)
     {
         var contentFile = Path.Combine(Path.GetTempPath(), $"editor-site-{Guid.NewGuid():N}.json");
         File.WriteAllText(contentFile, Content);
@@ -100,7 +104,7 @@ internal static class EditorSite
         builder.Services.AddSingleton<ITypeScannerLookup>(new SiteTypes());
         builder.Services.AddCmsStandIn(builder.Configuration);
         builder.Services.AddCmsUI();
-        builder.Services.AddAiAssistant(configure);
+        hooks?.Invoke(builder.Services.AddAiAssistant(configure));
         builder.Services.AddScoped<IAdditionalContextLoader, NoAdditionalContexts>();
         services?.Invoke(builder.Services);
 
