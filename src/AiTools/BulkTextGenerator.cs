@@ -101,13 +101,13 @@ namespace Dorvatix.CMS.AiAssistant.AiTools
                 // Ignored and published issues are loaded too, so each task receives every issue
                 // of the profile's types.
                 var issueTypes = ((SiteProfileCategory)siteProfile.Category).ToContentIssueTypes();
-                var contentIssues = await this._contentIssueRepository.GetManyAsync(issueTypes, siteProfile.Id, includeIgnored: true, includePublished: true);
+                var contentIssues = await this._contentIssueRepository.GetManyAsync(issueTypes, siteProfile.Id);
                 // The third argument is the inverse of shouldRegenerate, so passing true sends
                 // false.
-                await this._textGenerator.EnqueueSiteProfileTaskAsync(siteProfile, contentIssues, !shouldRegenerate, true, shouldPublish);
+                await this._textGenerator.EnqueueSiteProfileTaskAsync(siteProfile, contentIssues, !shouldRegenerate, true, shouldPublish, isInteractive: false);
             }
 
-            await this._textGenerator.StartAsync(shouldPublish);
+            await this._textGenerator.StartAsync(shouldPublish, isInteractive: false);
 
             // The statuses are filtered by site and the narrowed categories only, not by language.
             var statuses = await this._textGenerator.GetStatusesAsync(siteDefinitionId, categories);

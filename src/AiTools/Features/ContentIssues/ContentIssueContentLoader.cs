@@ -192,7 +192,7 @@ internal class ContentIssueContentLoader(IHttpContextAccessor httpContextAccesso
 
         // An image issue whose source property is rich text reads the alt text of the matching img
         // tag. An image source of any other type falls through to the target property read below.
-        if (entity.ContentIssueType == ContentIssueType.Image)
+        if ((ContentIssueType)entity.ContentIssueType == ContentIssueType.AltText)
         {
             var sourceData = _propertyLoader.GetSourceData(ownerContent, entity.SourcePropertyName);
 
@@ -233,7 +233,7 @@ internal class ContentIssueContentLoader(IHttpContextAccessor httpContextAccesso
 
         // FAQ values such as content areas or lists are returned as JSON, because they are not
         // strings and the cast below would return null for them.
-        if (entity.ContentIssueType == ContentIssueType.Faq)
+        if ((ContentIssueType)entity.ContentIssueType == ContentIssueType.Faq)
         {
             return UnifiedJsonSerializer.Serialize(propertyData?.Value);
         }
@@ -276,8 +276,8 @@ internal class ContentIssueContentLoader(IHttpContextAccessor httpContextAccesso
             var previewUrl = await GetPreviewUrlAsync(contentIssue, pageData);
             // The page is fetched through the preview API, forwarding the current request when one
             // exists. Only the body text is used.
-            var (metaScoring, pageBodyText, _, _) = await _pageHtmlRetriever.GetPageTextAsync(previewUrl,
-                usePreviewApi: true,
+            var (_, pageBodyText) = await _pageHtmlRetriever.GetPageTextAsync(previewUrl,
+                isPreview: true,
                 _httpContextAccessor.HttpContext?.Request);
 
             return pageBodyText;
@@ -292,7 +292,8 @@ internal class ContentIssueContentLoader(IHttpContextAccessor httpContextAccesso
         var sourcePropertyAsString = _propertyTextLoader.GetPropertyAsString(contentIssue.GetOwnerContentReference(),
                 ((PropertyCombinationType)contentIssue.SourcePropertyCombinationType),
                 propertyNames,
-                contentIssue.OwnerContentLanguage);
+                contentIssue.OwnerContentLanguage,
+                new Dictionary<string, object>());
 
         return sourcePropertyAsString;
     }
@@ -500,7 +501,7 @@ internal class ContentIssueContentLoader(IHttpContextAccessor httpContextAccesso
     {
         faqModelConverters = _resolver.ResolveAll(contentIssue);
 
-        if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+        if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
         {
             return [];
         }

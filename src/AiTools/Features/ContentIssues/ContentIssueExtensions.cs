@@ -13,18 +13,17 @@ public static class ContentIssueExtensions
 
     public static bool SupportPageContentAsSource(this ContentIssue contentIssue)
     {
-        return contentIssue.ContentIssueType.SupportPageContentAsSource();
+        return ((ContentIssueType)contentIssue.ContentIssueType).SupportPageContentAsSource();
     }
 
     /// <summary>
-    /// Link, text and FAQ issues return true. Every other type, image included, returns false.
+    /// FAQ issues return true (this version has no link or text issue types). Every other type, image
+    /// included, returns false.
     /// </summary>
     public static bool SupportPageContentAsSource(this ContentIssueType contentIssueType)
     {
         switch (contentIssueType)
         {
-            case ContentIssueType.Link:
-            case ContentIssueType.Text:
             case ContentIssueType.Faq:
                 return true;
             default:

@@ -325,7 +325,7 @@ static class ContentIssueHelpers
     /// <summary>
     /// Whether the item lives in a different content than the one that owns it, i.e. a shared block.
     /// </summary>
-    public static bool IsSharedBlockContentIssue(ContentIssue contentIssue) =>
+    public static bool IsSharedBlockContentIssue(this ContentIssue contentIssue) =>
         IsSharedBlockContentIssue(contentIssue.OwnerContentId, contentIssue.TargetContentId);
 
     /// <summary>

@@ -104,7 +104,7 @@ class ContentIssueMapper : IContentIssueMapper
 
         // Only translation issues need the current text and the source text; other issue types go
         // straight to the permission check.
-        if (contentIssue.ContentIssueType == ContentIssueType.Translation)
+        if ((ContentIssueType)contentIssue.ContentIssueType == ContentIssueType.Translation)
         {
             try
             {

@@ -59,7 +59,7 @@ internal class ContentIssuePublishPermissionChecker
         // if any issue targets the shared FAQ container block itself, every individually
         // linked shared FAQ block must be editable by the user as well
         return propertyInputs
-            .Where(x => x.ContentIssue.ContentIssueType == ContentIssueType.Faq)
+            .Where(x => (ContentIssueType)x.ContentIssue.ContentIssueType == ContentIssueType.Faq)
             .All(x => CanPublishSharedFaqBlocks(targetContent, x.PropertyName, languageSelector, principal));
     }
 

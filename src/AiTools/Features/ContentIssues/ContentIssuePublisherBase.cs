@@ -48,7 +48,7 @@ public abstract class ContentIssuePublisherBase
             { nameof(ContentIssue.GenerationType), null! }
         };
 
-        var result = _issueValidator.Validate(contentIssue.ContentIssueType, propertyValue);
+        var result = _issueValidator.Validate((ContentIssueType)contentIssue.ContentIssueType, propertyValue);
         // A null validation result counts as resolved, just like an explicit Resolved result.
         bool isResolved = result == null || result.Type == IssueValidationType.Resolved;
 

@@ -94,7 +94,7 @@ internal class ContentIssueService : IContentIssueService
 
         var contentIssue = await GetContentIssueEntityAsync(input.Id);
 
-        if (contentIssue.ContentIssueType == ContentIssueType.Faq)
+        if ((ContentIssueType)contentIssue.ContentIssueType == ContentIssueType.Faq)
         {
             // FAQ issues return a response that has only a message and no Data.
             return new SuggestTextResponse 
@@ -121,7 +121,7 @@ internal class ContentIssueService : IContentIssueService
     {
         var contentIssue = await GetContentIssueEntityAsync(input.Id);
 
-        if (contentIssue.ContentIssueType == ContentIssueType.Faq)
+        if ((ContentIssueType)contentIssue.ContentIssueType == ContentIssueType.Faq)
         {
             return new EditResponse
             {
@@ -130,7 +130,7 @@ internal class ContentIssueService : IContentIssueService
         }
 
         // cannot edit title when it has been resolved
-        if (contentIssue.ContentIssueType == ContentIssueType.Title && contentIssue.Status == ContentIssueStatus.Resolved)
+        if ((ContentIssueType)contentIssue.ContentIssueType == ContentIssueType.Title && (ContentIssueStatus)contentIssue.Status == ContentIssueStatus.Resolved)
         {
             // Only resolved Title issues are locked; resolved issues of other types can still be
             // edited.

@@ -89,7 +89,7 @@ public abstract class DefaultContentIssuePublisherBase : ContentIssuePublisherBa
 
             // A dynamic issue may leave the target name blank and write back into the property it
             // was found in.
-            if (string.IsNullOrWhiteSpace(targetPropertyName) && publishContentIssue.ContentIssue.ContentIssueType == ContentIssueType.Dynamic)
+            if (string.IsNullOrWhiteSpace(targetPropertyName) && (ContentIssueType)publishContentIssue.ContentIssue.ContentIssueType == ContentIssueType.Dynamic)
             {
                 targetPropertyName = publishContentIssue.ContentIssue.SourcePropertyName;
             }
@@ -206,7 +206,7 @@ public abstract class DefaultContentIssuePublisherBase : ContentIssuePublisherBa
 
         foreach (var propertyInput in propertyInputs)
         {
-            if (propertyInput.ContentIssue.ContentIssueType == ContentIssueType.Dynamic)
+            if ((ContentIssueType)propertyInput.ContentIssue.ContentIssueType == ContentIssueType.Dynamic)
             {
                 // The source value is read from the owner content, while the write later goes to
                 // the target content.

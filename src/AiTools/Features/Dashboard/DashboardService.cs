@@ -30,8 +30,8 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Dashboard {
             // ContentIssueTypeCount is summed over them, so entries of 3 and 5 give 8 and an empty
             // result gives 0.
             model.AltTextIssuesCount = (await _contentIssueRepository.CountUnresolvedIssuesAsync(SiteProfileCategory.AltText.ToContentIssueTypes())).Sum(x => x.ContentIssueTypeCount);
-            model.MetadataIssuesCount = await _issuePageRepository.CountAsync(null, SiteProfileCategory.Metadata.ToContentIssueTypes());
-            model.FaqIssuesCount = await _issuePageRepository.CountAsync(null, new[] { ContentIssueType.Faq });
+            model.MetadataIssuesCount = await _issuePageRepository.CountAsync(null, SiteProfileCategory.Metadata.ToContentIssueTypes(), excludeResolvedPage: true);
+            model.FaqIssuesCount = await _issuePageRepository.CountAsync(null, new[] { ContentIssueType.Faq }, excludeResolvedPage: true);
 
             return new GetDashboardResponse {
                 Data = model

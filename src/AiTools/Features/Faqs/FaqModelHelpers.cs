@@ -6,6 +6,7 @@
  * editor. ResolveConverter picks each FAQ's IFaqModelConverter, which decides the XHTML flags.
  * FAQs are matched only by Id throughout.
  */
+using Dorvatix.CMS.AiAssistant.Json;
 using EPiServer.Core.Transfer;
 using Dorvatix.CMS.AiAssistant.Faqs;
 using HtmlAgilityPack;

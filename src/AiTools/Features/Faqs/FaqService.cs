@@ -90,7 +90,7 @@ internal class FaqService : IFaqService
             // Value throw; both land in the catch below and become FailToCreate.
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return new CreateFaqResponse
                     { IsSuccess = false, Message = _localizationService.Translate(() => LocalizationResources.ContentIssue.WrongContentIssueType) };
@@ -145,7 +145,7 @@ internal class FaqService : IFaqService
         {
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return new UpdateFaqResponse
                     { IsSuccess = false, Message = _localizationService.Translate(() => LocalizationResources.ContentIssue.WrongContentIssueType) };
@@ -235,7 +235,7 @@ internal class FaqService : IFaqService
         {
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return new LockFaqResponse
                     { IsSuccess = false, Message = _localizationService.Translate(() => LocalizationResources.ContentIssue.WrongContentIssueType) };
@@ -301,7 +301,7 @@ internal class FaqService : IFaqService
         {
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return new ReorderFaqResponse
                 { IsSuccess = false, Message = _localizationService.Translate(() => LocalizationResources.ContentIssue.WrongContentIssueType) };
@@ -371,7 +371,7 @@ internal class FaqService : IFaqService
         {
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return BuildSuggestFaqFailure(LocalizationResources.ContentIssue.WrongContentIssueType);
             }
@@ -519,7 +519,7 @@ internal class FaqService : IFaqService
         {
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return new SuggestFaqsResponse
                 {
@@ -602,7 +602,7 @@ internal class FaqService : IFaqService
         {
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return new HandleFaqDeletionResponse
                 {
@@ -685,7 +685,7 @@ internal class FaqService : IFaqService
         {
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return new RestoreFaqResponse
                 {
@@ -782,7 +782,7 @@ internal class FaqService : IFaqService
             // Load the FAQ content issue to translate into.
             var contentIssue = await GetContentIssueEntityAsync(input.ContentIssueId!.Value);
 
-            if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+            if ((ContentIssueType)contentIssue.ContentIssueType != ContentIssueType.Faq)
             {
                 return BuildTranslateFaqsFailure(LocalizationResources.ContentIssue.WrongContentIssueType);
             }

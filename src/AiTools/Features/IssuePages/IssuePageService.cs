@@ -126,7 +126,7 @@ internal class IssuePageService : IIssuePageService {
         // The count passes no URL selection, so TotalCount covers every page matching the
         // category, language and sites.
         int totalCount = await _issuePageRepository.CountAsync(
-            input.Language, input, contentIssueTypes, selectedIds: null, shouldExcludeResolvedPage, siteDefinitionIds);
+            input.Language, input, contentIssueTypes, filteredPageReferences: null, shouldExcludeResolvedPage, siteDefinitionIds);
         List<RelatedIssuePageProjected> relatedIssuePages = await _issuePageRepository
             .GetRelatedLanguageIssuePagesAsync([issuePage.Id], contentIssueTypes, shouldExcludeResolvedPage);
 

@@ -30,7 +30,7 @@ internal class ContentIssueSynchronizer
 
         var contentIssues = context.ContentIssues;
         var existingContentIssuesForSite =
-            context.ExistContentIssues.GetValueOrDefault(context.SiteProfile.Id) ?? new List<ContentIssue>();
+            context.ExistContentIssues.GetValueOrDefault(context.SiteProfile.Id)?.Values.ToList() ?? new List<ContentIssue>();
 
         var insertContentIssues = new List<ContentIssue>();
         var issuesToUpdate = new List<ContentIssue>();

@@ -380,7 +380,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
                         IsRunning = completedForCategory.Any(x => x.ScanSiteStatus.IsRunning),
                         RunStatus = errorMessage == null
                             ? IssueScanRunStatus.Completed
-                            : IssueScanRunStatus.Error,
+                            : IssueScanRunStatus.Failed,
                         TotalMissing = completedForCategory.Sum(x => x.ScanSiteStatus.TotalMissing),
                         TotalScannedItems = completedForCategory.Sum(x => x.ScanSiteStatus.TotalScannedItems),
                         ErrorMessage = errorMessage,

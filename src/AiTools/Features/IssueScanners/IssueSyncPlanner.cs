@@ -72,7 +72,7 @@ internal sealed class IssueSyncPlanner
             _ = _existingPageKeys.Add(page.PageKey!);
         }
 
-        _existingPagesByKey = existingPages.Values.ToFirstByKey(x => x.PageKey);
+        _existingPagesByKey = IssueSynchronizer.ToFirstByKey(existingPages.Values, x => x.PageKey);
 
         foreach (var issue in existingIssues.Values)
         {
@@ -88,7 +88,7 @@ internal sealed class IssueSyncPlanner
             matches.Add(issue);
         }
 
-        _firstExistingIssueByKey = existingIssues.Values.ToFirstByKey(x => x.ContentKey);
+        _firstExistingIssueByKey = IssueSynchronizer.ToFirstByKey(existingIssues.Values, x => x.ContentKey);
 
         // Repeats are judged by the id pair, not by key, and this check comes before keys are
         // filled in. Three rows for the same page and issue ids leave one kept and two queued for

@@ -45,7 +45,7 @@ public class ScanSiteStatus
         // and keeps the first message. Because Completed is set here, later calls return early.
         RunStatus = _isCancelled
             ? IssueScanRunStatus.Cancelled
-            : (ErrorMessage is null ? IssueScanRunStatus.Completed : IssueScanRunStatus.Error);
+            : (ErrorMessage is null ? IssueScanRunStatus.Completed : IssueScanRunStatus.Failed);
         Completed = DateTimeOffset.Now;
         IsRunning = false;
     }

@@ -5,6 +5,7 @@
  * cannot be reached) so the controller answers with it. The first page of the release list is
  * kept in the memory cache for an hour.
  */
+using EPiServer.Logging;
 using System.Net;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google;
 using Dorvatix.CMS.AiAssistant.Configuration;

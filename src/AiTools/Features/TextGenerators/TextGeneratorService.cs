@@ -96,13 +96,14 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.TextGenerators
                     siteProfile,
                     contentIssues,
                     !input.ShouldRegenerate,
-                    notify: true,
-                    shouldPublish: input.ShouldPublish);
+                    saveSuggestedText: true,
+                    shouldPublish: input.ShouldPublish,
+                    isInteractive: false);
             }
 
             // StartAsync is not awaited and its task is discarded, so the request returns while
             // the generator runs and nothing here observes its completion or errors.
-            _ = _textGenerator.StartAsync(shouldPublish: input.ShouldPublish);
+            _ = _textGenerator.StartAsync(shouldPublish: input.ShouldPublish, isInteractive: false);
 
             var response = new GenerateTextResponse();
             response.Data = await _textGenerator.GetStatusesAsync(input.SiteDefinitionId, [input.Category.Value]);

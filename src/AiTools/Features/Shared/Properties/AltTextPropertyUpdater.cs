@@ -65,7 +65,7 @@ internal class AltTextPropertyUpdater : IAltTextPropertyUpdater
 
                 // Refuses to overwrite, so a target property that already holds a value raises an
                 // error instead of being replaced.
-                if(_propertyUpdater.GetPropertyData(content, contentIssue.ContentTypeGuid, contentIssue.TargetPropertyName)?.Value != null)
+                if(content.Property[contentIssue.TargetPropertyName]?.Value != null)
                 {
                     throw new AiAssistantException($"The image already has alt text.");
                 }

@@ -196,7 +196,7 @@ internal class PropertyLoader : IPropertyLoader
     }
 
     /// <summary>
-    /// Yields pairs lazily, so nothing runs until the caller enumerates. Page-structure scans go to
+    /// Yields pairs lazily, so nothing runs until the caller enumerates. Attribute (page-structure) scans go to
     /// the container-aware walk, and every other scan type goes to the configured-path lookup.
     /// </summary>
     public IEnumerable<PropertyDataPair> GetSourceTargetPropertyDataPairs(IContent targetContent, IContent containerContent, ContentIssueProperty contentIssueProperty, IEnumerable<IContent>? sourceSearchContents = null)
@@ -221,7 +221,7 @@ internal class PropertyLoader : IPropertyLoader
             }
         }
 
-        if (contentIssueProperty.ContentIssueScanType == ContentIssueScanType.PageStructure)
+        if (contentIssueProperty.ContentIssueScanType == ContentIssueScanType.Attribute)
         {
             foreach (var propertyDataPair in GetPropertyDataPairs(containerContent, targetContent, contentIssueProperty, sourceSearchContents))
             {

@@ -57,7 +57,7 @@ internal class TextPropertyUpdater : ITextPropertyUpdater
                 var cmsFaqs = new List<FaqModel>();
                 IReadOnlyList<IFaqModelConverter> faqModelConverters = Array.Empty<IFaqModelConverter>();
 
-                if (contentIssue.ContentIssueType == ContentIssueType.Faq)
+                if ((ContentIssueType)contentIssue.ContentIssueType == ContentIssueType.Faq)
                 {
                     // Only FAQ issues load the current CMS FAQs and the converters that can read
                     // them; for other issue types the list stays empty and no converter is set.
@@ -79,7 +79,7 @@ internal class TextPropertyUpdater : ITextPropertyUpdater
                 // several image issues on one property add their alt texts to the same markup, and
                 // the model holds the combined result. An image issue whose property has no entry
                 // there falls through to the branches below.
-                if (textValue != null && contentIssue.ContentIssueType == ContentIssueType.Img && xhtmlStrings.TryGetValue(propertyName, out var xhtmlString))
+                if (textValue != null && (ContentIssueType)contentIssue.ContentIssueType == ContentIssueType.AltText && xhtmlStrings.TryGetValue(propertyName, out var xhtmlString))
                 {
                     // SourceContent names the image whose alt text is set; without it, this issue
                     // gets an error and the model value is left as it was.
@@ -98,7 +98,7 @@ internal class TextPropertyUpdater : ITextPropertyUpdater
                 {
                     updateTextPropertyResult.ErrorMessage = _localizationService.Translate(() => LocalizationResources.Property.TargetPropertyNameMustBeSpecified);
                 }
-                else if (contentIssue.ContentIssueType == ContentIssueType.Faq)
+                else if ((ContentIssueType)contentIssue.ContentIssueType == ContentIssueType.Faq)
                 {
                     if (faqModelConverter == null)
                     {

@@ -347,7 +347,7 @@ internal class TextGenerator(
                     // written.
                     if (shouldStopGenerating || siteProfileTask.CancellationToken.IsCancellationRequested)
                     {
-                        _siteProfileTasks.TryRemove(siteProfileTask.SiteProfile.Id, out _);
+                        _siteProfileTasks.TryRemove(siteProfileTask.SiteProfile.Id, out var _);
                         continue;
                     }
 
@@ -495,7 +495,7 @@ internal class TextGenerator(
 
                     // Removing the task first makes GetStatusesAsync switch to the stored log for
                     // this site profile.
-                    _siteProfileTasks.TryRemove(siteProfileTask.SiteProfile.Id, out _);
+                    _siteProfileTasks.TryRemove(siteProfileTask.SiteProfile.Id, out var _);
                     if (siteProfileTask.CancellationToken.IsCancellationRequested)
                     {
                         await UpdateTextGenerationLogAsync(textGenerationLog, siteProfileTask, TextGenerationStatus.Cancelled);
@@ -828,7 +828,7 @@ internal class TextGenerator(
             if (string.IsNullOrWhiteSpace(promptContext.Content) && instructionType != Data.Types.AiInstructionType.SuggestAltText &&
                 instructionType == Data.Types.AiInstructionType.SuggestFaqs &&
                 additionalParameters.TryGetValue("FaqGenerationPromptType", out var val) &&
-                val is Data.Types.FaqGenerationPromptType ft && (ft == Data.Types.FaqGenerationPromptType.Generate || ft == Data.Types.FaqGenerationPromptType.RegenerateAll))
+                val is Data.Types.FaqGenerationPromptType ft && (ft == Data.Types.FaqGenerationPromptType.GenerateNew || ft == Data.Types.FaqGenerationPromptType.RegenerateAll))
             {
                 // A comma in SourcePropertyName means several source properties, so the plural
                 // message is chosen and formatted with the whole name list.
@@ -870,7 +870,7 @@ internal class TextGenerator(
                     {
                         // Translations record the main language and its source text. Other
                         // generations store neither.
-                        var generationType = instructionType == AiInstructionType.Translate ? GenerationType.Translate : GenerationType.AutomaticallyGenerated;
+                        var generationType = (GenerationType)(instructionType == AiInstructionType.Translate ? ContentIssueGenerationType.Translation : ContentIssueGenerationType.Ai);
                         var translatedFromLanguage = instructionType == AiInstructionType.Translate ? contentIssue.MainLanguage : null;
                         var translatedFromText = instructionType == AiInstructionType.Translate ? sourceTextFromMainLanguage : null;
 
@@ -955,7 +955,7 @@ internal class TextGenerator(
     /// </summary>
     private async Task<string> BuildErrorMessagePrefixAsync(IContent ownerContent, ContentIssue contentIssue)
     {
-        var ownerContentEditorialUrl = urlHelper.GetEditorialUrl(ownerContent.ContentLink, contentIssue.OwnerContentLanguage, published: null);
+        var ownerContentEditorialUrl = urlHelper.GetEditorialUrl(ownerContent.ContentLink, contentIssue.OwnerContentLanguage);
         try
         {
             var sourceContentData = await contentIssueContentLoader.GetSourceContentDataAsync(ownerContent, contentIssue);
@@ -967,7 +967,7 @@ internal class TextGenerator(
             if (ContentReference.TryParse(contentIssue.SourceContent, out var sourceContentReference))
             {
                 // The source was a content reference and we couldn't get the content, so we try to build its URL
-                sourceContentEditorialUrl = urlHelper.GetEditorialUrl(sourceContentReference, contentIssue.OwnerContentLanguage, published: null);
+                sourceContentEditorialUrl = urlHelper.GetEditorialUrl(sourceContentReference, contentIssue.OwnerContentLanguage);
             }
             else
             {
@@ -1090,9 +1090,9 @@ internal class TextGenerator(
 
     private bool IsGeneratedByAi(ContentIssue contentIssue)
     {
-        // Only AutomaticallyGenerated text with content counts as AI-generated. Translated
+        // Only AI-generated (Ai) text with content counts as AI-generated. Translated
         // suggestions do not count, so they are generated again when skipping is enabled.
-        return contentIssue.GenerationType is (int)GenerationType.AutomaticallyGenerated
+        return contentIssue.GenerationType is (int)ContentIssueGenerationType.Ai
             && !string.IsNullOrWhiteSpace(contentIssue.SuggestedText);
     }
 
@@ -1147,14 +1147,14 @@ internal class TextGenerator(
 
     private async Task MarkAsExistingAndResolvedAsync(ContentIssue contentIssue)
     {
-        // ManuallyChanged makes IsGeneratedByAi false for this issue, and the issue page link is
+        // Manual makes IsGeneratedByAi false for this issue, and the issue page link is
         // marked resolved without any AI call.
         var fieldValues = new Dictionary<string, object?>
         {
-            { nameof(ContentIssue.GenerationType), (int)GenerationType.ManuallyChanged }
+            { nameof(ContentIssue.GenerationType), (int)ContentIssueGenerationType.Manual }
         };
         await contentIssueRepository.UpdateByIdAsync(contentIssue.Id, fieldValues, cancellationToken: default);
-        await issuePageContentIssueRepository.UpdateByContentIssueId(contentIssue.Id, isResolvedIssue: true, cancellationToken: default);
+        await issuePageContentIssueRepository.UpdateByContentIssueId(contentIssue.Id, isResolved: true, cancellationToken: default);
     }
 
     private AiInstructionType GetAiInstructionType(ContentIssueType contentIssueType)
