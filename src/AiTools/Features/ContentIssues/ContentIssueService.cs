@@ -113,7 +113,7 @@ internal class ContentIssueService : IContentIssueService
 
         return new SuggestTextResponse
         {
-            Data = await _contentIssueMapper.ToContentIssueModelAsync(contentIssue, message: model.ErrorMessage),
+            Data = await _contentIssueMapper.ToContentIssueModelAsync(contentIssue, errorMessage: model.ErrorMessage),
         };
     }
 

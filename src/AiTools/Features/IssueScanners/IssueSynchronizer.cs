@@ -69,8 +69,8 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
             await RunAsync(batch.PagesToInsert, "Failed to add new issue pages", x => _issuePageRepository.BulkInsertAsync(x));
             await RunAsync(batch.IssuesToInsert, "Failed to add new content issues", x => _contentIssueRepository.BulkInsertAsync(x));
             await RunAsync(batch.IssuesToUpdate, "Failed to update the content issues", UpdateContentIssuesAsync);
-            await RunAsync(batch.LinksToInsert, "Failed to add new issue page content issues", x => _issuePageContentIssueRepository.BulkInsertAsync(x, deduplicate: false));
-            await RunAsync(batch.LinksToUpdate, "Failed to update the issue page content issue", x => _issuePageContentIssueRepository.BulkUpdateAsync(x, y => y.IsResolved));
+            await RunAsync(batch.LinksToInsert, "Failed to add new issue page content issues", x => _issuePageContentIssueRepository.BulkInsertAsync(x));
+            await RunAsync(batch.LinksToUpdate, "Failed to update the issue page content issue", x => _issuePageContentIssueRepository.BulkUpdateAsync(x, [y => y.IsResolved]));
         }
 
         public async Task FinishAsync(IssueScannerContext context, IssueSyncPlanner planner, CancellationToken cancellationToken)
@@ -136,7 +136,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
         /// </summary>
         private Task UpdateContentIssuesAsync(List<ContentIssue> contentIssues)
         {
-            return _contentIssueRepository.BulkUpdateAsync(contentIssues,
+            return _contentIssueRepository.BulkUpdateAsync(contentIssues, [
                 update => update.SourceContent,
                 update => update.TargetContentId,
                 update => update.ContentTypeGuid,
@@ -149,7 +149,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
                 update => update.Status,
                 update => update.ContentIssueType,
                 update => update.SourcePropertyCombinationType,
-                update => update.ProviderName);
+                update => update.ProviderName]);
         }
     }
 }

@@ -331,7 +331,7 @@ internal class TextGenerator(
     {
         try
         {
-            var task = await _globalWorkers.GetOrAdd(_globalWorkerKey, _ => new(async () =>
+            await _globalWorkers.GetOrAdd(_globalWorkerKey, _ => new(async () =>
             {
                 Exception? exception = null;
                 // Once a stop-type HTTP status is seen, this flag stays set for the rest of the
@@ -823,7 +823,7 @@ internal class TextGenerator(
             // model.
             promptContext.UserEmailOrUsername = userEmailOrUsername;
 
-            // For FAQ prompt types Generate and RegenerateAll, empty source content returns an
+            // For FAQ prompt types GenerateNew and RegenerateAll, empty source content returns an
             // error without calling the service.
             if (string.IsNullOrWhiteSpace(promptContext.Content) && instructionType != Data.Types.AiInstructionType.SuggestAltText &&
                 instructionType == Data.Types.AiInstructionType.SuggestFaqs &&
