@@ -8,7 +8,7 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
 {
     internal static class StreamHelpers
     {
-        public static async Task WriteErrorMessageToStreamAsync(Stream stream, string message)
+        public static async Task WriteErrorMessageToStreamAsync(this Stream stream, string message)
         {
             // Disposing the writer flushes the text and, by default, also closes the passed
             // stream.
