@@ -194,6 +194,10 @@ public class ContentStore(ContentTypeRegistry contentTypes, IPrincipalAccessor p
                 // The current version is overwritten when asked, or when it is a draft that isn't published.
                 if ((action & SaveAction.ForceCurrentVersion) != 0 || draft != null && draft.Status is not (VersionStatus.Published or VersionStatus.PreviouslyPublished))
                     target = draft?.Language == versionLanguage ? draft : null;
+                // A draft never overwrites the live (or an earlier live) version: it becomes a new version.
+                if (target?.Status is VersionStatus.Published or VersionStatus.PreviouslyPublished && status != VersionStatus.Published
+                    && !(kind == SaveAction.None && (action & SaveAction.ForceCurrentVersion) != 0))
+                    target = null;
             }
             if (target == null)
             {
@@ -224,8 +228,7 @@ public class ContentStore(ContentTypeRegistry contentTypes, IPrincipalAccessor p
 
     private static VersionStatus StatusOf(SaveAction action, IContent content)
     {
-        if ((action & SaveAction.DelayedPublish) != 0) return VersionStatus.DelayedPublish;
-        return (action & SaveAction.ActionMask) switch
+        var status = (action & SaveAction.ActionMask) switch
         {
             SaveAction.Publish => VersionStatus.Published,
             SaveAction.CheckIn => VersionStatus.CheckedIn,
@@ -235,6 +238,11 @@ public class ContentStore(ContentTypeRegistry contentTypes, IPrincipalAccessor p
             SaveAction.Save or SaveAction.CheckOut => VersionStatus.CheckedOut,
             _ => content is IVersionable { Status: not VersionStatus.NotCreated } v ? v.Status : VersionStatus.CheckedOut,
         };
+        // A delayed publish waits for a start date in the future; without one it publishes now.
+        return status == VersionStatus.Published && (action & SaveAction.DelayedPublish) != 0
+            && content is IVersionable { StartPublish: { } start } && start > DateTime.UtcNow
+            ? VersionStatus.DelayedPublish
+            : status;
     }
 
     private void EnsureAccess(IContent content, AccessLevel access)
