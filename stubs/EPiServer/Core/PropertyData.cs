@@ -14,7 +14,16 @@ public abstract class PropertyData
 
     public string? DisplayName { get; set; }
 
-    public virtual bool IsNull => Value is null || Value is string s && s.Length == 0;
+    public virtual bool IsNull => Value switch
+    {
+        null => true,
+        string text => text.Length == 0,
+        XhtmlString html => html.IsEmpty,
+        ContentArea area => area.Items.Count == 0,
+        ContentReference link => ContentReference.IsNullOrEmpty(link),
+        System.Collections.ICollection list => list.Count == 0,
+        _ => false,
+    };
 
     /// <summary>True for the site's own (user defined) properties.</summary>
     public bool IsPropertyData { get; set; } = true;
