@@ -62,7 +62,7 @@ public class DefaultUrlResolver(
 
         var culture = string.IsNullOrEmpty(languageName) ? CultureInfo.InvariantCulture : CultureInfo.GetCultureInfo(languageName);
         var baseUrl = site.GetPrimaryHost(culture)?.Url ?? site.SiteUrl;
-        return new Uri(baseUrl, path).ToString();
+        return new Uri(baseUrl, path).AbsoluteUri;
     }
 
     public override IContent Route(UrlBuilder urlBuilder, ContextMode contextMode)
