@@ -4,6 +4,7 @@ using EPiServer.Cms.Shell;
 using EPiServer.Scheduler;
 using EPiServer.Shell.Web.Mvc;
 using EPiServer.StandIn;
+using EPiServer.Web;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseUrls("http://127.0.0.1:5080");
@@ -27,5 +28,7 @@ app.UseCmsStandIn();
 app.MapControllers();
 app.MapCmsShell();
 app.MapScheduledJobs();
+// The site's pages and media at their URLs (e.g. /en/, /sv/om-oss/, /globalassets/harbour.png).
+app.MapContent();
 
 app.Run();
