@@ -132,7 +132,7 @@ internal static class GscHelpers
     /// ends the day before the current one starts, so the two never overlap. The tuple holds the
     /// previous period first.
     /// </summary>
-    public static (DateRange previousPeriod, DateRange currentPeriod) GetDateRangesFromPeriodLength(PeriodLength period)
+    public static (DateRange previousPeriod, DateRange currentPeriod) GetDateRangesFromPeriodLength(this PeriodLength period)
     {
         var endDate = DateTime.UtcNow.Date;
 

@@ -11,7 +11,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAds;
 public interface IGoogleAdsService
 {
     Task<ListGoogleAdsCustomersResponse> ListCustomersAsync(CancellationToken cancellationToken);
-    Task<ListGoogleAdsCustomerHierarchyResponse> ListCustomerHierarchyAsync(ListGoogleAdsCustomerHierarchyInput input, bool includeManager, CancellationToken cancellationToken);
+    Task<ListGoogleAdsCustomerHierarchyResponse> ListCustomerHierarchyAsync(ListGoogleAdsCustomerHierarchyInput input, bool includeManager = false, CancellationToken cancellationToken = default);
     Task<GoogleAdsKeywordHistoricalMetricsResponse> GenerateKeywordHistoricalMetricsAsync(
         GenerateKeywordHistoricalMetricsInput input,
         CancellationToken cancellationToken);

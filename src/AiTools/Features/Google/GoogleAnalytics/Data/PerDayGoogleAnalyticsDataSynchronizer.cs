@@ -62,7 +62,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
 	        // registered.
 	        var pages = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-		var checkpoints = await _syncCheckpointRepository.GetManyAsync(siteMapping.Id, dailyFromDate, today, ServiceType.GoogleAnalytics, [GscPeriodType.Days], cancellationToken);
+		var checkpoints = await _syncCheckpointRepository.GetManyAsync(siteMapping.Id, dailyFromDate, today, ServiceType.GoogleAnalytics, [GscPeriodType.Daily], cancellationToken);
 
 	        // A day counts as missing when no checkpoint in the window starts on it.
 	        var missingDates = DateTimeHelper.GetMissingDays(checkpoints.Select(x => x.StartDate), dailyFromDate, today);
@@ -121,8 +121,8 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
 	        {
 	            await _pageViewsRepository.BulkUpdateAsync(
 	                pageViewRecordsToUpdate, 
-	                x => x.Date, 
-	                x => x.Views, 
+	                [x => x.Date, 
+	                x => x.Views], 
 	                cancellationToken);
 	        }
 
@@ -139,8 +139,8 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
 	            {
 	                StartDate = x.Date,
 	                EndDate = x.Date,
-	                PeriodType = GscPeriodType.Days,
-	                ServiceType = ServiceType.GoogleAnalytics,
+	                PeriodType = (int)GscPeriodType.Daily,
+	                ServiceType = (int)ServiceType.GoogleAnalytics,
 	                SiteMappingId = siteMapping.Id,
 	            });
 
@@ -149,7 +149,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
 	            await _syncCheckpointRepository.BulkInsertAsync(checkpointsToCreate, false, cancellationToken);
 	        }
 
-		await _syncCheckpointRepository.DeleteManyAsync(siteMapping.Id, dailyFromDate, toSaveCheckPointDay, ServiceType.GoogleAnalytics, [GscPeriodType.Days], cancellationToken);
+		await _syncCheckpointRepository.DeleteManyAsync(siteMapping.Id, dailyFromDate, toSaveCheckPointDay, ServiceType.GoogleAnalytics, [GscPeriodType.Daily], cancellationToken);
 	    }
 	    catch (Exception ex)
 	    {

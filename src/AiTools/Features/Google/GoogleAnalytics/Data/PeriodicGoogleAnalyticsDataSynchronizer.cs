@@ -182,9 +182,9 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                                                                                            List<PeriodicPageViews> pageViewsRecordsToSync,
                                                                                                            CancellationToken cancellationToken = default)
         {
-            // None has no segment builder, and any other non-weekly value takes the monthly branch
+            // A value outside the enum has no segment builder, and any other non-weekly value takes the monthly branch
             // below.
-            if (periodType == GscPeriodType.None)
+            if (!Enum.IsDefined(periodType))
             {
                 throw new NotSupportedException();
             }

@@ -98,7 +98,7 @@ internal class PerDayGoogleSearchAnalyticSynchronizer : GoogleSearchAnalyticSync
                 application,
                 oldestMissingDay,
                 newestMissingDay,
-                doPerDayFetch: false,
+                isPeriodic: false,
                 cancellationToken: cancellationToken);
 
             // A result with no data counts as a failure even when it is not marked as one, and its
@@ -114,7 +114,7 @@ internal class PerDayGoogleSearchAnalyticSynchronizer : GoogleSearchAnalyticSync
                 application,
                 oldestMissingDay,
                 newestMissingDay,
-                doPerDayFetch: false,
+                isPeriodic: false,
                 cancellationToken: cancellationToken);
 
             bool failToGetPagesData = getPageDataResult.IsFailure || getPageDataResult.Data is null;
@@ -194,8 +194,8 @@ internal class PerDayGoogleSearchAnalyticSynchronizer : GoogleSearchAnalyticSync
                     {
                         StartDate = x.Date,
                         EndDate = x.Date,
-                        PeriodType = GscPeriodType.Daily,
-                        ServiceType = ServiceType.GoogleSearchConsole,
+                        PeriodType = (int)GscPeriodType.Daily,
+                        ServiceType = (int)ServiceType.GoogleSearchConsole,
                         SiteMappingId = siteMapping.Id
                     });
 

@@ -169,9 +169,9 @@ internal class PeriodicGoogleSearchAnalyticSynchronizer : GoogleSearchAnalyticSy
         CancellationToken cancellationToken = default)
     {
         List<string> errors = [];
-        // Unspecified is rejected before any repository or API call. Any other value that is not
+        // A value outside the enum is rejected before any repository or API call. Any other value that is not
         // Weekly is handled as monthly.
-        if (periodType == GscPeriodType.Unspecified)
+        if (!Enum.IsDefined(periodType))
         {
             throw new NotSupportedException();
         }
@@ -265,7 +265,7 @@ internal class PeriodicGoogleSearchAnalyticSynchronizer : GoogleSearchAnalyticSy
 /// </summary>
 public record PopulatePeriodicMetricsToSyncResult
 {
-    public DateRange RangeToKeepData { get; set; } = null!;
+    public DateRange RangeToKeepData { get; set; } = default!;
     public List<DateRange> SyncRanges { get; set; } = [];
     public HashSet<DateRange> PartiallyFailedRanges { get; set; } = [];
     public IEnumerable<string> Errors { get; set; } = [];

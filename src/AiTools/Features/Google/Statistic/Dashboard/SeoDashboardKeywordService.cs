@@ -227,8 +227,8 @@ internal class SeoDashboardKeywordService : ISeoDashboardKeywordService
             var positionsAll = await _gscPageKeywordRepository.GetKeywordPositionsAsync(
                 siteMappingId: input.SiteMappingId!.Value,
                 gscKeywordIds: topKeywords.Select(x => x.GscKeywordId).Concat(topKeywords.Select(x => x.GscKeywordId)).Distinct(),
-                from: previousRange.FromDate,
-                to: currentRange.ToDate,
+                fromDate: previousRange.FromDate,
+                toDate: currentRange.ToDate,
                 cancellationToken: cancellationToken);
 
             // Of the previous period only the latest row per keyword is kept, e.g. rows dated the
@@ -258,8 +258,8 @@ internal class SeoDashboardKeywordService : ISeoDashboardKeywordService
             var periodPositionsAll = await _periodicPageKeywordRepository.GetKeywordPositionsAsync(
                 siteMappingId: input.SiteMappingId!.Value,
                 gscKeywordIds: topKeywords.Select(x => x.GscKeywordId).Concat(topKeywords.Select(x => x.GscKeywordId)).Distinct(),
-                from: previousRange.FromDate,
-                to: currentRange.ToDate,
+                fromDate: previousRange.FromDate,
+                toDate: currentRange.ToDate,
                 periodType: periodType,
                 cancellationToken: cancellationToken);
 
@@ -324,16 +324,16 @@ internal class SeoDashboardKeywordService : ISeoDashboardKeywordService
                         currentRange: currentRange,
                         previousRange: previousRange,
                         siteMappingId: siteMappingId,
-                        pageId: null,
-                        searchWord: null,
-                        sortPropertyName: sortPropertyName!,
-                        sortAscending: isIncreasing,
+                        gscPageId: null,
+                        searchText: null,
+                        sortBy: sortPropertyName!,
+                        sortDesc: !isIncreasing,
                         page: 1,
-                        pageSize: _topKeywordsCount,
-                        isSortingByDifference: true,
+                        itemsPerPage: _topKeywordsCount,
+                        skipNullPositionDifference: true,
                         cancellationToken: cancellationToken);
 
-            topKeywords = response.Keywords;
+            topKeywords = response.data;
         }
         else
         {
@@ -342,16 +342,16 @@ internal class SeoDashboardKeywordService : ISeoDashboardKeywordService
                         previousRange: previousRange,
                         periodType: periodType,
                         siteMappingId: siteMappingId,
-                        pageId: null,
-                        searchWord: null,
-                        sortPropertyName: sortPropertyName!,
-                        sortAscending: isIncreasing,
+                        gscPageId: null,
+                        searchText: null,
+                        sortBy: sortPropertyName!,
+                        sortDesc: !isIncreasing,
                         page: 1,
-                        pageSize: _topKeywordsCount,
-                        isSortingByDifference: true,
+                        itemsPerPage: _topKeywordsCount,
+                        skipNullPositionDifference: true,
                         cancellationToken: cancellationToken);
 
-            topKeywords = response.Keywords;
+            topKeywords = response.data;
         }
         return topKeywords;
     }

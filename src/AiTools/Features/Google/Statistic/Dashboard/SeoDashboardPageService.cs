@@ -154,7 +154,7 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
             // views 7 and previousViews 5.
             var allPageViewsData = ranges.Count == 0
                 ? []
-                : await _pageViewsRepository.GetManyAsync(input.SiteMappingId!.Value, rangeStart: previousRange.FromDate, rangeEnd: currentRange.ToDate, cancellationToken: cancellationToken);
+                : await _pageViewsRepository.GetManyAsync(input.SiteMappingId!.Value, fromDate: previousRange.FromDate, toDate: currentRange.ToDate, cancellationToken: cancellationToken);
             // This is a deferred LINQ filter, so it is evaluated again by the Sum below and by
             // SummaryGraphRanges.
             pageViewsData = allPageViewsData.Where(x => x.Date >= currentRange.FromDate);
@@ -165,7 +165,7 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
         // Keywords are counted per graph bucket here, while the periodic path counts over the
         // whole current range.
         var numberOfKeywords = hasGoogleSearchConsoleSettings
-            ? await _gscPageKeywordRepository.CountKeywordsAsync(input.SiteMappingId!.Value, ranges: ranges, cancellationToken: cancellationToken)
+            ? await _gscPageKeywordRepository.CountKeywordsAsync(input.SiteMappingId!.Value, gscPageId: null, ranges: ranges, cancellationToken: cancellationToken)
             : [];
 
         // Any source left as null or empty still yields the graph buckets; only that source's
@@ -207,7 +207,7 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
         {
             var allPageViewsData = ranges.Count == 0
                 ? []
-                : await _periodicPageViewsRepository.GetManyAsync(input.SiteMappingId!.Value, previousRange.FromDate, currentRange.ToDate, periodType, cancellationToken: cancellationToken);
+                : await _periodicPageViewsRepository.GetManyAsync(input.SiteMappingId!.Value, previousRange.FromDate, currentRange.ToDate, periodType, null, cancellationToken: cancellationToken);
             // Periodic rows are split by their bounds: a row counts as current when it starts on
             // or after the current range start, and as previous when it ends on or before the
             // previous range end. A row that starts before the current range yet ends after the
@@ -223,7 +223,7 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
         // Unlike the daily path, the keyword count is bounded by the current range dates, not by
         // the graph buckets.
         var numberOfKeywords = hasGoogleSearchConsoleSettings
-            ? await _periodicPageKeywordRepository.CountKeywordsAsync(input.SiteMappingId!.Value, rangeStart: currentRange.FromDate, rangeEnd: currentRange.ToDate, periodType: periodType, cancellationToken: cancellationToken)
+            ? await _periodicPageKeywordRepository.CountKeywordsAsync(input.SiteMappingId!.Value, gscPageId: null, startDate: currentRange.FromDate, endDate: currentRange.ToDate, periodType: periodType, cancellationToken: cancellationToken)
             : [];
 
         var summaryGraphRanges = GscHelpers.SummaryGraphRanges(ranges, summaryByDate, pageViewsData, numberOfKeywords);
@@ -253,8 +253,8 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
             // the previous range through the end of the current range in one call.
             var previousPositionData = await _gscPageKeywordRepository.GetPagePositionsAsync(input.SiteMappingId!.Value,
                 topPages.Select(x => x.GscPageId).Distinct(),
-                rangeStart: previousRange.FromDate,
-                rangeEnd: currentRange.ToDate,
+                fromDate: previousRange.FromDate,
+                toDate: currentRange.ToDate,
                 cancellationToken);
 
             // For each page, keeps only its latest row from the previous range. For example,
@@ -351,9 +351,9 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
         var clicksNumber = DecimalNumberModel.Create((decimal)summary.Clicks, (decimal)summary.PreviousClicks);
         var impressionsNumber = DecimalNumberModel.Create((decimal)summary.Impressions, (decimal)summary.PreviousImpressions);
         var keywordsNumber = DecimalNumberModel.Create((decimal)summary.Keywords, (decimal)summary.PreviousKeywords);
-        // lowerIsBetter is set because a smaller average position means the page ranks higher in
+        // reverse is set because a smaller average position means the page ranks higher in
         // results.
-        var positionNumber = DecimalNumberModel.Create(summary.Position, summary.PreviousPosition, lowerIsBetter: true);
+        var positionNumber = DecimalNumberModel.Create(summary.Position, summary.PreviousPosition, reverse: true);
 
         // CTR is derived from the summed clicks and impressions for each range, not averaged from
         // per-page rates.
@@ -409,9 +409,9 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
         // repository result.
         return periodType == GscPeriodType.Daily
             ? (await _gscPageKeywordRepository.GetPageAggregatesAsync(
-                siteMappingId, period, orderByColumn: orderByColumn, orderByDescending: orderByDescending, pageNumber: 1, pageSize: _topPagesCount, cancellationToken: cancellationToken)).items
+                siteMappingId, period, searchText: null, sortBy: orderByColumn, sortDesc: orderByDescending, page: 1, itemsPerPage: _topPagesCount, skipNullPositionDifference: true, cancellationToken: cancellationToken)).data
             : (await _periodicPageKeywordRepository.GetPageAggregatesAsync(
-                siteMappingId, period, periodType, orderByColumn: orderByColumn, orderByDescending: orderByDescending, pageNumber: 1, pageSize: _topPagesCount, cancellationToken: cancellationToken)).items;
+                siteMappingId, period, periodType, searchText: null, sortBy: orderByColumn, sortDesc: orderByDescending, page: 1, itemsPerPage: _topPagesCount, skipNullPositionDifference: true, cancellationToken: cancellationToken)).data;
     }
 
     /// <summary>

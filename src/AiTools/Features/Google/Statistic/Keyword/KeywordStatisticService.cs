@@ -86,7 +86,7 @@ internal class KeywordStatisticService : IKeywordStatisticService
         var (previousRange, currentRange) = GscHelpers.GetDateRangesFromPeriodLength(input.Period);
         var periodType = input.Period.GetPeriodType();
 
-        if (periodType == GscPeriodType.Day)
+        if (periodType == GscPeriodType.Daily)
         {
             var keywordAggregate = await _gscPageKeywordRepository.GetKeywordAggregateByPageAsync(
                 currentRange, previousRange, input.SiteMappingId!.Value, input.GscPageId!.Value, keyword, cancellationToken);
@@ -186,7 +186,7 @@ internal class KeywordStatisticService : IKeywordStatisticService
         var (previousRange, currentRange) = GscHelpers.GetDateRangesFromPeriodLength(input.Period);
         var periodType = input.Period.GetPeriodType();
 
-        if (periodType == GscPeriodType.Day)
+        if (periodType == GscPeriodType.Daily)
         {
             // Passing null as the page id asks for keywords over every page of the site. Sorting,
             // search and paging are done by the repository, so only one page of keywords comes
@@ -222,7 +222,7 @@ internal class KeywordStatisticService : IKeywordStatisticService
             // results.
             var (keywords, pagination) = await _periodicPageKeywordRepository.GetKeywordAggregatesAsync(
                 currentRange, previousRange, periodType, input.SiteMappingId!.Value, null, input.SearchText, input.SortBy,
-                input.SortDesc, input.Page, input.ItemsPerPage, cancellationToken: cancellationToken);
+                input.SortDesc, input.Page, input.ItemsPerPage, false, cancellationToken: cancellationToken);
 
             var positions = await _periodicPageKeywordRepository.GetKeywordPositionsAsync(
                 input.SiteMappingId!.Value, keywords.Select(x => x.GscKeywordId),
@@ -260,7 +260,7 @@ internal class KeywordStatisticService : IKeywordStatisticService
         var (previousRange, currentRange) = GscHelpers.GetDateRangesFromPeriodLength(input.Period);
         var periodType = input.Period.GetPeriodType();
 
-        if (periodType == GscPeriodType.Day)
+        if (periodType == GscPeriodType.Daily)
         {
             var (keywords, pagination) = await _gscPageKeywordRepository.GetKeywordAggregatesAsync(
                 currentRange, previousRange, input.SiteMappingId!.Value, input.GscPageId, input.SearchText, input.SortBy,
@@ -291,7 +291,7 @@ internal class KeywordStatisticService : IKeywordStatisticService
             var (keywords, pagination) = await _periodicPageKeywordRepository.GetKeywordAggregatesAsync(
                 currentRange, previousRange, periodType, input.SiteMappingId!.Value, input.GscPageId!.Value,
                 input.SearchText, input.SortBy, input.SortDesc,
-                input.Page, input.ItemsPerPage, cancellationToken: cancellationToken);
+                input.Page, input.ItemsPerPage, false, cancellationToken: cancellationToken);
 
             // Periodic positions for the page over both ranges, again not limited to the returned
             // keywords.

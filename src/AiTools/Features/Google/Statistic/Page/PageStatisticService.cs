@@ -301,7 +301,7 @@ internal class PageStatisticService : IPageStatisticService
 
         if (periodType == GscPeriodType.Daily)
         {
-            var result = await _gscPageKeywordRepository.GetPageAggregatesAsync(input.SiteMappingId!.Value, input.Period, input.SearchText, input.SortBy, input.SortDesc, input.Page, input.ItemsPerPage, cancellationToken: cancellationToken);
+            var result = await _gscPageKeywordRepository.GetPageAggregatesAsync(input.SiteMappingId!.Value, input.Period, input.SearchText, input.SortBy, input.SortDesc, input.Page, input.ItemsPerPage, false, cancellationToken: cancellationToken);
             var (pages, pagination) = result;
             IEnumerable<GscPagePositionProjected> positionData = Array.Empty<GscPagePositionProjected>();
 
@@ -350,7 +350,7 @@ internal class PageStatisticService : IPageStatisticService
         {
             // Same flow as the daily branch, but with periodic repositories and the period type
             // passed through.
-            var result = await _periodicPageKeywordRepository.GetPageAggregatesAsync(input.SiteMappingId!.Value, input.Period, periodType, input.SearchText, input.SortBy, input.SortDesc, input.Page, input.ItemsPerPage, cancellationToken: cancellationToken);
+            var result = await _periodicPageKeywordRepository.GetPageAggregatesAsync(input.SiteMappingId!.Value, input.Period, periodType, input.SearchText, input.SortBy, input.SortDesc, input.Page, input.ItemsPerPage, false, cancellationToken: cancellationToken);
             var (pages, pagination) = result;
             IEnumerable<PeriodicPagePositionProjected> positionData = Array.Empty<PeriodicPagePositionProjected>();
 
