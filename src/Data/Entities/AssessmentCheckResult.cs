@@ -50,6 +50,11 @@ public class AssessmentCheckerCountProjected
     public int PassPageCount { get; set; }
     public int WarningPageCount { get; set; }
     public int ErrorPageCount { get; set; }
+
+    /// <summary>
+    /// The highest severity of a checker's results on one page, named in the counting query.
+    /// </summary>
+    public int Severity { get; set; }
 }
 public class AssessmentIssueCountProjected
 {
@@ -69,6 +74,8 @@ public class AffectedAssessmentPageProjected
 }
 public class IssueCheckerAffectedAssessmentPageProjected : AffectedAssessmentPageProjected
 {
+    public Guid? IssueCheckerId { get; set; }
+
     /// <summary>
     /// Adds severity to the general affected-page row, for lists scoped to a single checker.
     /// </summary>

@@ -662,10 +662,11 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
         var orderBy = "ORDER BY " + string.Join(", ", orderParts);
 
         return await ProjectedPaginateAsync<IssueCheckerAffectedAssessmentPageProjected>(
-            projectedSelect: selectColumns,
-            orderSql: orderBy,
-            page: page,
-            itemsPerPage: itemsPerPage,
+            sqlQuery: selectColumns,
+            sqlOrderBy: orderBy,
+            sqlCount: null,
+            pageIndex: page,
+            pageSize: itemsPerPage,
             parameters: parameters,
             cancellationToken: cancellationToken);
     }
@@ -905,10 +906,11 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
         var orderBy = "ORDER BY " + string.Join(", ", orderParts);
 
         return await ProjectedPaginateAsync<AffectedAssessmentPageProjected>(
-            projectedSelect: selectColumns,
-            orderSql: orderBy,
-            page: page,
-            itemsPerPage: itemsPerPage,
+            sqlQuery: selectColumns,
+            sqlOrderBy: orderBy,
+            sqlCount: null,
+            pageIndex: page,
+            pageSize: itemsPerPage,
             parameters: parameters,
             cancellationToken: cancellationToken);
     }

@@ -39,7 +39,7 @@ internal class GaPageViewsRepository(IDbExecutor dbExecutor) : Repository<GaPage
             parameters["GscPageId"] = gscPageId;
         }
 
-        return await ProjectManyAsync(sb.ToString(), parameters, cancellationToken);
+        return await ProjectManyAsync<GaPageViews>(sb.ToString(), parameters, cancellationToken);
     }
 
     public async Task<List<GaPageViews>> GetManyAsync(Guid siteMappingId, List<DateTime> dates, Guid? gscPageId = null, CancellationToken cancellationToken = default)
@@ -62,7 +62,7 @@ internal class GaPageViewsRepository(IDbExecutor dbExecutor) : Repository<GaPage
             parameters["gscPageId"] = gscPageId;
         }
 
-        return await ProjectManyAsync(sb.ToString(), parameters, cancellationToken);
+        return await ProjectManyAsync<GaPageViews>(sb.ToString(), parameters, cancellationToken);
     }
 
     public async Task<bool> DeleteManyAsync(Guid siteMappingId, DateTime? beforeDate, DateTime? afterDate, CancellationToken cancellationToken = default)
@@ -106,7 +106,7 @@ internal class GaPageViewsRepository(IDbExecutor dbExecutor) : Repository<GaPage
             }
         }
 
-        IEnumerable<DbParameter>? dbParams = BuildDbParameters(parameters);
+        var dbParams = BuildDbParameters(parameters);
 
         int affectedRows = await ExecuteNonQueryAsync(sb.ToString(), dbParams, cancellationToken);
         // Returns true when at least one row was removed; deleting nothing gives false.

@@ -97,6 +97,6 @@ internal class GeneratedKeywordRepository(IDbExecutor dbExecutor) : Repository<G
             parameters["KeywordRole"] = (int)keywordRole;
         }
 
-        return await ProjectManyAsync(sb.ToString(), parameters, cancellationToken);
+        return await ProjectManyAsync<GeneratedKeyword>(sb.ToString(), parameters, cancellationToken);
     }
 }

@@ -145,7 +145,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
             var sql = qb.Build(
                 siteMappingId: siteMappingId,
                 period: period,
-                matchOneKeyword: false,
+                getClicksAndImpressionsOnly: false,
                 parameters: out var parameters
             );
 
@@ -445,7 +445,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                 default,
                 false,
                 gscPageId,
-                matchOneKeyword: true
+                exactSearchText: true
             );
             
             // Only the inner query runs. A null result is passed on to the caller, unlike the
@@ -534,6 +534,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                 sortBy,
                 sortDesc,
                 skipNullPositionDifference,
+                gscKeywordId: null,
                 options: options);
 
             var result = await ProjectedPaginateAsync<GscPageAggregate, GscAggregateQuerySummary>(
@@ -572,6 +573,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
             var (innerSb, parameters, _, outerSql) = queryBuilder.Build(
                 siteMappingId: input.SiteMappingId.Value,
                 input.Period,
+                searchText: null,
                 sortBy: input.SortBy,
                 sortDesc: input.SortDesc,
                 skipNullPositionDifference: true,

@@ -67,7 +67,7 @@ internal class TargetKeywordRepository : Repository<TargetKeyword>, ITargetKeywo
             return [];
         }
 
-        StringBuilder whereInSql = BuildSqlWhereIn<Guid>("AuditPageId", ids, out Dictionary<string, object> parameters, paramValueName: "auditPageId");
+        StringBuilder whereInSql = BuildSqlWhereIn<Guid>("AuditPageId", ids, out Dictionary<string, object> parameters, parameterNamePrefix: "auditPageId");
         // BuildSqlWhereIn returns only the predicate, so the WHERE keyword is prefixed before the
         // fragment goes to the base GetManyAsync. paramValueName sets the base of the generated
         // parameter names.
@@ -84,7 +84,7 @@ internal class TargetKeywordRepository : Repository<TargetKeyword>, ITargetKeywo
             return [];
         }
 
-        StringBuilder whereInSql = BuildSqlWhereIn<Guid>("AuditPageId", ids, out Dictionary<string, object> parameters, paramValueName: "auditPageId");
+        StringBuilder whereInSql = BuildSqlWhereIn<Guid>("AuditPageId", ids, out Dictionary<string, object> parameters, parameterNamePrefix: "auditPageId");
 
         // Only the columns of TargetKeywordAuditPageProjected and its base type are read, so full
         // keyword entities are not loaded.

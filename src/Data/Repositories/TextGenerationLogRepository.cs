@@ -68,7 +68,7 @@ internal class TextGenerationLogRepository : Repository<TextGenerationLog>, ITex
         // SQL never references it.
         parameters.Add("SiteDefinitionId", siteDefinitionId);
 
-        return ProjectManyAsync<TextGenerationLogProjected>(sql: sql, parameters: parameters);
+        return ProjectManyAsync<TextGenerationLogProjected>(sqlQuery: sql, parameters: parameters);
     }
 
     /// <summary>
