@@ -149,7 +149,7 @@ internal sealed class FaqContentAreaWriter
         bool hasCurrentArea)
     {
         // The converter comes from the model itself, then from the current item with the same id.
-        // When neither is found, only Unchanged models may fall back to the first converter, and
+        // When neither is found, only unchanged (Existing) models may fall back to the first converter, and
         // an empty list throws at that index.
         IFaqModelConverter converter = model.ModelConverter;
 
@@ -166,7 +166,7 @@ internal sealed class FaqContentAreaWriter
 
         if (converter == null)
         {
-            if (model.Status != FaqStatus.Unchanged)
+            if (model.Status != FaqStatus.Existing)
             {
                 throw new InvalidOperationException($"No FAQ model converter was resolved for FAQ {model.Id}.");
             }
@@ -176,7 +176,7 @@ internal sealed class FaqContentAreaWriter
 
         // A single model is converted, and the first result is taken; empty output throws from
         // First.
-        object faq = converter.ConvertFromModels(Repository, _options.OwnerLink, [model]).Cast<object>().First();
+        object faq = ((System.Collections.IEnumerable)converter.ConvertFromModels(Repository, _options.OwnerLink, [model])).Cast<object>().First();
         // An explicit ExistingContentAreaItem wins over an identity match. Without a current area
         // no row has an existing item, so every row is placed as new.
         ContentAreaItem existingItem = hasCurrentArea

@@ -147,12 +147,12 @@ internal sealed class FaqGadgetDraftSaver
 
             var changed = !string.Equals(faq.Question, row.Faq.Question, StringComparison.Ordinal)
                 || !string.Equals(faq.Answer, row.Faq.Answer, StringComparison.Ordinal);
-            // Unchanged locked rows pass through as NotChanged. Only a real text change to a
+            // Unchanged locked rows pass through as Existing. Only a real text change to a
             // locked row is refused.
             if (changed && !row.CanEdit)
                 throw _refusals.CannotBeEdited();
 
-            faq.Status = changed ? FaqStatus.Updated : FaqStatus.NotChanged;
+            faq.Status = changed ? FaqStatus.ExistingModified : FaqStatus.Existing;
             // Copying the row's converter and content area item lets the converter update the
             // existing item instead of creating another one.
             faq.ModelConverter = row.Faq.ModelConverter;

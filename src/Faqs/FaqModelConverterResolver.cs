@@ -5,6 +5,7 @@
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Features.ContentIssues;
 using Dorvatix.CMS.AiAssistant.Data.Entities;
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.DataAbstraction;
 using System.Collections.Generic;
 

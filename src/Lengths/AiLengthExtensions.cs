@@ -10,7 +10,7 @@ public static class AiLengthExtensions
     public static string GetDescription(this IAiLength length)
     {
         // When the helper returns null for the "Name" member, the short Name is used.
-        string name = length.GetType().GetDescription("Name");
+        string name = AttributeHelpers.GetDescription(length.GetType(), "Name");
 
         return name ?? length.Name;
     }
