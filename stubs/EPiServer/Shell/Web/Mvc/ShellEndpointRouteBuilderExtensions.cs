@@ -32,6 +32,7 @@ public static class ShellEndpointRouteBuilderExtensions
 
             return Results.Ok(visible);
         }).RequireAuthorization();
+        endpoints.MapMetadataStore();
         return endpoints;
     }
 }
