@@ -17,7 +17,7 @@ internal class FaqModelConverterResolver(
 {
     public IReadOnlyList<IFaqModelConverter> ResolveAll(ContentIssue contentIssue)
     {
-        if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+        if (contentIssue.ContentIssueType != (int)ContentIssueType.Faq)
         {
             return [];
         }
