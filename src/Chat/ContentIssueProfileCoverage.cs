@@ -12,7 +12,7 @@ internal static class ContentIssueProfileCoverage
     public static bool HasScan(IEnumerable<SiteProfile> profiles) =>
         profiles.Any(profile =>
             SupportedProfileCategories.IsSupportedValue(profile.Category)
-            && profile.ContentIssueScanUtc.HasValue);
+            && profile.LastScanned.HasValue);
 
     /// <summary>
     /// An empty category list counts as complete.
@@ -21,6 +21,6 @@ internal static class ContentIssueProfileCoverage
         IEnumerable<SiteProfile> profiles,
         IEnumerable<SiteProfileCategory> categories) =>
         categories.All(category => profiles.Any(profile =>
-            profile.Category == category
-            && profile.ContentIssueScanUtc.HasValue));
+            (SiteProfileCategory)profile.Category == category
+            && profile.LastScanned.HasValue));
 }
