@@ -8,5 +8,6 @@ app.MapIntegrationApi();
 app.MapAiServices();
 app.MapProductUpdates();
 app.MapAnalyzer();
+app.MapChat();
 
 app.Run();
