@@ -92,7 +92,7 @@ internal sealed class ChatUsageAccumulator
         _rateLimitObservedAt = observedAt;
     }
 
-    public ChatUsageSnapshot Snapshot(bool isTerminal = false)
+    public ChatUsageSnapshot Snapshot(bool terminal = false)
     {
         // The value is null when no call began. For example, 3 calls begun and 2 reported gives
         // false.
@@ -106,7 +106,7 @@ internal sealed class ChatUsageAccumulator
         // overclaiming without a terminal response record.
         bool? contextCompacted = _contextCompacted
             ? true
-            : isTerminal ? false : null;
+            : terminal ? false : null;
 
         // The rate limit is copied again, so changes to the returned snapshot never reach the held
         // field.

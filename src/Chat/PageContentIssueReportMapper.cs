@@ -174,7 +174,7 @@ internal static class PageContentIssueReportMapper {
         if (reviewStatus == "hold") {
             return "on_hold";
         }
-        if (issue.GenerationType == (int)GenerationType.Manual) {
+        if (issue.GenerationType == (int)GenerationType.UserEdited) {
             return "needs_verification";
         }
         // Example: status 0, unresolved, generation type null and non-blank suggested text gives

@@ -1,6 +1,7 @@
 /*
  * Reads the metadata of the page attached to the chat: its identity, content type, the loaded
- * version's publish state and window, the audit fields and the parent breadcrumb (up to
+ * version's publish state and window, the audit fields of the loaded version (who saved it and
+ * when; the version store keeps no creation fields) and the parent breadcrumb (up to
  * MaximumBreadcrumbDepth ancestors, stopping at the site's start page or at a parent the editor
  * cannot read).
  */
@@ -17,7 +18,8 @@ internal sealed class PageMetadataChatService(
     IPageIdentityResolver identityResolver,
     ChatContentAccess contentAccess,
     IContentLoader contentLoader,
-    IContentTypeRepository contentTypeRepository)
+    IContentTypeRepository contentTypeRepository,
+    IContentVersionRepository contentVersionRepository)
 {
     private static readonly ILogger Logger = LogManager.GetLogger(typeof(PageMetadataChatService));
 
@@ -35,7 +37,7 @@ internal sealed class PageMetadataChatService(
 
             var content = readable.Content;
             var versionable = content as IVersionable;
-            var trackable = content as IChangeTrackable;
+            var savedVersion = contentVersionRepository.Load(content.ContentLink);
             var warnings = new List<string>();
             return new PageMetadataChatResult
             {
@@ -53,13 +55,11 @@ internal sealed class PageMetadataChatService(
                         StartPublish = versionable.StartPublish,
                         StopPublish = versionable.StopPublish
                     },
-                    Audit = trackable is null ? null : new PageMetadataAudit
+                    Audit = savedVersion is null ? null : new PageMetadataAudit
                     {
-                        Created = trackable.Created,
-                        CreatedBy = trackable.CreatedBy,
-                        Changed = trackable.Changed,
-                        ChangedBy = trackable.ChangedBy,
-                        Saved = trackable.Saved
+                        Changed = savedVersion.Saved,
+                        ChangedBy = savedVersion.SavedBy,
+                        Saved = savedVersion.Saved
                     },
                     Hierarchy = GetHierarchy(context, content, readable.Application, identity.Language, warnings)
                 },
