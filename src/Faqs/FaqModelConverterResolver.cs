@@ -5,6 +5,7 @@
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Features.ContentIssues;
 using Dorvatix.CMS.AiAssistant.Data.Entities;
+using Dorvatix.CMS.AiAssistant.Data.Types;
 using EPiServer.DataAbstraction;
 using System.Collections.Generic;
 
@@ -16,7 +17,7 @@ internal class FaqModelConverterResolver(
 {
     public IReadOnlyList<IFaqModelConverter> ResolveAll(ContentIssue contentIssue)
     {
-        if (contentIssue.ContentIssueType != ContentIssueType.Faq)
+        if (contentIssue.ContentIssueType != (int)ContentIssueType.Faq)
         {
             return [];
         }
