@@ -62,7 +62,7 @@ public class DefaultUrlResolver(
 
         var culture = string.IsNullOrEmpty(languageName) ? CultureInfo.InvariantCulture : CultureInfo.GetCultureInfo(languageName);
         var baseUrl = site.GetPrimaryHost(culture)?.Url ?? site.SiteUrl;
-        return new Uri(baseUrl, path).ToString();
+        return new Uri(baseUrl, path).AbsoluteUri;
     }
 
     public override IContent Route(UrlBuilder urlBuilder, ContextMode contextMode)
@@ -173,7 +173,7 @@ public class DefaultUrlResolver(
             {
                 segments.Reverse();
                 var prefix = string.IsNullOrEmpty(language) ? "/" : $"/{language}/";
-                return prefix + string.Concat(segments.Select(s => s + "/"));
+                return prefix + string.Concat(segments.Select(s => Uri.EscapeDataString(s) + "/"));
             }
 
             segments.Add(Segment(contentLoader.TryGet<IContent>(link, Selector(language), out var item) ? item.Name : string.Empty));
