@@ -8,5 +8,10 @@ public enum GenerationType
     GeneratedFromImage,
     GeneratedFromTranslation,
     UserEdited,
-    Existing
+    Existing,
+    // The names the text generator and the chat report use for the same stored values.
+    AutomaticallyGenerated = GeneratedFromImage,
+    Translate = GeneratedFromTranslation,
+    ManuallyChanged = UserEdited,
+    Manual = UserEdited
 }
