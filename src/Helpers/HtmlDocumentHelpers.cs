@@ -108,7 +108,7 @@ internal static class HtmlDocumentHelpers
         return ExtractContentText(html, excludeH1, extractFromTags);
     }
 
-    public static List<ICreativeWork> ExtractAllCreativeWorks(HtmlNode node)
+    public static List<ICreativeWork> ExtractAllCreativeWorks(this HtmlNode node)
     {
         var creativeWorks = new List<ICreativeWork>();
 

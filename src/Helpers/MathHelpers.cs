@@ -17,7 +17,7 @@ internal static class MathHelpers
         return Math.Round(value, 2, MidpointRounding.AwayFromZero);
     }
 
-    public static int ConvertToInt(double value)
+    public static int ConvertToInt(this double value)
     {
         return (int)Math.Round(value, 0, MidpointRounding.AwayFromZero);
     }

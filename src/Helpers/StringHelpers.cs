@@ -59,7 +59,7 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
             return trimChars != null ? text.Trim(trimChars) : text.Trim('\n', ' ');
         }
 
-        public static List<string> TokenizeWords(string text)
+        public static List<string> TokenizeWords(this string text)
         {
             if (string.IsNullOrWhiteSpace(text))
             {

@@ -63,20 +63,20 @@ internal abstract class IssueCheckerBase : IIssueChecker
     }
 
     protected Task<AssessmentResult> CreateAssessmentResultTask(
-        AssessmentSeverity assessmentSeverity,
-        string localizationSegmentKey,
+        AssessmentSeverity severity,
+        string localizationKey,
         int totalMaxScore,
         double normalizedPercentage,
         Dictionary<string, object> additionalData = null,
-        IEnumerable<AssessmentDetail> assessmentDetails = null)
+        IEnumerable<AssessmentDetail> details = null)
     {
         return Task.FromResult(CreateAssessmentResult(
-                                   assessmentSeverity,
-                                   localizationSegmentKey,
+                                   severity,
+                                   localizationKey,
                                    totalMaxScore,
                                    normalizedPercentage,
                                    additionalData,
-                                   assessmentDetails));
+                                   details));
     }
 
     /// <summary>
@@ -85,25 +85,25 @@ internal abstract class IssueCheckerBase : IIssueChecker
     /// key, not translated text.
     /// </summary>
     protected AssessmentResult CreateAssessmentResult(
-        AssessmentSeverity assessmentSeverity,
-        string localizationSegmentKey,
+        AssessmentSeverity severity,
+        string localizationKey,
         int totalMaxScore,
         double normalizedPercentage,
         Dictionary<string, object> additionalData = null,
-        IEnumerable<AssessmentDetail> assessmentDetails = null)
+        IEnumerable<AssessmentDetail> details = null)
     {
         var (normalizedScore, maxScore) = PageScoreCalculator.CalculateNormalizedScores(
-            assessmentSeverity,
+            severity,
             ImpactWeight,
             totalMaxScore,
             normalizedPercentage);
 
         return new AssessmentResult
                {
-                   Severity = assessmentSeverity,
-                   Message = BuildMessageKey(localizationSegmentKey),
+                   Severity = severity,
+                   Message = BuildMessageKey(localizationKey),
                    AdditionalData = additionalData,
-                   AssessmentDetails = assessmentDetails,
+                   AssessmentDetails = details,
                    Score = normalizedScore,
                    MaxScore = maxScore
                };

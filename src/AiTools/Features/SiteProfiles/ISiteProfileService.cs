@@ -27,8 +27,8 @@ public interface ISiteProfileService
     /// Gets visible Assessment sites for the current user and returns them as assessment-site models.
     /// </summary>
     Task<IEnumerable<AssessmentSiteProjected>> GetUserAssessmentSiteProfilesAsync(
-        Guid? siteDefinitionId,
-        string language,
+        Guid? siteDefinitionId = null,
+        string language = null,
         CancellationToken cancellationToken = default);
 
     /// <summary>

@@ -447,7 +447,7 @@ internal sealed class AssessmentPageService : IAssessmentPageService
             return null;
         }
 
-        IReadOnlyCollection<AssessmentSiteProjected> profiles = await _siteProfileService.GetUserAssessmentSiteProfilesAsync(
+        IEnumerable<AssessmentSiteProjected> profiles = await _siteProfileService.GetUserAssessmentSiteProfilesAsync(
             result.SiteDefinitionId.Value,
             result.Language,
             cancellationToken);

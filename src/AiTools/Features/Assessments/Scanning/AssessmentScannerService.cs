@@ -338,7 +338,7 @@ internal class AssessmentScannerService : IAssessmentScannerService
 
 		foreach (SiteProfile profile in allSiteProfiles)
 		{
-			if (profile.Category != SiteProfileCategory.Assessment)
+			if ((SiteProfileCategory)profile.Category != SiteProfileCategory.Assessment)
 			{
 				continue;
 			}
@@ -375,7 +375,7 @@ internal class AssessmentScannerService : IAssessmentScannerService
 		// Profiles are read again rather than reusing siteProfilesToScan, because the sync may
 		// have added profiles.
 		return [.. (await siteProfileRepository.GetAllAsync())
-			.Where(x => x.Category == SiteProfileCategory.Assessment && allSiteIds.Contains(x.SiteDefinitionId))];
+			.Where(x => (SiteProfileCategory)x.Category == SiteProfileCategory.Assessment && allSiteIds.Contains(x.SiteDefinitionId))];
 	}
 
 	private static bool SupportsAssessment(Site site)

@@ -7,7 +7,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.TextHelpers;
 
 internal static class TextHelper
 {
-    public static int CountTextOccurrences(string? content, string target, StringComparison stringComparison = StringComparison.OrdinalIgnoreCase)
+    public static int CountTextOccurrences(this string? content, string target, StringComparison stringComparison = StringComparison.OrdinalIgnoreCase)
     {
         if (string.IsNullOrEmpty(content) || string.IsNullOrEmpty(target))
         {

@@ -163,7 +163,7 @@ internal class TargetKeywordImportService(
         ITargetKeywordService targetKeywordService, ITargetKeywordRepository targetKeywordRepository, AuditPageLookup auditPages, CancellationToken cancellationToken)
     {
         var content = Uri.TryCreate(row.Url.Trim(), UriKind.RelativeOrAbsolute, out _) ? urlResolver.Route(new UrlBuilder(row.Url.Trim())) : null;
-        var language = (content as ILocale)?.Language?.Name;
+        var language = (content as ILocalizable)?.Language?.Name;
         if (content is null || string.IsNullOrEmpty(language))
         {
             SkipRow(status, row, localizationService.Translate(() => Import.UrlDoesNotExist));

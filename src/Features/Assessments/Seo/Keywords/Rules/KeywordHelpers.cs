@@ -12,7 +12,7 @@ namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.Keywords.Rules;
 
 internal static class KeywordHelpers
 {
-    public static bool IsKeywordInContent(IReadOnlyList<string> keywordWords, string content)
+    public static bool IsKeywordInContent(this IReadOnlyList<string> keywordWords, string content)
     {
         if (keywordWords.Count == 0 || string.IsNullOrWhiteSpace(content))
         {
@@ -23,7 +23,7 @@ internal static class KeywordHelpers
         return IsKeywordInContent(keywordWords, contentWords);
     }
 
-    public static bool IsKeywordInContent(IReadOnlyList<string> keywordWords, IReadOnlyList<string> contentWords, double? percent = null)
+    public static bool IsKeywordInContent(this IReadOnlyList<string> keywordWords, IReadOnlyList<string> contentWords, double? percent = null)
     {
         var contentWordCount = contentWords.Count;
         var keywordWordCount = keywordWords.Count;
@@ -66,7 +66,7 @@ internal static class KeywordHelpers
         return true;
     }
 
-    public static bool IsKeywordInContentList(IReadOnlyList<string> keywordWords, IReadOnlyList<string> contentList)
+    public static bool IsKeywordInContentList(this IReadOnlyList<string> keywordWords, IReadOnlyList<string> contentList)
     {
         // Returns true on the first list element that contains all keyword words.
         if (contentList.Count == 0)

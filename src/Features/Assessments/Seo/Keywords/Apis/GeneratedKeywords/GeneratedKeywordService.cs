@@ -208,7 +208,7 @@ internal class GeneratedKeywordService : KeywordServiceBase, IGeneratedKeywordSe
                 TargetCount = x.TargetCount,
                 ActualCount = text.CountTextOccurrences(x.Keyword, StringComparison.OrdinalIgnoreCase),
                 KeywordPlacement = (int) input.KeywordPlacement,
-                KeywordRole = (int) KeywordRole.GeneratedKeyword,
+                KeywordRole = (int) KeywordRole.Suggested,
                 SortOrder = generatedKeywordSortOrder++
             });
 
@@ -223,7 +223,7 @@ internal class GeneratedKeywordService : KeywordServiceBase, IGeneratedKeywordSe
                 TargetCount = 0,
                 ActualCount = text.CountTextOccurrences(x, StringComparison.OrdinalIgnoreCase),
                 KeywordPlacement = (int) input.KeywordPlacement,
-                KeywordRole = (int) KeywordRole.RelatedKeyword,
+                KeywordRole = (int) KeywordRole.Related,
                 SortOrder = relatedKeywordSortOrder++
             });
 

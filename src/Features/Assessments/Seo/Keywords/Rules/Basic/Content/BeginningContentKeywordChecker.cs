@@ -24,9 +24,9 @@ internal class BeginningContentKeywordChecker : TargetKeywordIssueCheckerBase
 
 	public override Task<AssessmentResult> CheckAsync(TargetKeywordPageAssessmentContext context, int totalMaxScore, double normalizedPercentage)
 	{
-		// Leaving out percentageOfContent would turn this into the whole-content check, so the
+		// Leaving out percent would turn this into the whole-content check, so the
 		// 0.10 argument alone separates the two results.
-		if (!context.NormalizedTargetKeywordWords.IsKeywordInContent(context.NormalizedContentWords, percentageOfContent: 0.10))
+		if (!context.NormalizedTargetKeywordWords.IsKeywordInContent(context.NormalizedContentWords, percent: 0.10))
 		{
 			var details = CreateTargetKeywordAssessmentDetails(context);
 			var assessmentDetails = CreateAssessmentDetails(context, BeginningContentKeywordConstants.Contain.Localization.NotFound, details);

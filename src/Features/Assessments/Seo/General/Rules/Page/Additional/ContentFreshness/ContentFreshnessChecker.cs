@@ -14,6 +14,7 @@ internal partial class ContentFreshnessChecker : ContentFreshnessPageIssueChecke
 {
     public const string IdRaw = "5cc232f1-3ed2-4f5b-852d-406bc724415c";
     public static Guid IdValue = new(IdRaw);
+    public const string CheckTypeValue = ContentFreshnessConstants.CheckType;
 
     public override Guid Id => IdValue;
     public override string CheckType => CheckTypeValue;
@@ -53,7 +54,7 @@ internal partial class ContentFreshnessChecker : ContentFreshnessPageIssueChecke
             additionalResults = CreateAssessmentDetails(status, null, null, additionalData);
         }
 
-        return CreateAssessmentResultTask(severity, status, totalMaxScore, normalizedPercentage, additionalResults: additionalResults);
+        return CreateAssessmentResultTask(severity, status, totalMaxScore, normalizedPercentage, details: additionalResults);
     }
 
     /// <summary>
@@ -71,8 +72,8 @@ internal partial class ContentFreshnessChecker : ContentFreshnessPageIssueChecke
             {
                 if (work.DateModified.HasValue)
                 {
-                    var date = (work.DateModified is DateTime dt) ? dt
-                               : (work.DateModified is DateTimeOffset dto) ? dto.DateTime
+                    var date = ((DateTime?)work.DateModified is DateTime dt) ? dt
+                               : ((DateTimeOffset?)work.DateModified is DateTimeOffset dto) ? dto.DateTime
                                : (DateTime?)null;
 
                     latestDate = GetLatest(latestDate, date);

@@ -68,7 +68,7 @@ internal class CanonicalLinkChecker : CanonicalLinkPageIssueCheckerBase
             // The details carry only the key, with no target property path.
             System.Collections.Generic.IEnumerable<AssessmentDetail> canonicalDetails = CreateAssessmentDetails(
                 localizationKey,
-                targetProperty: null);
+                propertyPath: null);
 
             return await CreateAssessmentResultTask(
                 AssessmentSeverity.Warning,

@@ -71,7 +71,7 @@ internal class LinksToNonCanonicalChecker : LinksToNonCanonicalPageIssueCheckerB
             CreateAssessmentDetail(localizationKey, additionalData: new Dictionary<string, object>
             {
                 ["errorCount"] = linksToNonCanonical.Count,
-                [LinksToNonCanonicalConstants.AdditionalData.AssessmentDetails.UrlList] = string.Join(", ", linksToNonCanonical),
+                [LinksToNonCanonicalConstants.AdditionalData.AssessmentDetail.UrlList] = string.Join(", ", linksToNonCanonical),
             })
         ] : null;
 

@@ -54,7 +54,7 @@ internal class SentencePageLengthChecker : SentencePageIssueCheckerBase
         if (tooLongCount > 0)
         {
             var details = CreateAssessmentDetails(SentenceConstants.Localization.TooLong,
-                additionalData: additionalData);
+                messageData: additionalData);
 
             return CreateAssessmentResultTask(AssessmentSeverity.Warning, SentenceConstants.Localization.TooLong,
                 totalMaxScore, normalizedPercentage, additionalData, details);

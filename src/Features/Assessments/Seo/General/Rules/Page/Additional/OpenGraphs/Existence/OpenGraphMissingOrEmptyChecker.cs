@@ -142,7 +142,7 @@ namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.A
             };
             
             return CreateAssessmentDetail(localizationKey, 
-                extraInfo: extraInfo);
+                additionalData: extraInfo);
         }
 
         private ICollection<string> GetMissingBaselineTags(HtmlDocument document)

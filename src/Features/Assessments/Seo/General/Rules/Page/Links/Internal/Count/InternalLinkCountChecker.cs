@@ -54,7 +54,7 @@ internal sealed class InternalLinkCountChecker : InternalLinkPageIssueCheckerBas
             return CreateAssessmentResultTask(AssessmentSeverity.Warning, InternalLinkConstants.Count.Localization.TooFew,
                 totalMaxScore, normalizedPercentage,  additionalData,
                 CreateAssessmentDetails(InternalLinkConstants.Count.Localization.TooFew,
-                    additionalData: new Dictionary<string, object>
+                    messageData: new Dictionary<string, object>
                     {
                         { InternalLinkConstants.Count.AdditionalData.Count , links.InternalLinks.Count }
                     })
