@@ -97,7 +97,7 @@ internal static class EditorSite
         Action<AiAssistantBuilder>? hooks = null)
     {
         var contentFile = Path.Combine(Path.GetTempPath(), $"editor-site-{Guid.NewGuid():N}.json");
-        File.WriteAllText(contentFile, Content);
+        System.IO.File.WriteAllText(contentFile, Content);
 
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { EnvironmentName = "Production" });
         builder.Configuration["EPiServer:StandIn:ContentFile"] = contentFile;
