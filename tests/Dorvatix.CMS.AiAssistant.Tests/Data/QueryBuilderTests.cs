@@ -1,0 +1,101 @@
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic;
+using Dorvatix.CMS.AiAssistant.Data.Repositories;
+using Dorvatix.CMS.AiAssistant.Data.Repositories.QueryBuilders;
+using Dorvatix.CMS.AiAssistant.Data.Types;
+
+namespace Dorvatix.CMS.AiAssistant.Tests.Data;
+
+/// <summary>
+/// The rules the repositories and query builders write into their SQL: paging, the sort
+/// whitelist and the filters, checked on the text they build, which must parse as T-SQL.
+/// </summary>
+public class QueryBuilderTests
+{
+    [Theory]
+    [InlineData(1, 10, "OFFSET 0 ROWS FETCH NEXT 10 ROWS ONLY")]
+    [InlineData(3, 25, "OFFSET 50 ROWS FETCH NEXT 25 ROWS ONLY")]
+    public async Task Paging_skips_the_earlier_pages_and_counts_the_whole_query(int page, int size, string expected)
+    {
+        var (executor, db) = RecordingDb.Create();
+        db.Scalar = 42;
+
+        var (items, pagination) = await new PropertySettingRepository(executor).PaginateAsync(
+            "SELECT * FROM tblDorvatixAiToolsPropertySetting WHERE TargetPropertyName = @name", "ORDER BY TargetPropertyName",
+            new() { ["name"] = "Title" }, page, size);
+
+        Assert.Empty(items);
+        Assert.Equal((42L, page, size), (pagination.TotalCount, pagination.Page, pagination.ItemsPerPage));
+        Assert.StartsWith("SELECT COUNT(Id) FROM (SELECT * FROM", db.Commands[0]);
+        Assert.Contains(expected, db.Commands[1]);
+        db.Commands.ForEach(sql => TSqlSchema.Parse(sql));
+    }
+
+    [Theory]
+    [InlineData("ClicksTotal", "ORDER BY ClicksTotal DESC, Url ASC")]
+    [InlineData("url", "ORDER BY Url DESC")]
+    [InlineData("CtrTotal", "ORDER BY ISNULL((a.ClicksTotal * 1.0 / NULLIF(a.ImpressionsTotal, 0)) * 100, 0) DESC, Url ASC")]
+    [InlineData("Url DESC; DROP TABLE tblDorvatixAiToolsGscPage --", "ORDER BY ImpressionsDifference DESC, Url ASC")]
+    [InlineData(null, "ORDER BY ImpressionsDifference DESC, Url ASC")]
+    public void Page_aggregates_sort_only_by_whitelisted_columns(string? sortBy, string expected)
+    {
+        var (rows, _, totals, orderBy) = new GscPageAggregationQueryBuilderDaily()
+            .Build(Guid.NewGuid(), PeriodLength.Period28Days, null, sortBy, true, false, null);
+
+        Assert.Equal(expected, orderBy);
+        TSqlSchema.Parse($"{rows} {orderBy} OFFSET 0 ROWS FETCH NEXT 10 ROWS ONLY;");
+        TSqlSchema.Parse(totals.ToString());
+    }
+
+    [Theory]
+    [InlineData(true, "%50\\%\\_off%")]
+    [InlineData(false, "%50%_off%")]
+    public void Page_aggregate_filters_go_in_as_parameters(bool literal, string searchValue)
+    {
+        var keywordId = Guid.NewGuid();
+        var (rows, parameters, totals, _) = new GscPageAggregationQueryBuilderPeriodic(GscPeriodType.Weekly)
+            .Build(Guid.NewGuid(), PeriodLength.Period12Weeks, "50%_off", "ClicksTotal", false, true, keywordId,
+                new GscAggregateQueryOptions { LiteralSearch = literal, MinimumClicks = 5 });
+
+        Assert.Equal(searchValue, parameters["searchText"]);
+        Assert.Equal(5, parameters["MinimumClicks"]);
+        Assert.Equal(keywordId, parameters["gscKeywordId"]);
+        foreach (var sql in new[] { rows.ToString(), totals.ToString() })
+        {
+            Assert.Contains("p.Url LIKE @searchText", sql);
+            Assert.Equal(literal, sql.Contains("LIKE @searchText ESCAPE '\\'"));
+            Assert.Contains(">= @MinimumClicks", sql);
+            Assert.Contains("IS NOT NULL AND a.PreviousPosition IS NOT NULL", sql);
+            Assert.DoesNotContain("50%_off", sql);
+            TSqlSchema.Parse(sql);
+        }
+    }
+
+    [Fact]
+    public async Task Sync_checkpoints_filter_several_period_types_with_an_in_list()
+    {
+        var (executor, db) = RecordingDb.Create();
+
+        await new SyncCheckpointRepository(executor).GetManyAsync(Guid.NewGuid(), DateTime.Today.AddDays(-7), DateTime.Today,
+            null, [GscPeriodType.Weekly, GscPeriodType.Monthly]);
+
+        Assert.Contains("PeriodType IN (@__p0,@__p1)", db.Commands.Single());
+        TSqlSchema.Parse(db.Commands.Single());
+    }
+
+    [Fact]
+    public async Task Site_profile_lists_build_one_parameterised_query_and_skip_empty_language_lists()
+    {
+        var (executor, db) = RecordingDb.Create();
+        var repository = new SiteProfileRepository(executor);
+
+        Assert.Empty(await repository.ProjectManyAsync(Guid.NewGuid(), SiteProfileCategory.Metadata, []));
+        Assert.Empty(db.Commands);
+
+        await repository.ProjectManyAsync([Guid.NewGuid(), Guid.NewGuid()], SiteProfileCategory.AltText, ["en", "sv"]);
+        await repository.ProjectAssessmentSitesAsync([Guid.NewGuid()], ["en"]);
+
+        Assert.Contains("sp.Language IN (@language0,@language1)", db.Commands[0]);
+        Assert.Contains("sp.TotalItems > 0", db.Commands[0]);
+        db.Commands.ForEach(sql => TSqlSchema.Parse(sql));
+    }
+}
