@@ -97,14 +97,16 @@ internal static class EditorSite
         Action<AiAssistantBuilder>? hooks = null)
     {
         var contentFile = Path.Combine(Path.GetTempPath(), $"editor-site-{Guid.NewGuid():N}.json");
-        File.WriteAllText(contentFile, Content);
+        System.IO.File.WriteAllText(contentFile, Content);
 
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { EnvironmentName = "Production" });
         builder.Configuration["EPiServer:StandIn:ContentFile"] = contentFile;
+        builder.Configuration["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=Editor;TrustServerCertificate=True";
         builder.Services.AddSingleton<ITypeScannerLookup>(new SiteTypes());
         builder.Services.AddCmsStandIn(builder.Configuration);
         builder.Services.AddCmsUI();
-        hooks?.Invoke(builder.Services.AddAiAssistant(configure));
+        var aiAssistant = builder.Services.AddAiAssistant(configure);
+        hooks?.Invoke(aiAssistant);
         builder.Services.AddScoped<IAdditionalContextLoader, NoAdditionalContexts>();
         services?.Invoke(builder.Services);
 
