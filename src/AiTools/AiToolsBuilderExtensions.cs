@@ -195,6 +195,7 @@ public static class AiToolsBuilderExtensions
             .AddScoped<ContentOfContentTypeLister>()
             .AddScoped<IIssueAnalyzer, IssueAnalyzerSlim>()
             .AddScoped<IContentModelUsageRepository, ContentModelUsageRepositorySlim>()
+            .AddScoped<LocalBlockDetector>()
             .AddScoped<IContentUsageRepositorySlim, ContentUsageRepositorySlim>()
             .AddScoped<IContentIssuePropertyLoader, ContentIssuePropertyLoader>()
             .AddScoped<IIssueScanLock, SqlIssueScanLock>()

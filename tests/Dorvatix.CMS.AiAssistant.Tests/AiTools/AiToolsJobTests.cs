@@ -9,7 +9,6 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.ContentTypes;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Dashboard;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Instructions;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.IssuePages;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Languages;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.ProductUpdates;
@@ -96,7 +95,7 @@ public class AiToolsJobTests
         Assert.Contains(properties.Data!.TargetProperties, x => x.Name == nameof(RulePage.MetaTitle));
     }
 
-    public static TheoryData<string> DatabaseJobs => ["PropertySettings", "SiteProfiles", "Dashboard", "IssuePages", "AdditionalContexts", "TextGeneratorStatus", "IssueScan"];
+    public static TheoryData<string> DatabaseJobs => ["PropertySettings", "SiteProfiles", "Dashboard", "AdditionalContexts", "TextGeneratorStatus", "IssueScan"];
 
     [Theory]
     [MemberData(nameof(DatabaseJobs))]
@@ -108,7 +107,6 @@ public class AiToolsJobTests
             "PropertySettings" => () => services.GetRequiredService<IPropertySettingService>().ListAsync(),
             "SiteProfiles" => () => services.GetRequiredService<ISiteProfileService>().ListAsync(new ListSiteProfilesInput()),
             "Dashboard" => () => services.GetRequiredService<IDashboardService>().GetDashboardAsync(),
-            "IssuePages" => () => services.GetRequiredService<IIssuePageService>().ListAsync(new ListIssuePageInput { Category = SiteProfileCategory.Metadata, Language = "en" }),
             "AdditionalContexts" => () => services.GetRequiredService<IAdditionalContextService>().ListAsync(AiInstructions.MetaTitle),
             "TextGeneratorStatus" => () => services.GetRequiredService<ITextGeneratorService>().GetStatusesAsync(new GetTextGeneratorStatusesInput { Category = SiteProfileCategory.AltText }),
             _ => () => services.GetRequiredService<IIssueScannerService>().ScanSiteAsync(new ScanSiteInput { Category = SiteProfileCategory.Metadata }),

@@ -1,6 +1,7 @@
 using Dorvatix.CMS.AiAssistant.Faqs;
 using EPiServer.Cms.Shell;
 using EPiServer.Core;
+using EPiServer.DataAbstraction;
 using EPiServer.DataAnnotations;
 using EPiServer.Framework.TypeScanner;
 using EPiServer.ServiceLocation;
@@ -36,6 +37,7 @@ internal static class AiToolsTestHost
         var store = provider.GetRequiredService<ContentStore>();
         if (store.Sites.Count == 0)
         {
+            store.Languages.Add(new LanguageBranch("en") { ID = 1, Name = "English" });
             var start = store.Save(new RulePage { Name = "Start", MetaTitle = "Welcome" }, EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.NoAccess);
             store.Sites.Add(new SiteDefinition { Id = SiteId, Name = "Test site", SiteUrl = new Uri("http://127.0.0.1:5080/"), StartPage = start.ToReferenceWithoutVersion() });
         }
@@ -45,7 +47,7 @@ internal static class AiToolsTestHost
 
     private sealed class TestTypes : ITypeScannerLookup
     {
-        public IEnumerable<Type> AllTypes { get; } = AppAssemblies.Types.Append(typeof(RulePage)).ToList();
+        public IEnumerable<Type> AllTypes { get; } = AppAssemblies.Types.Append(typeof(RulePage)).Distinct().ToList();
     }
 }
 
