@@ -5,6 +5,7 @@ using EPiServer.Cms.Shell;
 using EPiServer.ServiceLocation;
 using EPiServer.StandIn;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Dorvatix.CMS.AiAssistant.Tests.Assessments;
@@ -15,16 +16,26 @@ namespace Dorvatix.CMS.AiAssistant.Tests.Assessments;
 /// </summary>
 public class PageSeoAssessmentTests
 {
-    private static IGeneralPageSeoAssessor CreateAssessor()
+    /// <summary>
+    /// A request scope of the services as example/Program.cs registers them.
+    /// </summary>
+    internal static IServiceProvider Services()
     {
         var builder = WebApplication.CreateBuilder();
+        builder.Configuration.AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=ExampleCms;User Id=example;Password=example;TrustServerCertificate=True",
+            ["Dorvatix:AiAssistantOptions:AnalyzerApiBasePath"] = "http://127.0.0.1:5090/",
+        });
         builder.Services.AddCmsStandIn(builder.Configuration);
         builder.Services.AddCmsUI();
         builder.Services.AddAiAssistant();
         var app = builder.Build();
         ServiceLocator.SetServiceProvider(app.Services);
-        return app.Services.CreateScope().ServiceProvider.GetRequiredService<IGeneralPageSeoAssessor>();
+        return app.Services.CreateScope().ServiceProvider;
     }
+
+    private static IGeneralPageSeoAssessor CreateAssessor() => Services().GetRequiredService<IGeneralPageSeoAssessor>();
 
     private static async Task<List<AssessmentResult>> AssessAsync(string head, string body)
     {

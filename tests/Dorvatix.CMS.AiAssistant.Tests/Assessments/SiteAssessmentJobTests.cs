@@ -1,5 +1,4 @@
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Assessments.Scanning;
-using Dorvatix.CMS.AiAssistant.AiTools.Features.Licenses;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Seo.Keywords.TargetKeywords;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
@@ -14,15 +13,12 @@ namespace Dorvatix.CMS.AiAssistant.Tests.Assessments;
 /// </summary>
 public class SiteAssessmentJobTests
 {
-    private static IServiceProvider Scope() =>
-        new ServiceCollection().AddAiAssistant().Services.BuildServiceProvider().CreateScope().ServiceProvider;
+    private static IServiceProvider Scope() => PageSeoAssessmentTests.Services();
 
     [Fact]
     public async Task Site_scan_is_refused_behind_the_licence_check()
     {
-        var services = Scope();
-        var scanner = new AssessmentScannerService(null!, null!, null!, null!, services.GetRequiredService<ILocalizationService>(),
-            services.GetRequiredService<LicenseValidator>(), null!, null!, null!, null!);
+        var scanner = Scope().GetRequiredService<IAssessmentScannerService>();
 
         await Assert.ThrowsAsync<LicenseException>(() => scanner.ScanSiteAsync(new ScanAssessmentSiteRequest { AssessmentTypes = [AssessmentType.Seo] }));
         Assert.False(await scanner.HasActiveRunAsync());
