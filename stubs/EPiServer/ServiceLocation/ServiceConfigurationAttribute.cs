@@ -2,7 +2,7 @@
 
 namespace EPiServer.ServiceLocation;
 
-/// <summary>Registers the class in the container (picked up by the stand-in's type scan).</summary>
+/// <summary>Marks a class as a service of the container (the stand-in does not scan for it: the add-on registers its services itself).</summary>
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public class ServiceConfigurationAttribute : Attribute
 {

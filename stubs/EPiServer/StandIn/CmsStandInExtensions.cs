@@ -1,5 +1,4 @@
 // Part of the CMS stand-in (EPiServer.* is not served here): registers the stand-in's services and starts it.
-using System.Reflection;
 using EPiServer.Core;
 using EPiServer.Core.Internal;
 using EPiServer.Data.Dynamic;
@@ -27,7 +26,7 @@ public static class CmsStandInExtensions
     /// <summary>
     /// The CMS's services: content (in memory, from the content file), content types, languages,
     /// sites, access rights, the signed-in user, cache, localization, logging, the database
-    /// connection, classes marked [ServiceConfiguration] and the configurable modules' services.
+    /// connection and the configurable modules' services.
     /// </summary>
     public static IServiceCollection AddCmsStandIn(this IServiceCollection services, IConfiguration configuration)
     {
@@ -68,29 +67,10 @@ public static class CmsStandInExtensions
             .AddScheme<AuthenticationSchemeOptions, StandInAuthenticationHandler>(StandInAuthenticationHandler.SchemeName, null);
         services.AddAuthorization();
 
-        AddServiceConfigurations(services);
         var modules = new InitializationModules(AppAssemblies.Types);
         services.AddSingleton(modules);
         modules.ConfigureContainer(services);
         return services;
-    }
-
-    /// <summary>Classes marked [ServiceConfiguration], unless the service is registered already.</summary>
-    private static void AddServiceConfigurations(IServiceCollection services)
-    {
-        foreach (var type in AppAssemblies.Types.Where(t => t.IsClass && !t.IsAbstract))
-        {
-            foreach (var attribute in type.GetCustomAttributes<ServiceConfigurationAttribute>(false))
-            {
-                var lifetime = attribute.Lifecycle switch
-                {
-                    ServiceInstanceScope.Singleton => ServiceLifetime.Singleton,
-                    ServiceInstanceScope.Scoped or ServiceInstanceScope.Hybrid => ServiceLifetime.Scoped,
-                    _ => ServiceLifetime.Transient,
-                };
-                services.TryAdd(new ServiceDescriptor(attribute.ServiceType ?? type, type, lifetime));
-            }
-        }
     }
 
     /// <summary>
