@@ -58,7 +58,7 @@ public class RecordingDb : DispatchProxy
 
     private sealed class FakeConnection(RecordingDb db) : DbConnection
     {
-        public override string ConnectionString { get; set; } = string.Empty;
+        [System.Diagnostics.CodeAnalysis.AllowNull] public override string ConnectionString { get; set; } = string.Empty;
         public override string Database => string.Empty;
         public override string DataSource => string.Empty;
         public override string ServerVersion => string.Empty;
