@@ -112,4 +112,36 @@ public class ConnectorTests
         Assert.Equal("azure-key", request.Headers.GetValues("api-key").Single());
         Assert.True((bool)JsonNode.Parse(body)!["stream"]!);
     }
+
+    [Fact]
+    public async Task OpenAi_connector_chats_over_the_responses_endpoint_and_reads_text_usage_and_reasoning_items()
+    {
+        var handler = new RecordingHandler((_, _) => Json(HttpStatusCode.OK, """
+            {"id":"resp_1","status":"completed","output":[
+              {"type":"reasoning","id":"rs_1","summary":[],"encrypted_content":"opaque"},
+              {"type":"message","id":"msg_1","role":"assistant","content":[{"type":"output_text","text":"Hello"}]}],
+             "usage":{"input_tokens":12,"output_tokens":3,"total_tokens":15,"input_tokens_details":{"cached_tokens":4},"output_tokens_details":{"reasoning_tokens":1}}}
+            """));
+        var connector = Connector<DorvatixOpenAiServiceConnector>(handler, o =>
+        {
+            o.OpenAi.ApiBaseUrl = "http://127.0.0.1:5090/";
+            o.OpenAi.ApiKey = "key";
+            o.OpenAi.TextGenerationModel.Name = "chat-model";
+        });
+
+        var response = await connector.CompleteChatAsync(new AiChatRequest
+        {
+            Instructions = "Be brief.",
+            Items = [new AiChatConversationItem { Id = "u1", Type = "message", Role = "user", Text = "Hi" }]
+        });
+
+        Assert.Equal(("resp_1", "Hello"), (response.ResponseId, response.Text));
+        Assert.Equal((12L, 3L, 15L, 4L, 1L), (response.Usage!.InputTokens, response.Usage.OutputTokens, response.Usage.TotalTokens,
+            response.Usage.CachedInputTokens!.Value, response.Usage.ReasoningOutputTokens!.Value));
+        var reasoning = JsonNode.Parse(Assert.Single(response.ContinuationItems).RawJson!)!;
+        Assert.Equal(("reasoning", "opaque"), ((string)reasoning["type"]!, (string)reasoning["encrypted_content"]!));
+        var (request, body) = handler.Calls.Single();
+        Assert.Equal("http://127.0.0.1:5090/v1/responses", request.RequestUri!.ToString());
+        Assert.Equal("chat-model", (string)JsonNode.Parse(body)!["model"]!);
+    }
 }
