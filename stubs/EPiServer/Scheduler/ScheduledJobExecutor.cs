@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): runs one scheduled job in its own service scope.
+using EPiServer.ServiceLocation;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
@@ -26,6 +27,7 @@ public class ScheduledJobExecutor(IServiceScopeFactory scopeFactory, ILogger<Sch
         try
         {
             await using var scope = scopeFactory.CreateAsyncScope();
+            using var ambientScope = ServiceLocator.UseScope(scope.ServiceProvider);
             var job = (ScheduledJobBase)ActivatorUtilities.CreateInstance(scope.ServiceProvider, descriptor.JobType);
             job.StatusChanged += status => logger.LogInformation("{Job}: {Status}", descriptor.Name, status);
             await using var stop = cancellationToken.Register(() =>

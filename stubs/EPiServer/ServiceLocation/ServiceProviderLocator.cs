@@ -4,12 +4,12 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace EPiServer.ServiceLocation;
 
-/// <summary>The service locator over the app's container. Services of the current request scope
-/// come first (through the HTTP context), the root container otherwise.</summary>
+/// <summary>The service locator over the app's container: services of the current scope (a job's,
+/// see <see cref="ServiceLocator.UseScope"/>, or the request's), the root container otherwise.</summary>
 public class ServiceProviderLocator(IServiceProvider root) : IServiceLocator
 {
     private IServiceProvider Provider
-        => (root.GetService(typeof(IHttpContextAccessor)) as IHttpContextAccessor)?.HttpContext?.RequestServices ?? root;
+        => ServiceLocator.Scope ?? (root.GetService(typeof(IHttpContextAccessor)) as IHttpContextAccessor)?.HttpContext?.RequestServices ?? root;
 
     public object? GetService(Type serviceType) => Provider.GetService(serviceType);
 

@@ -61,9 +61,12 @@ public class InitializationModules
         foreach (var module in _modules.OfType<IConfigurableModule>()) module.ConfigureContainer(context);
     }
 
+    /// <summary>Runs the modules in one service scope, so scoped services resolve as in a request.</summary>
     public void Initialize(IServiceProvider services)
     {
-        var engine = new InitializationEngine(services);
+        using var scope = services.CreateScope();
+        using var ambientScope = ServiceLocator.UseScope(scope.ServiceProvider);
+        var engine = new InitializationEngine(scope.ServiceProvider);
         foreach (var module in _modules)
         {
             Log.Log(Level.Debug, $"Initializing {module.GetType().FullName}.");
@@ -74,7 +77,9 @@ public class InitializationModules
 
     public void Uninitialize(IServiceProvider services)
     {
-        var engine = new InitializationEngine(services);
+        using var scope = services.CreateScope();
+        using var ambientScope = ServiceLocator.UseScope(scope.ServiceProvider);
+        var engine = new InitializationEngine(scope.ServiceProvider);
         foreach (var module in Enumerable.Reverse(_initialized))
         {
             try { module.Uninitialize(engine); }
