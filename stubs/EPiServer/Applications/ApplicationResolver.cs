@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): finds the application (site) of content, a host or the request.
+#nullable disable
 using EPiServer.Core;
 using EPiServer.Web;
 

@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): a site as an application (hosts, start page, assets folder).
+#nullable disable
 using System.Globalization;
 using EPiServer.Core;
 using EPiServer.Web;

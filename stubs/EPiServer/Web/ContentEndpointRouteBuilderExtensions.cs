@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): serves the sites' pages and media at their URLs.
+#nullable disable
 using System.Net;
 using System.Text;
 using EPiServer.Core;

@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): the one built-in template the stand-in renders content with.
+#nullable disable
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.Framework.Web;

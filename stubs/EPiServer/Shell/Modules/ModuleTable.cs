@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): the modules of the edit UI, built from ProtectedModuleOptions.
+#nullable disable
 using System.Reflection;
 using EPiServer.Shell.Modules.Internal;
 using Microsoft.Extensions.Options;

@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): renders content as HTML from its own properties.
+#nullable disable
 using System.Net;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;

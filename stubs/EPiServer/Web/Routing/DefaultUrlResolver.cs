@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): the URL scheme of the sites served by the example host.
+#nullable disable
 using System.Globalization;
 using System.Text;
 using EPiServer.Core;

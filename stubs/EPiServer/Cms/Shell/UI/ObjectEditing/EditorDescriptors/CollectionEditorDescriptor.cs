@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): editor descriptor of list properties (PropertyList<T>).
+#nullable disable
 using EPiServer.Shell.ObjectEditing;
 using EPiServer.Shell.ObjectEditing.EditorDescriptors;
 

@@ -1,4 +1,5 @@
 // Part of the CMS stand-in (EPiServer.*): editor descriptor of content areas.
+#nullable disable
 using EPiServer.Applications;
 using EPiServer.Cms.Shell.UI.ObjectEditing.InternalMetadata;
 using EPiServer.Core;
