@@ -7,6 +7,7 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard.Realtime;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Licenses;
 using Dorvatix.Licensing;
+using EPiServer.Scheduler;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Dorvatix.CMS.AiAssistant.Tests.Google;
@@ -18,14 +19,14 @@ namespace Dorvatix.CMS.AiAssistant.Tests.Google;
 public class GoogleJobTests
 {
     [Fact]
-    public async Task Sync_job_stops_at_the_licence_refusal_before_any_site_is_read()
+    public async Task Sync_job_runs_from_the_scheduler_and_stops_at_the_licence_refusal()
     {
         var services = GoogleTestServices.Create();
-        var statuses = new List<string>();
-        var runner = new GoogleDataJobRunner(services.GetRequiredService<LicenseValidator>(), null!, null!, null!, null!, null!, [], [], null!);
+        var job = services.GetRequiredService<ScheduledJobRegistry>().Get(GoogleDataScheduledJob.Guid);
 
-        await Assert.ThrowsAsync<LicenseException>(() => runner.RunAsync(statuses.Add));
-        Assert.Empty(statuses);
+        Assert.Equal(TimeSpan.FromHours(1), job!.Interval);
+        Assert.Equal(LicenseService.RefusalMessage, await services.GetRequiredService<ScheduledJobExecutor>().RunAsync(job));
+        Assert.False(job.LastSucceeded);
     }
 
     public static TheoryData<Func<IServiceProvider, Task>> Dashboards => new()

@@ -92,7 +92,7 @@ public class GoogleReportRuleTests
         }), CancellationToken.None);
 
         Assert.False(result.IsSuccess);
-        Assert.Equal("An error occurred while fetching the technology performance data.", result.Message);
+        Assert.Equal("An error occurred while fetching technology performance.", result.Message);
     }
 
     [Fact]

@@ -2,13 +2,17 @@ using System.Security.Cryptography;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 using Dorvatix.CMS.AiAssistant.Configuration;
+using EPiServer.Cms.Shell;
+using EPiServer.ServiceLocation;
+using EPiServer.StandIn;
 using Google.Analytics.Data.V1Beta;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Dorvatix.CMS.AiAssistant.Tests.Google;
 
 /// <summary>
-/// The add-on as a site registers it, with one Google service account, so the Google clients go
+/// The add-on as a site registers it (after the CMS stand-in), with one Google service account, so the Google clients go
 /// to the in-process Google stand-in (stubs/Google.StandIn) with that account's credential.
 /// </summary>
 internal static class GoogleTestServices
@@ -21,7 +25,12 @@ internal static class GoogleTestServices
 
     public static IServiceProvider Create(Func<BetaAnalyticsDataClient, BetaAnalyticsDataClient>? wrapDataClient = null)
     {
-        var services = new ServiceCollection();
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=ExampleCms;User Id=example;Password=example;Connect Timeout=2;Encrypt=False",
+        }).Build();
+        var services = new ServiceCollection().AddSingleton<IConfiguration>(configuration).AddLogging();
+        services.AddCmsStandIn(configuration).AddCmsUI();
         services.AddAiAssistant(options => options.GoogleServices.Accounts = [new GoogleServiceAccountOptions { ClientEmail = AccountEmail, PrivateKey = PrivateKey }]);
         if (wrapDataClient is not null)
         {
@@ -29,7 +38,9 @@ internal static class GoogleTestServices
                 ActivatorUtilities.CreateInstance<GoogleAnalyticsDataServiceFactory>(provider), wrapDataClient));
         }
 
-        return services.BuildServiceProvider().CreateScope().ServiceProvider;
+        var provider = services.BuildServiceProvider();
+        ServiceLocator.SetServiceProvider(provider);
+        return provider.CreateScope().ServiceProvider;
     }
 
     public static T Request<T>(T request) where T : GetGoogleAnalyticsPropertyApiRequest
