@@ -17,7 +17,8 @@ public class MigrationTests
 
     private static List<IDbMigrator> Migrators(IDbExecutor executor)
     {
-        var services = new ServiceCollection().AddAiAssistant().Services;
+        var services = new ServiceCollection().AddSingleton<Microsoft.Extensions.Configuration.IConfiguration>(new Microsoft.Extensions.Configuration.ConfigurationBuilder().Build());
+        services.AddAiAssistant();
         services.AddScoped(_ => executor);
         return [.. services.BuildServiceProvider().CreateScope().ServiceProvider.GetServices<IDbMigrator>().OrderBy(x => x.Version)];
     }
