@@ -5,6 +5,9 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 
+// Request bodies: members not marked [Required] are optional (as in the other input models).
+#nullable disable
+
 namespace Dorvatix.CMS.AiAssistant.Faqs;
 
 public class Faq : IFaq

@@ -12,6 +12,9 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 
+// Request bodies: members not marked [Required] are optional (as in the other input models).
+#nullable disable
+
 namespace Dorvatix.CMS.AiAssistant.Faqs;
 
 public class FaqGadgetLoadInput

@@ -9,6 +9,9 @@ using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 using EPiServer.Core;
 
+// Request bodies: members not marked [Required] are optional (as in the other input models).
+#nullable disable
+
 namespace Dorvatix.CMS.AiAssistant.TextSuggestions;
 
 public record SuggestTextRequest
