@@ -9,17 +9,20 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.ContentTypes;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Dashboard;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Instructions;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.IssuePages;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Languages;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.ProductUpdates;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.PropertySettings;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Rules;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Settings;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.SiteDefinitions;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.SiteProfiles;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.TextGenerators;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.UserProfiles;
 using Dorvatix.CMS.AiAssistant.AiTools.Sites;
 using Dorvatix.CMS.AiAssistant.Data.Types;
+using Dorvatix.CMS.AiAssistant.ServiceConnectors;
 using Dorvatix.Licensing;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -95,7 +98,7 @@ public class AiToolsJobTests
         Assert.Contains(properties.Data!.TargetProperties, x => x.Name == nameof(RulePage.MetaTitle));
     }
 
-    public static TheoryData<string> DatabaseJobs => ["PropertySettings", "SiteProfiles", "Dashboard", "AdditionalContexts", "TextGeneratorStatus", "IssueScan"];
+    public static TheoryData<string> DatabaseJobs => ["PropertySettings", "SiteProfiles", "Dashboard", "IssuePages", "AdditionalContexts", "TextGeneratorStatus", "IssueScan"];
 
     [Theory]
     [MemberData(nameof(DatabaseJobs))]
@@ -107,6 +110,7 @@ public class AiToolsJobTests
             "PropertySettings" => () => services.GetRequiredService<IPropertySettingService>().ListAsync(),
             "SiteProfiles" => () => services.GetRequiredService<ISiteProfileService>().ListAsync(new ListSiteProfilesInput()),
             "Dashboard" => () => services.GetRequiredService<IDashboardService>().GetDashboardAsync(),
+            "IssuePages" => () => services.GetRequiredService<IIssuePageService>().ListAsync(new ListIssuePageInput { Category = SiteProfileCategory.Metadata, Language = "en" }),
             "AdditionalContexts" => () => services.GetRequiredService<IAdditionalContextService>().ListAsync(AiInstructions.MetaTitle),
             "TextGeneratorStatus" => () => services.GetRequiredService<ITextGeneratorService>().GetStatusesAsync(new GetTextGeneratorStatusesInput { Category = SiteProfileCategory.AltText }),
             _ => () => services.GetRequiredService<IIssueScannerService>().ScanSiteAsync(new ScanSiteInput { Category = SiteProfileCategory.Metadata }),
@@ -141,6 +145,15 @@ public class AiToolsJobTests
 
         var response = Assert.IsType<UpdateAuthorizedEmailsResponse>(Assert.IsType<BadRequestObjectResult>(result.Result).Value);
         Assert.Equal(LicenseService.RefusalMessage, response.Message);
+    }
+
+    [Fact]
+    public async Task Without_the_bring_your_own_ai_feature_only_the_add_ons_own_connector_is_usable()
+    {
+        var connectors = (await AiToolsTestHost.Create().GetRequiredService<IAiAssistantSettingService>().ListServiceConnectorsAsync()).Data!.ToList();
+
+        Assert.True(connectors.Count > 1);
+        Assert.All(connectors, x => Assert.Equal(x.Value != typeof(DorvatixAiServiceConnector).FullName, x.IsDisabled && !x.IsLicensed));
     }
 
     [Fact]

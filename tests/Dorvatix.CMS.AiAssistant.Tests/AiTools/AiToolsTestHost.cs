@@ -1,3 +1,4 @@
+using System.Security.Claims;
 using Dorvatix.CMS.AiAssistant.Faqs;
 using EPiServer.Cms.Shell;
 using EPiServer.Core;
@@ -7,6 +8,7 @@ using EPiServer.Framework.TypeScanner;
 using EPiServer.ServiceLocation;
 using EPiServer.StandIn;
 using EPiServer.Web;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -14,8 +16,8 @@ namespace Dorvatix.CMS.AiAssistant.Tests.AiTools;
 
 /// <summary>
 /// The add-on as a site joins it: the CMS stand-in and its UI services, then AddAiAssistant. The
-/// database is the example's unreachable server on this machine, and the site holds one page made
-/// here (<see cref="RulePage"/>).
+/// database is the example's unreachable server on this machine, the request's user an editor, and
+/// the site holds one page made here (<see cref="RulePage"/>).
 /// </summary>
 internal static class AiToolsTestHost
 {
@@ -26,6 +28,8 @@ internal static class AiToolsTestHost
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
             ["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=ExampleCms;User Id=example;Password=example;Connect Timeout=2;Encrypt=False",
+            ["Dorvatix:AiAssistantOptions:ApiKey"] = "example-site-key",
+            ["Dorvatix:OpenAi:ApiKey"] = "example-site-key",
         }).Build();
         var services = new ServiceCollection().AddSingleton<IConfiguration>(configuration).AddLogging();
         services.AddSingleton<ITypeScannerLookup>(new TestTypes());
@@ -33,6 +37,11 @@ internal static class AiToolsTestHost
         services.AddAiAssistant();
         var provider = services.BuildServiceProvider();
         ServiceLocator.SetServiceProvider(provider);
+        // The signed-in editor of the request, as the stand-in's sign-in gives it.
+        provider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext
+        {
+            User = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, "admin"), new Claim(ClaimTypes.Role, "CmsAdmins")], "Test")),
+        };
 
         var store = provider.GetRequiredService<ContentStore>();
         if (store.Sites.Count == 0)
