@@ -25,11 +25,13 @@ public class ChatTests
     private static (IServiceProvider Services, ScriptedModel Model) StartChat(string toolName = "get_current_page_identity", Action<DorvatixOptions>? configure = null)
     {
         var model = new ScriptedModel(toolName);
+        // The SQL-backed tools are built with the chat (nothing here reaches SQL Server).
+        Environment.SetEnvironmentVariable("ConnectionStrings__EPiServerDB", "Server=127.0.0.1,1433;Database=ExampleCms;User Id=example;Password=example;TrustServerCertificate=True");
         var services = EditorSite.Start(options =>
         {
             options.Chat.Enabled = true;
             configure?.Invoke(options);
-        }, collection => collection.AddScoped<IAiServiceConnectorResolver>(_ => new ModelResolver(model)));
+        }, collection => collection.AddScoped<IAiServiceConnectorResolver>(_ => new ModelResolver(model)), hooks: _ => { });
         return (services, model);
     }
 
