@@ -82,7 +82,7 @@ public static class ChatEndpoints
         userText.Contains("page", StringComparison.OrdinalIgnoreCase)
         || (instructions ?? string.Empty).Contains("attached the CMS page", StringComparison.OrdinalIgnoreCase);
 
-    /// <summary>The offered tool sharing the most name words with the message, else the page identity tool, else the first.</summary>
+    /// <summary>The offered tool sharing the most name words with the message (the shortest name on a tie), else the page identity tool, else the first.</summary>
     private static ChatTool PickTool(List<ChatTool> tools, string userText)
     {
         var words = userText.ToLowerInvariant().Split(' ', '.', ',', '?', '!', '\n');
@@ -90,6 +90,7 @@ public static class ChatEndpoints
         var best = tools
             .Select(tool => (tool, score: tool.Name.Split('_').Where(part => !ignored.Contains(part)).Count(part => words.Any(word => word.StartsWith(part, StringComparison.Ordinal)))))
             .OrderByDescending(pair => pair.score)
+            .ThenBy(pair => pair.tool.Name.Split('_').Length)
             .First();
         return best.score > 0 ? best.tool : tools.FirstOrDefault(tool => tool.Name == "get_current_page_identity") ?? best.tool;
     }
