@@ -1,6 +1,6 @@
 /*
- * Runs one queued chat work item to its end. It starts the run on ChatExecutionQueue, resolves the
- * chat connector, checks the licence and then runs the turn: the model is called with the
+ * Runs one queued chat work item to its end. It starts the run on ChatExecutionQueue, checks the
+ * licence, resolves the chat connector and then runs the turn: the model is called with the
  * conversation, the system instructions (ChatScopePolicyBuilder) and the available tools; each
  * tool call the model makes is run by IChatToolExecutor and its result handed back, until the model
  * answers in text or the turn's budget of model and tool calls is spent. The answer is streamed to
@@ -45,22 +45,26 @@ internal sealed class ChatMessageProcessor(
         using var linked = CancellationTokenSource.CreateLinkedTokenSource(runToken, stoppingToken, timeout.Token);
         try
         {
-            var connector = await connectorResolver.ResolveAsync();
-            if (connector is not IAiChatStatelessConnector chatConnector)
-            {
-                await FailAsync(item, owner, connector is null ? ChatErrorCodes.NotConfigured : ChatErrorCodes.UnsupportedConnector);
-                return;
-            }
-
+            // As for text suggestions: the user licence first, then the connector, whose kind the
+            // bring-your-own-AI check needs.
+            IAiServiceConnector? connector = null;
             try
             {
                 await licenseValidator.EnsureAuthorizedUsersFeatureAsync(PrincipalHelpers.GetEmailOrUsername(item.Principal));
-                await licenseValidator.EnsureBringYourOwnAiFeatureAsync(connector);
+                connector = await connectorResolver.ResolveAsync();
+                if (connector is not null)
+                    await licenseValidator.EnsureBringYourOwnAiFeatureAsync(connector);
             }
             catch (LicenseException exception)
             {
                 Logger.Warning($"AI chat refused by the licence: {exception.Message}");
                 await FailAsync(item, owner, ChatErrorCodes.LicenseRequired);
+                return;
+            }
+
+            if (connector is not IAiChatStatelessConnector chatConnector)
+            {
+                await FailAsync(item, owner, connector is null ? ChatErrorCodes.NotConfigured : ChatErrorCodes.UnsupportedConnector);
                 return;
             }
 
