@@ -47,7 +47,7 @@ public sealed class ChatController : ChatApiControllerBase
         => await ValidateRequestTokenAsync() ?? (ActionResult<ChatCancelResponse>)await _chatService.ResetConversationAsync(request.ChatId, cancellationToken);
 
     [HttpGet]
-    public async Task<ActionResult<ChatConversationResponse>> Conversation([FromQuery] Guid? chatId, [FromQuery] string beforeMessageId, CancellationToken cancellationToken)
+    public async Task<ActionResult<ChatConversationResponse>> Conversation([FromQuery] Guid? chatId, [FromQuery] string? beforeMessageId, CancellationToken cancellationToken)
     {
         Response.Headers.CacheControl = ChatConstants.NoStore;
         return await _chatService.GetConversationAsync(chatId, beforeMessageId, cancellationToken);

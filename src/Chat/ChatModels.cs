@@ -17,7 +17,7 @@ public sealed class ChatSendRequest
     /// <summary>
     /// Optional CMS page context the user attached to this request.
     /// </summary>
-    public ChatPageContextRequest PageContext { get; set; }
+    public ChatPageContextRequest? PageContext { get; set; }
 
     /// <summary>
     /// The user message to send to the AI assistant. Maximum length is 12000 characters.

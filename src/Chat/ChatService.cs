@@ -27,6 +27,8 @@ internal sealed class ChatService(
     ChatToolExecutionContextDataFactory contextDataFactory,
     IHttpContextAccessor httpContextAccessor) : IChatService
 {
+    private static readonly EPiServer.Logging.ILogger Logger = EPiServer.Logging.LogManager.GetLogger(typeof(ChatService));
+
     private ChatOptions Chat => options.Chat;
 
     public async Task<ChatConfiguration> GetConfigurationAsync(CancellationToken cancellationToken = default)
@@ -35,7 +37,18 @@ internal sealed class ChatService(
         if (!Chat.Enabled)
             return Fail(configuration, ChatErrorCodes.ChatNotEnabled);
 
-        var connector = await connectorResolver.ResolveAsync();
+        IAiServiceConnector? connector;
+        try
+        {
+            connector = await connectorResolver.ResolveAsync();
+        }
+        catch (Exception exception) when (exception is not OperationCanceledException)
+        {
+            // The connector setting lives in the database; without it the chat cannot run.
+            Logger.Error("AI chat could not resolve the AI service connector.", exception);
+            connector = null;
+        }
+
         if (connector is null)
             return Fail(configuration, ChatErrorCodes.NotConfigured);
         if (connector is not IAiChatStatelessConnector)
