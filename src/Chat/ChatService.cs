@@ -34,6 +34,15 @@ internal sealed class ChatService(
     public async Task<ChatConfiguration> GetConfigurationAsync(CancellationToken cancellationToken = default)
     {
         var configuration = new ChatConfiguration { HeaderName = ChatConstants.DefaultAntiforgeryHeader };
+        var httpContext = httpContextAccessor.HttpContext;
+        var antiforgery = httpContext?.RequestServices.GetService<IAntiforgery>();
+        if (httpContext is not null && antiforgery is not null)
+        {
+            var tokens = antiforgery.GetAndStoreTokens(httpContext);
+            configuration.RequestToken = tokens.RequestToken;
+            configuration.HeaderName = tokens.HeaderName ?? configuration.HeaderName;
+        }
+
         if (!Chat.Enabled)
             return Fail(configuration, ChatErrorCodes.ChatNotEnabled);
 
@@ -56,15 +65,6 @@ internal sealed class ChatService(
 
         configuration.Available = true;
         configuration.StreamingEnabled = Chat.StreamingEnabled && connector is IAiChatStreamingConnector;
-        var httpContext = httpContextAccessor.HttpContext;
-        var antiforgery = httpContext?.RequestServices.GetService<IAntiforgery>();
-        if (httpContext is not null && antiforgery is not null)
-        {
-            var tokens = antiforgery.GetAndStoreTokens(httpContext);
-            configuration.RequestToken = tokens.RequestToken;
-            configuration.HeaderName = tokens.HeaderName ?? configuration.HeaderName;
-        }
-
         return configuration;
 
         static ChatConfiguration Fail(ChatConfiguration configuration, string errorCode)
