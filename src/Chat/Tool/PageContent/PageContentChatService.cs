@@ -134,7 +134,9 @@ internal sealed class PageContentChatService(ChatContentAccess contentAccess, IP
             node.Remove();
 
         var root = document.DocumentNode.SelectSingleNode("//body") ?? document.DocumentNode;
-        return Regex.Replace(HtmlEntity.DeEntitize(root.InnerText), @"\s+", " ").Trim();
+        // Text nodes are joined with a space, so the text of adjacent elements does not run together.
+        var text = string.Join(" ", root.DescendantsAndSelf().Where(node => node.NodeType == HtmlNodeType.Text).Select(node => HtmlEntity.DeEntitize(node.InnerText)));
+        return Regex.Replace(text, @"\s+", " ").Trim();
     }
 
     private static string Error(string error) => JsonSerializer.Serialize(new { status = ChatToolStatuses.Error, error }, ChatToolJson.RelaxedOptions);
