@@ -1,5 +1,6 @@
 /*
- * Google settings: an OAuth switch and a service account list, which is empty by default.
+ * Google settings: an OAuth switch, a service account list, which is empty by default, and the
+ * token endpoint the service accounts sign in at.
  */
 using System.Collections.Generic;
 
@@ -9,4 +10,5 @@ public class GoogleServicesOptions
 {
     public bool UseOAuth { get; set; }
     public IEnumerable<GoogleServiceAccountOptions> Accounts { get; set; } = [];
+    public string TokenServerUrl { get; set; } = "https://oauth2.googleapis.com/token";
 }

@@ -3,7 +3,9 @@
 // exchanges, refreshes and revokes OAuth tokens here, because the client secret lives on this
 // server. Settings come from the section "IntegrationApi" (defaults below). Sign-in is plain: the
 // authorize endpoint issues a one-time code for the email it is given, the token endpoint trades
-// that code for an access and a refresh token, and tokens are kept in memory.
+// that code for an access and a refresh token, and tokens are kept in memory. Google's token
+// endpoint for service accounts (POST /google/oauth2/token, a signed JWT assertion traded for an
+// access token; the add-on's GoogleServices:TokenServerUrl points here) is stood in for as well.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 
@@ -61,6 +63,14 @@ public static class IntegrationApiEndpoints
             body.RefreshToken is not null && RefreshTokenEmails.ContainsKey(body.RefreshToken)
                 ? Results.Json(new { accessToken = NewToken(), expiresIn = AccessTokenLifetimeSeconds })
                 : Results.BadRequest(new { error = "invalid_grant" }));
+
+        app.MapPost("/google/oauth2/token", async (HttpRequest request) =>
+        {
+            var form = await request.ReadFormAsync();
+            return form["grant_type"] == "urn:ietf:params:oauth:grant-type:jwt-bearer" && form["assertion"].ToString().Split('.').Length == 3
+                ? Results.Json(new { access_token = NewToken(), token_type = "Bearer", expires_in = AccessTokenLifetimeSeconds })
+                : Results.BadRequest(new { error = "invalid_grant" });
+        });
 
         api.MapPost("/GoogleConfiguration/OAuth2/revoke", (TokenRequest body) =>
             body.Token is not null && RefreshTokenEmails.TryRemove(body.Token, out _)

@@ -72,7 +72,7 @@ internal class GoogleServiceAccountLoader : IGoogleServiceAccountLoader
             return null;
         }
 
-        var serviceAccountCredential = new ServiceAccountCredential.Initializer(account.ClientEmail)
+        var serviceAccountCredential = new ServiceAccountCredential.Initializer(account.ClientEmail, _options.GoogleServices.TokenServerUrl)
         {
             Scopes = scopes
         };
