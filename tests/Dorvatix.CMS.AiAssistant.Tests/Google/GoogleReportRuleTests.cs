@@ -45,6 +45,16 @@ public class GoogleReportRuleTests
     }
 
     [Fact]
+    public async Task A_range_that_ends_before_it_starts_gets_the_add_ons_own_error()
+    {
+        var result = await DataService().GetTrafficSourcesAsync(
+            GoogleTestServices.Request(new GetTrafficSourcesApiRequest { DateRange = Range(0, 6), Limit = 5 }), CancellationToken.None);
+
+        Assert.False(result.IsSuccess);
+        Assert.Equal("An error occurred while fetching traffic sources.", result.Message);
+    }
+
+    [Fact]
     public async Task Country_filter_splits_the_property_total()
     {
         var service = DataService();
