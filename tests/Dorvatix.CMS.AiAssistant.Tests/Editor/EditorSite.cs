@@ -101,7 +101,7 @@ internal static class EditorSite
 
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { EnvironmentName = "Production" });
         builder.Configuration["EPiServer:StandIn:ContentFile"] = contentFile;
-        builder.Configuration["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=Editor;TrustServerCertificate=True";
+        builder.Configuration["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=Editor;TrustServerCertificate=True;Connect Timeout=1;ConnectRetryCount=0";
         builder.Services.AddSingleton<ITypeScannerLookup>(new SiteTypes());
         builder.Services.AddCmsStandIn(builder.Configuration);
         builder.Services.AddCmsUI();
