@@ -15,12 +15,14 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.Languages;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.ProductUpdates;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.PropertySettings;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Rules;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Settings;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.SiteDefinitions;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.SiteProfiles;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.TextGenerators;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.UserProfiles;
 using Dorvatix.CMS.AiAssistant.AiTools.Sites;
 using Dorvatix.CMS.AiAssistant.Data.Types;
+using Dorvatix.CMS.AiAssistant.ServiceConnectors;
 using Dorvatix.Licensing;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -143,6 +145,15 @@ public class AiToolsJobTests
 
         var response = Assert.IsType<UpdateAuthorizedEmailsResponse>(Assert.IsType<BadRequestObjectResult>(result.Result).Value);
         Assert.Equal(LicenseService.RefusalMessage, response.Message);
+    }
+
+    [Fact]
+    public async Task Without_the_bring_your_own_ai_feature_only_the_add_ons_own_connector_is_usable()
+    {
+        var connectors = (await AiToolsTestHost.Create().GetRequiredService<IAiAssistantSettingService>().ListServiceConnectorsAsync()).Data!.ToList();
+
+        Assert.True(connectors.Count > 1);
+        Assert.All(connectors, x => Assert.Equal(x.Value != typeof(DorvatixAiServiceConnector).FullName, x.IsDisabled && !x.IsLicensed));
     }
 
     [Fact]

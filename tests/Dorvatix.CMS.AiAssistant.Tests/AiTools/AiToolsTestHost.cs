@@ -1,11 +1,14 @@
+using System.Security.Claims;
 using Dorvatix.CMS.AiAssistant.Faqs;
 using EPiServer.Cms.Shell;
 using EPiServer.Core;
+using EPiServer.DataAbstraction;
 using EPiServer.DataAnnotations;
 using EPiServer.Framework.TypeScanner;
 using EPiServer.ServiceLocation;
 using EPiServer.StandIn;
 using EPiServer.Web;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -13,8 +16,8 @@ namespace Dorvatix.CMS.AiAssistant.Tests.AiTools;
 
 /// <summary>
 /// The add-on as a site joins it: the CMS stand-in and its UI services, then AddAiAssistant. The
-/// database is the example's unreachable server on this machine, and the site holds one page made
-/// here (<see cref="RulePage"/>).
+/// database is the example's unreachable server on this machine, the request's user an editor, and
+/// the site holds one page made here (<see cref="RulePage"/>).
 /// </summary>
 internal static class AiToolsTestHost
 {
@@ -25,6 +28,8 @@ internal static class AiToolsTestHost
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
             ["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=ExampleCms;User Id=example;Password=example;Connect Timeout=2;Encrypt=False",
+            ["Dorvatix:AiAssistantOptions:ApiKey"] = "example-site-key",
+            ["Dorvatix:OpenAi:ApiKey"] = "example-site-key",
         }).Build();
         var services = new ServiceCollection().AddSingleton<IConfiguration>(configuration).AddLogging();
         services.AddSingleton<ITypeScannerLookup>(new TestTypes());
@@ -32,10 +37,16 @@ internal static class AiToolsTestHost
         services.AddAiAssistant();
         var provider = services.BuildServiceProvider();
         ServiceLocator.SetServiceProvider(provider);
+        // The signed-in editor of the request, as the stand-in's sign-in gives it.
+        provider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext
+        {
+            User = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, "admin"), new Claim(ClaimTypes.Role, "CmsAdmins")], "Test")),
+        };
 
         var store = provider.GetRequiredService<ContentStore>();
         if (store.Sites.Count == 0)
         {
+            store.Languages.Add(new LanguageBranch("en") { ID = 1, Name = "English" });
             var start = store.Save(new RulePage { Name = "Start", MetaTitle = "Welcome" }, EPiServer.DataAccess.SaveAction.Publish, EPiServer.Security.AccessLevel.NoAccess);
             store.Sites.Add(new SiteDefinition { Id = SiteId, Name = "Test site", SiteUrl = new Uri("http://127.0.0.1:5080/"), StartPage = start.ToReferenceWithoutVersion() });
         }
@@ -45,7 +56,7 @@ internal static class AiToolsTestHost
 
     private sealed class TestTypes : ITypeScannerLookup
     {
-        public IEnumerable<Type> AllTypes { get; } = AppAssemblies.Types.Append(typeof(RulePage)).ToList();
+        public IEnumerable<Type> AllTypes { get; } = AppAssemblies.Types.Append(typeof(RulePage)).Distinct().ToList();
     }
 }
 
