@@ -40,7 +40,7 @@ public class StartTests
         builder.Services.AddControllersWithViews().AddApplicationPart(typeof(AiApiControllerBase).Assembly);
         builder.Services.AddAiAssistant();
 
-        using var app = builder.Build();
+        var app = builder.Build();
         ServiceLocator.SetServiceProvider(app.Services);
 
         var feature = new ControllerFeature();
