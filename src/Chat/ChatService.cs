@@ -27,22 +27,13 @@ internal sealed class ChatService(
     ChatToolExecutionContextDataFactory contextDataFactory,
     IHttpContextAccessor httpContextAccessor) : IChatService
 {
+    private static readonly EPiServer.Logging.ILogger Logger = EPiServer.Logging.LogManager.GetLogger(typeof(ChatService));
+
     private ChatOptions Chat => options.Chat;
 
     public async Task<ChatConfiguration> GetConfigurationAsync(CancellationToken cancellationToken = default)
     {
         var configuration = new ChatConfiguration { HeaderName = ChatConstants.DefaultAntiforgeryHeader };
-        if (!Chat.Enabled)
-            return Fail(configuration, ChatErrorCodes.ChatNotEnabled);
-
-        var connector = await connectorResolver.ResolveAsync();
-        if (connector is null)
-            return Fail(configuration, ChatErrorCodes.NotConfigured);
-        if (connector is not IAiChatStatelessConnector)
-            return Fail(configuration, ChatErrorCodes.UnsupportedConnector);
-
-        configuration.Available = true;
-        configuration.StreamingEnabled = Chat.StreamingEnabled && connector is IAiChatStreamingConnector;
         var httpContext = httpContextAccessor.HttpContext;
         var antiforgery = httpContext?.RequestServices.GetService<IAntiforgery>();
         if (httpContext is not null && antiforgery is not null)
@@ -52,6 +43,28 @@ internal sealed class ChatService(
             configuration.HeaderName = tokens.HeaderName ?? configuration.HeaderName;
         }
 
+        if (!Chat.Enabled)
+            return Fail(configuration, ChatErrorCodes.ChatNotEnabled);
+
+        IAiServiceConnector? connector;
+        try
+        {
+            connector = await connectorResolver.ResolveAsync();
+        }
+        catch (Exception exception) when (exception is not OperationCanceledException)
+        {
+            // The connector setting lives in the database; without it the chat cannot run.
+            Logger.Error("AI chat could not resolve the AI service connector.", exception);
+            connector = null;
+        }
+
+        if (connector is null)
+            return Fail(configuration, ChatErrorCodes.NotConfigured);
+        if (connector is not IAiChatStatelessConnector)
+            return Fail(configuration, ChatErrorCodes.UnsupportedConnector);
+
+        configuration.Available = true;
+        configuration.StreamingEnabled = Chat.StreamingEnabled && connector is IAiChatStreamingConnector;
         return configuration;
 
         static ChatConfiguration Fail(ChatConfiguration configuration, string errorCode)
