@@ -9,5 +9,6 @@ app.MapAiServices();
 app.MapProductUpdates();
 app.MapAnalyzer();
 app.MapChat();
+app.MapGoogleAds();
 
 app.Run();
