@@ -14,5 +14,6 @@ app.MapAiServices();
 app.MapProductUpdates();
 app.MapAnalyzer();
 app.MapChat();
+app.MapGoogleAds();
 
 app.Run();
