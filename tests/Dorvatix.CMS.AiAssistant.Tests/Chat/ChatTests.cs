@@ -31,7 +31,7 @@ public class ChatTests
         {
             options.Chat.Enabled = true;
             configure?.Invoke(options);
-        }, collection => collection.AddScoped<IAiServiceConnectorResolver>(_ => new ModelResolver(model)), hooks: _ => { });
+        }, collection => collection.AddScoped<IAiServiceConnectorResolver>(_ => new ModelResolver(model)));
         return (services, model);
     }
 
