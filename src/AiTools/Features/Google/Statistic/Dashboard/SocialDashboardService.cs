@@ -25,10 +25,10 @@ using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 
 /// <summary>
-/// Registered scoped by AddAiToolsServices, like the other dashboard services (its site mapping
-/// loader reads the database through the scoped executor); all per-call data stays in locals and
-/// only the injected service is held in a field.
+/// Registered as a singleton, so one instance serves every request; all per-call data stays in
+/// locals and only the injected service is held in a field.
 /// </summary>
+[ServiceConfiguration(ServiceType = typeof(ISocialDashboardService), Lifecycle = ServiceInstanceScope.Singleton)]
 internal class SocialDashboardService : SeoDashboardServiceBase, ISocialDashboardService
 {
     /// <summary>

@@ -1,5 +1,5 @@
 /*
- * Declares the structured-data rule in the additional SEO category with moderate
+ * Registers the singleton structured-data rule in the additional SEO category with moderate
  * impact, and passes all registered issue checkers to its base class. Its subject, check types and
  * success key all come from StructuredDataConstants, so they stay in step with the existence and
  * validation checkers.
@@ -11,6 +11,7 @@ using Dorvatix.CMS.AiAssistant.Data.Types;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Additional.StructuredData
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoAssessmentRule), Lifetime = ServiceInstanceScope.Singleton)]
     [ConfigurationClass(AssessmentType.Seo)]
     internal class StructuredDataPageAssessmentRule : GeneralPageSeoAssessmentRuleBase
     {

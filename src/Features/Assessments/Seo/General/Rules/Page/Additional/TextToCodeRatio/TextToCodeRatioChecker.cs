@@ -13,6 +13,7 @@ using Dorvatix.CMS.AiAssistant.Helpers;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Additional.TextToCodeRatio
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoIssueChecker))]
     internal class TextToCodeRatioChecker : TextToCodeRatioPageIssueCheckerBase
     {
         private const int _criticalTextToCodeRatioPercentageThreshold = 5;

@@ -1,5 +1,5 @@
 /*
- * Declares the text-to-code-ratio rule in the additional SEO category with low impact.
+ * Registers the singleton text-to-code-ratio rule in the additional SEO category with low impact.
  * Like the other page rules, it receives every registered issue checker and hands them to its base
  * class. This class supplies only the identity, category, subject, weight and success key.
  */
@@ -10,6 +10,7 @@ using Dorvatix.CMS.AiAssistant.Data.Types;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Additional.TextToCodeRatio
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoAssessmentRule), Lifetime = ServiceInstanceScope.Singleton)]
     [ConfigurationClass(AssessmentType.Seo)]
     internal class TextToCodeRatioPageAssessmentRule : GeneralPageSeoAssessmentRuleBase
     {

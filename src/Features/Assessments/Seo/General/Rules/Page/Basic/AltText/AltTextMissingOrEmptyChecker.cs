@@ -21,6 +21,7 @@ using Dorvatix.CMS.AiAssistant.Helpers;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Basic.AltText
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoIssueChecker))]
     internal class AltTextMissingOrEmptyChecker : AltTextPageIssueCheckerBase
     {
         public static Guid IdValue = new("95143b49-7067-4f6a-9dc5-a7bf7266f02a");

@@ -1,5 +1,5 @@
 /*
- * Declares the SEO assessment rule in the basic category whose subject is
+ * Registers a singleton SEO assessment rule in the basic category whose subject is
  * "canonicalLink". Its constructor takes every registered general page issue checker and passes
  * them to the base class, and this class supplies only the identity, weight and success key that
  * the base reports with.
@@ -11,6 +11,7 @@ using Dorvatix.CMS.AiAssistant.Data.Types;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Basic.CanonicalLink
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoAssessmentRule), Lifetime = ServiceInstanceScope.Singleton)]
     [ConfigurationClass(AssessmentType.Seo)]
     internal class CanonicalLinkPageAssessmentRule : GeneralPageSeoAssessmentRuleBase
     {

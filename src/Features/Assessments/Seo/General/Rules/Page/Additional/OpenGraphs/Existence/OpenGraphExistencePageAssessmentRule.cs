@@ -1,5 +1,5 @@
 /*
- * Declares the Open Graph existence rule in the additional SEO category with moderate
+ * Registers the singleton Open Graph existence rule in the additional SEO category with moderate
  * impact. It receives all registered issue checkers through its base class and adds only the
  * identity, category, subject, weight and "valid" success key.
  */
@@ -10,6 +10,7 @@ using Dorvatix.CMS.AiAssistant.Data.Types;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Additional.OpenGraphs.Existence
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoAssessmentRule), Lifetime = ServiceInstanceScope.Singleton)]
     [ConfigurationClass(AssessmentType.Seo)]
     internal class OpenGraphExistencePageAssessmentRule : GeneralPageSeoAssessmentRuleBase
     {

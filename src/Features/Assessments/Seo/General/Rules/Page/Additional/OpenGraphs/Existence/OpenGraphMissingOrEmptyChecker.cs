@@ -17,6 +17,7 @@ using Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Addit
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Additional.OpenGraphs.Existence
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoIssueChecker))]
     internal class OpenGraphMissingOrEmptyChecker : OpenGraphPageIssueCheckerBase
     {
         public static Guid IdValue = new("4317eb07-d3e4-4a4f-bab4-d5179bb8dd29");

@@ -12,6 +12,7 @@ using Dorvatix.CMS.AiAssistant.Extensions;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Additional.StructuredData.Existence
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoIssueChecker))]
     internal class StructuredDataExistenceChecker : StructuredDataPageIssueCheckerBase
     {
         public const string IdRaw = "d6915bcf-b35a-47c7-b231-a7d1d658341d";

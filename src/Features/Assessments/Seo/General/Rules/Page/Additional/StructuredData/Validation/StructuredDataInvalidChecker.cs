@@ -15,6 +15,7 @@ using HtmlAgilityPack;
 
 namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.Additional.StructuredData.Validation
 {
+    [ServiceConfiguration(typeof(IGeneralPageSeoIssueChecker))]
     internal class StructuredDataInvalidChecker : StructuredDataPageIssueCheckerBase
     {
         public const string IdRaw = "dff65ae5-1cd3-44ff-86c8-46ecb399da1b";
