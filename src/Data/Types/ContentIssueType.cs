@@ -17,5 +17,7 @@ public enum ContentIssueType
     CoreWebVitals,
     Img,
     ContentManipulation,
-    EditorialGuidelinesConsistency
+    EditorialGuidelinesConsistency,
+    Link,
+    Text
 }

@@ -17,13 +17,14 @@ public static class ContentIssueExtensions
     }
 
     /// <summary>
-    /// FAQ issues return true (this version has no link or text issue types). Every other type, image
-    /// included, returns false.
+    /// Link, text and FAQ issues return true. Every other type, image included, returns false.
     /// </summary>
     public static bool SupportPageContentAsSource(this ContentIssueType contentIssueType)
     {
         switch (contentIssueType)
         {
+            case ContentIssueType.Link:
+            case ContentIssueType.Text:
             case ContentIssueType.Faq:
                 return true;
             default:
