@@ -2,7 +2,7 @@
  * Writes an edited FAQ list into the draft of the content that owns it. Save checks that the owner
  * draft is writable and that the property can be resolved. It then reads the current rows and
  * refuses if they differ from the baseline the editor loaded. Next it matches the submitted FAQs
- * to those rows, marking each one New, Updated or NotChanged, and hands them to the FAQ model
+ * to those rows, marking each one New, ExistingModified or Existing, and hands them to the FAQ model
  * converters. The converters write the result through a writable clone, using three small adapters
  * for draft lookup, permission checks and the final repository save. Every failure leaves as a
  * FaqGadgetRefusedException carrying a localized message.

@@ -1,5 +1,5 @@
 /*
- * Checks the target keyword against the page's normalized content words with percentageOfContent
+ * Checks the target keyword against the page's normalized content words with percent
  * set to 0.10. That value is the only difference from ContentKeywordChecker, which makes the same
  * call without it. A miss gives an Error with keyword details and no property path, and a hit
  * gives a Pass.
