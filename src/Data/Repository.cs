@@ -458,7 +458,7 @@ internal abstract class Repository<TEntity> : RepositoryBase, IRepository<TEntit
     {
         var sql = "DELETE FROM " + TableName + " WHERE Id = @id";
         // Returns the affected row count, which is 0 when no row has that Id.
-        return await DbExecutor.ExecuteNonQueryAsync(sql, CommandType.Text, [SqlParameterHelper.CreateGuidParameter("Id", id)], cancellationToken);
+        return await DbExecutor.ExecuteNonQueryAsync(sql, CommandType.Text, [SqlParameterHelper.CreateGuidParameter("id", id)], cancellationToken);
     }
 
     /// <summary>
