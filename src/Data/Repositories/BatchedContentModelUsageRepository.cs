@@ -259,7 +259,7 @@ INNER JOIN
 INNER JOIN
 	tblLanguageBranch ON tblLanguageBranch.pkID=tblWorkPage.fkLanguageBranchID
 {where}
-", CommandType.Text, parameters: parameters);
+", parameters: parameters);
         }
         
         protected DataTable ListContentOfBlockType(IEnumerable<ContentType> contentTypes)
@@ -287,7 +287,7 @@ INNER JOIN
 INNER JOIN
     tblLanguageBranch ON tblLanguageBranch.pkID = tblWorkContent.fkLanguageBranchID
 {where}
-", CommandType.Text, parameters: parameters);
+", parameters: parameters);
         }
 
         protected DataTable ListContentOfBlockTypeWithNestedBlock(ContentType contentType)
@@ -308,7 +308,7 @@ INNER JOIN
     tblWorkContent as WorkContent ON WorkContent.pkID = Property.fkWorkContentID
 INNER JOIN
     tblLanguageBranch as LanguageBranch ON LanguageBranch.pkID=WorkContent.fkLanguageBranchID
-", CommandType.Text, parameters: BuildDbParameters(new Dictionary<string, object?> { { "ID", contentType.ID } }));
+", parameters: BuildDbParameters(new Dictionary<string, object?> { { "ID", contentType.ID } }));
         }
 
         protected IEnumerable<DataTable> ListContentOfBlockTypeInlineBlockInBatches()
@@ -345,7 +345,7 @@ INNER JOIN
 INNER JOIN
     tblLanguageBranch ON tblLanguageBranch.pkID = tblWorkContent.fkLanguageBranchID
 {where}
-", CommandType.Text, parameters: parameters);
+", parameters: parameters);
         }
 
         protected bool IsInlineBlockEnabled(UIOptions uiOptions)
