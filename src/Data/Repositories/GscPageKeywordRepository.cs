@@ -433,7 +433,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
             CancellationToken cancellationToken = default)
         {
             // Reuses the paged aggregation builder for one keyword on one page. The keyword goes
-            // in the search text position, matchOneKeyword is set, the sort arguments stay at
+            // in the search text position, exactSearchText is set, the sort arguments stay at
             // their defaults, and the count and outer queries are discarded.
             var queryBuilder = new GscKeywordAggregationQueryBuilderDaily();
             var (innerSb, _, parameters, _) = queryBuilder.Build(

@@ -69,7 +69,7 @@ internal class TargetKeywordRepository : Repository<TargetKeyword>, ITargetKeywo
 
         StringBuilder whereInSql = BuildSqlWhereIn<Guid>("AuditPageId", ids, out Dictionary<string, object> parameters, parameterNamePrefix: "auditPageId");
         // BuildSqlWhereIn returns only the predicate, so the WHERE keyword is prefixed before the
-        // fragment goes to the base GetManyAsync. paramValueName sets the base of the generated
+        // fragment goes to the base GetManyAsync. parameterNamePrefix sets the base of the generated
         // parameter names.
         whereInSql.Insert(0, "WHERE ");
 
