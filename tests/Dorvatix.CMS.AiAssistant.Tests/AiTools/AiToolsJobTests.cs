@@ -1,4 +1,5 @@
 using System.Net;
+using System.Reflection;
 using System.Security.Claims;
 using Dorvatix.CMS.AiAssistant.AiTools;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.AdditionalContexts;
@@ -21,7 +22,10 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.SiteProfiles;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.TextGenerators;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.UserProfiles;
 using Dorvatix.CMS.AiAssistant.AiTools.Sites;
+using Dorvatix.CMS.AiAssistant.Data.Entities;
+using Dorvatix.CMS.AiAssistant.Data.Repositories;
 using Dorvatix.CMS.AiAssistant.Data.Types;
+using Dorvatix.CMS.AiAssistant.Infrastructure.Logs;
 using Dorvatix.CMS.AiAssistant.ServiceConnectors;
 using Dorvatix.Licensing;
 using Microsoft.AspNetCore.Http;
@@ -183,6 +187,44 @@ public class AiToolsJobTests
         Assert.Equal(IssueScanRunStatus.Failed, context.ScanSiteStatus.RunStatus);
         Assert.Equal(IssueScanRunStatus.Failed, status.Data!.RunStatus);
         Assert.False(status.Data.IsRunning);
+    }
+
+    [Fact]
+    public async Task Issue_scan_inserts_new_pages_and_issues_with_the_ids_their_links_point_at()
+    {
+        var (pages, pageCalls) = Recorder<IIssuePageRepository>.Create();
+        var (issues, issueCalls) = Recorder<IContentIssueRepository>.Create();
+        var (links, linkCalls) = Recorder<IIssuePageContentIssueRepository>.Create();
+        var synchronizer = new IssueSynchronizer(issues, pages, links);
+        var context = new IssueScannerContext("en", new SiteProfile { Id = Guid.NewGuid() }, new ScanSiteStatus(), [], [], [], [], []) { Log = new LogCollector() };
+        context.TryAddIssuePage("p", new IssuePage { PageKey = "p" });
+        context.TryAddContentIssue("c", new ContentIssue { ContentKey = "c" });
+        context.TryAddIssuePageContentIssue(("p", "c"), new IssuePageContentIssue { PageKey = "p", ContentKey = "c" });
+
+        await synchronizer.WriteBatchAsync(context, synchronizer.CreatePlanner(context));
+
+        // Rows keep their Ids only when the bulk insert is told to include them.
+        var link = Assert.Single((IEnumerable<IssuePageContentIssue>)Assert.Single(linkCalls.Calls)[0]!);
+        var insertedWithIds = pageCalls.Calls.Concat(issueCalls.Calls).Where(x => (bool)x[1]!).SelectMany(x => (IEnumerable<BaseEntity>)x[0]!);
+        Assert.Equal([link.IssuePageId, link.ContentIssueId], insertedWithIds.Select(x => x.Id));
+    }
+
+    /// <summary>A repository stand-in that records each call's arguments.</summary>
+    public class Recorder<T> : DispatchProxy
+    {
+        public List<object?[]> Calls { get; } = [];
+
+        public static (T Repository, Recorder<T> Recorder) Create()
+        {
+            var proxy = Create<T, Recorder<T>>();
+            return (proxy, (Recorder<T>)(object)proxy!);
+        }
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            Calls.Add(args!);
+            return Task.CompletedTask;
+        }
     }
 
     [Fact]

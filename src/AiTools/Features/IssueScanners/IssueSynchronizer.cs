@@ -66,8 +66,8 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.IssueScanners
             // Writes run one after another: pages and issues are inserted before the links that
             // pair them, and the first failure stops the remaining steps. Link updates write only
             // IsResolved.
-            await RunAsync(batch.PagesToInsert, "Failed to add new issue pages", x => _issuePageRepository.BulkInsertAsync(x));
-            await RunAsync(batch.IssuesToInsert, "Failed to add new content issues", x => _contentIssueRepository.BulkInsertAsync(x));
+            await RunAsync(batch.PagesToInsert, "Failed to add new issue pages", x => _issuePageRepository.BulkInsertAsync(x, includeId: true));
+            await RunAsync(batch.IssuesToInsert, "Failed to add new content issues", x => _contentIssueRepository.BulkInsertAsync(x, includeId: true));
             await RunAsync(batch.IssuesToUpdate, "Failed to update the content issues", UpdateContentIssuesAsync);
             await RunAsync(batch.LinksToInsert, "Failed to add new issue page content issues", x => _issuePageContentIssueRepository.BulkInsertAsync(x));
             await RunAsync(batch.LinksToUpdate, "Failed to update the issue page content issue", x => _issuePageContentIssueRepository.BulkUpdateAsync(x, [y => y.IsResolved]));
