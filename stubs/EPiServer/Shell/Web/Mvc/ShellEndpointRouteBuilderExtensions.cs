@@ -1,4 +1,5 @@
-// Part of the CMS stand-in (EPiServer.*): the edit UI's own endpoints (the menu).
+// Part of the CMS stand-in (EPiServer.*): the edit UI's own endpoints (the menu) and its modules' routes.
+using EPiServer.Shell.Modules;
 using EPiServer.Shell.Navigation;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Builder;
@@ -12,7 +13,9 @@ public static class ShellEndpointRouteBuilderExtensions
 {
     /// <summary>
     /// Maps GET /EPiServer/Shell/Menu: the items of every menu provider the signed-in user may see
-    /// (those whose AuthorizationPolicy the user meets), ordered by path and sort index.
+    /// (those whose AuthorizationPolicy the user meets), ordered by path and sort index; and
+    /// {module path}{controller}/{action=Index} for each protected module (e.g.
+    /// /EPiServer/{module}/{controller}), as the CMS shell routes its modules' controllers.
     /// </summary>
     public static IEndpointRouteBuilder MapCmsShell(this IEndpointRouteBuilder endpoints)
     {
@@ -32,6 +35,11 @@ public static class ShellEndpointRouteBuilderExtensions
 
             return Results.Ok(visible);
         }).RequireAuthorization();
+        foreach (var module in endpoints.ServiceProvider.GetRequiredService<ModuleTable>().GetModules())
+        {
+            endpoints.MapControllerRoute(module.Name, module.ResourceBasePath.TrimStart('/') + "{controller}/{action=Index}");
+        }
+
         endpoints.MapMetadataStore();
         return endpoints;
     }
