@@ -1,8 +1,14 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
 using Dorvatix.CMS.AiAssistant.Controllers;
+using Dorvatix.CMS.AiAssistant.Infrastructure.Cookies;
 using EPiServer.Cms.Shell;
 using EPiServer.ServiceLocation;
+using EPiServer.Shell.Web.Mvc;
 using EPiServer.StandIn;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.Extensions.Configuration;
@@ -63,5 +69,41 @@ public class StartTests
         }
 
         Assert.Empty(failures);
+    }
+
+    /// <summary>
+    /// Starts the host as example/Program.cs does (signed in as the stand-in's admin) and opens the
+    /// "AI Assistant" menu item's URL: the add-on's page, its view compiled into the add-on, with the
+    /// element the client app starts on, and the language cookie.
+    /// </summary>
+    [Fact]
+    public async Task The_menu_item_opens_the_add_on_page_and_sets_the_language_cookie()
+    {
+        var builder = WebApplication.CreateBuilder();
+        builder.WebHost.UseUrls("http://127.0.0.1:0");
+        builder.Configuration["ConnectionStrings:EPiServerDB"] = "Server=127.0.0.1,1433;Database=ExampleCms;TrustServerCertificate=True;Connect Timeout=1;ConnectRetryCount=0";
+        builder.Configuration["Dorvatix:AiAssistantOptions:ApiBaseUrl"] = "http://127.0.0.1:5090/";
+        builder.Services.AddCmsStandIn(builder.Configuration);
+        builder.Services.AddCmsUI();
+        builder.Services.AddControllersWithViews().AddApplicationPart(typeof(AiApiControllerBase).Assembly);
+        builder.Services.AddAiAssistant();
+        await using var app = builder.Build();
+        app.UseCmsStandIn();
+        app.MapControllers();
+        app.MapCmsShell();
+        await app.StartAsync();
+
+        using var client = new HttpClient { BaseAddress = new Uri(app.Urls.Single()) };
+        var menu = await client.GetFromJsonAsync<JsonElement>("/EPiServer/Shell/Menu");
+        var url = menu.EnumerateArray().Single(x => x.GetProperty("text").GetString() == "AI Assistant").GetProperty("url").GetString();
+        var response = await client.GetAsync(url);
+
+        Assert.Equal("/EPiServer/Dorvatix.CMS.AiAssistant/Default", url);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var page = await response.Content.ReadAsStringAsync();
+        Assert.Contains("<title>AI Assistant</title>", page);
+        Assert.Contains("<div id=\"dorvatix-cms-aiassistant\"></div>", page);
+        Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.StartsWith($"{CookiesService.LanguageCookieName}=en;"));
+        await app.StopAsync();
     }
 }
