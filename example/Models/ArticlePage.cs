@@ -4,6 +4,7 @@ using Dorvatix.CMS.AiAssistant;
 using Dorvatix.CMS.AiAssistant.Faqs;
 using EPiServer.Core;
 using EPiServer.DataAnnotations;
+using EPiServer.Shell.ObjectEditing;
 
 namespace Example.Models;
 
@@ -39,6 +40,7 @@ public class ArticlePage : PageData
 
     [CultureSpecific]
     [AiFaqsGenerator(nameof(MainBody))]
+    [EditorDescriptor(EditorDescriptorType = typeof(FaqListEditorDescriptor))]
     public virtual IList<Faq> Faqs { get; set; }
 
     public virtual ContentArea MainContentArea { get; set; }

@@ -66,6 +66,17 @@ public class EditorMetadataTests
         Assert.Equal(expected, metadata.EditorConfiguration.ContainsKey("aiAssistantAction"));
     }
 
+    [Fact]
+    public void The_metadata_store_gives_the_faq_list_the_descriptor_its_editor_descriptor_attribute_names()
+    {
+        var store = ActivatorUtilities.CreateInstance<MetadataStore>(EditorSite.Start());
+
+        var metadata = store.GetProperty(typeof(EditorArticlePage), typeof(EditorArticlePage).GetProperty(nameof(EditorArticlePage.Faqs))!);
+
+        Assert.Equal("dorvatix-cms-aiassistant/AiAssistantCollectionEditor", metadata.ClientEditingClass);
+        Assert.True(metadata.EditorConfiguration.ContainsKey("aiAssistantAction"));
+    }
+
     private sealed class WittyTone : IAiTone
     {
         public string Name => "Witty";

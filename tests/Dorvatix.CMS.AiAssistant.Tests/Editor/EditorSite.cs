@@ -7,6 +7,7 @@ using EPiServer.Core;
 using EPiServer.DataAnnotations;
 using EPiServer.Framework.TypeScanner;
 using EPiServer.Security;
+using EPiServer.Shell.ObjectEditing;
 using EPiServer.StandIn;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
@@ -30,6 +31,7 @@ public class EditorArticlePage : PageData
     public virtual string MetaTitle { get; set; }
 
     [AiFaqsGenerator(nameof(MainBody))]
+    [EditorDescriptor(EditorDescriptorType = typeof(FaqListEditorDescriptor))]
     public virtual IList<Faq> Faqs { get; set; }
 }
 
