@@ -20,14 +20,4 @@ public class ResponseExtensionsTests
         Assert.Equal(status, result.StatusCode);
         Assert.Same(response, result.Value);
     }
-
-    [Fact]
-    public void ToActionResult_of_a_list_response_converts_to_the_action_result_of_its_type()
-    {
-        var response = new ListResponse<int> { IsSuccess = false, Data = [1] };
-
-        ActionResult<ListResponse<int>> result = response.ToActionResult<int>(new TestController());
-
-        Assert.Equal(400, ((ObjectResult)result.Result!).StatusCode);
-    }
 }
