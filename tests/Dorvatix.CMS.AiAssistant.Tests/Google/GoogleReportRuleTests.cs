@@ -18,30 +18,24 @@ public class GoogleReportRuleTests
     private static DateRange Range(int fromDaysAgo, int toDaysAgo, string? name = null) =>
         new() { StartDate = GoogleTestServices.DaysAgo(fromDaysAgo), EndDate = GoogleTestServices.DaysAgo(toDaysAgo), Name = name ?? string.Empty };
 
-    private static async Task<int> SessionsAsync(IGoogleAnalyticsDataService service, DateRange range, string? countryId = null)
-    {
-        var result = await service.GetTrafficSourcesAsync(GoogleTestServices.Request(new GetTrafficSourcesApiRequest { DateRange = range, Limit = 50 }) with { CountryId = countryId }, CancellationToken.None);
-        Assert.True(result.IsSuccess, result.Message);
-        Assert.Equal(result.Data.TotalSessions, result.Data.Items.Sum(x => x.Sessions));
-        return result.Data.TotalSessions;
-    }
-
     [Fact]
-    public async Task Date_ranges_split_the_sessions_and_compared_ranges_come_back_by_name()
+    public async Task The_acquisition_overview_asks_for_every_named_range_in_each_report_and_maps_each_range_back_by_name()
     {
-        var service = DataService();
+        var reports = new List<(RunReportRequest Request, RunReportResponse Response)>();
+        var service = DataService(client => new RecordingClient(client, _ => { }, (request, response) => reports.Add((request, response))));
+        DateRange[] ranges = [Range(6, 0, "current"), Range(13, 7, "previous")];
 
-        var whole = await SessionsAsync(service, Range(13, 0));
-        Assert.True(whole > 0);
-        Assert.Equal(whole, await SessionsAsync(service, Range(13, 7)) + await SessionsAsync(service, Range(6, 0)));
+        var overview = await service.GetTrafficAcquisitionOverviewAsync(GoogleTestServices.Request(new GetTrafficAcquisitionOverviewApiRequest { DateRanges = ranges }), CancellationToken.None);
 
-        var overview = await service.GetTrafficAcquisitionOverviewAsync(GoogleTestServices.Request(new GetTrafficAcquisitionOverviewApiRequest
-        {
-            DateRanges = [Range(6, 0, "current"), Range(13, 7, "previous")]
-        }), CancellationToken.None);
         Assert.True(overview.IsSuccess, overview.Message);
+        // The overview's metrics go out in reports of ten at most; each asks for both ranges and no dimension of its own.
+        Assert.All(reports, x => Assert.Equal(ranges.Select(r => (r.Name, r.StartDate, r.EndDate)), x.Request.DateRanges.Select(r => (r.Name, r.StartDate, r.EndDate))));
+        Assert.All(reports, x => Assert.Empty(x.Request.Dimensions));
+        string Answered(string metric, string range) => reports.Select(x => x.Response).Where(x => x.MetricHeaders.Any(h => h.Name == metric))
+            .Select(x => x.Rows.Single(row => row.DimensionValues[0].Value == range).MetricValues[x.MetricHeaders.Select(h => h.Name).ToList().IndexOf(metric)].Value).Single();
+        Assert.All(overview.Data.Items, x => Assert.Equal(
+            (Answered("sessions", x.DateRangeName), Answered("newUsers", x.DateRangeName)), (x.Sessions.ToString(), x.NewUsers.ToString())));
         Assert.Equal(["current", "previous"], overview.Data.Items.Select(x => x.DateRangeName).Order());
-        Assert.Equal(await SessionsAsync(service, Range(6, 0)), overview.Data.Items.Single(x => x.DateRangeName == "current").Sessions);
     }
 
     [Fact]
@@ -55,19 +49,24 @@ public class GoogleReportRuleTests
     }
 
     [Fact]
-    public async Task Country_filter_splits_the_property_total()
+    public async Task Traffic_sources_ask_for_the_stream_and_country_busiest_first_and_map_each_channel_row_and_the_total()
     {
-        var service = DataService();
-        var countries = await service.ListPropertyCountriesAsync(new() { PropertyId = GoogleTestServices.PropertyId, Email = GoogleTestServices.AccountEmail });
-        Assert.True(countries.IsSuccess, countries.Message);
+        var reports = new List<(RunReportRequest Request, RunReportResponse Response)>();
+        var service = DataService(client => new RecordingClient(client, _ => { }, (request, response) => reports.Add((request, response))));
 
-        var perCountry = 0;
-        foreach (var country in countries.Data)
-        {
-            perCountry += await SessionsAsync(service, Range(27, 0), country.Id);
-        }
+        var result = await service.GetTrafficSourcesAsync(
+            GoogleTestServices.Request(new GetTrafficSourcesApiRequest { DateRange = Range(27, 0), Limit = 50 }) with { CountryId = "DE" }, CancellationToken.None);
 
-        Assert.Equal(await SessionsAsync(service, Range(27, 0)), perCountry);
+        Assert.True(result.IsSuccess, result.Message);
+        var (request, response) = Assert.Single(reports);
+        Assert.Equal([("streamId", GoogleTestServices.DataStreamId), ("countryId", "DE")],
+            request.DimensionFilter!.AndGroup!.Expressions.Select(x => (x.Filter!.FieldName, x.Filter.StringFilter!.Value)));
+        Assert.Equal((GoogleTestServices.DaysAgo(27), GoogleTestServices.DaysAgo(0)), (request.DateRanges.Single().StartDate, request.DateRanges.Single().EndDate));
+        Assert.Equal([("sessions", true), ("sessionDefaultChannelGroup", false)], request.OrderBys.Select(x => (x.Metric?.MetricName ?? x.Dimension!.DimensionName, x.Desc)));
+        Assert.NotEmpty(response.Rows);
+        Assert.Equal(response.Rows.Select(row => (row.DimensionValues[0].Value, row.MetricValues[0].Value)),
+            result.Data.Items.Select(x => (x.Channel, x.Sessions.ToString())));
+        Assert.Equal(response.Totals.Single().MetricValues[0].Value, result.Data.TotalSessions.ToString());
     }
 
     [Theory]
@@ -155,13 +154,16 @@ public class GoogleReportRuleTests
 
     private static RpcException Exhausted(string detail) => new(new Status(StatusCode.ResourceExhausted, detail));
 
-    /// <summary>Hands each report request to a callback, then to the stand-in client.</summary>
-    private sealed class RecordingClient(BetaAnalyticsDataClient inner, Action<RunReportRequest> onReport) : BetaAnalyticsDataClient
+    /// <summary>Hands each report request to a callback, then to the stand-in client, and its answer to the second callback.</summary>
+    private sealed class RecordingClient(BetaAnalyticsDataClient inner, Action<RunReportRequest> onReport, Action<RunReportRequest, RunReportResponse>? onAnswer = null)
+        : BetaAnalyticsDataClient
     {
-        public override Task<RunReportResponse> RunReportAsync(RunReportRequest request, CancellationToken cancellationToken = default)
+        public override async Task<RunReportResponse> RunReportAsync(RunReportRequest request, CancellationToken cancellationToken = default)
         {
             onReport(request);
-            return inner.RunReportAsync(request, cancellationToken);
+            var response = await inner.RunReportAsync(request, cancellationToken);
+            onAnswer?.Invoke(request, response);
+            return response;
         }
     }
 }
