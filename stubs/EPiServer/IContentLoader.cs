@@ -8,7 +8,6 @@ public interface IContentLoader
 {
     T Get<T>(ContentReference contentLink) where T : IContentData;
     T Get<T>(ContentReference contentLink, LanguageSelector selector) where T : IContentData;
-    T Get<T>(ContentReference contentLink, CultureInfo language) where T : IContentData;
     T Get<T>(Guid contentGuid, LanguageSelector selector) where T : IContentData;
     bool TryGet<T>(ContentReference contentLink, out T content) where T : IContentData;
     bool TryGet<T>(ContentReference contentLink, LanguageSelector selector, out T content) where T : IContentData;

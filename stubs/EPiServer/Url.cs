@@ -11,8 +11,6 @@ public class Url
 
     public bool IsAbsoluteUri => Uri.TryCreate(_url, UriKind.Absolute, out var uri) && !uri.IsFile;
 
-    public string OriginalString => _url;
-
     public bool IsEmpty() => string.IsNullOrEmpty(_url);
 
     public override string ToString() => _url;

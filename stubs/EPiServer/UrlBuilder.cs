@@ -16,15 +16,11 @@ public class UrlBuilder
         _builder = new UriBuilder(_absolute ? absolute! : new Uri(Base, url));
     }
 
-    public UrlBuilder(Uri uri) : this(uri.ToString()) { }
-
-    public string Scheme { get => _builder.Scheme; set => _builder.Scheme = value; }
     public string Host { get => _absolute ? _builder.Host : string.Empty; set => _builder.Host = value; }
     public int Port { get => _builder.Port; set => _builder.Port = value; }
     public string Path { get => _builder.Path; set => _builder.Path = value; }
     public string Query { get => _builder.Query; set => _builder.Query = value?.TrimStart('?') ?? string.Empty; }
     public string Fragment { get => _builder.Fragment; set => _builder.Fragment = value?.TrimStart('#') ?? string.Empty; }
-    public bool IsEmpty => string.IsNullOrEmpty(ToString());
     public Uri Uri => _absolute ? _builder.Uri : new Uri(ToString(), UriKind.Relative);
 
     public override string ToString()

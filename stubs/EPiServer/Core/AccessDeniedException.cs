@@ -4,6 +4,5 @@ namespace EPiServer.Core;
 
 public class AccessDeniedException : EPiServerException
 {
-    public AccessDeniedException() { }
     public AccessDeniedException(string message) : base(message) { }
 }

@@ -4,10 +4,8 @@ namespace EPiServer.Core;
 
 public class ContentNotFoundException : EPiServerException
 {
-    public ContentNotFoundException() { }
     public ContentNotFoundException(ContentReference contentLink) : base($"Content with id {contentLink} was not found.") => ContentLink = contentLink;
     public ContentNotFoundException(Guid contentGuid) : base($"Content with guid {contentGuid} was not found.") { }
-    public ContentNotFoundException(string message) : base(message) { }
 
     public ContentReference? ContentLink { get; }
 }

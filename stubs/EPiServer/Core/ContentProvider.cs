@@ -6,8 +6,6 @@ namespace EPiServer.Core;
 /// <summary>A source of content; the stand-in has one, the default (in-memory) provider.</summary>
 public abstract class ContentProvider
 {
-    public virtual string ProviderKey => "default";
-
     public virtual bool IsDefaultProvider => true;
 
     public abstract IList<ContentUsage> ListContentOfContentType(ContentType contentType);

@@ -15,8 +15,6 @@ public class ContentReference : IEquatable<ContentReference>, IComparable<Conten
 
     public ContentReference(int contentID, int versionID) : this(contentID) => WorkID = versionID;
 
-    public ContentReference(int contentID, string providerName) : this(contentID) => ProviderName = providerName;
-
     public ContentReference(int contentID, int versionID, string providerName) : this(contentID, versionID) => ProviderName = providerName;
 
     /// <summary>Parses "id", "id_workid" or "id_workid_provider".</summary>

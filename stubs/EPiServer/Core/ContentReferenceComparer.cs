@@ -8,8 +8,6 @@ public class ContentReferenceComparer : IEqualityComparer<ContentReference>
 
     private ContentReferenceComparer(bool ignoreVersion) => _ignoreVersion = ignoreVersion;
 
-    public static ContentReferenceComparer Default { get; } = new(false);
-
     public static ContentReferenceComparer IgnoreVersion { get; } = new(true);
 
     public bool Equals(ContentReference? x, ContentReference? y)

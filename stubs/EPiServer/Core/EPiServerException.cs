@@ -4,7 +4,5 @@ namespace EPiServer.Core;
 
 public class EPiServerException : Exception
 {
-    public EPiServerException() { }
     public EPiServerException(string message) : base(message) { }
-    public EPiServerException(string message, Exception inner) : base(message, inner) { }
 }

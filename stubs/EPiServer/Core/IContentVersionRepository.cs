@@ -8,6 +8,5 @@ public interface IContentVersionRepository
     ContentVersion? LoadCommonDraft(ContentReference contentLink, string languageBranch);
     ContentVersion? LoadPublished(ContentReference contentLink, string languageBranch);
     ContentVersion? Load(ContentReference contentLink);
-    IEnumerable<ContentVersion> List(ContentReference contentLink);
     void Delete(ContentReference contentLink);
 }

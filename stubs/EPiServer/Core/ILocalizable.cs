@@ -7,5 +7,4 @@ public interface ILocalizable
 {
     CultureInfo Language { get; set; }
     CultureInfo MasterLanguage { get; set; }
-    IEnumerable<CultureInfo> ExistingLanguages { get; set; }
 }

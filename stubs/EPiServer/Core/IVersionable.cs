@@ -5,7 +5,6 @@ namespace EPiServer.Core;
 public interface IVersionable
 {
     VersionStatus Status { get; set; }
-    bool IsPendingPublish { get; set; }
     DateTime? StartPublish { get; set; }
     DateTime? StopPublish { get; set; }
 }

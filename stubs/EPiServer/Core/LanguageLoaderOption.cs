@@ -10,8 +10,4 @@ public class LanguageLoaderOption
     public bool FallbackToMaster { get; init; }
 
     public static LanguageLoaderOption FallbackWithMaster(CultureInfo? language = null) => new() { Language = language, FallbackToMaster = true };
-
-    public static LanguageLoaderOption Specific(CultureInfo language) => new() { Language = language };
-
-    public static LanguageLoaderOption MasterLanguage() => new();
 }

@@ -26,8 +26,6 @@ public class LanguageSelector
 
     public static LanguageSelector MasterLanguage() => new(null, false, true);
 
-    public static LanguageSelector AutoDetect() => new(null, true, false);
-
     public static LanguageSelector AutoDetect(bool enableMasterLanguageFallback) => new(null, enableMasterLanguageFallback, false);
 
     public static LanguageSelector Fallback(string languageBranch, bool allowMasterLanguage) => new(languageBranch, allowMasterLanguage, false);

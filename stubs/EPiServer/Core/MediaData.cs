@@ -14,9 +14,7 @@ public class MediaData : ContentData, IContent, IBinaryStorable, ILocalizable, I
     public bool IsDeleted { get => State.IsDeleted; set => State.IsDeleted = value; }
     public CultureInfo Language { get => State.Language; set => State.Language = value; }
     public CultureInfo MasterLanguage { get => State.MasterLanguage; set => State.MasterLanguage = value; }
-    public IEnumerable<CultureInfo> ExistingLanguages { get => State.ExistingLanguages; set => State.ExistingLanguages = value; }
     public VersionStatus Status { get => State.Status; set => State.Status = value; }
-    public bool IsPendingPublish { get => State.IsPendingPublish; set => State.IsPendingPublish = value; }
     public DateTime? StartPublish { get => State.StartPublish; set => State.StartPublish = value; }
     public DateTime? StopPublish { get => State.StopPublish; set => State.StopPublish = value; }
     public Blob BinaryData { get; set; }

@@ -13,9 +13,7 @@ public class PageData : ContentData, IContent, ILocalizable, IVersionable
     public bool IsDeleted { get => State.IsDeleted; set => State.IsDeleted = value; }
     public CultureInfo Language { get => State.Language; set => State.Language = value; }
     public CultureInfo MasterLanguage { get => State.MasterLanguage; set => State.MasterLanguage = value; }
-    public IEnumerable<CultureInfo> ExistingLanguages { get => State.ExistingLanguages; set => State.ExistingLanguages = value; }
     public VersionStatus Status { get => State.Status; set => State.Status = value; }
-    public bool IsPendingPublish { get => State.IsPendingPublish; set => State.IsPendingPublish = value; }
     public DateTime? StartPublish { get => State.StartPublish; set => State.StartPublish = value; }
     public DateTime? StopPublish { get => State.StopPublish; set => State.StopPublish = value; }
     public PageShortcutType LinkType { get; set; } = PageShortcutType.Normal;

@@ -5,8 +5,4 @@ namespace EPiServer.Core;
 public enum PageShortcutType
 {
     Normal = 0,
-    Shortcut = 1,
-    External = 2,
-    Inactive = 3,
-    FetchData = 4,
 }

@@ -16,8 +16,6 @@ public class PropertyDataCollection : IEnumerable<PropertyData>
 
     public PropertyData? this[string name] => _items.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
 
-    public int Count => _items.Count;
-
     public void Add(PropertyData property) => _items.Add(property);
 
     public IEnumerator<PropertyData> GetEnumerator() => _items.GetEnumerator();

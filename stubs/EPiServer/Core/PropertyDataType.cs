@@ -6,13 +6,9 @@ public enum PropertyDataType
 {
     Number = 0,
     FloatNumber = 1,
-    PageType = 2,
-    PageReference = 3,
     Date = 4,
     String = 5,
     LongString = 6,
-    Category = 7,
-    LinkCollection = 8,
     ContentReference = 9,
     Block = 10,
     Json = 11,

@@ -9,10 +9,6 @@ public class PropertyList<T> : PropertyData
 
     public PropertyList() { }
 
-    public PropertyList(IList<T> list) => _list = list;
-
-    public IList<T> List { get => _list ??= new List<T>(); set => _list = value; }
-
     public override object Value { get => _list!; set => _list = value as IList<T> ?? (value as IEnumerable<T>)?.ToList(); }
 
     public override Type PropertyValueType => typeof(IList<T>);

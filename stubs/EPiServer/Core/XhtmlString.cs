@@ -14,7 +14,5 @@ public class XhtmlString
 
     public string ToHtmlString() => _html;
 
-    public XhtmlString CreateWritableClone() => new(_html);
-
     public override string ToString() => _html;
 }

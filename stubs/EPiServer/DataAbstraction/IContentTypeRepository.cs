@@ -7,6 +7,5 @@ public interface IContentTypeRepository
     ContentType? Load(int id);
     ContentType? Load(Guid guid);
     ContentType? Load(Type modelType);
-    ContentType? Load(string name);
     IEnumerable<ContentType> List();
 }

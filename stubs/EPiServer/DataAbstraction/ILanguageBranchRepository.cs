@@ -1,5 +1,4 @@
 // Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
-using System.Globalization;
 
 namespace EPiServer.DataAbstraction;
 
@@ -8,5 +7,4 @@ public interface ILanguageBranchRepository
     IList<LanguageBranch> ListEnabled();
     IList<LanguageBranch> ListAll();
     LanguageBranch? Load(string languageID);
-    LanguageBranch? Load(CultureInfo culture);
 }

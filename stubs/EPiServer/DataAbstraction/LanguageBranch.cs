@@ -6,8 +6,6 @@ namespace EPiServer.DataAbstraction;
 
 public class LanguageBranch
 {
-    public LanguageBranch() { }
-
     public LanguageBranch(string languageID) => LanguageID = languageID;
 
     public int ID { get; set; }

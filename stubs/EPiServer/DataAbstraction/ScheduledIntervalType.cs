@@ -5,11 +5,6 @@ namespace EPiServer.DataAbstraction;
 public enum ScheduledIntervalType
 {
     None = 0,
-    Seconds = 1,
-    Minutes = 2,
     Hours = 3,
     Days = 4,
-    Weeks = 5,
-    Months = 6,
-    Years = 7,
 }

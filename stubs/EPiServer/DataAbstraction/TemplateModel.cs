@@ -8,6 +8,5 @@ public class TemplateModel
     public string Name { get; set; } = string.Empty;
     public Type TemplateType { get; set; }
     public Type? ModelType { get; set; }
-    public string? Path { get; set; }
     public string[] Tags { get; set; } = [];
 }

@@ -18,6 +18,4 @@ public enum SaveAction
     ForceCurrentVersion = 0x100,
     SkipValidation = 0x200,
     DelayedPublish = 0x400,
-    SkipSetCommonDraft = 0x800,
-    ClearVersionStatus = 0x1000,
 }

@@ -5,10 +5,6 @@ namespace EPiServer.DataAnnotations;
 [AttributeUsage(AttributeTargets.Property)]
 public class AllowedTypesAttribute : Attribute
 {
-    public AllowedTypesAttribute() { }
-
-    public AllowedTypesAttribute(params Type[] allowedTypes) => AllowedTypes = allowedTypes;
-
     public Type[] AllowedTypes { get; set; } = [];
 
     public Type[] RestrictedTypes { get; set; } = [];

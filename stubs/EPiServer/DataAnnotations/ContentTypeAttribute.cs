@@ -9,5 +9,4 @@ public class ContentTypeAttribute : Attribute
     public string? GUID { get; set; }
     public string? DisplayName { get; set; }
     public string? Description { get; set; }
-    public int Order { get; set; }
 }

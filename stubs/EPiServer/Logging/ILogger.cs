@@ -6,13 +6,10 @@ namespace EPiServer.Logging;
 /// inherited logger without importing this namespace.</summary>
 public interface ILogger
 {
-    bool IsEnabled(Level level);
-
     void Log(Level level, string message, Exception? exception);
 
     void Log(Level level, string message) => Log(level, message, null);
 
-    void Trace(string message, Exception? exception = null) => Log(Level.Trace, message, exception);
     void Debug(string message, Exception? exception = null) => Log(Level.Debug, message, exception);
     void Information(string message, Exception? exception = null) => Log(Level.Information, message, exception);
     void Warning(string message, Exception? exception = null) => Log(Level.Warning, message, exception);

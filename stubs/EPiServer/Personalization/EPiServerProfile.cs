@@ -5,6 +5,4 @@ namespace EPiServer.Personalization;
 /// <summary>The editor's profile (the add-on imports this namespace but calls nothing in it).</summary>
 public class EPiServerProfile
 {
-    public string UserName { get; set; } = string.Empty;
-    public string? Language { get; set; }
 }

@@ -11,7 +11,4 @@ public enum AccessLevel
     Edit = 4,
     Delete = 8,
     Publish = 16,
-    Administer = 32,
-    FullAccess = 63,
-    Undefined = 0x40000000,
 }

@@ -5,7 +5,6 @@ namespace EPiServer.ServiceLocation;
 public interface IServiceLocator : IServiceProvider
 {
     T GetInstance<T>();
-    object GetInstance(Type serviceType);
     IEnumerable<T> GetAllInstances<T>();
     bool TryGetExistingInstance<T>(out T instance);
 }

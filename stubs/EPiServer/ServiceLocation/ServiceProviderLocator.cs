@@ -13,8 +13,6 @@ public class ServiceProviderLocator(IServiceProvider root) : IServiceLocator
 
     public object? GetService(Type serviceType) => Provider.GetService(serviceType);
 
-    public object GetInstance(Type serviceType) => Provider.GetRequiredService(serviceType);
-
     public T GetInstance<T>() => Provider.GetRequiredService<T>();
 
     public IEnumerable<T> GetAllInstances<T>() => Provider.GetServices<T>();

@@ -41,9 +41,6 @@ public class ContentStore(ContentTypeRegistry contentTypes, IPrincipalAccessor p
     public T Get<T>(ContentReference contentLink, LanguageSelector selector) where T : IContentData
         => Load<T>(contentLink, selector) ?? throw new ContentNotFoundException(contentLink);
 
-    public T Get<T>(ContentReference contentLink, CultureInfo language) where T : IContentData
-        => Get<T>(contentLink, Selector(language));
-
     public T Get<T>(Guid contentGuid, LanguageSelector selector) where T : IContentData
     {
         int? id;
@@ -318,16 +315,6 @@ public class ContentStore(ContentTypeRegistry contentTypes, IPrincipalAccessor p
 
     public ContentVersion? Load(ContentReference contentLink)
         => VersionOf(contentLink, r => r.Versions.FirstOrDefault(v => v.WorkId == contentLink.WorkID));
-
-    public IEnumerable<ContentVersion> List(ContentReference contentLink)
-    {
-        lock (_gate)
-        {
-            return _items.TryGetValue(contentLink.ID, out var record)
-                ? record.Versions.Select(v => Describe(record, v)).ToList()
-                : [];
-        }
-    }
 
     void IContentVersionRepository.Delete(ContentReference contentLink)
     {

@@ -30,8 +30,6 @@ public class InitializationModules
         _modules = Order(candidates).Select(t => (IInitializableModule)Activator.CreateInstance(t)!).ToList();
     }
 
-    public IReadOnlyList<IInitializableModule> Modules => _modules;
-
     private static List<Type> Order(List<Type> modules)
     {
         var ordered = new List<Type>();
@@ -57,7 +55,7 @@ public class InitializationModules
 
     public void ConfigureContainer(IServiceCollection services)
     {
-        var context = new ServiceConfigurationContext(services);
+        var context = new ServiceConfigurationContext();
         foreach (var module in _modules.OfType<IConfigurableModule>()) module.ConfigureContainer(context);
     }
 

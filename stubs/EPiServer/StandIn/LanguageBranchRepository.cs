@@ -1,5 +1,4 @@
 // Part of the CMS stand-in (EPiServer.* is not served here): the languages of the content file.
-using System.Globalization;
 using EPiServer.DataAbstraction;
 
 namespace EPiServer.StandIn;
@@ -12,6 +11,4 @@ public class LanguageBranchRepository(ContentStore store) : ILanguageBranchRepos
 
     public LanguageBranch? Load(string languageID)
         => store.Languages.FirstOrDefault(l => string.Equals(l.LanguageID, languageID, StringComparison.OrdinalIgnoreCase));
-
-    public LanguageBranch? Load(CultureInfo culture) => Load(culture.Name);
 }

@@ -21,9 +21,5 @@ public class ObjectInstanceCache : IObjectInstanceCache, IDisposable
         _cache.Set(key, value, entry);
     }
 
-    public void Remove(string key) => _cache.Remove(key);
-
-    public void Clear() => Interlocked.Exchange(ref _cache, new MemoryCache(new MemoryCacheOptions())).Dispose();
-
     public void Dispose() => _cache.Dispose();
 }

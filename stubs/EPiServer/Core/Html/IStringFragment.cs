@@ -5,5 +5,4 @@ namespace EPiServer.Core.Html;
 /// <summary>A piece of parsed HTML (the add-on imports this namespace but calls nothing in it).</summary>
 public interface IStringFragment
 {
-    string InternalFormat { get; }
 }

@@ -17,7 +17,6 @@ public class ContentState
     public CultureInfo MasterLanguage { get; set; } = CultureInfo.InvariantCulture;
     public IEnumerable<CultureInfo> ExistingLanguages { get; set; } = [];
     public VersionStatus Status { get; set; } = VersionStatus.Published;
-    public bool IsPendingPublish { get; set; }
     public DateTime? StartPublish { get; set; }
     public DateTime? StopPublish { get; set; }
     public DateTime Saved { get; set; }

@@ -1,10 +1,8 @@
 // Part of the CMS stand-in (EPiServer.* is not served here): written from the add-on's callers.
-using EPiServer.Core;
 
 namespace EPiServer.Core.Transfer;
 
 /// <summary>Content in an export/import package (the add-on imports this namespace but calls nothing in it).</summary>
 public interface ITransferContentData
 {
-    IContent RawContentData { get; }
 }

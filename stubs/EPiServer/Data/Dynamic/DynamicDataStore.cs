@@ -3,11 +3,9 @@
 namespace EPiServer.Data.Dynamic;
 
 /// <summary>A store of objects of one type, held in memory.</summary>
-public class DynamicDataStore(string name)
+public class DynamicDataStore
 {
     private readonly List<object> _items = [];
-
-    public string Name { get; } = name;
 
     public IEnumerable<T> LoadAll<T>()
     {
@@ -27,10 +25,5 @@ public class DynamicDataStore(string name)
             }
             return data?.Id ?? Identity.NewIdentity();
         }
-    }
-
-    public void Delete(object value)
-    {
-        lock (_items) _items.Remove(value);
     }
 }

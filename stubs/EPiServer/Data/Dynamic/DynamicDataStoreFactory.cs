@@ -14,17 +14,12 @@ public class DynamicDataStoreFactory
         lock (_stores) return _stores.GetValueOrDefault(StoreName(type));
     }
 
-    public DynamicDataStore? GetStore(string name)
-    {
-        lock (_stores) return _stores.GetValueOrDefault(name);
-    }
-
     public DynamicDataStore CreateStore(Type type)
     {
         var name = StoreName(type);
         lock (_stores)
         {
-            if (!_stores.TryGetValue(name, out var store)) _stores[name] = store = new DynamicDataStore(name);
+            if (!_stores.TryGetValue(name, out var store)) _stores[name] = store = new DynamicDataStore();
             return store;
         }
     }

@@ -16,16 +16,4 @@ public class Blob
     public Uri ID { get; }
 
     public virtual Stream OpenRead() => new MemoryStream(_data, writable: false);
-
-    /// <summary>A stream whose content replaces the blob's data when it is closed.</summary>
-    public virtual Stream OpenWrite() => new WriteBackStream(bytes => _data = bytes);
-
-    private sealed class WriteBackStream(Action<byte[]> onClose) : MemoryStream
-    {
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing) onClose(ToArray());
-            base.Dispose(disposing);
-        }
-    }
 }

@@ -8,12 +8,6 @@ public class CacheEvictionPolicy
 
     public CacheEvictionPolicy() { }
 
-    public CacheEvictionPolicy(TimeSpan expiration, CacheTimeoutType timeoutType = CacheTimeoutType.Absolute)
-    {
-        Expiration = expiration;
-        TimeoutType = timeoutType;
-    }
-
     public TimeSpan? Expiration { get; }
 
     public CacheTimeoutType TimeoutType { get; }

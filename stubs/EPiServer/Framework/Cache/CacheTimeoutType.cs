@@ -6,5 +6,4 @@ public enum CacheTimeoutType
 {
     Undefined = 0,
     Sliding = 1,
-    Absolute = 2,
 }

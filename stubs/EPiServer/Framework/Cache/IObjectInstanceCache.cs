@@ -6,6 +6,4 @@ public interface IObjectInstanceCache
 {
     object? Get(string key);
     void Insert(string key, object value, CacheEvictionPolicy evictionPolicy);
-    void Remove(string key);
-    void Clear();
 }

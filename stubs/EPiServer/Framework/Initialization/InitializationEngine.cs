@@ -6,8 +6,4 @@ namespace EPiServer.Framework.Initialization;
 public class InitializationEngine(IServiceProvider services)
 {
     public IServiceProvider Services { get; } = services;
-
-    public ServiceLocatorContext Locate { get; } = new(services);
-
-    public HostType HostType { get; set; } = HostType.WebApplication;
 }

@@ -6,11 +6,9 @@ namespace EPiServer.Framework.Web;
 public enum TemplateTypeCategories
 {
     None = 0,
-    MvcController = 1,
     MvcView = 2,
     MvcPartialController = 4,
     MvcPartialView = 8,
     MvcPartialComponent = 16,
     MvcPartial = MvcPartialController | MvcPartialView | MvcPartialComponent,
-    Mvc = MvcController | MvcView | MvcPartial,
 }

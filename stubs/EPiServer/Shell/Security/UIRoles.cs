@@ -5,9 +5,5 @@ public static class UIRoles
 {
     public const string CmsAdmins = "CmsAdmins";
 
-    public const string CmsEditors = "CmsEditors";
-
     public const string WebAdmins = "WebAdmins";
-
-    public const string WebEditors = "WebEditors";
 }

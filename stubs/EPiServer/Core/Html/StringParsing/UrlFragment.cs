@@ -8,8 +8,6 @@ public class UrlFragment(string url)
 {
     private static readonly Regex LinkPattern = new(@"/link/(?<guid>[0-9a-fA-F]{32})\.aspx", RegexOptions.Compiled);
 
-    public string InternalFormat => url;
-
     public IEnumerable<Guid> ReferencedPermanentLinkIds
         => LinkPattern.Matches(url ?? string.Empty).Select(m => Guid.ParseExact(m.Groups["guid"].Value, "N")).ToList();
 
