@@ -18,10 +18,6 @@ namespace Google.Ads.GoogleAds.Config
 
     public class GoogleAdsConfig
     {
-        public GoogleAdsConfig()
-        {
-        }
-
         /// <summary>Settings by their library names, e.g. "DeveloperToken", "LoginCustomerId".</summary>
         public GoogleAdsConfig(Dictionary<string, string> settings)
         {
@@ -38,7 +34,6 @@ namespace Google.Ads.GoogleAds.Config
         public string LoginCustomerId { get; set; } = "";
         public string LinkedCustomerId { get; set; } = "";
         public OAuth2Flow OAuth2Mode { get; set; } = OAuth2Flow.APPLICATION;
-        public string OAuth2SecretsJsonPath { get; set; } = "";
         public string OAuth2ServiceAccountEmail { get; private set; } = "";
         public string OAuth2PrivateKey { get; private set; } = "";
         public string OAuth2TokenUri { get; private set; } = "";

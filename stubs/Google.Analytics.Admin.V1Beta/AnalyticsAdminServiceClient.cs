@@ -33,11 +33,6 @@ public class AnalyticsAdminServiceClient
 
     private readonly ICredential? _credential;
 
-    /// <summary>For test doubles.</summary>
-    protected AnalyticsAdminServiceClient()
-    {
-    }
-
     internal AnalyticsAdminServiceClient(ICredential credential) => _credential = credential;
 
     public virtual async IAsyncEnumerable<Account> ListAccountsAsync(ListAccountsRequest? request = null, [EnumeratorCancellation] CancellationToken cancellationToken = default)
@@ -46,28 +41,6 @@ public class AnalyticsAdminServiceClient
         foreach (var account in data.Accounts)
         {
             yield return new Account { Name = $"accounts/{account.Id}", DisplayName = account.DisplayName };
-        }
-    }
-
-    public virtual async IAsyncEnumerable<AccountSummary> ListAccountSummariesAsync(ListAccountSummariesRequest? request = null, [EnumeratorCancellation] CancellationToken cancellationToken = default)
-    {
-        var data = await SignInAsync(cancellationToken);
-        foreach (var account in data.Accounts)
-        {
-            var summary = new AccountSummary
-            {
-                Name = $"accountSummaries/{account.Id}",
-                Account = $"accounts/{account.Id}",
-                DisplayName = account.DisplayName,
-            };
-            summary.PropertySummaries.Add(account.Properties.Select(p => new PropertySummary
-            {
-                Property = $"properties/{p.Id}",
-                DisplayName = p.DisplayName,
-                PropertyType = ParsePropertyType(p.PropertyType),
-                Parent = $"accounts/{account.Id}",
-            }));
-            yield return summary;
         }
     }
 
@@ -89,18 +62,12 @@ public class AnalyticsAdminServiceClient
         }
     }
 
-    public virtual Task<Property> GetPropertyAsync(string name, CancellationToken cancellationToken = default) =>
-        GetPropertyAsync(new GetPropertyRequest { Name = name }, cancellationToken);
-
     public virtual async Task<Property> GetPropertyAsync(GetPropertyRequest request, CancellationToken cancellationToken = default)
     {
         var data = await SignInAsync(cancellationToken);
         var (account, property) = Find(data, request.Name);
         return ToProperty(account, property);
     }
-
-    public virtual IAsyncEnumerable<DataStream> ListDataStreamsAsync(string parent, CancellationToken cancellationToken = default) =>
-        ListDataStreamsAsync(new ListDataStreamsRequest { Parent = parent }, cancellationToken);
 
     public virtual async IAsyncEnumerable<DataStream> ListDataStreamsAsync(ListDataStreamsRequest request, [EnumeratorCancellation] CancellationToken cancellationToken = default)
     {
@@ -120,9 +87,6 @@ public class AnalyticsAdminServiceClient
             };
         }
     }
-
-    public virtual IAsyncEnumerable<KeyEvent> ListKeyEventsAsync(string parent, CancellationToken cancellationToken = default) =>
-        ListKeyEventsAsync(new ListKeyEventsRequest { Parent = parent }, cancellationToken);
 
     public virtual async IAsyncEnumerable<KeyEvent> ListKeyEventsAsync(ListKeyEventsRequest request, [EnumeratorCancellation] CancellationToken cancellationToken = default)
     {

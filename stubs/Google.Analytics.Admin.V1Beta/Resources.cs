@@ -1,7 +1,6 @@
 // Stand-in for the resource messages of Google.Analytics.Admin.V1Beta (the GA4 Admin API client
 // library, not served here): plain classes with the fields a caller reads, resource names in the
 // real form ("accounts/N", "properties/N", "properties/N/dataStreams/M", "properties/N/keyEvents/E").
-using Google.Protobuf.Collections;
 
 namespace Google.Analytics.Admin.V1Beta;
 
@@ -9,22 +8,6 @@ public sealed class Account
 {
     public string Name { get; set; } = "";
     public string DisplayName { get; set; } = "";
-}
-
-public sealed class AccountSummary
-{
-    public string Name { get; set; } = "";
-    public string Account { get; set; } = "";
-    public string DisplayName { get; set; } = "";
-    public RepeatedField<PropertySummary> PropertySummaries { get; } = new();
-}
-
-public sealed class PropertySummary
-{
-    public string Property { get; set; } = "";
-    public string DisplayName { get; set; } = "";
-    public PropertyType PropertyType { get; set; }
-    public string Parent { get; set; } = "";
 }
 
 public sealed class Property
@@ -42,8 +25,6 @@ public enum PropertyType
 {
     Unspecified = 0,
     Ordinary = 1,
-    Subproperty = 2,
-    Rollup = 3,
 }
 
 public sealed class DataStream
@@ -60,7 +41,6 @@ public sealed class DataStream
             Unspecified = 0,
             WebDataStream = 1,
             AndroidAppDataStream = 2,
-            IosAppDataStream = 3,
         }
 
         public sealed class WebStreamData
@@ -79,18 +59,12 @@ public sealed class KeyEvent
 
 public sealed class ListAccountsRequest
 {
-    public bool ShowDeleted { get; set; }
-}
-
-public sealed class ListAccountSummariesRequest
-{
 }
 
 public sealed class ListPropertiesRequest
 {
     /// <summary>"parent:accounts/N" (the only form the stand-in reads).</summary>
     public string Filter { get; set; } = "";
-    public bool ShowDeleted { get; set; }
 }
 
 public sealed class GetPropertyRequest

@@ -95,7 +95,6 @@ public sealed class Filter
                 public enum Operation
                 {
                     Unspecified = 0,
-                    Equal = 1,
                     LessThan = 2,
                     LessThanOrEqual = 3,
                     GreaterThan = 4,

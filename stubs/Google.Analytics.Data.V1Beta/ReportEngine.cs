@@ -271,7 +271,6 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
 
     internal sealed class Source(ReportEngine engine, DataRow row, string rangeName, DateOnly date, DateOnly rangeStart, CohortsRange.Types.Granularity? granularity, int cohortOffset)
     {
-        public DataRow Row => row;
         public string RangeName => rangeName;
 
         /// <summary>The users who joined this source's cohort (the same for each of its periods).</summary>

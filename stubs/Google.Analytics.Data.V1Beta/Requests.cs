@@ -110,7 +110,6 @@ public enum MetricAggregation
     Total = 1,
     Minimum = 5,
     Maximum = 6,
-    Count = 4,
 }
 
 public sealed class Pivot

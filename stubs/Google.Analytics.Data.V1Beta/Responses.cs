@@ -50,7 +50,6 @@ public sealed class BatchRunReportsResponse
 public sealed class DimensionHeader
 {
     public string Name { get; set; } = "";
-    public DimensionHeader Clone() => new() { Name = Name };
 }
 
 public sealed class MetricHeader
@@ -78,7 +77,6 @@ public sealed class Row
 public sealed class DimensionValue
 {
     public string Value { get; set; } = "";
-    public DimensionValue Clone() => new() { Value = Value };
 }
 
 public sealed class MetricValue

@@ -29,7 +29,6 @@ public class SearchConsoleService : BaseClientService
 
     public static class Scope
     {
-        public const string Webmasters = "https://www.googleapis.com/auth/webmasters";
         public const string WebmastersReadonly = "https://www.googleapis.com/auth/webmasters.readonly";
     }
 
@@ -61,8 +60,6 @@ public class SitesResource
         private readonly SearchConsoleService _service;
 
         public ListRequest(SearchConsoleService service) => _service = service;
-
-        public SitesListResponse Execute() => ExecuteAsync().GetAwaiter().GetResult();
 
         public async Task<SitesListResponse> ExecuteAsync(CancellationToken cancellationToken = default)
         {
@@ -107,8 +104,6 @@ public class SearchanalyticsResource
             _body = body;
             _siteUrl = siteUrl;
         }
-
-        public SearchAnalyticsQueryResponse Execute() => ExecuteAsync().GetAwaiter().GetResult();
 
         public async Task<SearchAnalyticsQueryResponse> ExecuteAsync(CancellationToken cancellationToken = default)
         {
