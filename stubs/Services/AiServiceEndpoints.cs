@@ -2,7 +2,6 @@
 // add-on's DorvatixAiServiceConnector at Dorvatix:AiAssistantOptions:ApiBaseUrl. A request without
 // an x-api-key is refused with 401, as the service does for a missing subscription. The suggestion
 // is StandInText's answer to the request's instructions (text) and content.
-using System.Text.Json.Serialization;
 
 
 public static class AiServiceEndpoints
@@ -72,20 +71,13 @@ public static class AiServiceEndpoints
     /// <summary>The add-on's AiServiceRequestModel on the wire (camelCase, enums as numbers).</summary>
     public sealed class SuggestTextRequest
     {
-        public int AiServiceType { get; set; }
         public string? Text { get; set; }
         public string? Content { get; set; }
-        public string? Image { get; set; }
-        public string? InstructionType { get; set; }
-        public string? Instruction { get; set; }
-        public bool IsInteractive { get; set; }
     }
 
     public sealed class SuggestTextResponse
     {
         public string Text { get; set; } = string.Empty;
         public string? RequestId { get; set; }
-        [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-        public string? ErrorMessage { get; set; }
     }
 }

@@ -324,7 +324,6 @@ public static class AnalyzerEndpoints
     public sealed class ScanRequest
     {
         public string? ScanId { get; set; }
-        public string? SiteUrl { get; set; }
         public string? SiteDefinitionId { get; set; }
         public string? SiteProfileId { get; set; }
         public string? IssuePageId { get; set; }
@@ -333,7 +332,6 @@ public static class AnalyzerEndpoints
         public string[] AssessmentTypes { get; set; } = [];
         public string Url { get; set; } = "";
         public string Language { get; set; } = "";
-        public int StatusCode { get; set; }
     }
 
     public sealed class ResultQuery

@@ -141,18 +141,14 @@ public static class ChatEndpoints
     /// <summary>The add-on's ChatApiModels.CompleteChatRequest on the wire.</summary>
     public sealed class ChatRequest
     {
-        public string? RequestId { get; set; }
-        public string? ModelConfigurationId { get; set; }
         public string? Instructions { get; set; }
         public string? RepairInstructions { get; set; }
         public List<ChatItem> Items { get; set; } = [];
-        public List<ChatToolOutput> ToolOutputs { get; set; } = [];
         public List<ChatTool> Tools { get; set; } = [];
     }
 
     public sealed class ChatItem
     {
-        public string Id { get; set; } = string.Empty;
         public string Type { get; set; } = string.Empty;
         public string? Role { get; set; }
         public string? Text { get; set; }
@@ -162,16 +158,9 @@ public static class ChatEndpoints
         public string? Output { get; set; }
     }
 
-    public sealed class ChatToolOutput
-    {
-        public string CallId { get; set; } = string.Empty;
-        public string Output { get; set; } = string.Empty;
-    }
-
     public sealed class ChatTool
     {
         public string Name { get; set; } = string.Empty;
-        public string Description { get; set; } = string.Empty;
         public JsonElement Parameters { get; set; }
     }
 

@@ -15,7 +15,7 @@ public static class IntegrationApiEndpoints
     private static readonly ConcurrentDictionary<string, string> CodeEmails = new();
     private static readonly ConcurrentDictionary<string, string> RefreshTokenEmails = new();
 
-    private sealed record TokenRequest(string? Code, string? RedirectUri, string? RefreshToken, string? Token);
+    private sealed record TokenRequest(string? Code, string? RefreshToken, string? Token);
 
     public static void MapIntegrationApi(this WebApplication app)
     {
