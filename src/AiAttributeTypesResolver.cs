@@ -9,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Dorvatix.CMS.AiAssistant.Helpers;
 
 namespace Dorvatix.CMS.AiAssistant;
@@ -37,16 +38,16 @@ public class AiAttributeTypesResolver : IAiAttributeTypesResolver
             return _allTypesDictionary;
         }
 
-        _allTypesDictionary = [];
+        Dictionary<Type, List<Type>> allTypesDictionary = [];
 
         foreach (Type abstractType in GetAbstractTypes())
         {
             // If an interface were listed twice, this lookup makes its implementations append to
             // the existing list.
-            if (!_allTypesDictionary.TryGetValue(abstractType, out List<Type> implementationTypes))
+            if (!allTypesDictionary.TryGetValue(abstractType, out List<Type> implementationTypes))
             {
                 implementationTypes = [];
-                _allTypesDictionary.Add(abstractType, implementationTypes);
+                allTypesDictionary.Add(abstractType, implementationTypes);
             }
 
             // Distinct removes repeats within one lookup only, not across lists.
@@ -54,7 +55,7 @@ public class AiAttributeTypesResolver : IAiAttributeTypesResolver
                 TypeHelpers.GetImplementationTypes<AiAssistantAttribute>(abstractType).Distinct());
         }
 
-        return _allTypesDictionary;
+        return Interlocked.CompareExchange(ref _allTypesDictionary, allTypesDictionary, null) ?? allTypesDictionary;
     }
 
     /// <summary>
