@@ -280,8 +280,9 @@ internal class FaqService : IFaqService
                 Message = null
             };
         }
-        catch
+        catch (Exception ex)
         {
+            Logger.Log(Level.Error, ex.Message, ex);
             return new LockFaqResponse
                 { IsSuccess = false, Message = _localizationService.Translate(() => LocalizationResources.Faq.General.FailToUpdate) };
         }
