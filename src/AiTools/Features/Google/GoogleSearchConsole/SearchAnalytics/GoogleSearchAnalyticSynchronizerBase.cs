@@ -1,7 +1,7 @@
 /*
  * Turns freshly fetched metrics into lists of new and changed stored records, with one overload
  * for daily rows and one for period rows. Each incoming row is matched to a stored page by exact
- * URL, to a stored phrase by exact text, then to an existing metric record by page, phrase and
+ * URL, to a stored phrase by text ignoring case, then to an existing metric record by page, phrase and
  * date or period. Records that don't exist are created with new ids. Existing ones are modified in
  * place and returned only when a figure differs, so the caller must save both lists.
  */
@@ -36,7 +36,7 @@ internal abstract class GoogleSearchAnalyticSynchronizerBase : GoogleDataSynchro
 
             // A phrase that is not found gives null, so the row is then matched and stored as a
             // page-level figure instead of being skipped.
-            var keywordId = record.Keyword != null ? existingKeywords.FirstOrDefault(x => x.Keyword == record.Keyword)?.Id : null;
+            var keywordId = record.Keyword != null ? existingKeywords.FirstOrDefault(x => string.Equals(x.Keyword, record.Keyword, StringComparison.OrdinalIgnoreCase))?.Id : null;
             // Only year, month and day are compared, so a stored time of day doesn't prevent a
             // match.
             var model = existingMetrics.FirstOrDefault(x => x.GscPageId == pageId && x.GscKeywordId == keywordId &&
@@ -100,7 +100,7 @@ internal abstract class GoogleSearchAnalyticSynchronizerBase : GoogleDataSynchro
             if (!pageId.HasValue)
                 continue;
 
-            var keywordId = record.Keyword != null ? existingKeywords.FirstOrDefault(x => x.Keyword == record.Keyword)?.Id : null;
+            var keywordId = record.Keyword != null ? existingKeywords.FirstOrDefault(x => string.Equals(x.Keyword, record.Keyword, StringComparison.OrdinalIgnoreCase))?.Id : null;
             // Stored dates are cut to midnight before they are compared with the row's bounds. The
             // period type is compared as its int value, the same form used when a record is
             // created.
