@@ -60,9 +60,8 @@ public class GetGeographicDistributionInput : GetGoogleAnalyticsDashboardInput, 
             yield break;
         }
 
-        // nameof(ParentScope.Level) evaluates to just Level, so a bad parent level is reported
-        // under the same member name as the top-level Level.
-        foreach (var result in ValidateScope(ParentScope.Level, nameof(ParentScope.Level)))
+        // A bad parent level is reported under ParentScope.Level, apart from the top-level Level.
+        foreach (var result in ValidateScope(ParentScope.Level, $"{nameof(ParentScope)}.{nameof(ParentScope.Level)}"))
         {
             yield return result;
         }
@@ -119,7 +118,7 @@ public class GetGeographicLocationPerformanceInput : GoogleAnalyticsPagedInput, 
             yield break;
         }
 
-        foreach (var result in ValidateScope(ParentScope.Level, nameof(ParentScope.Level)))
+        foreach (var result in ValidateScope(ParentScope.Level, $"{nameof(ParentScope)}.{nameof(ParentScope.Level)}"))
         {
             yield return result;
         }
