@@ -366,10 +366,10 @@ internal class PageStatisticService : IPageStatisticService
                     periodType,
                     cancellationToken);
 
-                // Previous rows here are those ending on or before the current range's start, and
+                // Previous rows here are those ending on or before the previous range's end, and
                 // the latest is chosen by EndDate instead of Date.
                 var previousPositions = positions
-                    .Where(x => x.EndDate <= currentRange.FromDate)
+                    .Where(x => x.EndDate <= previousRange.ToDate)
                     .GroupBy(x => x.GscPageId)
                     .Select(x => x.OrderByDescending(y => y.EndDate).FirstOrDefault())
                     .OfType<PeriodicPagePositionProjected>();
