@@ -39,8 +39,8 @@ internal static class PositionHistoryGraphRangeBuilder
         return positions.Where(x => x is not null && x.GscPageId == gscPageId)
             .Select(x => new PositionHistoryGraphRange
             {
-                From = x.EndDate,
-                To = x.StartDate,
+                From = x.StartDate,
+                To = x.EndDate,
                 Position = x.Position
             })
             .OrderBy(x => x.From);
