@@ -100,7 +100,7 @@ public class IssuePageFilterService : IIssuePageFilterService
 
         return Uri.TryCreate(url, UriKind.Absolute, out _) && url.Contains("://")
             ? url
-            : $"{baseUrl.Scheme}://{url.TrimStart('/')}";
+            : $"{baseUrl.Scheme}://{baseUrl.Authority}/{url.TrimStart('/')}";
     }
 
     static string GetScheme(Uri uri)
