@@ -39,7 +39,7 @@ internal sealed class IssueSyncPlanner
     private readonly Dictionary<string, List<ContentIssue>> _existingIssuesByKey = new(StringComparer.Ordinal);
     /// <summary>
     /// Only newly inserted issues are recorded here; found issues matched to stored rows are not,
-    /// so their links fall back to _firstExistingIssueByKey.
+    /// so their links fall back to the last stored copy in _existingIssuesByKey.
     /// </summary>
     private readonly Dictionary<string, Guid> _insertedIssueIds = new(StringComparer.Ordinal);
 
@@ -294,14 +294,14 @@ internal sealed class IssueSyncPlanner
     }
 
     /// <summary>
-    /// The same lookup for issues, where the ToFirstByKey map of stored issues supplies the id of
-    /// any found issue that matched a stored row.
+    /// The same lookup for issues, where the last stored copy per key supplies the id of any found
+    /// issue that matched a stored row.
     /// </summary>
     private Guid FindIssueId(string contentKey)
     {
         return _insertedIssueIds.TryGetValue(contentKey, out var inserted)
             ? inserted
-            : (_firstExistingIssueByKey.TryGetValue(contentKey, out var existing) ? existing.Id : Guid.Empty);
+            : (_existingIssuesByKey.TryGetValue(contentKey, out var existing) ? existing[^1].Id : Guid.Empty);
     }
 }
 
