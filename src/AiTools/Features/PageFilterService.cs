@@ -105,6 +105,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features
 
         private IEnumerable<ContentReference> SearchDescendantsAndSelfByExactUrl(string searchText, IEnumerable<UnifiedApplication> applications, CultureInfo cultureInfo)
         {
+            var yieldedReferences = new HashSet<ContentReference>();
             foreach (var application in applications)
             {
                 // Skipping applications without a URL keeps the NormalizeUrl fallback to
@@ -165,13 +166,19 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features
 
                 var pageLanguageName = pageLanguage.Name;
 
+                // Another application may route to the same page; it and its descendants are yielded once.
+                if (!yieldedReferences.Add(page.ContentLink))
+                {
+                    continue;
+                }
+
                 yield return page.ContentLink;
 
                 var descendants = _contentLoader.GetDescendents(page.ContentLink);
                 // Descendants are loaded in the routed page's language and filtered with the same
                 // page-or-catalog rule.
                 var validContents = _contentLoader.GetItems(descendants, new LanguageSelector(pageLanguageName));
-                var includedContents = validContents.Where(IsValidContent);
+                var includedContents = validContents.Where(x => IsValidContent(x) && yieldedReferences.Add(x.ContentLink));
 
                 foreach (var content in includedContents)
                 {
