@@ -65,8 +65,8 @@ internal class DomainRedirectResolver : IDomainRedirectResolver
     {
         domain = domain.Trim();
 
-        if (domain.StartsWith(Uri.UriSchemeHttp, StringComparison.OrdinalIgnoreCase) == false
-            && domain.StartsWith(Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase) == false)
+        if (domain.StartsWith(Uri.UriSchemeHttp + Uri.SchemeDelimiter, StringComparison.OrdinalIgnoreCase) == false
+            && domain.StartsWith(Uri.UriSchemeHttps + Uri.SchemeDelimiter, StringComparison.OrdinalIgnoreCase) == false)
         {
             domain = Uri.UriSchemeHttps + "://" + domain;
         }
