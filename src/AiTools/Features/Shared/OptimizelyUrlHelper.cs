@@ -99,6 +99,10 @@ public class OptimizelyUrlHelper
         UnifiedApplication? unifiedApplication = null)
     {
         var publicUrl = _episerverUrlResolver.GetUrl(contentReference, language);
+        if (string.IsNullOrEmpty(publicUrl))
+        {
+            return string.Empty;
+        }
 
         // Absolute URLs are returned as they are; relative ones get the site URL as prefix.
         var localSiteDefinition = unifiedApplication ?? _unifiedApplicationResolver.GetByContent(contentReference, true);
