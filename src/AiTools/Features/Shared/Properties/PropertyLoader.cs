@@ -773,6 +773,10 @@ internal class PropertyLoader : IPropertyLoader
             {
                 return property;
             }
+            else
+            {
+                return null;
+            }
         }
 
         return null;
