@@ -40,7 +40,7 @@ internal class SiteDefinitionService : ISiteDefinitionService
     /// </summary>
     private static readonly SemaphoreSlim _lockObject = new SemaphoreSlim(1, 1);
     /// <summary>
-    /// Site ids seen at the last rebuild; a different set on a later call forces a rebuild.
+    /// Site ids seen at the last rebuild.
     /// </summary>
     private static HashSet<Guid> _siteIds = [];
     /// <summary>
@@ -64,8 +64,8 @@ internal class SiteDefinitionService : ISiteDefinitionService
     private readonly IContentCacheVersion _contentCacheVersion;
 
     /// <summary>
-    /// Content cache version at the last rebuild, compared with IContentCacheVersion.Version to
-    /// detect content changes.
+    /// Content cache version at the last rebuild, stored with each cache entry to detect content
+    /// changes.
     /// </summary>
     private static long _contentVersion;
 
@@ -144,9 +144,10 @@ internal class SiteDefinitionService : ISiteDefinitionService
         HashSet<Guid> incomingSiteIds = new(allSites.Select(s => s.Id));
         // SetEquals ignores order and duplicates, so only an added or removed site id counts as a
         // change.
-        bool isSiteSetChanged = incomingSiteIds.SetEquals(_siteIds) == false;
-        bool versionChanged = _contentVersion != _contentCacheVersion.Version;
-        var result = _cache.Get(cacheKey) as IEnumerable<SiteDefinitionModel>;
+        var cached = _cache.Get(cacheKey) as Tuple<long, HashSet<Guid>, IEnumerable<SiteDefinitionModel>>;
+        bool isSiteSetChanged = cached == null || incomingSiteIds.SetEquals(cached.Item2) == false;
+        bool versionChanged = cached == null || cached.Item1 != _contentCacheVersion.Version;
+        var result = cached?.Item3;
 
         // Rebuilds when there is no cached entry, when the site ids differ from the last rebuild,
         // or when the content version has moved.
@@ -233,7 +234,7 @@ internal class SiteDefinitionService : ISiteDefinitionService
 
             // Stored with an empty eviction policy, so the entry stays current only through the
             // site-id and version checks above.
-            _cache.Insert(cacheKey, result, CacheEvictionPolicy.Empty);
+            _cache.Insert(cacheKey, Tuple.Create(_contentVersion, incomingSiteIds, result), CacheEvictionPolicy.Empty);
         }
 
         return result;
