@@ -58,7 +58,7 @@ public class AttributeBuilder<TContent, TProperty>
                 ContentTypeId = contentTypeInfo.ID,
                 ContentTypeGuid = contentTypeInfo.GUID,
                 AttributeType = aiAssistantAttributeType,
-                IsMediaData = mediaDataType.IsAssignableFrom(contentType)
+                IsMediaData = mediaDataType.IsAssignableFrom(relatedContentType)
             };
 
             propertyConfigs.Add(config);
@@ -71,8 +71,8 @@ public class AttributeBuilder<TContent, TProperty>
     }
 
     /// <summary>
-    /// For a concrete type, yields just that type. For an abstract type, walks every scanned class
-    /// assignable to it and recurses into each match to reach types further down the hierarchy.
+    /// For a concrete type, yields just that type. For an abstract type, yields once each scanned
+    /// class assignable to it, which already covers types further down the hierarchy.
     /// </summary>
     public static IEnumerable<Type> GetRelatedContentTypes(Type contentType)
     {
@@ -88,11 +88,6 @@ public class AttributeBuilder<TContent, TProperty>
                 }
 
                 yield return typeInRegistry;
-
-                foreach (Type derived in GetRelatedContentTypes(typeInRegistry))
-                {
-                    yield return derived;
-                }
             }
         }
         else
