@@ -275,7 +275,8 @@ internal sealed class ChatExecutionQueue
     /// Waits on the signal and then takes one item under the lock. If more items remain, the signal
     /// is raised again so the next wait returns at once. An item is yielded even if its entry was
     /// replaced meanwhile, and TryStart then rejects it because the lease no longer matches. The
-    /// enumeration ends only when it wakes to an empty FIFO after shutdown.
+    /// enumeration ends only when it wakes to an empty FIFO after shutdown, and it raises the signal
+    /// again so that every other waiting reader ends too.
     /// </summary>
     public async IAsyncEnumerable<ChatWorkItem> ReadAllAsync([System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken cancellationToken)
     {
@@ -300,6 +301,7 @@ internal sealed class ChatExecutionQueue
                 else
                 {
                     stop = !_accepting;
+                    SignalItemsAvailable();
                 }
             }
 
@@ -316,12 +318,12 @@ internal sealed class ChatExecutionQueue
     }
 
     /// <summary>
-    /// Releases only when items are pending and the count is zero, which keeps the semaphore at or
-    /// below its maximum of 1.
+    /// Releases only when items are pending or shutdown has begun, and the count is zero, which
+    /// keeps the semaphore at or below its maximum of 1.
     /// </summary>
     private void SignalItemsAvailable()
     {
-        if (_pendingItems.Count > 0 && _itemsAvailable.CurrentCount == 0)
+        if ((_pendingItems.Count > 0 || !_accepting) && _itemsAvailable.CurrentCount == 0)
         {
             _itemsAvailable.Release();
         }
