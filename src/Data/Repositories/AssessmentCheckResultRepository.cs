@@ -699,7 +699,8 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
             ["siteDefinitionId"] = siteDefinitionId,
             ["language"] = language,
             ["assessmentType"] = (int)assessmentType,
-            ["Pass"] = (int)AssessmentSeverity.Pass
+            ["Pass"] = (int)AssessmentSeverity.Pass,
+            ["Assessment"] = (int)SiteCategory.Assessment
         };
         // Critical checker ids decide which non-passing results make a page critical.
         var criticalCheckerIds = criticalIssueCheckerIds.Distinct().ToArray();
@@ -756,6 +757,7 @@ internal class AssessmentCheckResultRepository : Repository<AssessmentCheckResul
                        AND cr.{nameof(AssessmentCheckResult.AssessmentType)} = @{nameof(assessmentType)}
                        WHERE sp.{nameof(SiteProfile.SiteDefinitionId)} = @{nameof(siteDefinitionId)}
                        AND sp.{nameof(SiteProfile.Language)} = @{nameof(language)}
+                       AND sp.Category = @Assessment
                        AND assessment.{lastCheckedColumn} IS NOT NULL
                        GROUP BY
                            ap.{nameof(AssessmentPageEntity.Id)},
