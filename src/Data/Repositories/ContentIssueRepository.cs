@@ -636,7 +636,10 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                 input.Category.ToContentIssueTypes().Select(x => (int)x).ToList(),
                 out var parameters);
 
-            query.AppendLine($" AND {sqlWhereIn}");
+            if (sqlWhereIn.Length > 0)
+            {
+                query.AppendLine($" AND {sqlWhereIn}");
+            }
 
             if (excludeEmptySuggestedText & includeExisting)
             {
