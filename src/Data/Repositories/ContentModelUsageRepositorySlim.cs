@@ -43,6 +43,10 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
         /// </summary>
         private readonly ILanguageBranchRepository _languageBranchRepository;
         private LocalBlockDetector _localBlockDetector;
+        /// <summary>
+        /// Counts failed queries, so a scan can tell whether its rows are complete.
+        /// </summary>
+        private int _queryFailures;
 
         /// <summary>
         /// Column aliases written into the SQL texts and read back by MapToContentUsage and the row
@@ -329,7 +333,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
 
             // Each block type is expanded by dbo.GetScopedProperties into scope names, and any
             // working-version property whose ScopeName starts with one of them matches. Each row
-            // carries the containing content and that content's own type id, and the language is
+            // carries the containing content and the matched block type id, and the language is
             // filtered on the working version's branch rather than on tblContentLanguage.
             var sql =
                 $"""
@@ -339,7 +343,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
 
                 SELECT DISTINCT 
                     wc.fkContentID AS ContentID,
-                    c.fkContentTypeID AS ContentTypeID
+                    bt.BlockTypeID AS ContentTypeID
                 FROM @BlockTypes AS bt
                 CROSS APPLY dbo.GetScopedProperties(bt.BlockTypeID) AS ScopedProperties
                 INNER JOIN tblWorkContentProperty AS Property WITH (INDEX(IDX_tblWorkContentProperty_ScopeName))
@@ -473,10 +477,11 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                     yield break;
                 }
 
-                // The cache is registered before querying, so a later call for any type of this
-                // kind and language reads it instead of querying again.
+                // The cache is registered once the query has been read completely without failure,
+                // so a later call for any type of this kind and language reads it instead of
+                // querying again.
                 contentUsageOfContentTypes = new Dictionary<int, (HashSet<ContentReference> ContentLinks, List<ContentUsage> ContentUsages)>();
-                _languagePageContentUsages.Add(languageBranchId, contentUsageOfContentTypes);
+                var queryFailuresBefore = _queryFailures;
 
                 // The query covers every page type id, not only the requested one, so one database
                 // round trip fills the cache for all page types in this branch.
@@ -498,8 +503,12 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                         continue;
 
                     entry.ContentUsages.Add(usage);
-                    yield return usage;
+                    if (typeId == contentType.ID)
+                        yield return usage;
                 }
+
+                if (_queryFailures == queryFailuresBefore)
+                    _languagePageContentUsages[languageBranchId] = contentUsageOfContentTypes;
             }
             else if (type == BaseContentType.Media && mediaTypeIds.Count > 0)
             {
@@ -703,6 +712,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
 
                 ServiceLocator.Current.GetInstance<ILogCollector>()?.AppendLine(message);
                 LogManager.GetLogger(typeof(ContentModelUsageRepositorySlim)).Error(message, ex);
+                _queryFailures++;
             }
 
             if (dataTable == null || dataTable.Rows.Count == 0)
