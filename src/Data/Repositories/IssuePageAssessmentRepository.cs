@@ -99,28 +99,35 @@ WHERE page.{nameof(IssuePage.SiteProfileId)} = @{nameof(siteProfileId)}";
                 return;
 
             var scannedColumn = GetScannedColumn(assessmentType);
-            var parameters = new Dictionary<string, object>
+
+            // Two parameters per reference; keeps each command below the SQL Server limit of 2100 parameters.
+            const int batchSize = 1000;
+
+            for (var offset = 0; offset < references.Count; offset += batchSize)
             {
-                [nameof(siteProfileId)] = siteProfileId,
-                ["scanned"] = scanned
-            };
+                var parameters = new Dictionary<string, object>
+                {
+                    [nameof(siteProfileId)] = siteProfileId,
+                    ["scanned"] = scanned
+                };
 
-            var valuesClauses = new List<string>();
+                var valuesClauses = new List<string>();
+                var end = Math.Min(offset + batchSize, references.Count);
 
-            for (var i = 0; i < references.Count; i++)
-            {
-                var reference = references[i];
-                var contentIdParameter = $"contentId{i}";
-                var providerNameParameter = $"providerName{i}";
+                for (var i = offset; i < end; i++)
+                {
+                    var reference = references[i];
+                    var contentIdParameter = $"contentId{i}";
+                    var providerNameParameter = $"providerName{i}";
 
-                parameters[contentIdParameter] = reference.ID;
-                parameters[providerNameParameter] = reference.ProviderName;
+                    parameters[contentIdParameter] = reference.ID;
+                    parameters[providerNameParameter] = reference.ProviderName;
 
-                valuesClauses.Add(
-                    $"(@{contentIdParameter}, @{providerNameParameter})");
-            }
+                    valuesClauses.Add(
+                        $"(@{contentIdParameter}, @{providerNameParameter})");
+                }
 
-            var sql = $@"
+                var sql = $@"
 MERGE {TableName} AS target
 USING (
     SELECT page.{nameof(IssuePage.Id)} AS {nameof(IssuePageAssessment.IssuePageId)}
@@ -150,7 +157,8 @@ WHEN NOT MATCHED THEN
         @{"scanned"}
     );";
 
-            await ExecuteNonQueryAsync(sql, BuildDbParameters(parameters), cancellationToken);
+                await ExecuteNonQueryAsync(sql, BuildDbParameters(parameters), cancellationToken);
+            }
         }
 
         public async Task<int> UpdateByIdAsync(
