@@ -415,6 +415,11 @@ internal class IssuePageRepository(IDbExecutor dbExecutor) : Repository<IssuePag
             bool excludeResolvedPage,
             params Guid[] siteDefinitionIds)
     {
+        if (contentIssueTypes.Length == 0)
+        {
+            return 0;
+        }
+
         var sqlQuery = BuildCte(siteDefinitionIds, language, listInput, contentIssueTypes, filteredPageReferences, getDetail: false, excludeResolvedPage, out var parameters);
         var sqlQueryCount = $"{sqlQuery} SELECT COUNT(Id) FROM {_cteName} ";
         return await base.CountAsync(sqlQueryCount, parameters);
@@ -492,7 +497,8 @@ internal class IssuePageRepository(IDbExecutor dbExecutor) : Repository<IssuePag
             _ = sqlQuery.AppendLine("AND pi.IsResolved = 0 ");
         }
 
-        var siteDefinitionFilter = BuildSiteDefinitionFilter(siteDefinitionIds, out var siteDefinitionParameters);
+        var siteDefinitionFilter = BuildSiteDefinitionFilter(siteDefinitionIds, out var siteDefinitionParameters)
+            .Replace("ip.", "sp.", StringComparison.Ordinal);
         // With no site definition ids, the filter is empty and the count spans all sites.
         if (!string.IsNullOrEmpty(siteDefinitionFilter))
         {
