@@ -3,7 +3,7 @@
  * id to a content version id and a score. Reads start from the keyword table and join version
  * rows, so keywords without a score for a version can still be listed.
  * TryCloneKeywordVersionsFromLastVersionAsync seeds a new version by copying the rows of the
- * highest existing version. ResetScoresAsync clears scores across every version of a keyword.
+ * page's highest existing version. ResetScoresAsync clears scores across every version of a keyword.
  */
 using Dorvatix.CMS.AiAssistant.Data.Entities;
 using System;
@@ -86,7 +86,7 @@ internal class TargetKeywordVersionRepository : Repository<TargetKeywordVersion>
     public async Task<TargetKeywordVersionProjected?> GetProjectedAsync(Guid keywordId, int versionId, CancellationToken cancellationToken = default)
     {
         StringBuilder sql = new("SELECT k.Id as Id, ");
-        sql.AppendLine("k.Id as TargetKeywordVersionId, ");
+        sql.AppendLine("kv.Id as TargetKeywordVersionId, ");
         sql.AppendLine("k.SortOrder, ");
         sql.AppendLine("k.Keyword, ");
         sql.AppendLine("kv.Score ");
@@ -129,17 +129,19 @@ internal class TargetKeywordVersionRepository : Repository<TargetKeywordVersion>
     {
         StringBuilder sql = new();
 
+        string pageScope = "JOIN tblDorvatixAiTargetKeyword k ON kv.TargetKeywordId = k.Id JOIN tblDorvatixAiAuditPage sp ON k.AuditPageId = sp.Id WHERE sp.PageId = @PageId AND sp.Language = @Language AND ((@ProviderName IS NULL AND sp.ProviderName IS NULL) OR sp.ProviderName = @ProviderName) ";
+
         // Find the current maximum versionID
-        sql.AppendLine("DECLARE @CurrentMaxVersion INT = (SELECT ISNULL(MAX(VersionId), 0) FROM [dbo].[tblDorvatixAiTargetKeywordVersion]);");
+        sql.AppendLine($"DECLARE @CurrentMaxVersion INT = (SELECT ISNULL(MAX(kv.VersionId), 0) FROM [dbo].[tblDorvatixAiTargetKeywordVersion] kv {pageScope});");
 
         // ISNULL turns an empty table into 0, and 0 skips the copy. Copying happens only when some
         // version exists and the target version has no rows yet, so a repeated call for the same
-        // versionId inserts nothing. The highest VersionId is taken over the whole table.
+        // versionId inserts nothing. The highest VersionId is taken for this page, language and provider.
         sql.AppendLine("IF @CurrentMaxVersion IS NOT NULL AND @CurrentMaxVersion > 0 ");
         sql.AppendLine("AND NOT EXISTS ( ");
         sql.AppendLine("SELECT 1");
-        sql.AppendLine($"FROM [dbo].{TableName} ");
-        sql.AppendLine("WHERE VersionId = @TargetVersionId ");
+        sql.AppendLine($"FROM [dbo].{TableName} kv {pageScope}");
+        sql.AppendLine("AND kv.VersionId = @TargetVersionId ");
         sql.AppendLine(") ");
 
         sql.AppendLine("BEGIN ");
@@ -149,17 +151,20 @@ internal class TargetKeywordVersionRepository : Repository<TargetKeywordVersion>
         // TargetKeywordId and Score. For example, if the highest version is 12 and holds four rows
         // and versionId is 13, four rows are added and true is returned; a second call returns
         // false.
-        sql.AppendLine("SELECT NEWID(), TargetKeywordId, @TargetVersionId, Score ");
-        sql.AppendLine($"FROM [dbo].{TableName} ");
-        sql.AppendLine($"WHERE VersionId = @CurrentMaxVersion ");
+        sql.AppendLine("SELECT NEWID(), kv.TargetKeywordId, @TargetVersionId, kv.Score ");
+        sql.AppendLine($"FROM [dbo].{TableName} kv {pageScope}");
+        sql.AppendLine($"AND kv.VersionId = @CurrentMaxVersion ");
 
         sql.AppendLine("END ");
 
-        // Only @TargetVersionId is passed in, because @CurrentMaxVersion is declared inside the
+        // @CurrentMaxVersion is not passed in, because it is declared inside the
         // batch.
         IDbDataParameter[] parameters = BuildDbParameters(new()
         {
-            { "TargetVersionId", versionId }
+            { "TargetVersionId", versionId },
+            { "PageId", pageId },
+            { "Language", language },
+            { "ProviderName", providerName }
         });
 
         int result = await ExecuteNonQueryAsync(sql.ToString(), parameters, cancellationToken);
