@@ -280,14 +280,19 @@ internal abstract partial class RepositoryBase
     /// <returns>StringBuilder</returns>
     protected static StringBuilder BuildSqlWhereNotIn<T>(string columnName, IEnumerable<T> values, out Dictionary<string, object> parameters, string parameterNamePrefix = null)
     {
-        // Unlike the IN variant, an empty list is passed through unchanged and yields " col NOT IN
-        // ()".
-        return BuildFilterByListItem(
-            columnName,
-            MembershipOperators.NotIn,
-            values,
-            out parameters,
-            parameterNamePrefix);
+        // As with the IN variant, an empty list returns an empty builder and an empty dictionary
+        // instead of " col NOT IN ()".
+        if (values.Any())
+        {
+            return BuildFilterByListItem(
+                columnName,
+                MembershipOperators.NotIn,
+                values,
+                out parameters,
+                parameterNamePrefix);
+        }
+        parameters = new Dictionary<string, object>();
+        return new StringBuilder();
     }
 
     private static StringBuilder BuildFilterByListItem<T>(string columnName, MembershipOperators membershipOperator, IEnumerable<T> values, out Dictionary<string, object> parameters, string parameterNamePrefix = null)
