@@ -21,6 +21,7 @@ public class AiTextAreaEditorDescriptor : StringEditorDescriptor
             return;
         }
 
+        var clientEditingClass = ClientEditingClass;
         if (extendedMetadata.ModifyMetadata(attributeArray))
         {
             // The AI textarea widget is used only when an AiAssistantAttribute exists. The base
@@ -29,5 +30,6 @@ public class AiTextAreaEditorDescriptor : StringEditorDescriptor
         }
 
         base.ModifyMetadata(extendedMetadata, attributeArray);
+        ClientEditingClass = clientEditingClass;
     }
 }
