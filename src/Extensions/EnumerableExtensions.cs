@@ -32,7 +32,7 @@ public static class EnumerableExtensions
     public static string GetDescription(this System.Enum value)
     {
         var fi = value.GetType().GetField(value.ToString());
-        var attribute = fi.GetCustomAttribute<DescriptionAttribute>();
+        var attribute = fi?.GetCustomAttribute<DescriptionAttribute>();
 
         // Without a Description attribute, the member name is returned.
         return attribute?.Description ?? value.ToString();
