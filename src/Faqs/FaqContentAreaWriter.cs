@@ -3,8 +3,9 @@
  * current area, builds one row per model and plans a deferred write for each row, running rights
  * checks and shared-block conflict checks before anything is saved. The second phase runs inside
  * the undo guard: it executes the writes in row order, builds the new area and hands it to the
- * optional commit. Saves of shared blocks register undo actions in _undo. The undo log and the
- * shared-block map belong to the instance and keep their entries across calls to Save.
+ * optional commit. Saves of shared blocks register undo actions in _undo. The undo log belongs to
+ * the instance and keeps its entries across calls to Save; the shared-block map starts empty in
+ * each call.
  */
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 using EPiServer;
@@ -42,6 +43,8 @@ internal sealed class FaqContentAreaWriter
         ContentArea currentArea,
         IFaqCommit commit = null)
     {
+        _sharedBlockUpdates.Clear();
+
         // Current items are read first because CreateRow borrows their converters and matches
         // models against their identities.
         List<CurrentItem> currentItems = ReadCurrentItems(currentArea, converters);
