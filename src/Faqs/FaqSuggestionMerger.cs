@@ -90,6 +90,7 @@ internal static class FaqSuggestionMerger
             }
 
             // L3/L4: pick the next suggestion that passes both the ID and question checks.
+            result.Add(currentFaq);
             while (suggestionBuffer.Count > 0)
             {
                 FaqModel suggestion = suggestionBuffer[0];
@@ -97,7 +98,7 @@ internal static class FaqSuggestionMerger
 
                 if (TryAcquire(suggestion))
                 {
-                    result.Add(WithTextOf(currentFaq, suggestion));
+                    result[result.Count - 1] = WithTextOf(currentFaq, suggestion);
                     break;
                 }
             }
