@@ -107,7 +107,7 @@ internal class LinkStatusChecker
             // is mapped.
             using var getRequest = new HttpRequestMessage(HttpMethod.Get, url);
 
-            var getResponse = await _httpClient.SendAsync(
+            using var getResponse = await _httpClient.SendAsync(
                 getRequest,
                 HttpCompletionOption.ResponseHeadersRead,
                 cancellationToken);
