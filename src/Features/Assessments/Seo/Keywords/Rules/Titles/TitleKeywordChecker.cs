@@ -33,7 +33,7 @@ internal class TitleKeywordChecker : TargetKeywordIssueCheckerBase
             return CreateAssessmentResultTask(AssessmentSeverity.Error, TitleKeywordConstants.Existence.Localization.Missing, totalMaxScore, normalizedPercentage, null, assessmentDetails);
         }
 
-        return CreateAssessmentResultTask(AssessmentSeverity.Pass, TitleKeywordConstants.Existence.Localization.Missing, totalMaxScore, normalizedPercentage);
+        return CreateAssessmentResultTask(AssessmentSeverity.Pass, TitleKeywordConstants.Existence.Localization.Exist, totalMaxScore, normalizedPercentage);
     }
 
     /// <summary>
