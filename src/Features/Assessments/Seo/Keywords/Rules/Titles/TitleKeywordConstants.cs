@@ -13,7 +13,7 @@ internal class TitleKeywordConstants
         
         public static class Localization
         {
-            public const string Exist = "missing";
+            public const string Exist = "exist";
             public const string Missing = "missing";
         }
     }
