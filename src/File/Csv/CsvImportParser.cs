@@ -89,6 +89,11 @@ namespace Dorvatix.CMS.AiAssistant.File.Csv
                         skipNextLineFeed = false;
                         if (character == '\n')
                         {
+                            if (inQuotes)
+                            {
+                                field.Append(character);
+                            }
+
                             continue;
                         }
                     }
