@@ -145,7 +145,8 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
             );
 
             var current = startDate.Date;
-            // Windows step from startDate itself, not aligned to a weekday or a month's 1st, and
+            // Weekly windows step from startDate itself, not aligned to a weekday, monthly windows
+            // after the first start on a month's 1st, and
             // the last window is not trimmed to endDate. Any type other than Weekly or Monthly
             // throws once the loop is entered. A start after the end returns an empty list without
             // checking the type.
@@ -160,8 +161,8 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
                 else if (periodType == GscPeriodType.Monthly)
                 {
                     // From the 1st this is a whole calendar month. From a later day it covers only
-                    // the rest of that month, while the next window starts on the same day one
-                    // month on.
+                    // the rest of that month, and the next window starts on the 1st of the
+                    // following month.
                     end = new DateTime(current.Year, current.Month, DateTime.DaysInMonth(current.Year, current.Month));
                 }
                 else
@@ -183,7 +184,7 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
                 if (periodType == GscPeriodType.Weekly)
                     current = current.AddDays(7);
                 else if (periodType == GscPeriodType.Monthly)
-                    current = current.AddMonths(1);
+                    current = end.AddDays(1);
             }
 
             return missingRanges;
