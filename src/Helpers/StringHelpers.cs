@@ -43,7 +43,7 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
 
         public static string RemoveRedundantSpaces(string input)
         {
-            return Regex.Replace(input, "[ ]{2,}", string.Empty);
+            return Regex.Replace(input, "[ ]{2,}", " ");
         }
 
         public static string RemoveRedundantDots(string input)
