@@ -52,9 +52,14 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
                 urlBuilder.Host = domainWithoutScheme;
             }
 
+            if (urlBuilder.Path == null || !urlBuilder.Path.EndsWith("/"))
+            {
+                urlBuilder.Path += "/";
+            }
+
             url = urlBuilder.ToString();
 
-            return !url.EndsWith("/") ? $"{url}/" : url;
+            return url;
         }
 
         public static bool UrlBelongsToSite(string siteDomain, string url)
