@@ -4,6 +4,7 @@
  * the same markup when no tag matches.
  */
 using EPiServer.Core;
+using System.Web;
 using System.Text.RegularExpressions;
 
 namespace Dorvatix.CMS.AiAssistant.Helpers
@@ -14,6 +15,7 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
         {
             // A leading "~" is dropped, so "~/img/a.png" matches tags whose src is "/img/a.png".
             imageSrc = imageSrc.TrimStart('~');
+            altText = HttpUtility.HtmlAttributeEncode(altText)?.Replace(">", "&gt;");
             var html = xhtmlString.ToString();
 
             // Find all img tags with the matching src, handling cases where alt appears before or after src
@@ -30,7 +32,7 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
                 if (Regex.IsMatch(imgTag, @"\balt\s*="))
                 {
                     // Update the alt attribute
-                    return Regex.Replace(imgTag, altPattern, $"alt=\"{altText}\"");
+                    return Regex.Replace(imgTag, altPattern, _ => $"alt=\"{altText}\"");
                 }
 
                 // Insert the alt attribute before the closing '>' if missing
