@@ -395,8 +395,8 @@ public class LocalizationResources
     /// target="_blank"&gt;&lt;u&gt;content 12&lt;/u&gt;&lt;/a&gt;". The target attribute opens the
     /// link in a new tab.
     /// </summary>
-    [Translation("sv", "Ett fel uppstod vid generering av text för {0} i <a href=\"{1}\" target=\"_blank\"><u>innehåll{2}</u></a>.")]
-    [Translation("no", "En feil oppstod ved generering av tekst for {0} i <a href=\"{1}\" target=\"_blank\"><u>innhold{2}</u></a>.")]
+    [Translation("sv", "Ett fel uppstod vid generering av text för {0} i <a href=\"{1}\" target=\"_blank\"><u>innehåll {2}</u></a>.")]
+    [Translation("no", "En feil oppstod ved generering av tekst for {0} i <a href=\"{1}\" target=\"_blank\"><u>innhold {2}</u></a>.")]
     public static string ErrorOccurred => "An error occurred while generating text for the {0} in <a href=\"{1}\" target=\"_blank\"><u>content {2}</u></a>";
 
     /// <summary>
@@ -1147,12 +1147,12 @@ public class LocalizationResources
     [Translation("no", "Google Analytics-egenskapens kvote er brukt opp. Prøv igjen senere.")]
     public static string GoogleAnalyticsPropertyQuotaExceeded => "The Google Analytics property quota has been exhausted. Try again later.";
 
-    [Translation("sv", "Misslyckades med att hämta Google-webbplatser")]
-    [Translation("no", "Kunne ikke hente Google-nettsteder")]
+    [Translation("sv", "Google-webbplatsens URL hittades inte")]
+    [Translation("no", "Google-nettstedets URL ble ikke funnet")]
     public static string GoogleSiteNotFound => "Google site URL not found";
 
-    [Translation("sv", "Det gick inte att hämta webbplatsmappningar")]
-    [Translation("no", "Kunne ikke hente nettstedsmappinger")]
+    [Translation("sv", "Det gick inte att uppdatera webbplatsmappningen")]
+    [Translation("no", "Kunne ikke oppdatere nettstedsmappingen")]
     public static string FailToAddSiteMapping => "An error occurred while updating the site mapping";
 
     [Translation("sv", "Det gick inte att hämta webbplatsmappningar")]
@@ -1273,7 +1273,7 @@ public class LocalizationResources
       public static string FailToGetGoogleAnalyticsAccounts => "Failed to get Google Analytics accounts";
 
       [Translation("sv", "Misslyckades med att hämta Google Analytics-egendomar")]
-      [Translation("no", "Kunne ikke hente Google Analytics-vinner")]
+      [Translation("no", "Kunne ikke hente Google Analytics-eiendommer")]
       public static string FailToGetGoogleAnalyticsProperties => "Failed to get Google Analytics properties";
 
       [Translation("sv", "Misslyckades med att hämta dataströmmar för Google Analytics-egendomen")]
