@@ -25,6 +25,7 @@ internal class LocalizationService : ILocalizationService
     /// and the later one overwrites per language.
     /// </summary>
     private static readonly Dictionary<string, Dictionary<string, string>> _resources = [];
+    private static readonly object _resourcesLock = new object();
     private readonly ICurrentUiCulture _currentUiCulture;
     private readonly IPrincipalAccessor _principalAccessor;
 
@@ -32,7 +33,10 @@ internal class LocalizationService : ILocalizationService
     {
         _currentUiCulture = currentUiCulture;
         _principalAccessor = principalAccessor;
-        InitializeLocalizationResources();
+        lock (_resourcesLock)
+        {
+            InitializeLocalizationResources();
+        }
     }
 
     public string Translate(Expression<Func<string>> memberSelector)
