@@ -119,7 +119,13 @@ public class MediaLoader : IMediaLoader
 
             case ContentReference contentReference:
             {
-                _contentLoader.TryGet(contentReference, out IContent content);
+                if (!_contentLoader.TryGet(contentReference, out IContent content))
+                {
+                    Logger.Error("Failed to load content from content reference.");
+                    result.ErrorMessage = "Content could not be loaded.";
+                    break;
+                }
+
                 result.ImageName = content.Name ?? string.Empty;
 
                 // A loader resolved for this content takes precedence. Without one, the reference
