@@ -66,7 +66,7 @@ namespace Dorvatix.CMS.AiAssistant.OpenAI.Services
             request.Stream = true;
 
             var httpClient = GetHttpClient();
-            var httpResponseMessage = await httpClient.PostAsStreamAsync(ChatCompletions(), request, cancellationToken);
+            using var httpResponseMessage = await httpClient.PostAsStreamAsync(ChatCompletions(), request, cancellationToken);
             var responseStream = await httpResponseMessage.Content.ReadAsStreamAsync(cancellationToken);
             // Disposes the response stream when enumeration ends, including when the consumer
             // stops early or cancels.
@@ -133,7 +133,7 @@ namespace Dorvatix.CMS.AiAssistant.OpenAI.Services
             request.Stream = true;
 
             var httpClient = GetHttpClient();
-            var httpResponseMessage =
+            using var httpResponseMessage =
                 await httpClient.PostAsStreamAsync(Completions(), request, cancellationToken);
 
             var responseStream = await httpResponseMessage.Content.ReadAsStreamAsync(cancellationToken);
