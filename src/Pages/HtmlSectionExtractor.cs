@@ -73,7 +73,7 @@ namespace Dorvatix.CMS.AiAssistant.Pages
                 headingLevel = 0;
             }
 
-            var relevantNodes = bodyNode.Descendants().Where(IsRelevantNode);
+            var relevantNodes = bodyNode.Descendants().Where(x => IsRelevantNode(x));
             foreach (HtmlNode node in relevantNodes)
             {
                 if (IsHeading(node))
@@ -103,11 +103,11 @@ namespace Dorvatix.CMS.AiAssistant.Pages
         }
 
         /// <summary>
-        /// Matches any two-character element name that starts with 'h'. GetHeadingLevel returns 0
-        /// for those whose second character is not a digit.
+        /// Matches any two-character element name that starts with 'h' followed by a digit.
+        /// GetHeadingLevel returns 0 for those whose second character is not a digit.
         /// </summary>
         private static bool IsHeading(HtmlNode node) =>
-            node.Name.Length == 2 && node.Name.StartsWith("h")
+            node.Name.Length == 2 && node.Name.StartsWith("h") && char.IsDigit(node.Name[1])
             ;
 
         private static int GetHeadingLevel(HtmlNode node)
@@ -121,7 +121,7 @@ namespace Dorvatix.CMS.AiAssistant.Pages
             return int.TryParse(node.Name[1..], out var level) ? level : 0;
         }
 
-        private static bool IsRelevantNode(HtmlNode node)
+        private static bool IsRelevantNode(HtmlNode node, bool onItsOwn = false)
         {
             if (node.NodeType != HtmlNodeType.Element)
             {
@@ -150,8 +150,9 @@ namespace Dorvatix.CMS.AiAssistant.Pages
 
             // An element such as a div qualifies when its full InnerText, including all
             // descendants, has at least 40 characters and contains a period, question mark or
-            // exclamation mark.
-            return text.Length >= _minimumSentenceLength && HasSentenceStructure(text);
+            // exclamation mark, and none of its descendants qualifies on its own.
+            return text.Length >= _minimumSentenceLength && HasSentenceStructure(text)
+                && (onItsOwn || !node.Descendants().Any(x => IsRelevantNode(x, true)));
         }
 
         private static bool HasSentenceStructure(string text) =>
