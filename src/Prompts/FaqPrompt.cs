@@ -89,7 +89,6 @@ public class FaqPrompt : IAiPrompt
                 AppendCommonRequirements();
                 sb.AppendLine("- The output must be valid JSON:");
                 sb.AppendLine("{ \"question\": \"...\", \"answer\": \"...\" }");
-                sb.AppendLine("The JSON must be complete, not truncated, and contain no extra text, labels, code blocks, or explanations.");
                 AppendJsonFooter();
                 break;
             }
