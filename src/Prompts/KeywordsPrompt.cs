@@ -163,7 +163,7 @@ public class KeywordsPrompt : IAiPrompt {
             "\"suggestedKeywords\": [\n" +
             "    { \"keyword\": \"\", \"targetCount\": 0 }\n" +
             "  ],\n" +
-            "\"relatedKeywords\": [\"related keyword example\"] }\n" +
+            "\"relatedKeywords\": [\"related keyword example\"]\n" +
             "}\n");
         
         // The checks mirror the switch above, so the noun and the rule blocks always refer to the
