@@ -66,9 +66,16 @@ public class PromptModelBuilder : IPromptModelBuilder
 
     protected virtual void ReplacePlaceholders(SuggestTextRequest request)
     {
-        // Without text or a content ID there is nothing to resolve, so ProcessedText stays unset.
-        if (string.IsNullOrEmpty(request.Text) || string.IsNullOrEmpty(request.ContentId))
+        // Without text there is nothing to resolve, so ProcessedText stays unset.
+        if (string.IsNullOrEmpty(request.Text))
         {
+            return;
+        }
+
+        // Without a content ID no tokens can be resolved, so the text is used as it stands.
+        if (string.IsNullOrEmpty(request.ContentId))
+        {
+            request.ProcessedText = (request.IsHtml ? request.Text.RemoveHtmlTags() : request.Text).Trim();
             return;
         }
 
