@@ -71,7 +71,7 @@ public class PropertyImageLoader : PropertyContentLoaderBase, IPropertyImageLoad
 
             // The image is decoded from whatever format the stream holds; the output is always
             // re-encoded as JPEG.
-            Image image = Image.Load(mediaStream);
+            using Image image = Image.Load(mediaStream);
             ResizeImage(image);
 
             return ToBase64(image);
