@@ -150,12 +150,20 @@ public class PropertyTextLoader : PropertyContentLoaderBase, IPropertyTextLoader
             MediaData _ => null,
             ContentArea ca => GetContentAreaAsStrings(rootOwnerContent, ca, languageSelector, deepLevel, additionalData),
             ContentReference contentReference => String.Join(" ", GetContentReferenceAsStrings(rootOwnerContent, contentReference, languageSelector, deepLevel, additionalData)),
-            IContentData contentData => String.Join(" ", GetContentAsStrings(rootOwnerContent, contentData, languageSelector, deepLevel, additionalData, contentType)),
+            IContentData contentData => GetLocalBlockAsString(rootOwnerContent, contentData, languageSelector, deepLevel, additionalData),
             XhtmlString xhtmlString => GetXhtmlStringAsString(xhtmlString, additionalData),
             IReadOnlyCollection<string> propertyListItem => GetPropertyListItemAsString(propertyListItem, additionalData),
             string str => str,
             _ => null
         };
+    }
+
+    private string GetLocalBlockAsString(IContent rootOwnerContent, IContentData contentData, LanguageSelector languageSelector, int deepLevel, Dictionary<string, object> additionalData)
+    {
+        ContentType? blockType = _contentTypeRepository.Load(contentData.GetOriginalType());
+        return IsContentTypeExcluded(blockType)
+            ? string.Empty
+            : String.Join(" ", GetContentAsStrings(rootOwnerContent, contentData, languageSelector, deepLevel, additionalData, blockType));
     }
 
     protected virtual IEnumerable<string> GetContentAsStrings(
