@@ -45,6 +45,8 @@ internal class AiContentRenderer
 
         using StringWriter textWriter = new StringWriter();
         IHtmlHelper helper = _htmlHelperFactory.Create(content, templateModel, languageSelector.Language.Name, textWriter);
+        if (helper == null)
+            return null;
         // Blocks until rendering finishes, because the writer's text is only read afterwards.
         _contentRenderer.RenderAsync(helper, content, templateModel).GetAwaiter().GetResult();
 
