@@ -39,12 +39,15 @@ internal sealed class Utf8ByteChatInputTokenEstimator : IChatInputTokenEstimator
             customWeightedUnits += CountItem(item);
         }
 
+        long toolOutputWeightedUnits = 0;
         foreach (var output in request.ToolOutputs)
         {
             // The 8 and the 16 are fixed per-entry overheads added on top of the byte-based
             // counts.
-            customWeightedUnits += Count(output.CallId) + Count(output.Output) + 8;
+            toolOutputWeightedUnits += Count(output.CallId) + Count(output.Output) + 8;
         }
+
+        customWeightedUnits += toolOutputWeightedUnits;
 
         foreach (var tool in request.Tools)
         {
@@ -69,7 +72,7 @@ internal sealed class Utf8ByteChatInputTokenEstimator : IChatInputTokenEstimator
             // Example: baseline 1000 input and 50 output tokens, two visible output items with 11
             // overhead units each, and one new item costing 20 give 1000 + 22 + 20 + 50 = 1092.
             var producedResponseVisible = baseline.OutputItemCount > 0 && outputIds.Count == baseline.OutputItemCount;
-            long incrementalWeightedUnits = 0;
+            long incrementalWeightedUnits = toolOutputWeightedUnits;
             foreach (var item in delta)
             {
                 incrementalWeightedUnits += producedResponseVisible && outputIds.Contains(item)
