@@ -79,7 +79,7 @@ internal sealed class AnalyzerApiClient : ApiServiceBase, IAnalyzerApiClient
             {
                 using var response = await client.SendAsync(
                     request,
-                    HttpCompletionOption.ResponseHeadersRead,
+                    HttpCompletionOption.ResponseContentRead,
                     cancellationToken);
                 var body = await response.Content.ReadAsStringAsync(cancellationToken);
                 // On the last attempt a transient status is not retried and falls through to be
