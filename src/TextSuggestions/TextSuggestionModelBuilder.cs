@@ -80,7 +80,8 @@ public class TextSuggestionModelBuilder : ITextSuggestionModelBuilder
 	/// </summary>
 	protected virtual void ProcessSourcePropertyName(SuggestTextRequest request)
 	{
-		if (string.IsNullOrEmpty(request.PropertyName) || !request.PropertyName.Contains('.'))
+		if (string.IsNullOrEmpty(request.PropertyName) || !request.PropertyName.Contains('.')
+			|| string.IsNullOrEmpty(request.SourcePropertyName))
 		{
 			return;
 		}
