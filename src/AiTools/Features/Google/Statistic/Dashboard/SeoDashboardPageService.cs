@@ -303,10 +303,9 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
                 cancellationToken);
 
             // For the previous side, keeps each page's latest period that ends on or before the
-            // start of the current range, compared against currentRange.FromDate here rather than
-            // previousRange.ToDate.
+            // end of the previous range.
             var pageSummaryFromPrevious = previousPositionData
-                .Where(x => x.EndDate <= currentRange.FromDate)
+                .Where(x => x.EndDate <= previousRange.ToDate)
                 .GroupBy(x => x.GscPageId)
                 .Select(x => x.OrderByDescending(y => y.EndDate).First());
 
