@@ -2,10 +2,12 @@ using Dorvatix.CMS.AiAssistant.AiTools.Features.Google;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Connections;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Admin;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleSearchConsole.SearchAnalytics;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleSearchConsole.Sites;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard.Realtime;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Licenses;
+using Dorvatix.CMS.AiAssistant.Data.Entities;
 using Dorvatix.Licensing;
 using EPiServer.Scheduler;
 using Microsoft.Extensions.DependencyInjection;
@@ -88,5 +90,28 @@ public class GoogleJobTests
         Assert.False(report.IsSuccess);
         Assert.Equal("Google service account not found.", report.Message);
         Assert.Equal("Failed to refresh the Google access token.", refresh);
+    }
+
+    [Fact]
+    public void Search_console_sync_stores_a_keyword_row_under_its_phrase_whatever_its_letter_case()
+    {
+        // The sync registers "Blue Shoes" and "blue shoes" once (case-insensitive set), so only
+        // the first spelling is stored; the second row still belongs to that phrase.
+        var page = new GscPage { Id = Guid.NewGuid(), Url = "http://127.0.0.1:5080/shoes" };
+        var keyword = new GscKeyword { Id = Guid.NewGuid(), Keyword = "Blue Shoes" };
+        var day = DateTime.UtcNow.Date.AddDays(-5);
+
+        var (newMetrics, _) = new SearchAnalyticSync().Process([page], [keyword], [
+            new SitePageKeywordAnalyticModel { Page = page.Url, Keyword = "Blue Shoes", Date = day, Clicks = 2, Impressions = 10, Position = 3 },
+            new SitePageKeywordAnalyticModel { Page = page.Url, Keyword = "blue shoes", Date = day, Clicks = 1, Impressions = 4, Position = 5 },
+            new SitePageKeywordAnalyticModel { Page = page.Url, Date = day, Clicks = 3, Impressions = 14, Position = 4 }]);
+
+        Assert.Equal([keyword.Id, keyword.Id, null], newMetrics.Select(x => x.GscKeywordId));
+    }
+
+    private sealed class SearchAnalyticSync : GoogleSearchAnalyticSynchronizerBase
+    {
+        public (List<GscPageKeyword> New, List<GscPageKeyword> Updated) Process(List<GscPage> pages, List<GscKeyword> keywords, List<SitePageKeywordAnalyticModel> rows)
+            => ProcessMetricsForSyncing(new SiteMapping(), pages, keywords, [], rows);
     }
 }
