@@ -459,8 +459,8 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
             var type = contentType.ToBaseContentType();
 
             // Every branch follows one pattern: if this language already has a cache for the kind,
-            // answer from it alone; otherwise register an empty cache, query all ids of the kind,
-            // and fill the cache while yielding.
+            // answer from it alone; otherwise query all ids of the kind, fill a new cache while
+            // yielding the requested type's usages, and register it once read without failure.
             if (type == BaseContentType.Page && pageTypeIds.Count > 0)
             {
                 // A present language key means this kind was already queried for the branch; a
@@ -530,7 +530,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                 }
 
                 contentUsageOfContentTypes = new Dictionary<int, (HashSet<ContentReference> ContentLinks, List<ContentUsage> ContentUsages)>();
-                _languageMediaContentUsages.Add(invariantLanguageBranchId.Value, contentUsageOfContentTypes);
+                var queryFailuresBefore = _queryFailures;
 
                 await foreach (var (typeId, usage) in GetListContentOfContentTypeAsync(
                                    ListContentOfContentTypesAsync, contentType, mediaTypeIds, invariantLanguageBranchId.Value, cancellationToken))
@@ -545,8 +545,12 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                         continue;
 
                     entry.ContentUsages.Add(usage);
-                    yield return usage;
+                    if (typeId == contentType.ID)
+                        yield return usage;
                 }
+
+                if (_queryFailures == queryFailuresBefore)
+                    _languageMediaContentUsages[invariantLanguageBranchId.Value] = contentUsageOfContentTypes;
             }
             else if (type == BaseContentType.Block && blockTypeIds.Count > 0)
             {
@@ -564,7 +568,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                 }
 
                 contentUsageOfContentTypes = new Dictionary<int, (HashSet<ContentReference> ContentLinks, List<ContentUsage> ContentUsages)>();
-                _languageBlockContentUsages.Add(languageBranchId, contentUsageOfContentTypes);
+                var queryFailuresBefore = _queryFailures;
 
                 if (blockTypeIds.Count > 0)
                 {
@@ -583,7 +587,8 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                             continue;
 
                         entry.ContentUsages.Add(usage);
-                        yield return usage;
+                        if (typeId == contentType.ID)
+                            yield return usage;
                     }
 
                     // Then content found through property definitions of the block types. Example:
@@ -603,7 +608,8 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                             continue;
 
                         entry.ContentUsages.Add(usage);
-                        yield return usage;
+                        if (typeId == contentType.ID)
+                            yield return usage;
                     }
                 }
 
@@ -624,7 +630,8 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                             continue;
 
                         entry.ContentUsages.Add(usage);
-                        yield return usage;
+                        if (typeId == contentType.ID)
+                            yield return usage;
                     }
                 }
 
@@ -647,9 +654,13 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                             continue;
 
                         entry.ContentUsages.Add(usage);
-                        yield return usage;
+                        if (typeId == contentType.ID)
+                            yield return usage;
                     }
                 }
+
+                if (_queryFailures == queryFailuresBefore)
+                    _languageBlockContentUsages[languageBranchId] = contentUsageOfContentTypes;
             }
             else if (otherContentTypeIds.Count > 0)
             {
@@ -667,7 +678,7 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                 }
 
                 contentUsageOfContentTypes = new Dictionary<int, (HashSet<ContentReference> ContentLinks, List<ContentUsage> ContentUsages)>();
-                _languageOtherContentUsages.Add(languageBranchId, contentUsageOfContentTypes);
+                var queryFailuresBefore = _queryFailures;
 
                 await foreach (var (typeId, usage) in GetListContentOfContentTypeAsync(
                                    ListContentOfContentTypesAsync, contentType, otherContentTypeIds, languageBranchId, cancellationToken))
@@ -682,8 +693,12 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
                         continue;
 
                     entry.ContentUsages.Add(usage);
-                    yield return usage;
+                    if (typeId == contentType.ID)
+                        yield return usage;
                 }
+
+                if (_queryFailures == queryFailuresBefore)
+                    _languageOtherContentUsages[languageBranchId] = contentUsageOfContentTypes;
             }
         }
 
