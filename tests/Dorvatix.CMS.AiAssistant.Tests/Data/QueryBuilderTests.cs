@@ -1,3 +1,4 @@
+using Dorvatix.CMS.AiAssistant.AiTools.Features.ContentIssues;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic;
 using Dorvatix.CMS.AiAssistant.Data.Repositories;
 using Dorvatix.CMS.AiAssistant.Data.Repositories.QueryBuilders;
@@ -97,5 +98,42 @@ public class QueryBuilderTests
         Assert.Contains("sp.Language IN (@language0,@language1)", db.Commands[0]);
         Assert.Contains("sp.TotalItems > 0", db.Commands[0]);
         db.Commands.ForEach(sql => TSqlSchema.Parse(sql));
+    }
+
+    [Fact]
+    public async Task Content_issues_of_a_site_for_a_category_without_issue_types_build_valid_sql()
+    {
+        var (executor, db) = RecordingDb.Create();
+
+        await new ContentIssueRepository(executor).PaginateByLanguageAndSiteAsync(
+            new ListContentIssuesInput { Language = "en", SiteDefinitionId = Guid.NewGuid(), Category = SiteProfileCategory.Assessment }, true, false, true);
+
+        Assert.Equal(2, db.Commands.Count);
+        db.Commands.ForEach(sql => TSqlSchema.Parse(sql));
+    }
+
+    [Fact]
+    public async Task Assessment_page_summary_counts_only_pages_of_assessment_profiles()
+    {
+        var (executor, db) = RecordingDb.Create();
+
+        await new AssessmentCheckResultRepository(executor).GetPageSummaryAsync(Guid.NewGuid(), "en", AssessmentType.Seo, [Guid.NewGuid()]);
+
+        Assert.Contains("AND sp.Category = @Assessment", db.Commands.Single());
+        TSqlSchema.Parse(db.Commands.Single());
+    }
+
+    [Fact]
+    public async Task Keyword_versions_are_cloned_from_the_last_version_of_the_same_page()
+    {
+        var (executor, db) = RecordingDb.Create();
+
+        await new TargetKeywordVersionRepository(executor).TryCloneKeywordVersionsFromLastVersionAsync(42, 7, "en", null);
+
+        // The highest version, the "already cloned" check and the copied rows are all taken from
+        // this page, language and provider.
+        var sql = db.Commands.Single();
+        Assert.Equal(3, sql.Split("WHERE sp.PageId = @PageId AND sp.Language = @Language").Length - 1);
+        TSqlSchema.Parse(sql);
     }
 }
