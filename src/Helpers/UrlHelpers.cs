@@ -15,8 +15,8 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
         {
             domain = domain.Trim();
 
-            if (!domain.StartsWith(Uri.UriSchemeHttp, StringComparison.OrdinalIgnoreCase)
-                && !domain.StartsWith(Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase))
+            if (!domain.StartsWith(Uri.UriSchemeHttp + Uri.SchemeDelimiter, StringComparison.OrdinalIgnoreCase)
+                && !domain.StartsWith(Uri.UriSchemeHttps + Uri.SchemeDelimiter, StringComparison.OrdinalIgnoreCase))
             {
                 domain = Uri.UriSchemeHttps + "://" + domain;
             }
