@@ -102,6 +102,27 @@ public class AiToolsJobTests
         Assert.Contains(properties.Data!.TargetProperties, x => x.Name == nameof(RulePage.MetaTitle));
     }
 
+    [Fact]
+    public async Task A_site_added_after_one_editor_listed_the_sites_shows_for_every_editor()
+    {
+        var services = AiToolsTestHost.Create();
+        var store = services.GetRequiredService<EPiServer.StandIn.ContentStore>();
+        var http = services.GetRequiredService<IHttpContextAccessor>().HttpContext!;
+        async Task<string[]> SitesOf(string editor)
+        {
+            http.User = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, editor), new Claim(ClaimTypes.Role, "CmsAdmins")], "Test"));
+            var response = await services.GetRequiredService<ISiteDefinitionService>().GetAllAsync(new GetSiteDefinitionInput { Category = SiteProfileCategory.Metadata });
+            return response.Data!.Select(x => x.SiteName).ToArray();
+        }
+
+        await SitesOf("first");
+        await SitesOf("second");
+        store.Sites.Add(new EPiServer.Web.SiteDefinition { Id = Guid.NewGuid(), Name = "Second site", SiteUrl = new Uri("http://127.0.0.2:5080/"), StartPage = store.Sites[0].StartPage });
+
+        Assert.Equal(["Test site", "Second site"], await SitesOf("first"));
+        Assert.Equal(["Test site", "Second site"], await SitesOf("second"));
+    }
+
     public static TheoryData<string> DatabaseJobs => ["PropertySettings", "SiteProfiles", "Dashboard", "IssuePages", "AdditionalContexts", "TextGeneratorStatus", "IssueScan"];
 
     [Theory]
