@@ -64,4 +64,20 @@ public class IssueAnalysisRuleTests
         Assert.Equal([false, true], issues.Select(x => x.IsResolved));
         Assert.Equal("/globalassets/a.png", issues[0].SourceContentLink);
     }
+
+    [Fact]
+    public void A_configured_target_path_through_a_plain_value_finds_no_target_rather_than_a_top_level_namesake()
+    {
+        var page = new RulePage { MainBody = new XhtmlString("<p>Body text.</p>"), MetaTitle = "Welcome" };
+        var setting = new ContentIssueProperty(0, Guid.Empty)
+        {
+            TargetPropertyName = $"{nameof(RulePage.MainBody)}.{nameof(RulePage.MetaTitle)}",
+            ContentIssueType = ContentIssueType.MetaTitle,
+            ContentIssueScanType = ContentIssueScanType.PropertyConfiguration,
+        };
+
+        var pair = Assert.Single(Services.GetRequiredService<IPropertyLoader>().GetSourceTargetPropertyDataPairs(page, page, setting));
+
+        Assert.Null(pair.TargetPropertyData);
+    }
 }
