@@ -26,6 +26,8 @@ public class EditorArticlePage : PageData
 
     public virtual ContentArea Teasers { get; set; }
 
+    public virtual EditorTeaserBlock Summary { get; set; }
+
     [UIHint("ai-textarea")]
     [AiMetaTitleGenerator(PropertyCombinationType.Or, nameof(Heading), nameof(MainBody))]
     public virtual string MetaTitle { get; set; }
@@ -73,6 +75,7 @@ internal static class EditorSite
             "Heading": "Observability tools",
             "MainBody": "<p>Metrics show how a system behaves &amp; changes.</p>",
             "Teasers": [ { "contentLink": 10 } ],
+            "Summary": { "Text": "Traces follow a request", "InternalNote": "Not for a prompt either" },
             "Faqs": [ { "id": "1b7c9f52-0e4d-4a8b-9c31-6f2e5d8a7b40", "question": "What are metrics?", "answer": "Numbers over time." } ] } },
         { "id": 5, "type": "EditorArticlePage", "name": "Observerbarhet", "language": "sv",
           "properties": { "Heading": "Verktyg för observerbarhet", "MainBody": "<p>Mätvärden visar hur ett system beter sig.</p>" } }

@@ -73,6 +73,8 @@ public class TextSuggestionTests
     [Theory]
     // Html is flattened and decoded; content area blocks end in a period and excluded properties are left out.
     [InlineData(PropertyCombinationType.And, "MainBody,Teasers", "en", "Metrics show how a system behaves & changes.Dashboards gather both.")]
+    // A local block's excluded properties are left out too.
+    [InlineData(PropertyCombinationType.And, "Summary", "en", "Traces follow a request")]
     // Or takes the first property that has text.
     [InlineData(PropertyCombinationType.Or, "MetaTitle,Heading,MainBody", "sv", "Verktyg för observerbarhet")]
     public void Property_text_is_flattened_for_the_prompt(PropertyCombinationType combination, string names, string language, string expected)
