@@ -1,3 +1,4 @@
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Faqs;
 using Dorvatix.CMS.AiAssistant.Faqs;
 using Dorvatix.CMS.AiAssistant.Infrastructure.Localization;
 using Dorvatix.Licensing;
@@ -46,5 +47,17 @@ public class FaqGadgetTests
 
         Assert.False(loaded.IsSuccess);
         Assert.Equal(message, loaded.Message);
+    }
+
+    [Fact]
+    public void Regenerate_keeps_a_current_faq_that_no_suggestion_replaces()
+    {
+        FaqModel first = new() { Id = Guid.NewGuid(), Question = "What are metrics?", Answer = "Numbers over time." };
+        FaqModel second = new() { Id = Guid.NewGuid(), Question = "What are traces?", Answer = "Request paths." };
+
+        var merged = FaqSuggestionMerger.MergeGeneratedFaqs([first, second],
+            [new FaqModel { Id = first.Id, Question = "What is a metric?", Answer = "A number over time." }], new HashSet<Guid>());
+
+        Assert.Equal([(first.Id, "What is a metric?"), (second.Id, "What are traces?")], merged.Select(x => (x.Id, x.Question)));
     }
 }
