@@ -449,8 +449,9 @@ namespace Dorvatix.CMS.AiAssistant.TextSuggestions
             }
 
             // The Equals comparison is ordinal; translation requests and requests without
-            // PropertyName keep their names as given.
-            if (string.Equals(request.InstructionType, "AiTranslation") || string.IsNullOrEmpty(request.PropertyName))
+            // PropertyName or source names keep their names as given.
+            if (string.Equals(request.InstructionType, "AiTranslation") || string.IsNullOrEmpty(request.PropertyName)
+                || string.IsNullOrEmpty(request.SourcePropertyName))
             {
                 return;
             }
