@@ -69,7 +69,7 @@ internal static class EditorSite
         { "id": 1, "type": "SysRoot", "name": "Root" },
         { "id": 3, "type": "SysContentFolder", "parent": 1, "name": "Global assets" },
         { "id": 10, "type": "EditorTeaserBlock", "parent": 3, "name": "Teaser",
-          "properties": { "Text": "Dashboards gather both", "InternalNote": "Never in a prompt" } },
+          "properties": { "Text": "Dashboards  gather both", "InternalNote": "Never in a prompt" } },
         { "id": 5, "type": "EditorArticlePage", "parent": 1, "name": "Observability", "language": "en",
           "properties": {
             "Heading": "Observability tools",

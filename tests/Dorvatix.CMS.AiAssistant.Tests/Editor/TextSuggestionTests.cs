@@ -71,7 +71,7 @@ public class TextSuggestionTests
     }
 
     [Theory]
-    // Html is flattened and decoded; content area blocks end in a period and excluded properties are left out.
+    // Html is flattened and decoded; content area blocks end in a period and excluded properties are left out; runs of spaces in block text become one.
     [InlineData(PropertyCombinationType.And, "MainBody,Teasers", "en", "Metrics show how a system behaves & changes.Dashboards gather both.")]
     // A local block's excluded properties are left out too.
     [InlineData(PropertyCombinationType.And, "Summary", "en", "Traces follow a request")]
