@@ -157,6 +157,17 @@ public class ChatTests
         Assert.Equal(["snapshot", "deltaHello", "completed"], types);
     }
 
+    [Fact]
+    public async Task Stopping_the_queue_ends_every_worker_waiting_on_it()
+    {
+        var queue = new ChatExecutionQueue();
+        var workers = new[] { queue.ReadAllAsync(CancellationToken.None).ToListAsync().AsTask(), queue.ReadAllAsync(CancellationToken.None).ToListAsync().AsTask() };
+
+        Assert.Empty(queue.StopAcceptingAndDrain());
+        var read = await Task.WhenAll(workers).WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.All(read, Assert.Empty);
+    }
+
     [Theory]
     [InlineData(null, null, "", true)]
     [InlineData("WebAdmins", null, "WebEditors", false)]
