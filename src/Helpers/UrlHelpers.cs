@@ -15,8 +15,8 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
         {
             domain = domain.Trim();
 
-            if (!domain.StartsWith(Uri.UriSchemeHttp, StringComparison.OrdinalIgnoreCase)
-                && !domain.StartsWith(Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase))
+            if (!domain.StartsWith(Uri.UriSchemeHttp + Uri.SchemeDelimiter, StringComparison.OrdinalIgnoreCase)
+                && !domain.StartsWith(Uri.UriSchemeHttps + Uri.SchemeDelimiter, StringComparison.OrdinalIgnoreCase))
             {
                 domain = Uri.UriSchemeHttps + "://" + domain;
             }
@@ -52,9 +52,14 @@ namespace Dorvatix.CMS.AiAssistant.Helpers
                 urlBuilder.Host = domainWithoutScheme;
             }
 
+            if (urlBuilder.Path == null || !urlBuilder.Path.EndsWith("/"))
+            {
+                urlBuilder.Path += "/";
+            }
+
             url = urlBuilder.ToString();
 
-            return !url.EndsWith("/") ? $"{url}/" : url;
+            return url;
         }
 
         public static bool UrlBelongsToSite(string siteDomain, string url)
