@@ -279,7 +279,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunPageAudienceOverviewAsync(request, client, token),
             () => FailToGetPageInsights,
             cancellationToken,
-            60 * 60 * 24);
+            GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
     }
 
     public Task<Result<GetPageAudienceBreakdownApiResults>> GetPageAudienceBreakdownAsync(
@@ -309,7 +309,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunPageAudienceBreakdownAsync(request, client, token),
             () => FailToGetPageInsights,
             cancellationToken,
-            60 * 60 * 24);
+            GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
     }
 
     /// <summary>

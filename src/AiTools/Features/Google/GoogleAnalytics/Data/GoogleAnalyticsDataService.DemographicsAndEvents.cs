@@ -207,7 +207,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 (client, token) => RunDemographicTrendAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
                 cancellationToken,
-                86400);
+                GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
         }
 
         public async Task<Result<GetDemographicDistributionApiResults>> GetDemographicDistributionAsync(
@@ -235,7 +235,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 (client, token) => GetDemographicDistributionAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
                 cancellationToken,
-                86400);
+                GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
         }
 
         public async Task<Result<GetDemographicPerformanceApiResults>> GetDemographicPerformanceAsync(
@@ -260,7 +260,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 (client, token) => GetDemographicPerformanceAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
                 cancellationToken,
-                86400);
+                GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
         }
 
         /// <summary>
@@ -611,7 +611,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 (client, token) => GetEventOverviewAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventOverview,
                 cancellationToken,
-                86400
+                GoogleAnalyticsConstants.DataApi.CacheDurationSeconds
             );
         }
 
@@ -628,7 +628,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 (client, token) => GetEventOverviewTrendAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventOverviewTrend,
                 cancellationToken,
-                86400
+                GoogleAnalyticsConstants.DataApi.CacheDurationSeconds
             );
         }
 
@@ -682,7 +682,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 (client, token) => GetEventBreakdownAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetEventBreakdown,
                 cancellationToken,
-                86400);
+                GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
         }
 
         /// <summary>
@@ -707,7 +707,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 (client, token) => GetKeyEventContributionAsync(request, client, token),
                 () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetKeyEventContribution,
                 cancellationToken,
-                86400);
+                GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
         }
     }
 }

@@ -29,7 +29,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return await ExecuteCachedReportAsync<GetGeographicCoverageApiResults>(request, cacheKey, (client, token) => GetGeographicCoverageAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicDistributionApiResults>(request, cacheKey, (client, token) => GetGeographicDistributionAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetGeographicLocationPerformanceApiResults>> GetGeographicLocationPerformanceAsync(GetGeographicLocationPerformanceApiRequest request, CancellationToken cancellationToken) {
@@ -67,7 +67,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationPerformanceApiResults>(request, cacheKey, (client, token) => GetGeographicLocationPerformanceAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetGeographicLocationDetailOverviewApiResults>> GetGeographicLocationDetailOverviewAsync(GetGeographicLocationDetailOverviewApiRequest request, CancellationToken cancellationToken) {
@@ -88,7 +88,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationDetailOverviewApiResults>(request, cacheKey, (client, token) => GetGeographicLocationDetailOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetGeographicLocationAcquisitionMixApiResults>> GetGeographicLocationAcquisitionMixAsync(GetGeographicLocationAcquisitionMixApiRequest request, CancellationToken cancellationToken) {
@@ -99,7 +99,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationAcquisitionMixApiResults>(request, cacheKey, (client, token) => GetGeographicLocationAcquisitionMixAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetGeographicLocationDevicePerformanceApiResults>> GetGeographicLocationDevicePerformanceAsync(GetGeographicLocationDevicePerformanceApiRequest request, CancellationToken cancellationToken) {
@@ -108,7 +108,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         return ExecuteCachedReportAsync<GetGeographicLocationDevicePerformanceApiResults>(request, cacheKey, (client, token) => GetGeographicLocationDevicePerformanceAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>

@@ -225,7 +225,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunLandingPageTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageTrend,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetLandingPageDistributionApiResults>> GetLandingPageDistributionAsync(
@@ -247,7 +247,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetLandingPageDistributionAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageDistribution,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     private static FilterExpression CreateLandingPageFilter(IEnumerable<string> landingPages)

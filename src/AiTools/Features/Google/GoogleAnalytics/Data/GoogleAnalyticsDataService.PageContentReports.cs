@@ -233,7 +233,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                             (client, token) => RunPageContentEventBreakdownAsync(request, client, token),
                                             static () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
                                             cancellationToken,
-                                            cacheDurationSeconds: 60 * 60 * 24);
+                                            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                             runReport,
                                             static () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
                                             cancellationToken,
-                                            cacheDurationSeconds: 60 * 60 * 24);
+                                            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
         }
 
         /// <summary>

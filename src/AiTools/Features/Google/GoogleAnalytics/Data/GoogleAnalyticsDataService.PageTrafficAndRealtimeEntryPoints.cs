@@ -121,7 +121,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetFirstUserSourcesAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetFirstUserSources,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTrafficAcquisitionTrendApiResults>> GetTrafficAcquisitionTrendAsync(GetTrafficAcquisitionTrendApiRequest request, CancellationToken cancellationToken)
@@ -162,7 +162,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTrafficAcquisitionTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisitionTrend,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTrafficAcquisitionConversionRateApiResults>> GetTrafficAcquisitionConversionRateAsync(GetTrafficAcquisitionConversionRateApiRequest request, CancellationToken cancellationToken)
@@ -188,7 +188,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTrafficAcquisitionConversionRateAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisitionConversionRate,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetLandingPageOverviewApiResults>> GetLandingPageOverviewAsync(GetLandingPageOverviewApiRequest request, CancellationToken cancellationToken)
@@ -213,7 +213,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetLandingPageOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageOverview,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetLandingPageOverviewTrendApiResults>> GetLandingPageOverviewTrendAsync(GetLandingPageOverviewTrendApiRequest request, CancellationToken cancellationToken)
@@ -228,7 +228,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetLandingPageOverviewTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageOverviewTrend,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetLandingPagePerformanceApiResults>> GetLandingPagePerformanceAsync(GetLandingPagePerformanceApiRequest request, CancellationToken cancellationToken)
@@ -275,7 +275,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunPageTopEventsSimpleAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
     }
 
     public async Task<Result<GetPageTopEventsApiResults>> GetPageTopEventsComparisonAsync(GetPageTopEventsComparisonApiRequest request, CancellationToken cancellationToken)
@@ -304,7 +304,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunPageTopEventsPivotAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
     }
 
     public async Task<Result<GetPageDeviceCategoriesApiResults>> GetPageDeviceCategoriesAsync(GetPageDeviceCategoriesApiRequest request, CancellationToken cancellationToken)
@@ -326,7 +326,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetPageDeviceCategoriesAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
     }
 
     public async Task<Result<GetTrafficSourcesApiResults>> GetTrafficSourcesAsync(GetTrafficSourcesApiRequest request, CancellationToken cancellationToken)
@@ -348,7 +348,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTrafficSourcesAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficSources,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>
@@ -374,7 +374,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTopReferrersAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTopReferrers,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTopSearchEnginesApiResults>> GetTrafficAcquisitionTopSearchEnginesAsync(
@@ -396,7 +396,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTopSearchEnginesAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTopSearchEngines,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>

@@ -306,7 +306,7 @@ internal partial class GoogleAnalyticsDataService
         Func<BetaAnalyticsDataClient, CancellationToken, Task<T>> operation,
         Expression<Func<string>> failureMessage,
         CancellationToken cancellationToken,
-        int cacheDurationSeconds = 86400)
+        int cacheDurationSeconds = GoogleAnalyticsConstants.DataApi.CacheDurationSeconds)
         where T : GoogleAnalyticsDataApiResults
     {
         if (_cache.Get(cacheKey) is T cachedResult)

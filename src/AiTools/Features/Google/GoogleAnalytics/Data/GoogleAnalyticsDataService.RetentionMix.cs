@@ -351,7 +351,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 			(client, token) => GetSocialTrafficAsync(request, client, token),
 			() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetSocialTraffic,
 			cancellationToken,
-			86400);
+			GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
 	}
 
 	/// <summary>
@@ -380,7 +380,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 			(client, token) => GetSocialTrafficOverviewAsync(request, client, token),
 			() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetSocialTraffic,
 			cancellationToken,
-			86400);
+			GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
 	}
 
 	/// <summary>
@@ -400,7 +400,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 			(client, token) => GetSocialTrafficOverviewTrendAsync(request, client, token),
 			() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetSocialTrafficTrend,
 			cancellationToken,
-			86400);
+			GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
 	}
 
 	/// <summary>
@@ -447,7 +447,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 			(client, token) => GetSocialTrafficByNetworkAsync(request, client, token),
 			() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetSocialTrafficByNetwork,
 			cancellationToken,
-			86400);
+			GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
 	}
 
 	/// <summary>
@@ -467,7 +467,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 			(client, token) => GetTopSocialCampaignsAsync(request, client, token),
 			() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTopSocialCampaigns,
 			cancellationToken,
-			86400);
+			GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
 	}
 
 	/// <summary>
@@ -487,7 +487,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 			(client, token) => GetTopSocialLandingPagesAsync(request, client, token),
 			() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTopSocialLandingPages,
 			cancellationToken,
-			86400);
+			GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
 	}
 
 	/// <summary>
@@ -506,7 +506,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 			(client, token) => GetSocialTrafficByDeviceAsync(request, client, token),
 			() => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetSocialTrafficByDevice,
 			cancellationToken,
-			86400);
+			GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
 	}
 
 	/// <summary>

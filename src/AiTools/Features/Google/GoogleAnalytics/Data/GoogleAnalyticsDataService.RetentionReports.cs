@@ -105,7 +105,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunRetentionOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetRetentionOverviewTrendApiResults>> GetRetentionOverviewTrendAsync(GetRetentionOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
@@ -118,7 +118,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunRetentionOverviewTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetRetentionUserMixTrendApiResults>> GetRetentionUserMixTrendAsync(GetRetentionUserMixApiRequest request, CancellationToken cancellationToken = default)
@@ -131,7 +131,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunRetentionUserMixTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetRetentionUserMixOverviewApiResults>> GetRetentionUserMixOverviewAsync(GetRetentionUserMixOverviewApiRequest request, CancellationToken cancellationToken = default)
@@ -149,7 +149,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunRetentionUserMixOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetRetentionCohortApiResults>> GetRetentionCohortAsync(GetRetentionCohortApiRequest request, CancellationToken cancellationToken = default)
@@ -162,7 +162,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunRetentionCohortAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRetention,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     private static async Task<GetRetentionOverviewApiResults> RunRetentionOverviewAsync(GetRetentionOverviewApiRequest request, BetaAnalyticsDataClient client, CancellationToken cancellationToken)

@@ -63,7 +63,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
                     // 86400 seconds is one day; it is passed to the helper, which returns the
                     // duration actually applied to the entry.
                     var cacheDurationSeconds =
-                        await GetCacheDurationSecondsAsync(totalsRequest, 86400, cancellationToken);
+                        await GetCacheDurationSecondsAsync(totalsRequest, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds, cancellationToken);
                     totals = await GetSocialTrafficByNetworkAsync(totalsRequest, client, cancellationToken);
                     // The entry is stored with a size of 262144 and the computed duration, and
                     // later callers with the same key read it from the cache instead of calling
@@ -195,7 +195,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTechnologyPerformanceAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTopScreenResolutionTrendApiResults>> GetTopScreenResolutionTrendAsync(
@@ -217,7 +217,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTopScreenResolutionTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyPerformance,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTechnologyDeviceOverviewApiResults>> GetTechnologyDeviceOverviewAsync(
@@ -240,7 +240,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTechnologyDeviceOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTechnologyBrowserOverviewApiResults>> GetTechnologyBrowserOverviewAsync(
@@ -263,7 +263,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTechnologyBrowserOverviewAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverview,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTechnologyBrowserOverviewTrendApiResults>> GetTechnologyBrowserOverviewTrendAsync(
@@ -278,7 +278,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetTechnologyBrowserOverviewTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTechnologyOverviewTrend,
             cancellationToken,
-            cacheDurationSeconds: 86400);
+            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>

@@ -186,7 +186,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // 86400 seconds, one day, is passed to GetCacheDurationSecondsAsync as the default
         // duration.
-        var cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, 86400, cancellationToken);
+        var cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds, cancellationToken);
         // Groups by sessionSource and then by period, limited to the Organic Social and Paid
         // Social channel groups, with a source filter only when sources were selected.
         var report = await RunTrafficTrendReportAsync(

@@ -220,14 +220,14 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // The last argument, 86400, is the cache lifetime (24 × 60 × 60 seconds). The message
         // selector is passed unevaluated and is used only when the report fails.
-        return await ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficAcquisitionOverviewAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return await ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficAcquisitionOverviewAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetTrafficAcquisitionOverviewTrendApiResults>> GetTrafficAcquisitionOverviewTrendAsync(GetTrafficAcquisitionOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
     {
         string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionOverviewTrendCacheKey(request);
 
-        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficAcquisitionOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficAcquisitionOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetTrafficTimeDistributionApiResults>> GetTrafficTimeDistributionAsync(GetTrafficTimeDistributionApiRequest request, CancellationToken cancellationToken = default)
@@ -241,35 +241,35 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         string cacheKey = _cacheKeyHelper.CreateTrafficTimeDistributionCacheKey(request);
 
-        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficTimeDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunTrafficTimeDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetTrafficAcquisitionChannelOverviewTrendApiResults>> GetTrafficAcquisitionChannelOverviewTrendAsync(GetTrafficAcquisitionChannelOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
     {
         string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionChannelOverviewTrendCacheKey(request);
 
-        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunChannelOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunChannelOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetTrafficAcquisitionSourceMediumOverviewTrendApiResults>> GetTrafficAcquisitionSourceMediumOverviewTrendAsync(GetTrafficAcquisitionSourceMediumOverviewTrendApiRequest request, CancellationToken cancellationToken = default)
     {
         string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionSourceMediumOverviewTrendCacheKey(request);
 
-        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunSourceMediumOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunSourceMediumOverviewTrendAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetTrafficAcquisitionChannelPerformanceApiResults>> GetTrafficAcquisitionChannelPerformanceAsync(GetTrafficAcquisitionChannelPerformanceApiRequest request, CancellationToken cancellationToken = default)
     {
         string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionChannelPerformanceCacheKey(request);
 
-        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunChannelPerformanceAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunChannelPerformanceAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public Task<Result<GetTrafficAcquisitionSourceMediumPerformanceApiResults>> GetTrafficAcquisitionSourceMediumPerformanceAsync(GetTrafficAcquisitionSourceMediumPerformanceApiRequest request, CancellationToken cancellationToken = default)
     {
         string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionSourceMediumPerformanceCacheKey(request);
 
-        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunSourceMediumPerformanceAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return ExecuteCachedReportAsync(request, cacheKey, (client, token) => RunSourceMediumPerformanceAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetTrafficAcquisitionSourceMediumDistributionApiResults>> GetTrafficAcquisitionSourceMediumDistributionAsync(GetTrafficAcquisitionSourceMediumDistributionApiRequest request, CancellationToken cancellationToken = default)
@@ -282,7 +282,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         string cacheKey = _cacheKeyHelper.CreateTrafficAcquisitionSourceMediumDistributionCacheKey(request);
 
-        return await ExecuteCachedReportAsync(request, cacheKey, (client, token) => GetTrafficAcquisitionSourceMediumDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, 86400);
+        return await ExecuteCachedReportAsync(request, cacheKey, (client, token) => GetTrafficAcquisitionSourceMediumDistributionAsync(request, client, token), () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetTrafficAcquisition, cancellationToken, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>

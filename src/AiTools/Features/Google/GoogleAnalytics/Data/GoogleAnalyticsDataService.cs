@@ -60,7 +60,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, ct) => GetAiTrafficOverviewAsync(request, client, ct),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetAiTrafficOverview,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, ct) => GetAiTrafficOverviewTrendAsync(request, client, ct),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetAiTrafficOverviewTrend,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>
@@ -106,7 +106,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, ct) => GetAiTrafficSourceShareAsync(request, client, ct),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetAiTrafficSourceShare,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetAiTrafficSourcePerformanceApiResults>> GetAiTrafficSourcePerformanceAsync(
@@ -291,7 +291,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // The cache lifetime is read before the report runs, with 86400 seconds as the default
         // passed in.
-        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, 86400, cancellationToken);
+        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds, cancellationToken);
         string dimension = GoogleAnalyticsPeriodHelper.GetPeriodDimension(request.PeriodType);
 
         // The source filter is combined with the stream and country filter, so rows cover only the
@@ -401,7 +401,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             return new(lockedCachedSources, null);
         }
 
-        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, 86400, cancellationToken);
+        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds, cancellationToken);
 
         // Only the source dimension is requested, so each row totals one raw source over the whole
         // date range.
