@@ -85,7 +85,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             Metrics = { performanceMetrics },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
         createRequest.OrderBys.Add(CreateDimensionOrderBy("sessionSource"));
 

@@ -128,7 +128,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             Metrics = { new Metric { Name = "sessions" } },
             DimensionFilter = GoogleAnalyticsDataService.CombineDimensionFilters(GoogleAnalyticsDataService.CreateCampaignDimensionFilter(request.DataStreamId, request.CountryId), GoogleAnalyticsDataService.CreateCampaignNameFilter(campaignNames)),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
         RunReportResponse trendResponse = await RunReportAsync(client, trendReportRequest, cancellationToken);
         // Rows need both the campaign and the period dimension plus the sessions metric, and the

@@ -400,7 +400,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
         {
             CreateDemographicMetric(request.Metric)
         },
-                Limit = 250000,
+                Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows,
                 OrderBys =
         {
             CreateDimensionOrderBy(demographicDimension, desc: false),

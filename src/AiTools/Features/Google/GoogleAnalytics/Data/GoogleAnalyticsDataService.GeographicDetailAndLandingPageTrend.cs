@@ -321,7 +321,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             [request.DateRange]);
         // A high row cap, since this report has one row per page per period; the first request's
         // Limit has already capped how many pages there are.
-        trendRequest.Limit = 250_000;
+        trendRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
         trendRequest.OrderBys.Add(CreateDimensionOrderBy("landingPage", false));
         trendRequest.OrderBys.Add(CreateNumericDimensionOrderBy(periodDimension, false));
         var trendReport = await RunReportAsync(client, trendRequest, cancellationToken);

@@ -100,7 +100,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             {
                 MetricAggregation.Total
             },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         // Largest values come first. Ties are ordered by location name ascending: two countries
@@ -163,7 +163,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             {
                 MetricAggregation.Total
             },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         // Channels with equal sessions are ordered by channel name, which keeps the output the
@@ -224,7 +224,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             {
                 MetricAggregation.Total
             },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         runReportRequest.OrderBys.Add(CreateMetricOrderBy("activeUsers", desc: true));

@@ -378,7 +378,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                                 CreatePageContentFilter(request),
                                                 request.DateRanges);
             // The high row limit allows every day of every range to be returned in one call.
-            gaRequest.Limit = 250000;
+            gaRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
             // The date values are sorted as numbers in ascending order, so the items come out
             // oldest first, with rows from different ranges interleaved by day.
             gaRequest.OrderBys.Add(CreateNumericDimensionOrderBy("date",

@@ -198,7 +198,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             new[] { request.DateRange });
         // Raises the row cap above the API default so that long ranges split into fine periods are
         // not cut off.
-        reportRequest.Limit = 250000;
+        reportRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
 
         var report = await RunReportAsync(client, reportRequest, cancellationToken);
         return new GetRetentionOverviewTrendApiResults
@@ -231,7 +231,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             },
             CreateDimensionFilter(request.DataStreamId, request.CountryId),
             new[] { request.DateRange });
-        reportRequest.Limit = 250000;
+        reportRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
 
         var report = await RunReportAsync(client, reportRequest, cancellationToken);
         // Total users is fetched per period on its own. Adding up the new and returning rows could
@@ -248,7 +248,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             },
             CreateDimensionFilter(request.DataStreamId, request.CountryId),
             new[] { request.DateRange });
-        totalUsersRequest.Limit = 250000;
+        totalUsersRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
 
         var totalUsersReport = await RunReportAsync(client, totalUsersRequest, cancellationToken);
         // Keys the totals by the raw period dimension value, which must match the period strings
@@ -362,7 +362,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
                 }
             },
             DimensionFilter = CreateDimensionFilter(request.DataStreamId, request.CountryId),
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         var report = await RunReportAsync(client, reportRequest, cancellationToken);

@@ -358,7 +358,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             OrderBys = {
                 CreateDimensionOrderBy("sessionSource", false)
             },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         }, cancellationToken);
 
         // Each metric value is paired with reportMetrics by position, so the dictionary keys
@@ -452,7 +452,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             DimensionFilter = CreateSocialTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
             Metrics = { reportMetrics.Select(CreateSocialTrafficMetric) },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
         // Sorted by campaign name first and then by source within each campaign.
         runReportRequest.OrderBys.Add(CreateDimensionOrderBy("sessionCampaignName", false));

@@ -38,7 +38,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             DimensionFilter = CreateDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges   = { request.DateRange },
             Metrics      = { browserMetrics },
-            Limit        = 250000,
+            Limit        = GoogleAnalyticsConstants.ReportLimits.MaxReportRows,
         };
         // Rows come back ordered by period and then by browser name.
         reportRequest.OrderBys.Add(CreateNumericDimensionOrderBy(periodDimension));
@@ -351,7 +351,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         RunReportRequest reportRequest = CreateReportRequest(request.PropertyId, ["sessionDefaultChannelGroup", periodDimension], [selectedMetric], filter, [request.DateRange]);
         // The limit is raised to 250000 so that all channel and period combinations fit in one
         // response.
-        reportRequest.Limit = 250000;
+        reportRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
         reportRequest.OrderBys.Add(CreateDimensionOrderBy("sessionDefaultChannelGroup"));
         reportRequest.OrderBys.Add(CreateNumericDimensionOrderBy(periodDimension));
 

@@ -33,7 +33,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             [request.DateRange]);
         // A high row cap lets a long range split by day come back in one response, so periods are
         // not cut off before gap filling.
-        reportRequest.Limit = 250000;
+        reportRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
 
         RunReportResponse response = await RunReportAsync(client, reportRequest, cancellationToken);
         // Rows are keyed by their period start date, and each period without a row gets an item
@@ -145,7 +145,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             [request.DateRange]);
         // The same high cap as the overview trend, because the row count here grows as pairs times
         // periods.
-        reportRequest.Limit = 250000;
+        reportRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
 
         string periodDimension = GoogleAnalyticsPeriodHelper.GetPeriodDimension(request.PeriodType);
         reportRequest.OrderBys.Add(CreateDimensionOrderBy("sessionSource", false));

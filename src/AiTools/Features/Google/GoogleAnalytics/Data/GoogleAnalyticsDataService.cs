@@ -202,7 +202,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             Metrics = { aiTrafficTrendMetrics },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
         // Orders rows by the period dimension treated as a number.
         reportRequest.OrderBys.Add(CreateNumericDimensionOrderBy(dimension));
@@ -309,7 +309,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
                 CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                 CreateAiTrafficSourceFilter(selectedSources)),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         reportRequest.Metrics.AddRange(
@@ -414,7 +414,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         reportRequest.Metrics.AddRange(
@@ -482,7 +482,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
             MetricAggregations = { MetricAggregation.Total },
-            Limit = 250000,
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows,
             OrderBys =
             {
                 CreateMetricOrderBy("sessions", desc: true),
@@ -594,7 +594,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             MetricAggregations = { MetricAggregation.Total },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000,
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows,
             OrderBys =
             {
                 CreateMetricOrderBy("sessions", desc: true),
