@@ -231,7 +231,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             runReport,
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRealtimeStatistics,
             cancellationToken,
-            60);
+            GoogleAnalyticsConstants.Realtime.CacheDurationSeconds);
     }
 
     private static async Task<GetPageRealtimeOverviewApiResults> RunPageRealtimeOverviewAsync(
@@ -413,7 +413,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         var hasInvalidScope =
             !GoogleAnalyticsConstants.Realtime.IsSupportedBreakdown(request.Dimension, request.Metrics) ||
             !request.Metrics.Contains(request.SortBy, StringComparer.Ordinal) ||
-            request.Limit is < 1 or > 50 ||
+            request.Limit is < 1 or > GoogleAnalyticsConstants.Realtime.MaxBreakdownLimit ||
             request.Country != null && (request.Dimension != "city" || string.IsNullOrWhiteSpace(request.Country));
 
         if (hasInvalidScope)
@@ -435,7 +435,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunRealtimeBreakdownAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRealtimeBreakdown,
             cancellationToken,
-            60);
+            GoogleAnalyticsConstants.Realtime.CacheDurationSeconds);
     }
 
     /// <summary>

@@ -87,7 +87,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetRealtimeStatisticsAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRealtimeStatistics,
             cancellationToken,
-            60);
+            GoogleAnalyticsConstants.Realtime.CacheDurationSeconds);
     }
 
     /// <summary>
@@ -104,7 +104,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetRealtimeTrafficAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetRealtimeTraffic,
             cancellationToken,
-            60);
+            GoogleAnalyticsConstants.Realtime.CacheDurationSeconds);
     }
 
     /// <summary>
