@@ -218,7 +218,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 || !request.DateRanges.Any()
                 || request.Dimensions.Length == 0
                 || request.Limit <= 0
-                || request.Limit > 100000 / request.DateRanges.Count())
+                || request.Limit > GoogleAnalyticsConstants.ReportLimits.MaxPivotCellsPerRequest / request.DateRanges.Count())
             {
                 // Invalid input returns a completed failed result with the localised page-insights
                 // message. Nothing is cached or requested.

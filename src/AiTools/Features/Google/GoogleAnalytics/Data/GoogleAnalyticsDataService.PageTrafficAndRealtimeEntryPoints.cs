@@ -289,7 +289,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         // stays within 100000. For example, 3 ranges give 100000 / 3 = 33333, so a limit of 40000
         // is rejected, while 1 range allows up to 100000.
         if (string.IsNullOrWhiteSpace(request.PagePath) || request.Limit <= 0 || !request.DateRanges.Any() ||
-            request.Limit > 100000 / request.DateRanges.Count())
+            request.Limit > GoogleAnalyticsConstants.ReportLimits.MaxPivotCellsPerRequest / request.DateRanges.Count())
         {
             return Result<GetPageTopEventsApiResults>.Failure(
                 _localizationService.Translate(
