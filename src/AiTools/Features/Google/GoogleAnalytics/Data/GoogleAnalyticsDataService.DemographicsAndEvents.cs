@@ -245,7 +245,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             // Limit must fall in the range 1 to 20 inclusive; the metric is not checked here.
             if (!GoogleAnalyticsConstants.DemographicDimensions.All.Contains(request.Dimension) ||
                 request.Limit < 1 ||
-                request.Limit > 20)
+                request.Limit > GoogleAnalyticsConstants.Dashboard.MaxDemographicPerformanceLimit)
             {
                 return Result<GetDemographicPerformanceApiResults>.Failure(
                     _localizationService.Translate(

@@ -63,8 +63,8 @@ public class GetAiTrafficSourceTrendInput : GetGoogleAnalyticsDashboardInput, IV
     /// <summary>
     /// A Limit outside 1 to 100, such as 0 or 101, fails validation; when omitted it stays 5.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, Google.GoogleAnalytics.GoogleAnalyticsConstants.Dashboard.MaxAiTrafficSourceTrendLimit)]
+    public int Limit { get; set; } = Google.GoogleAnalytics.GoogleAnalyticsConstants.Dashboard.DefaultAiTrafficSourceTrendLimit;
 
     public IEnumerable<ValidationResult> Validate(ValidationContext validationContext)
     {
@@ -115,8 +115,8 @@ public class GetAiTrafficSourceTrendResponse : GoogleAnalyticsResultDataResponse
 public class GetAiTrafficSourceShareInput : GetGoogleAnalyticsDashboardInput
 {
     public PeriodLength Period { get; set; }
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, Google.GoogleAnalytics.GoogleAnalyticsConstants.Dashboard.MaxAiTrafficSourceShareLimit)]
+    public int Limit { get; set; } = Google.GoogleAnalytics.GoogleAnalyticsConstants.Dashboard.DefaultAiTrafficSourceShareLimit;
 }
 
 public class AiTrafficSourceShareItemModel

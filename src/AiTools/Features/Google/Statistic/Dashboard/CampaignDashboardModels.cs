@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
 using Dorvatix.CMS.AiAssistant.AiTools.Features.Shared;
 using Dorvatix.CMS.AiAssistant.Data.Types;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
@@ -27,8 +28,8 @@ public class GetCampaignSessionsTrendInput : GetGoogleAnalyticsDashboardInput
     /// <summary>
     /// Defaults to 5 series; a value outside 1 to 100, such as 0 or 101, fails validation.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxCampaignSessionsTrendLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultCampaignSessionsTrendLimit;
 }
 
 public class GetCampaignPerformanceInput : GoogleAnalyticsPagedInput, IValidatableObject

@@ -43,8 +43,8 @@ public class GetKeyEventContributionInput : GetGoogleAnalyticsDashboardInput
     /// <summary>
     /// Gets or sets the maximum number of key events to return.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxKeyEventContributionLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultKeyEventContributionLimit;
 }
 
 /// <summary>

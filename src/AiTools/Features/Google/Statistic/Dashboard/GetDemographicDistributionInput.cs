@@ -3,11 +3,12 @@
  * defaults to 6.
  */
 using System.ComponentModel.DataAnnotations;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 
 public class GetDemographicDistributionInput : DemographicInput
 {
-    [Range(1, 100)]
-    public int Limit { get; set; } = 6;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxDemographicDistributionLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultDemographicDistributionLimit;
 }

@@ -15,8 +15,8 @@ public class GetDemographicPerformanceInput : GetGoogleAnalyticsDashboardInput, 
     /// The default of 20 is also the upper bound, so leaving Limit out asks for the largest allowed
     /// count.
     /// </summary>
-    [Range(1, 20)]
-    public int Limit { get; set; } = 20;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxDemographicPerformanceLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultDemographicPerformanceLimit;
 
     public string Dimension { get; set; } = "age";
     public PeriodLength Period { get; set; }

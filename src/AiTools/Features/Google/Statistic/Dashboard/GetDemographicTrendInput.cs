@@ -3,11 +3,12 @@
  * to 5.
  */
 using System.ComponentModel.DataAnnotations;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
 
 namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 
 public class GetDemographicTrendInput : DemographicInput
 {
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxDemographicTrendLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultDemographicTrendLimit;
 }

@@ -11,8 +11,8 @@ public class GetLandingPageTrendInput : GetGoogleAnalyticsDashboardInput, IValid
 {
     public PeriodLength Period { get; set; }
     public string Metric { get; set; } = "sessions";
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxLandingPageTrendLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultLandingPageTrendLimit;
     public IEnumerable<ValidationResult> Validate(ValidationContext validationContext)
     {
         // A null, empty or whitespace Metric fails the first test and skips the lookup; any other

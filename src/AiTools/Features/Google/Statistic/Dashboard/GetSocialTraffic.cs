@@ -25,8 +25,8 @@ public class GetSocialTrafficTrendInput : GetGoogleAnalyticsDashboardInput, IVal
     /// <summary>
     /// Data-annotation validation limits this to 1 through 100 inclusive; the default of 5 passes.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxSocialTrafficTrendLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultSocialTrafficTrendLimit;
 
     /// <summary>
     /// Yields one error bound to Metric, listing the allowed names, when Metric is blank or not
@@ -60,8 +60,8 @@ public class GetTopSocialLandingPagesInput : GetGoogleAnalyticsDashboardInput
     /// <summary>
     /// Same inclusive 1 through 100 bound and default of 5 as the trend input's Limit.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxTopSocialLandingPagesLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultTopSocialLandingPagesLimit;
 }
 
 public class GetSocialTrafficByDeviceInput : GetGoogleAnalyticsDashboardInput

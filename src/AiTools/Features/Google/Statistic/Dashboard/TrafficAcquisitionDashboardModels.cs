@@ -107,8 +107,8 @@ public class GetTrafficAcquisitionChannelTrendInput : GetGoogleAnalyticsDashboar
     /// Values below 1 or above 100 fail model validation: 0 and 101 are rejected, while 1 and 100
     /// pass. If the query omits the value, the default of 5 stays.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxTrafficAcquisitionChannelTrendLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultTrafficAcquisitionChannelTrendLimit;
 
     /// <summary>
     /// The same single-error rule as the other metric inputs: a blank value, or any value outside
@@ -163,8 +163,8 @@ public class GetTrafficAcquisitionSourceMediumTrendInput : GetGoogleAnalyticsDas
     /// <summary>
     /// The same 1 to 100 range and default of 5 as the channel trend limit.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxTrafficAcquisitionSourceMediumLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultTrafficAcquisitionSourceMediumLimit;
 
     /// <summary>
     /// Identical to the channel trend check, so both trend endpoints accept exactly the same metric
@@ -304,8 +304,8 @@ public class GetTrafficAcquisitionSourceMediumDistributionInput : GetGoogleAnaly
     /// <summary>
     /// An omitted value keeps 6; 0 or 101 fails model validation.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 6;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxSourceMediumDistributionLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultSourceMediumDistributionLimit;
 }
 
 /// <summary>
@@ -337,8 +337,8 @@ public class GetTrafficAcquisitionTopReferrersInput : GetGoogleAnalyticsDashboar
     /// </summary>
     public PeriodLength Period { get; set; }
 
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxTopReferrersLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultTopReferrersLimit;
 }
 
 /// <summary>
@@ -352,8 +352,8 @@ public class GetTrafficAcquisitionTopSearchEnginesInput : GetGoogleAnalyticsDash
     /// </summary>
     public PeriodLength Period { get; set; }
 
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxTopSearchEnginesLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultTopSearchEnginesLimit;
 }
 
 /// <summary>
