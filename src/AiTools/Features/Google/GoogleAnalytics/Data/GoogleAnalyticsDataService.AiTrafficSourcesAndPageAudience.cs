@@ -293,7 +293,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (string.IsNullOrWhiteSpace(request.PagePath) ||
             !request.DateRanges.Any() ||
             request.Limit <= 0 ||
-            request.Limit > 100 ||
+            request.Limit > GoogleAnalyticsConstants.PageInsights.MaxAudienceBreakdownLimit ||
             !TryGetAudienceBreakdownDimensions(request.Dimension, out var dimensionNames) ||
             (!string.Equals(request.SortBy, "activeUsers", StringComparison.OrdinalIgnoreCase) &&
              !string.Equals(request.SortBy, "value", StringComparison.OrdinalIgnoreCase)))

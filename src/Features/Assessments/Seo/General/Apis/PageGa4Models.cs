@@ -111,8 +111,8 @@ public class GetPageAudienceBreakdownInput : IValidatableObject
     /// <summary>
     /// The maximum number of dimension values to return.
     /// </summary>
-    [Range(1, 100)]
-    public int Limit { get; set; } = 5;
+    [Range(1, GoogleAnalyticsConstants.PageInsights.MaxAudienceBreakdownLimit)]
+    public int Limit { get; set; } = GoogleAnalyticsConstants.PageInsights.DefaultAudienceBreakdownLimit;
 
     /// <summary>
     /// Optional comparison period to use.
