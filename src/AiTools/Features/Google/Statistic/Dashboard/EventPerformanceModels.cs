@@ -212,8 +212,8 @@ public class GetEventBreakdownInput : GoogleAnalyticsPagedInput, IValidatableObj
     /// <summary>
     /// Gets or sets the number of rows per page.
     /// </summary>
-    [Range(1, 100)]
-    public override int ItemsPerPage { get; set; } = 10;
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxEventBreakdownPageSize)]
+    public override int ItemsPerPage { get; set; } = GoogleAnalyticsConstants.Dashboard.DefaultEventBreakdownPageSize;
 
     /// <summary>
     /// Gets or sets the GA4 sort field.

@@ -3,6 +3,7 @@
  * items.
  */
 using System.ComponentModel.DataAnnotations;
+using Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics;
 using Dorvatix.CMS.AiAssistant.Models.Requests;
 using Dorvatix.CMS.AiAssistant.Models.Responses;
 
@@ -10,10 +11,10 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.Statistic.Dashboard;
 
 public abstract class GoogleAnalyticsPagedInput : ListInput
 {
-    [Range(1, 21474837)]
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxDashboardPage)]
     public override int Page { get; set; }
 
-    [Range(1, 100)]
+    [Range(1, GoogleAnalyticsConstants.Dashboard.MaxDashboardPageSize)]
     public override int ItemsPerPage { get; set; }
 
     /// <summary>
