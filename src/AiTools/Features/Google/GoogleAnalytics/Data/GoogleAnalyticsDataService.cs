@@ -60,7 +60,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, ct) => GetAiTrafficOverviewAsync(request, client, ct),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetAiTrafficOverview,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, ct) => GetAiTrafficOverviewTrendAsync(request, client, ct),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetAiTrafficOverviewTrend,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     /// <summary>
@@ -106,7 +106,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, ct) => GetAiTrafficSourceShareAsync(request, client, ct),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetAiTrafficSourceShare,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetAiTrafficSourcePerformanceApiResults>> GetAiTrafficSourcePerformanceAsync(
@@ -202,7 +202,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             Metrics = { aiTrafficTrendMetrics },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
         // Orders rows by the period dimension treated as a number.
         reportRequest.OrderBys.Add(CreateNumericDimensionOrderBy(dimension));
@@ -291,7 +291,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // The cache lifetime is read before the report runs, with 86400 seconds as the default
         // passed in.
-        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, 86400, cancellationToken);
+        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds, cancellationToken);
         string dimension = GoogleAnalyticsPeriodHelper.GetPeriodDimension(request.PeriodType);
 
         // The source filter is combined with the stream and country filter, so rows cover only the
@@ -309,7 +309,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
                 CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                 CreateAiTrafficSourceFilter(selectedSources)),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         reportRequest.Metrics.AddRange(
@@ -401,7 +401,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             return new(lockedCachedSources, null);
         }
 
-        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, 86400, cancellationToken);
+        int cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds, cancellationToken);
 
         // Only the source dimension is requested, so each row totals one raw source over the whole
         // date range.
@@ -414,7 +414,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
 
         reportRequest.Metrics.AddRange(
@@ -482,7 +482,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
             MetricAggregations = { MetricAggregation.Total },
-            Limit = 250000,
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows,
             OrderBys =
             {
                 CreateMetricOrderBy("sessions", desc: true),
@@ -594,7 +594,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             MetricAggregations = { MetricAggregation.Total },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000,
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows,
             OrderBys =
             {
                 CreateMetricOrderBy("sessions", desc: true),

@@ -225,7 +225,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunLandingPageTrendAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageTrend,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     public async Task<Result<GetLandingPageDistributionApiResults>> GetLandingPageDistributionAsync(
@@ -247,7 +247,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => GetLandingPageDistributionAsync(request, client, token),
             () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetLandingPageDistribution,
             cancellationToken,
-            86400);
+            GoogleAnalyticsConstants.DataApi.CacheDurationSeconds);
     }
 
     private static FilterExpression CreateLandingPageFilter(IEnumerable<string> landingPages)
@@ -321,7 +321,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             [request.DateRange]);
         // A high row cap, since this report has one row per page per period; the first request's
         // Limit has already capped how many pages there are.
-        trendRequest.Limit = 250_000;
+        trendRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
         trendRequest.OrderBys.Add(CreateDimensionOrderBy("landingPage", false));
         trendRequest.OrderBys.Add(CreateNumericDimensionOrderBy(periodDimension, false));
         var trendReport = await RunReportAsync(client, trendRequest, cancellationToken);

@@ -218,7 +218,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                 || !request.DateRanges.Any()
                 || request.Dimensions.Length == 0
                 || request.Limit <= 0
-                || request.Limit > 100000 / request.DateRanges.Count())
+                || request.Limit > GoogleAnalyticsConstants.ReportLimits.MaxPivotCellsPerRequest / request.DateRanges.Count())
             {
                 // Invalid input returns a completed failed result with the localised page-insights
                 // message. Nothing is cached or requested.
@@ -233,7 +233,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                             (client, token) => RunPageContentEventBreakdownAsync(request, client, token),
                                             static () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
                                             cancellationToken,
-                                            cacheDurationSeconds: 60 * 60 * 24);
+                                            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                             runReport,
                                             static () => LocalizationResources.SeoManager.GoogleAnalytics.FailToGetPageInsights,
                                             cancellationToken,
-                                            cacheDurationSeconds: 60 * 60 * 24);
+                                            cacheDurationSeconds: GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                                                 CreatePageContentFilter(request),
                                                 request.DateRanges);
             // The high row limit allows every day of every range to be returned in one call.
-            gaRequest.Limit = 250000;
+            gaRequest.Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows;
             // The date values are sorted as numbers in ascending order, so the items come out
             // oldest first, with rows from different ranges interleaved by day.
             gaRequest.OrderBys.Add(CreateNumericDimensionOrderBy("date",

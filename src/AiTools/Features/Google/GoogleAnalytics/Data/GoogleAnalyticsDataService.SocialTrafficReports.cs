@@ -186,7 +186,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
 
         // 86400 seconds, one day, is passed to GetCacheDurationSecondsAsync as the default
         // duration.
-        var cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, 86400, cancellationToken);
+        var cacheDurationSeconds = await GetCacheDurationSecondsAsync(request, GoogleAnalyticsConstants.DataApi.CacheDurationSeconds, cancellationToken);
         // Groups by sessionSource and then by period, limited to the Organic Social and Paid
         // Social channel groups, with a source filter only when sources were selected.
         var report = await RunTrafficTrendReportAsync(
@@ -358,7 +358,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             OrderBys = {
                 CreateDimensionOrderBy("sessionSource", false)
             },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         }, cancellationToken);
 
         // Each metric value is paired with reportMetrics by position, so the dictionary keys
@@ -452,7 +452,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             DimensionFilter = CreateSocialTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
             Metrics = { reportMetrics.Select(CreateSocialTrafficMetric) },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
         // Sorted by campaign name first and then by source within each campaign.
         runReportRequest.OrderBys.Add(CreateDimensionOrderBy("sessionCampaignName", false));

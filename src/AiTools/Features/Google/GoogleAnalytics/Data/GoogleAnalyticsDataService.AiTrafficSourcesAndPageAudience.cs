@@ -85,7 +85,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             Metrics = { performanceMetrics },
             DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
             DateRanges = { request.DateRange },
-            Limit = 250000
+            Limit = GoogleAnalyticsConstants.ReportLimits.MaxReportRows
         };
         createRequest.OrderBys.Add(CreateDimensionOrderBy("sessionSource"));
 
@@ -279,7 +279,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunPageAudienceOverviewAsync(request, client, token),
             () => FailToGetPageInsights,
             cancellationToken,
-            60 * 60 * 24);
+            GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
     }
 
     public Task<Result<GetPageAudienceBreakdownApiResults>> GetPageAudienceBreakdownAsync(
@@ -293,7 +293,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         if (string.IsNullOrWhiteSpace(request.PagePath) ||
             !request.DateRanges.Any() ||
             request.Limit <= 0 ||
-            request.Limit > 100 ||
+            request.Limit > GoogleAnalyticsConstants.PageInsights.MaxAudienceBreakdownLimit ||
             !TryGetAudienceBreakdownDimensions(request.Dimension, out var dimensionNames) ||
             (!string.Equals(request.SortBy, "activeUsers", StringComparison.OrdinalIgnoreCase) &&
              !string.Equals(request.SortBy, "value", StringComparison.OrdinalIgnoreCase)))
@@ -309,7 +309,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
             (client, token) => RunPageAudienceBreakdownAsync(request, client, token),
             () => FailToGetPageInsights,
             cancellationToken,
-            60 * 60 * 24);
+            GoogleAnalyticsConstants.DataApi.PageInsightsCacheDurationSeconds);
     }
 
     /// <summary>
