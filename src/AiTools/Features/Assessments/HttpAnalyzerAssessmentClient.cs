@@ -35,24 +35,24 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 	public async Task<IReadOnlyCollection<AnalyzerAssessmentListItem>> ListLatestAsync(IEnumerable<Guid> siteProfileIds, IEnumerable<Guid> siteDefinitionIds = null, AssessmentType? assessmentType = null, string language = null, CancellationToken cancellationToken = default(CancellationToken))
 	{
 		// Empty GUIDs and repeats are dropped before deciding whether there is anything to query.
-		Guid[] array = siteProfileIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
-		Guid[] array2 = (siteDefinitionIds?.Where((Guid id) => id != Guid.Empty).Distinct().ToArray() ?? Array.Empty<Guid>());
+		Guid[] profileIds = siteProfileIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
+		Guid[] definitionIds = (siteDefinitionIds?.Where((Guid id) => id != Guid.Empty).Distinct().ToArray() ?? Array.Empty<Guid>());
 		// Search assessments are never requested from the analyzer, so they always yield an empty
 		// list, as does having no usable profile or definition id.
-		if ((array.Length == 0 && array2.Length == 0) || assessmentType == AssessmentType.Search)
+		if ((profileIds.Length == 0 && definitionIds.Length == 0) || assessmentType == AssessmentType.Search)
 		{
 			return Array.Empty<AnalyzerAssessmentListItem>();
 		}
 		string path = BuildQuery("/api/Result");
 		var request = new
 		{
-			SiteProfileIds = ToIdentifiers(array),
-			SiteDefinitionIds = ToIdentifiers(array2),
+			SiteProfileIds = ToIdentifiers(profileIds),
+			SiteDefinitionIds = ToIdentifiers(definitionIds),
 			AssessmentType = ToAssessmentTypeValue(assessmentType),
 			Language = ((!string.IsNullOrWhiteSpace(language)) ? language : null)
 		};
-		IReadOnlyCollection<AnalyzerAssessmentListItem> obj = await PostAsync<IReadOnlyCollection<AnalyzerAssessmentListItem>>(path, request, cancellationToken);
-		return obj ?? Array.Empty<AnalyzerAssessmentListItem>();
+		IReadOnlyCollection<AnalyzerAssessmentListItem> assessments = await PostAsync<IReadOnlyCollection<AnalyzerAssessmentListItem>>(path, request, cancellationToken);
+		return assessments ?? Array.Empty<AnalyzerAssessmentListItem>();
 	}
 
 	public async Task<PagedAnalyzerAssessmentResult> ListLatestPageAsync(IEnumerable<AnalyzerPageScope> scopes, AssessmentType assessmentType, string searchText, string sortBy, bool sortDesc, int page, int itemsPerPage, IEnumerable<Guid> siteNameMatchSiteDefinitionIds, IEnumerable<Guid> siteNameOrderSiteDefinitionIds, CancellationToken cancellationToken = default(CancellationToken))
@@ -60,13 +60,13 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 		// A scope is kept only with a non-empty site id and a non-blank language, and the language
 		// is trimmed. Duplicates are matched on "id:language" without regard to case, keeping the
 		// first; for example ("A","en") and ("A"," EN") collapse to one scope.
-		var array = scopes.Where((AnalyzerPageScope scope) => scope.SiteDefinitionId != Guid.Empty && !string.IsNullOrWhiteSpace(scope.Language)).Select((AnalyzerPageScope scope) => new
+		var pageScopes = scopes.Where((AnalyzerPageScope scope) => scope.SiteDefinitionId != Guid.Empty && !string.IsNullOrWhiteSpace(scope.Language)).Select((AnalyzerPageScope scope) => new
 			{
 				SiteDefinitionId = scope.SiteDefinitionId.ToString("D"),
 				Language = scope.Language.Trim()
 			}).DistinctBy(scope => scope.SiteDefinitionId + ":" + scope.Language, StringComparer.OrdinalIgnoreCase)
 			.ToArray();
-		if (array.Length == 0 || assessmentType == AssessmentType.Search)
+		if (pageScopes.Length == 0 || assessmentType == AssessmentType.Search)
 		{
 			return new PagedAnalyzerAssessmentResult();
 		}
@@ -75,7 +75,7 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 		// ToAssessmentTypeValue because Search was rejected above.
 		var request = new
 		{
-			Scopes = array,
+			Scopes = pageScopes,
 			AssessmentType = assessmentType.ToString().ToLowerInvariant(),
 			SearchText = string.IsNullOrWhiteSpace(searchText) ? null : searchText,
 			SortBy = string.IsNullOrWhiteSpace(sortBy) ? null : sortBy,
@@ -86,8 +86,8 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 			SiteNameOrderSiteDefinitionIds = ToIdentifiers(siteNameOrderSiteDefinitionIds)
 		};
 		string path = BuildQuery("/api/Result/pages");
-		PagedAnalyzerAssessmentResult obj = await PostAsync<PagedAnalyzerAssessmentResult>(path, request, cancellationToken);
-		return obj ?? new PagedAnalyzerAssessmentResult();
+		PagedAnalyzerAssessmentResult pageResult = await PostAsync<PagedAnalyzerAssessmentResult>(path, request, cancellationToken);
+		return pageResult ?? new PagedAnalyzerAssessmentResult();
 	}
 
 	/// <summary>
@@ -139,57 +139,57 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 		// Unlike GetLatestAsync, a 404 here is not tolerated and surfaces as an exception from
 		// SendAsync.
 		string path = BuildQuery("/api/Result/score-history", CreateParameter("issuePageId", issuePageId.ToString("D")).Concat(CreateAssessmentTypeParameter(assessmentType)));
-		IReadOnlyCollection<AnalyzerScoreHistoryPoint> obj = await GetAsync<IReadOnlyCollection<AnalyzerScoreHistoryPoint>>(path, cancellationToken);
-		return obj ?? Array.Empty<AnalyzerScoreHistoryPoint>();
+		IReadOnlyCollection<AnalyzerScoreHistoryPoint> history = await GetAsync<IReadOnlyCollection<AnalyzerScoreHistoryPoint>>(path, cancellationToken);
+		return history ?? Array.Empty<AnalyzerScoreHistoryPoint>();
 	}
 
 	public async Task<IReadOnlyCollection<AnalyzerRuleResult>> GetRuleResultsAsync(IEnumerable<Guid> siteProfileIds, IEnumerable<Guid> siteDefinitionIds, AssessmentType? assessmentType, AssessmentRuleResultScope scope, string language = null, CancellationToken cancellationToken = default(CancellationToken))
 	{
 		// BuildRulePayload returns null when the inputs cannot form a valid query;
 		// GetRuleSummaryAsync uses the same check.
-		object obj = BuildRulePayload(siteProfileIds, siteDefinitionIds, assessmentType, scope, language);
-		if (obj == null)
+		object payload = BuildRulePayload(siteProfileIds, siteDefinitionIds, assessmentType, scope, language);
+		if (payload == null)
 		{
 			return Array.Empty<AnalyzerRuleResult>();
 		}
 		string path = BuildQuery("/api/Result/rules");
-		IReadOnlyCollection<AnalyzerRuleResult> obj2 = await PostAsync<IReadOnlyCollection<AnalyzerRuleResult>>(path, obj, cancellationToken);
-		return obj2 ?? Array.Empty<AnalyzerRuleResult>();
+		IReadOnlyCollection<AnalyzerRuleResult> results = await PostAsync<IReadOnlyCollection<AnalyzerRuleResult>>(path, payload, cancellationToken);
+		return results ?? Array.Empty<AnalyzerRuleResult>();
 	}
 
 	public async Task<AnalyzerRuleSummary> GetRuleSummaryAsync(IEnumerable<Guid> siteProfileIds, IEnumerable<Guid> siteDefinitionIds, AssessmentType? assessmentType, AssessmentRuleResultScope scope, string language = null, CancellationToken cancellationToken = default(CancellationToken))
 	{
-		object obj = BuildRulePayload(siteProfileIds, siteDefinitionIds, assessmentType, scope, language);
-		if (obj == null)
+		object payload = BuildRulePayload(siteProfileIds, siteDefinitionIds, assessmentType, scope, language);
+		if (payload == null)
 		{
 			return new AnalyzerRuleSummary();
 		}
 		string path = BuildQuery("/api/Result/rules/summary");
-		AnalyzerRuleSummary obj2 = await PostAsync<AnalyzerRuleSummary>(path, obj, cancellationToken);
-		return obj2 ?? new AnalyzerRuleSummary();
+		AnalyzerRuleSummary summary = await PostAsync<AnalyzerRuleSummary>(path, payload, cancellationToken);
+		return summary ?? new AnalyzerRuleSummary();
 	}
 
 	public async Task<IReadOnlyCollection<AnalyzerAffectedPage>> GetAffectedPagesAsync(IEnumerable<Guid> siteProfileIds, Guid assessmentRuleId, AssessmentType assessmentType, AssessmentRuleResultScope scope, string language = null, CancellationToken cancellationToken = default(CancellationToken))
 	{
-		Guid[] array = siteProfileIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
+		Guid[] profileIds = siteProfileIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
 		// Affected pages exist only for page scope. Site scope, no profiles, an empty rule id or
 		// Search return empty before any call. Because Site scope is rejected here, the request
 		// always carries scope "page".
-		if (scope == AssessmentRuleResultScope.Site || array.Length == 0 || assessmentRuleId == Guid.Empty || assessmentType == AssessmentType.Search)
+		if (scope == AssessmentRuleResultScope.Site || profileIds.Length == 0 || assessmentRuleId == Guid.Empty || assessmentType == AssessmentType.Search)
 		{
 			return Array.Empty<AnalyzerAffectedPage>();
 		}
 		string path = BuildQuery("/api/Result/rules/affected-pages");
 		var request = new
 		{
-			SiteProfileIds = ToIdentifiers(array),
+			SiteProfileIds = ToIdentifiers(profileIds),
 			RuleId = assessmentRuleId.ToString("D"),
 			AssessmentType = ToAssessmentTypeValue(assessmentType),
 			Scope = (scope == AssessmentRuleResultScope.Site) ? "site" : "page",
 			Language = ((!string.IsNullOrWhiteSpace(language)) ? language : null)
 		};
-		IReadOnlyCollection<AnalyzerAffectedPage> obj = await PostAsync<IReadOnlyCollection<AnalyzerAffectedPage>>(path, request, cancellationToken);
-		return obj ?? Array.Empty<AnalyzerAffectedPage>();
+		IReadOnlyCollection<AnalyzerAffectedPage> affectedPages = await PostAsync<IReadOnlyCollection<AnalyzerAffectedPage>>(path, request, cancellationToken);
+		return affectedPages ?? Array.Empty<AnalyzerAffectedPage>();
 	}
 
 	private Task<T> GetAsync<T>(string path, CancellationToken cancellationToken, bool allowNotFound = false)
@@ -247,12 +247,12 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 				return default(T);
 			}
 			response.EnsureSuccessStatusCode();
-			T val = UnifiedJsonSerializer.Deserialize<T>(await response.Content.ReadAsStringAsync(cancellationToken));
-			if (val == null)
+			T result = UnifiedJsonSerializer.Deserialize<T>(await response.Content.ReadAsStringAsync(cancellationToken));
+			if (result == null)
 			{
 				throw new InvalidOperationException("Analyzer returned an empty assessment response for " + path + ".");
 			}
-			return val;
+			return result;
 		}
 		catch (OperationCanceledException)
 		{
@@ -272,16 +272,16 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 	/// </summary>
 	private static object BuildRulePayload(IEnumerable<Guid> siteProfileIds, IEnumerable<Guid> siteDefinitionIds, AssessmentType? assessmentType, AssessmentRuleResultScope scope, string language)
 	{
-		Guid[] array = siteProfileIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
-		Guid[] array2 = siteDefinitionIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
-		if (array2.Length == 0 || (scope != AssessmentRuleResultScope.Site && array.Length == 0) || assessmentType == AssessmentType.Search)
+		Guid[] profileIds = siteProfileIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
+		Guid[] definitionIds = siteDefinitionIds.Where((Guid id) => id != Guid.Empty).Distinct().ToArray();
+		if (definitionIds.Length == 0 || (scope != AssessmentRuleResultScope.Site && profileIds.Length == 0) || assessmentType == AssessmentType.Search)
 		{
 			return null;
 		}
 		return new
 		{
-			SiteProfileIds = (scope == AssessmentRuleResultScope.Site) ? Array.Empty<string>() : ToIdentifiers(array),
-			SiteDefinitionIds = ToIdentifiers(array2),
+			SiteProfileIds = (scope == AssessmentRuleResultScope.Site) ? Array.Empty<string>() : ToIdentifiers(profileIds),
+			SiteDefinitionIds = ToIdentifiers(definitionIds),
 			AssessmentType = ToAssessmentTypeValue(assessmentType),
 			Scope = (scope == AssessmentRuleResultScope.Site) ? "site" : "page",
 			Language = ((!string.IsNullOrWhiteSpace(language)) ? language : null)
@@ -327,13 +327,13 @@ internal sealed class HttpAnalyzerAssessmentClient : ApiServiceBase, IAnalyzerAs
 	/// </summary>
 	private string BuildQuery(string path, params IEnumerable<(string Key, string Value)> parameters)
 	{
-		string text = string.Join("&", (from parameter in parameters.Concat(CreateParameter("uiLanguage", LocalizationService.GetUiLanguage()))
+		string query = string.Join("&", (from parameter in parameters.Concat(CreateParameter("uiLanguage", LocalizationService.GetUiLanguage()))
 			where !string.IsNullOrWhiteSpace(parameter.Value)
 			select Uri.EscapeDataString(parameter.Key) + "=" + Uri.EscapeDataString(parameter.Value)).ToArray());
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(query))
 		{
 			return path;
 		}
-		return path + "?" + text;
+		return path + "?" + query;
 	}
 }
