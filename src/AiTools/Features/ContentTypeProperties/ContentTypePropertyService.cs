@@ -42,14 +42,14 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.ContentTypeProperties {
                 throw new EntityNotFoundException(string.Format(_localizationService.Translate(() => ContentTypeProperty.ContentTypeNotFound), contentTypeGuid));
             }
 
-            List<ContentTypePropertyModel> sourceProperiesModels = new List<ContentTypePropertyModel>();
+            List<ContentTypePropertyModel> sourcePropertiesModels = new List<ContentTypePropertyModel>();
             List<ContentTypePropertyModel> targetPropertiesModels = new List<ContentTypePropertyModel>();
             foreach (PropertyDefinition property in contentType.PropertyDefinitions) {
                 // The two tests are independent, so one property can land in both lists, in one,
                 // or in neither. A false result from either filter means the property is kept, and
                 // definition order is preserved in each list.
                 if (_propertyDefinitionFilter.FilterSourceProperty(property) == false) {
-                    sourceProperiesModels.Add(new ContentTypePropertyModel {
+                    sourcePropertiesModels.Add(new ContentTypePropertyModel {
                         Id = property.ID,
                         Name = property.Name,
                         Type = property.Type.Name
@@ -67,7 +67,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.ContentTypeProperties {
 
             return new GetContentTypePropertiesResponse {
                 Data = new ContentTypePropertiesResponseModel {
-                    SourceProperties = sourceProperiesModels,
+                    SourceProperties = sourcePropertiesModels,
                     TargetProperties = targetPropertiesModels
                 }
             };
