@@ -65,12 +65,12 @@ internal static class FaqPropertyPath
             // carried into the returned path.
             if (i == segments.Length - 1)
             {
-                FaqPropertyLocation? l = new FaqPropertyLocation(
+                FaqPropertyLocation? location = new FaqPropertyLocation(
                     owner,
                     string.Join('.', ownerPathSegments),
                     propertyInfo,
                     propertyData);
-                return l;
+                return location;
             }
 
             // The delegate decides what the index means for the value, for example picking an item

@@ -219,18 +219,18 @@ public class PropertyTextLoader : PropertyContentLoaderBase, IPropertyTextLoader
             }
         }
 
-        string value2 = builder.ToString();
+        string text = builder.ToString();
         // Markup, CDATA and line breaks are removed and spaces and dots collapsed before decoding,
         // so entity-encoded angle brackets survive as literal characters instead of being taken
         // for tags.
-        value2 = StringHelpers.RemoveHtmlTags(value2);
-        value2 = StringHelpers.RemoveCdata(value2);
-        value2 = StringHelpers.RemoveCrLf(value2);
-        value2 = StringHelpers.RemoveRedundantSpaces(value2);
-        value2 = StringHelpers.RemoveRedundantDots(value2);
-        value2 = HttpUtility.HtmlDecode(value2.Trim());
-        builder.AppendLine(value2);
-        return value2;
+        text = StringHelpers.RemoveHtmlTags(text);
+        text = StringHelpers.RemoveCdata(text);
+        text = StringHelpers.RemoveCrLf(text);
+        text = StringHelpers.RemoveRedundantSpaces(text);
+        text = StringHelpers.RemoveRedundantDots(text);
+        text = HttpUtility.HtmlDecode(text.Trim());
+        builder.AppendLine(text);
+        return text;
     }
 
     protected virtual IEnumerable<string> GetContentReferenceAsStrings(IContent rootOwnerContent, ContentReference contentReference, LanguageSelector languageSelector, int deepLevel, Dictionary<string, object> additionalData)

@@ -559,11 +559,11 @@ internal class ContentIssueContentLoader(IHttpContextAccessor httpContextAccesso
 
         // Any value other than a content area needs exactly one converter. Single throws when more
         // than one is resolved, since zero has already returned.
-        var faqModelConverter2 = faqModelConverters.Single();
+        var singleFaqModelConverter = faqModelConverters.Single();
 
-        foreach (var faq in faqModelConverter2.GetFaqsFromPropertyValue(currentValue))
+        foreach (var faq in singleFaqModelConverter.GetFaqsFromPropertyValue(currentValue))
         {
-            faqModels.Add(CreateCurrentFaqModel(faq, contentIssue, targetContent, faqModelConverter2));
+            faqModels.Add(CreateCurrentFaqModel(faq, contentIssue, targetContent, singleFaqModelConverter));
         }
 
         return faqModels;

@@ -209,12 +209,12 @@ internal class ContentIssuePropertyLoader : IContentIssuePropertyLoader
 
             foreach (AiAttributeType aiAttributeType in aiAttributeTypes.Where(x => x.ContentIssueType == ContentIssueType.Faq))
             {
-                foreach (Type type1 in aiAttributeType.Types)
+                foreach (Type attributeType in aiAttributeType.Types)
                 {
                     // Block properties are never targets themselves; they are only descended into.
                     // Each matching attribute type adds its own entry, so a property with two FAQ
                     // markers yields two entries.
-                    if (!isBlockData && propertyInfo.GetCustomAttribute(type1) is AiAssistantAttribute aiAttributeAttribute)
+                    if (!isBlockData && propertyInfo.GetCustomAttribute(attributeType) is AiAssistantAttribute aiAttributeAttribute)
                     {
                         IReadOnlyList<IFaqModelConverter> converters = _faqModelConverterRegistry.ResolveAll(propertyInfo);
                         if (converters.Count == 0)
@@ -266,12 +266,12 @@ internal class ContentIssuePropertyLoader : IContentIssuePropertyLoader
 
             foreach (AiAttributeType aiAttributeType in aiAttributeTypes.Where(x => x.ContentIssueType != ContentIssueType.Faq))
             {
-                foreach (Type type1 in aiAttributeType.Types)
+                foreach (Type attributeType in aiAttributeType.Types)
                 {
                     // Only string properties can be text targets here. Source names are prefixed
                     // with the current path so they resolve from the content root; for example, at
                     // path Teaser a source named Heading becomes Teaser.Heading.
-                    if (!isBlockData && propertyInfo.PropertyType == typeof(string) && propertyInfo.GetCustomAttribute(type1) is AiAssistantAttribute aiAttributeAttribute)
+                    if (!isBlockData && propertyInfo.PropertyType == typeof(string) && propertyInfo.GetCustomAttribute(attributeType) is AiAssistantAttribute aiAttributeAttribute)
                     {
                         paths.Add(fullPath);
                         contentIssueProperties.Add(new ContentIssueProperty(contentTypeId, contentTypeGuid)

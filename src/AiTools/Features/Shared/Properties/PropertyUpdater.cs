@@ -161,10 +161,10 @@ internal class PropertyUpdater : IPropertyUpdater
                 return false;
             }
 
-            var list1 = faqModelConverters.ConvertToModels(first).ToList();
-            var list2 = faqModelConverters.ConvertToModels(second).ToList();
+            var firstFaqs = faqModelConverters.ConvertToModels(first).ToList();
+            var secondFaqs = faqModelConverters.ConvertToModels(second).ToList();
 
-            return FaqModelHelpers.CompareFaqs(list1, list2);
+            return FaqModelHelpers.CompareFaqs(firstFaqs, secondFaqs);
         }
 
         if (firstPropertyType != secondPropertyType)

@@ -282,14 +282,14 @@ yield return CreateExistingFaqsPromptSection(faqs);
 }
 break;
 case FaqGenerationPromptType.Translate:
-if (!additionalParameters.TryGetValue("CurrentFaqs", out var currentFaqsValue2) || currentFaqsValue2 is not IEnumerable<FaqModel> faqs2)
+if (!additionalParameters.TryGetValue("CurrentFaqs", out var existingFaqsValue) || existingFaqsValue is not IEnumerable<FaqModel> existingFaqs)
 {
 yield break;
 }
 
-if (faqs2.Any())
+if (existingFaqs.Any())
 {
-yield return CreateExistingFaqsPromptSection(faqs2);
+yield return CreateExistingFaqsPromptSection(existingFaqs);
 }
 
 // The existing-FAQs section has already been yielded, so missing or empty SourceFaqs still leaves
