@@ -82,7 +82,7 @@ internal abstract class Repository<TEntity> : RepositoryBase, IRepository<TEntit
         // The caller's text runs unchanged and only the values are bound, so every parameter named
         // in sqlQuery needs a matching dictionary entry.
         var dbParameters = BuildDbParameters(parameters);
-        var rv = new List<TEntity>();
+        var result = new List<TEntity>();
         var dt = await DbExecutor.ExecuteQueryAsync(
             sqlQuery,
             CommandType.Text,
@@ -90,10 +90,10 @@ internal abstract class Repository<TEntity> : RepositoryBase, IRepository<TEntit
             cancellationToken)!;
         foreach (DataRow dr in dt.Rows)
         {
-            rv.Add(MapToObject<TEntity>(dr));
+            result.Add(MapToObject<TEntity>(dr));
         }
 
-        return rv;
+        return result;
     }
 
     /// <summary>
@@ -627,8 +627,8 @@ internal abstract class Repository<TEntity> : RepositoryBase, IRepository<TEntit
             // Id is the join key, so it is left out of SET. For Title and Status this gives UPDATE
             // t SET t.Title = temp.Title, t.Status = temp.Status FROM Table t INNER JOIN the temp
             // table ON t.Id = temp.Id.
-            var pps = propertyNames.Where(p => p != nameof(BaseEntity.Id)).Select(p => $"t.{p} = temp.{p}");
-            updateCmd.Append(string.Join(", ", pps));
+            var assignments = propertyNames.Where(p => p != nameof(BaseEntity.Id)).Select(p => $"t.{p} = temp.{p}");
+            updateCmd.Append(string.Join(", ", assignments));
             updateCmd.Append($" FROM {TableName} t INNER JOIN {tempTableName} temp ON t.Id = temp.Id;");
 
             var batches = entities.Split(5000);

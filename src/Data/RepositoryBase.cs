@@ -317,12 +317,12 @@ internal abstract partial class RepositoryBase
         {
             // A comma goes before every placeholder except the first.
             if (indexBase != 0) { where.Append(','); }
-            var parmIndx = indexBase;
-            var parmName = $"{parameterNamePrefix}{parmIndx}";
-            where.Append('@').Append(parmName);
+            var parameterIndex = indexBase;
+            var parameterName = $"{parameterNamePrefix}{parameterIndex}";
+            where.Append('@').Append(parameterName);
             // Keys are unique within one call because the index keeps rising, but two fragments
             // built with the same prefix produce clashing keys when merged into one query.
-            parameters[parmName] = value;
+            parameters[parameterName] = value;
             ++indexBase;
         }
         where.Append(')');

@@ -195,12 +195,12 @@ OPTION (MAXRECURSION 10);
 
         // The parameter names match @contentIds and @ownerLanguageId in the query. The single ID
         // column must fit the dbo.IDTable type, because the query reads it as SELECT ID.
-        SqlParameter p = command.Parameters.AddWithValue("contentIds", contentIdsTable);
-        p.SqlDbType = SqlDbType.Structured;
-        p.TypeName = "dbo.IDTable";
+        SqlParameter contentIdsParameter = command.Parameters.AddWithValue("contentIds", contentIdsTable);
+        contentIdsParameter.SqlDbType = SqlDbType.Structured;
+        contentIdsParameter.TypeName = "dbo.IDTable";
 
-        SqlParameter lp = command.Parameters.AddWithValue("ownerLanguageId", ownerLanguageId);
-        lp.SqlDbType = SqlDbType.Int;
+        SqlParameter ownerLanguageParameter = command.Parameters.AddWithValue("ownerLanguageId", ownerLanguageId);
+        ownerLanguageParameter.SqlDbType = SqlDbType.Int;
 
         List<ReferenceInformation> result = [];
 
