@@ -75,21 +75,21 @@ internal static class FaqSuggestionMerger
                 continue;
             }
 
-            // L1: locked FAQ - pass through unchanged, never replaceable
+            // Locked FAQ - pass through unchanged, never replaceable
             if (lockedFaqIds.Contains(currentFaq.Id))
             {
                 result.Add(currentFaq);
                 continue;
             }
 
-            // L2: paired suggestion - its question and answer replace the current text.
+            // Paired suggestion - its question and answer replace the current text.
             if (loyalSuggestions.TryGetValue(currentFaq.Id, out FaqModel? replacement))
             {
                 result.Add(WithTextOf(currentFaq, replacement));
                 continue;
             }
 
-            // L3/L4: pick the next suggestion that passes both the ID and question checks.
+            // Pick the next suggestion that passes both the ID and question checks.
             result.Add(currentFaq);
             while (suggestionBuffer.Count > 0)
             {
@@ -102,7 +102,7 @@ internal static class FaqSuggestionMerger
                     break;
                 }
             }
-            // L5: suggestions exhausted -> keep the existing FAQ unchanged.
+            // Suggestions exhausted -> keep the existing FAQ unchanged.
         }
 
         // Round 3: append remaining suggestions as new items. One whose ID is already in the

@@ -9,7 +9,6 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 
 /// <summary>
 /// API request for geographic coverage analysis - identifies markets where content performs well geographically.
-/// Phase 2: Geographic tools (gscGeographicCoverage).
 /// </summary>
 public record GetGeographicCoverageApiRequest : GetGoogleAnalyticsPropertyApiRequest
 {

@@ -12,7 +12,6 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data;
 
 /// <summary>
 /// API request for geographic distribution analysis - maps regional content performance.
-/// Phase 2: Geographic tools (gscGeographicDistribution).
 /// </summary>
 public record GetGeographicDistributionApiRequest : GetGoogleAnalyticsPropertyApiRequest
 {
