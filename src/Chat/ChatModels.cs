@@ -23,7 +23,7 @@ public sealed class ChatSendRequest
     /// The user message to send to the AI assistant. Maximum length is 12000 characters.
     /// </summary>
     [Required]
-    [StringLength(12000)]
+    [StringLength(ChatConstants.MaxMessageLength)]
     public string Message { get; set; } = string.Empty;
 }
 

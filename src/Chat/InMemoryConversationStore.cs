@@ -359,15 +359,15 @@ internal sealed class InMemoryConversationStore : IConversationStore
             if (entry.ReservedItems > 0)
                 return Task.FromResult(true);
 
-            const int maximumItemsPerTurn = 64;
-            const int maximumCharactersPerTurn = 12000;
+            const int maximumItemsPerTurn = ChatConstants.ReservedItemsPerExecution;
+            const int maximumCharactersPerTurn = ChatConstants.MaxMessageLength;
             // A turn is admitted only if a worst case of 64 more items and 12000 more characters
             // still fits. The limits are 10000 items per conversation, the configured character
             // limit, the global cap counting other reservations, and the user's limit over all
             // conversations.
-            if (entry.Items.Count + maximumItemsPerTurn > 10000
+            if (entry.Items.Count + maximumItemsPerTurn > ChatConstants.MaximumConversationItems
                 || entry.Characters + maximumCharactersPerTurn > maximumConversationCharacters
-                || totalItems + reservedItemsTotal + maximumItemsPerTurn > 100000
+                || totalItems + reservedItemsTotal + maximumItemsPerTurn > ChatConstants.MaximumStoredItemsTotal
                 || CountUserItems(owner.UserId) + maximumItemsPerTurn > maximumItemsPerUser)
             {
                 return Task.FromResult(false);
@@ -427,9 +427,9 @@ internal sealed class InMemoryConversationStore : IConversationStore
             var characters = items.Sum(CountCharacters);
             // The item and character limits for this conversation test the whole batch. A batch
             // that fails any check is rejected whole and nothing is changed.
-            if (items.Count > 10000 - entry.Items.Count
+            if (items.Count > ChatConstants.MaximumConversationItems - entry.Items.Count
                 || entry.Characters + characters > maximumConversationCharacters
-                || totalItems + reservedItemsTotal + newItems > 100000
+                || totalItems + reservedItemsTotal + newItems > ChatConstants.MaximumStoredItemsTotal
                 || CountUserItems(owner.UserId) + newItems > maximumItemsPerUser)
             {
                 throw new ConversationStorageLimitException("The in-memory chat message limit has been reached.");

@@ -68,13 +68,13 @@ internal sealed class ChatOptionsValidator : IValidateOptions<DorvatixOptions>
 
         // The value must exceed the 12000-character message limit named in the error, so 12000
         // itself fails and 12001 passes.
-        if (chat.MaximumConversationCharacters <= 12_000)
+        if (chat.MaximumConversationCharacters <= ChatConstants.MaxMessageLength)
         {
             failures.Add("Dorvatix:Chat:MaximumConversationCharacters must be greater than the 12000-character message limit.");
         }
 
         // Inclusive range: 64 and 100000 pass, while 63 and 100001 fail.
-        if (chat.MaximumStoredItemsPerUser is < 64 or > 100_000)
+        if (chat.MaximumStoredItemsPerUser is < ChatConstants.ReservedItemsPerExecution or > ChatConstants.MaximumStoredItemsTotal)
         {
             failures.Add("Dorvatix:Chat:MaximumStoredItemsPerUser must be between 64 and 100000.");
         }
