@@ -23,7 +23,7 @@ internal class ContentLengthChecker : ContentPageIssueCheckerBase
     public override string CheckType => SeoIssueCheckTypes.Length;
     public override ImpactWeight ImpactWeight => ImpactWeight.Minor;
     public override AssessmentPriority Priority => AssessmentPriority.Low;
-    public override int ExecutionOrder => 20;
+    public override int ExecutionOrder => ContentConstants.ExecutionOrder.LengthCheck;
 
     public override Task<AssessmentResult?> CheckAsync(GeneralPageSeoAssessmentContext context, int totalMaxScore, double normalizedPercentage)
     {

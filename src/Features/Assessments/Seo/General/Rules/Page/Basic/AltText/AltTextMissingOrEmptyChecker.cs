@@ -46,7 +46,7 @@ namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.B
 
         public override string CheckType => string.Empty;
         
-        public override int ExecutionOrder => 10;
+        public override int ExecutionOrder => AltTextConstants.ExecutionOrder.MissingOrEmptyCheck;
         
         public override ImpactWeight ImpactWeight => ImpactWeight.Moderate;
         

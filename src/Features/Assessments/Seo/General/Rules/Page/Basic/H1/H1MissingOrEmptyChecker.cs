@@ -27,7 +27,7 @@ internal class H1MissingOrEmptyChecker : H1PageIssueCheckerBase
 
     public override string CheckType => "existence";
 
-    public override int ExecutionOrder => 10;
+    public override int ExecutionOrder => H1Constants.Existence.ExecutionOrder.Missing;
 
     public override ImpactWeight ImpactWeight => ImpactWeight.High;
 

@@ -24,7 +24,7 @@ namespace Dorvatix.CMS.AiAssistant.Features.Assessments.Seo.General.Rules.Page.A
         public const string IdRaw = "4317eb07-d3e4-4a4f-bab4-d5179bb8dd29";
         public override Guid Id => IdValue;
         public override string CheckType => "existence";
-        public override int ExecutionOrder => 10;
+        public override int ExecutionOrder => OpenGraphConstants.Existence.ExecutionOrder.MissingRequiredTags;
         public override ImpactWeight ImpactWeight => ImpactWeight.Moderate;
         
         public override AssessmentPriority Priority => AssessmentPriority.Medium;

@@ -30,7 +30,7 @@ internal class MetaDescriptionMissingChecker : MetaDescriptionPageIssueCheckerBa
 
     public override string CheckType => "existence";
 
-    public override int ExecutionOrder => 10;
+    public override int ExecutionOrder => MetaDescriptionConstants.Existence.ExecutionOrder.Missing;
 
     public override ImpactWeight ImpactWeight => ImpactWeight.High;
 

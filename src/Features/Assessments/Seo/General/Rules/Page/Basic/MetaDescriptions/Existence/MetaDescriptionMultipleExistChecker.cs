@@ -27,7 +27,7 @@ internal class MetaDescriptionMultipleExistChecker : MetaDescriptionPageIssueChe
 
     public override string CheckType => "existence";
 
-    public override int ExecutionOrder => 20;
+    public override int ExecutionOrder => MetaDescriptionConstants.Existence.ExecutionOrder.Multiple;
 
     public override ImpactWeight ImpactWeight => ImpactWeight.Moderate;
 

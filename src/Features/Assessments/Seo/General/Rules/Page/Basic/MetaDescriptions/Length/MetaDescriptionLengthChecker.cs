@@ -38,7 +38,7 @@ internal class MetaDescriptionLengthChecker : MetaDescriptionPageIssueCheckerBas
 
     public override string CheckType => "length";
 
-    public override int ExecutionOrder => 20;
+    public override int ExecutionOrder => MetaDescriptionConstants.Length.ExecutionOrder.LengthOrder;
 
     public override ImpactWeight ImpactWeight => ImpactWeight.Minor;
 

@@ -33,7 +33,7 @@ internal class TitleMissingChecker : TitlePageIssueCheckerBase
     /// <summary>
     /// Order 0 puts this check ahead of the multiple-title check (10) and the length check (20).
     /// </summary>
-    public override int ExecutionOrder => 0;
+    public override int ExecutionOrder => TitleConstants.ExecutionOrder.MissingCheck;
 
     public override Task<AssessmentResult> CheckAsync(
         GeneralPageSeoAssessmentContext context,

@@ -31,7 +31,7 @@ internal class TitleMultipleExistChecker : TitlePageIssueCheckerBase
 
     public override string CheckType => "existence";
 
-    public override int ExecutionOrder => 10;
+    public override int ExecutionOrder => TitleConstants.ExecutionOrder.MultipleExistCheck;
 
     public override Task<AssessmentResult> CheckAsync(
         GeneralPageSeoAssessmentContext context,

@@ -46,7 +46,7 @@ internal class TitleLengthChecker : TitlePageIssueCheckerBase
 
     public override AssessmentPriority Priority => AssessmentPriority.Low;
 
-    public override int ExecutionOrder => 20;
+    public override int ExecutionOrder => TitleConstants.ExecutionOrder.LengthCheck;
 
     public override Task<AssessmentResult> CheckAsync(
         GeneralPageSeoAssessmentContext context,

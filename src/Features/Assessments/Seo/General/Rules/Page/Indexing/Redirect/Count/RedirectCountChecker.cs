@@ -21,7 +21,7 @@ internal class RedirectCountChecker : RedirectPageIssueCheckerBase
     public override ImpactWeight ImpactWeight => ImpactWeight.High;
     public override AssessmentPriority Priority => AssessmentPriority.Medium;
     public override AssessmentScope Scope => AssessmentScope.All;
-    public override int ExecutionOrder => 10;
+    public override int ExecutionOrder => RedirectConstants.Count.ExecutionOrder;
 
     public override Task<AssessmentResult?> CheckAsync(GeneralPageSeoAssessmentContext context, int totalMaxScore, double normalizedPercentage)
     {

@@ -21,7 +21,7 @@ internal class ProtocolChecker : RedirectPageIssueCheckerBase
     public override ImpactWeight ImpactWeight => ImpactWeight.High;
     public override AssessmentPriority Priority => AssessmentPriority.Medium;
     public override AssessmentScope Scope => AssessmentScope.Public;
-    public override int ExecutionOrder => 20;
+    public override int ExecutionOrder => RedirectConstants.Protocol.ExecutionOrder;
 
     public override Task<AssessmentResult> CheckAsync(GeneralPageSeoAssessmentContext context, int totalMaxScore, double normalizedPercentage)
     {
