@@ -39,8 +39,8 @@ internal abstract class MetaDescriptionPageIssueCheckerBase : GeneralPageSeoIssu
         int length)
     {
         // Fallback min and max, reported only for display when no Range criterion sets them.
-        int min = 100;
-        int max = 160;
+        int min = MetaDescriptionConstants.RecommendationMinLength;
+        int max = MetaDescriptionConstants.RecommendationMaxLength;
         LengthCriterion? matchingCriterion = null;
 
         // The scan runs in configured order. The first criterion whose Matches accepts the length
