@@ -52,7 +52,7 @@ internal sealed class FaqGadgetTargetResolver
         // instead of comparing against whitespace.
         language = string.IsNullOrWhiteSpace(language) ? null : language;
 
-        var context = _content.GetDraft(parsedContextLink, language) as IContent;
+        var context = _content.GetDraft(parsedContextLink, language);
         if (context is null || !_access.CanEdit(context))
         {
             throw _refusals.CannotBeEdited();
@@ -66,7 +66,7 @@ internal sealed class FaqGadgetTargetResolver
             (value, index) => _content.GetNestedContent(value, index, language))
             ?? throw _refusals.Because(() => LocalizationResources.Property.PropertyNotFound, propertyPath);
 
-        var owner = list.Owner as IContent;
+        var owner = list.Owner;
         // The property may live on nested content, so the owner is checked separately. When the
         // owner is the context itself, the earlier check already covered it.
         if (owner != context && !_access.CanEdit(owner))

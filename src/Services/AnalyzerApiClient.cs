@@ -95,7 +95,7 @@ internal sealed class AnalyzerApiClient : ApiServiceBase, IAnalyzerApiClient
                     continue;
                 }
 
-                return new AnalyzerResponse((HttpStatusCode)response.StatusCode, body);
+                return new AnalyzerResponse(response.StatusCode, body);
             }
             catch (OperationCanceledException)
                 when (!cancellationToken.IsCancellationRequested && attempt < requestOptions.MaxAttempts - 1)

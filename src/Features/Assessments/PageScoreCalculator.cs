@@ -25,7 +25,7 @@ internal static class PageScoreCalculator
         var score = MapScore(assessmentSeverity, impactValue);
         // Example: with a weight value of 3, a total of 10 and a percentage of 100, a Warning
         // scores 2.4/10*100 = 24 out of a maximum of 30.
-        var normalizedScore = score / (double)totalMaxScore * normalizedPercentage;
+        var normalizedScore = score / totalMaxScore * normalizedPercentage;
         var maximumScore = (double)impactValue / totalMaxScore * normalizedPercentage;
         return (normalizedScore, maximumScore);
     }

@@ -769,7 +769,7 @@ internal class GoogleAdsService : IGoogleAdsService
                 qualityScoresByCriterion[adGroupCriterion] = scoresByDate;
             }
 
-            scoresByDate[date.Date] = (decimal)row.Metrics.HistoricalQualityScore.Value;
+            scoresByDate[date.Date] = row.Metrics.HistoricalQualityScore.Value;
         }
 
         // Example: criterion A scores 6 and 8 on two days, averaging 7, and criterion B scores 5

@@ -345,19 +345,19 @@ internal class SeoDashboardPageService : ISeoDashboardPageService
             };
         }
 
-        // The integer totals are cast to decimal so that every metric goes through the same
+        // The integer totals are converted to decimal so that every metric goes through the same
         // DecimalNumberModel.Create comparison.
-        var clicksNumber = DecimalNumberModel.Create((decimal)summary.Clicks, (decimal)summary.PreviousClicks);
-        var impressionsNumber = DecimalNumberModel.Create((decimal)summary.Impressions, (decimal)summary.PreviousImpressions);
-        var keywordsNumber = DecimalNumberModel.Create((decimal)summary.Keywords, (decimal)summary.PreviousKeywords);
+        var clicksNumber = DecimalNumberModel.Create(summary.Clicks, summary.PreviousClicks);
+        var impressionsNumber = DecimalNumberModel.Create(summary.Impressions, summary.PreviousImpressions);
+        var keywordsNumber = DecimalNumberModel.Create(summary.Keywords, summary.PreviousKeywords);
         // reverse is set because a smaller average position means the page ranks higher in
         // results.
         var positionNumber = DecimalNumberModel.Create(summary.Position, summary.PreviousPosition, reverse: true);
 
         // CTR is derived from the summed clicks and impressions for each range, not averaged from
         // per-page rates.
-        var ctr = GscHelpers.CalculateCtr((decimal)summary.Clicks, (decimal)summary.Impressions);
-        var previousCtr = GscHelpers.CalculateCtr((decimal)summary.PreviousClicks, (decimal)summary.PreviousImpressions);
+        var ctr = GscHelpers.CalculateCtr(summary.Clicks, summary.Impressions);
+        var previousCtr = GscHelpers.CalculateCtr(summary.PreviousClicks, summary.PreviousImpressions);
         var ctrNumber = DecimalNumberModel.Create(ctr, previousCtr);
 
         return new DashboardPageStatisticModel
