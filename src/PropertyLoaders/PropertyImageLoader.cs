@@ -127,7 +127,7 @@ namespace Dorvatix.CMS.AiAssistant.PropertyLoaders
                 // For other content the path may pass through blocks and content areas as
                 // GetPropertyData allows. A missing property and a null value both lead to the
                 // null-value error below.
-                var imageValue = content is MediaData ? (object)content.ContentLink : GetPropertyData(content, propertyName)?.Value;
+                var imageValue = content is MediaData ? content.ContentLink : GetPropertyData(content, propertyName)?.Value;
                 if (imageValue == null)
                 {
                     return new PropertyImageLoaderResult

@@ -105,7 +105,7 @@ namespace Dorvatix.CMS.AiAssistant.Schemas
         {
             var workType = requestedType switch
             {
-                WorkType.WebPage => (CreativeWork)new WebPage(),
+                WorkType.WebPage => new WebPage(),
                 WorkType.Article => new Article(),
                 WorkType.BlogPosting => new BlogPosting(),
                 WorkType.NewsArticle => new NewsArticle(),

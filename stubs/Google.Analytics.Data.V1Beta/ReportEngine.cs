@@ -519,7 +519,7 @@ internal sealed class ReportEngine(AnalyticsData data, AnalyticsProperty propert
                 MetricAggregation.Total => ("RESERVED_TOTAL", totals),
                 MetricAggregation.Maximum => ("RESERVED_MAX", maximums),
                 MetricAggregation.Minimum => ("RESERVED_MIN", minimums),
-                _ => ("", null as IList<Row>),
+                _ => ("", null),
             };
             if (target is null)
             {

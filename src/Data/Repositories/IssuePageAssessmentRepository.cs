@@ -212,7 +212,7 @@ SELECT CAST(1 AS int);";
             return base.InsertAsync(
                 entity,
                 autoGenerateId,
-                (List<string>)null,
+                exceptColumns: null,
                 cancellationToken);
         }
 
@@ -228,7 +228,7 @@ SELECT CAST(1 AS int);";
                 entity,
                 autoGenerateId,
                 transaction,
-                (List<string>)null,
+                exceptColumns: null,
                 cancellationToken);
         }
 

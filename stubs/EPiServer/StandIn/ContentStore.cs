@@ -36,7 +36,7 @@ public class ContentStore(ContentTypeRegistry contentTypes, IPrincipalAccessor p
 
     // ---- loading ----
 
-    public T Get<T>(ContentReference contentLink) where T : IContentData => Get<T>(contentLink, (LanguageSelector)null!);
+    public T Get<T>(ContentReference contentLink) where T : IContentData => Get<T>(contentLink, null!);
 
     public T Get<T>(ContentReference contentLink, LanguageSelector selector) where T : IContentData
         => Load<T>(contentLink, selector) ?? throw new ContentNotFoundException(contentLink);

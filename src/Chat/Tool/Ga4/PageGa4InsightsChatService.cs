@@ -110,7 +110,7 @@ internal sealed class PageGa4InsightsChatService
     {
         var identity = await identityService.GetIdentityAsync(context, cancellationToken);
         // The content reference's string form serves as the ContentId for every insights query.
-        return identity.Status != "success" ? ((PageGa4Page?)null, identity.Error) : (new PageGa4Page(identity.ContentReference.ToString(), identity.Language), null);
+        return identity.Status != "success" ? (null, identity.Error) : (new PageGa4Page(identity.ContentReference.ToString(), identity.Language), null);
     }
 
     /// <summary>

@@ -211,8 +211,8 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
             // Periods already checkpointed between two gaps come back too and are dropped by the
             // filter below. Example: if only weeks 3 and 7 are missing, weeks 3 through 7 are
             // fetched and only 3 and 7 are kept.
-            DateRange? from = missingDateRanges.Count > 0 ? missingDateRanges.OrderBy(x => x.FromDate).First() : (DateRange?)null;
-            DateRange? to = missingDateRanges.Count > 0 ? missingDateRanges.OrderByDescending(x => x.ToDate).First() : (DateRange?)null;
+            DateRange? from = missingDateRanges.Count > 0 ? missingDateRanges.OrderBy(x => x.FromDate).First() : null;
+            DateRange? to = missingDateRanges.Count > 0 ? missingDateRanges.OrderByDescending(x => x.ToDate).First() : null;
 
             if (from == null || to == null)
             {
