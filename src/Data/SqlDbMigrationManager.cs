@@ -59,7 +59,7 @@ END";
             return _dbExecutor.ExecuteNonQuery(commandText, CommandType.Text, transaction);
 
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             Logger.Log(Level.Error, $"Update migration version {version} failed.");
             return false;
