@@ -11,16 +11,12 @@ public static class UnifiedJsonSerializer
 {
     public static string Serialize(object value)
     {
-        string json = JsonSerializer.Serialize(value, JsonSettings.JsonSerializerOptions);
-
-        return json;
+        return JsonSerializer.Serialize(value, JsonSettings.JsonSerializerOptions);
     }
 
     public static TValue Deserialize<TValue>(string json)
     {
-        TValue result = JsonSerializer.Deserialize<TValue>(json, JsonSettings.JsonSerializerOptions);
-
-        return result;
+        return JsonSerializer.Deserialize<TValue>(json, JsonSettings.JsonSerializerOptions);
     }
 
     public static bool TryDeserialize<TValue>(string json, out TValue value)

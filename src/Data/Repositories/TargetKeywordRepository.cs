@@ -97,9 +97,7 @@ internal class TargetKeywordRepository : Repository<TargetKeyword>, ITargetKeywo
         sql.AppendLine($"FROM {this.TableName} ");
         sql.AppendLine($"WHERE {whereInSql.ToString()}");
 
-        List<TargetKeywordAuditPageProjected> result = await ProjectManyAsync<TargetKeywordAuditPageProjected>(sql.ToString(), parameters, cancellationToken);
-
-        return result;
+        return await ProjectManyAsync<TargetKeywordAuditPageProjected>(sql.ToString(), parameters, cancellationToken);
     }
 
     public async Task<int> DeleteManyAsync(Guid auditPageId, CancellationToken cancellationToken = default)
@@ -115,10 +113,8 @@ internal class TargetKeywordRepository : Repository<TargetKeyword>, ITargetKeywo
             };
 
         IDbDataParameter[] parameters = BuildDbParameters(values);
-        int result = await ExecuteNonQueryAsync(sql.ToString(), parameters, cancellationToken);
-
         // The number of deleted rows, which is zero when the audit page has no keywords.
-        return result;
+        return await ExecuteNonQueryAsync(sql.ToString(), parameters, cancellationToken);
     }
     #endregion
 

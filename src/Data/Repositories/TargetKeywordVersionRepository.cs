@@ -120,9 +120,7 @@ internal class TargetKeywordVersionRepository : Repository<TargetKeywordVersion>
                 ["TargetKeywordId"] = keywordId
             };
 
-        int result = await DeleteAsync(sql.ToString(), values, cancellationToken);
-
-        return result;
+        return await DeleteAsync(sql.ToString(), values, cancellationToken);
     }
 
     public async Task<bool> TryCloneKeywordVersionsFromLastVersionAsync(int pageId, int versionId, string language, string? providerName, CancellationToken cancellationToken = default)

@@ -121,9 +121,7 @@ internal class TextGenerationLogRepository : Repository<TextGenerationLog>, ITex
             sql.AppendLine($" ");
         }
 
-        string result = sql.ToString();
-
-        return result;
+        return sql.ToString();
     }
 
     public Task<List<AssessmentLogErrorProjected>> ProjectLatestAssessmentLogErrorsAsync(CancellationToken cancellationToken = default)

@@ -48,9 +48,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.UrlHelpers
             // Trimming drops the trailing slash that a root address usually ends with, so joining
             // it with a relative link that starts with '/' does not double the slash.
             var cleanedSiteUrl = siteUrl.Trim('/');
-            var fullUrl = $"{cleanedSiteUrl + relativeUrl}";
-
-            return fullUrl;
+            return $"{cleanedSiteUrl + relativeUrl}";
         }
 
         /// <summary>
@@ -111,9 +109,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Shared.UrlHelpers
             // With a site, only the relative path comes from the resolver and the host comes from
             // GetSiteUrl.
             var relativeUrl = UrlResolverExtensions.GetUrl(_urlResolver, contentReference, language);
-            var fullUrl = $"{cleanedSiteUrl + relativeUrl}";
-
-            return fullUrl;
+            return $"{cleanedSiteUrl + relativeUrl}";
         }
 
         public string GetPreviewUrl(ContentReference contentReference, string language)

@@ -60,8 +60,7 @@ internal class GoogleSearchAnalyticService : GoogleServiceBase, IGoogleSearchAna
             connection = await _googleConnectionLoader.GetAsync(input.UserId, input.Email, cancellationToken);
             if (connection == null)
             {
-                var message1 = _localizationService.Translate(() => LocalizationResources.SeoManager.FailToFetchSearchAnalytics);
-                return Result<GetSearchAnalyticsModel>.Failure(message1);
+                return Result<GetSearchAnalyticsModel>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.FailToFetchSearchAnalytics));
             }
             service = _googleSearchConsoleServiceFactory.CreateFromAccessToken(connection.AccessToken);
         }
@@ -73,8 +72,7 @@ internal class GoogleSearchAnalyticService : GoogleServiceBase, IGoogleSearchAna
                 .FirstOrDefault(x => input.Email.Equals(x, StringComparison.OrdinalIgnoreCase));
             if (string.IsNullOrWhiteSpace(match))
             {
-                var message1 = _localizationService.Translate(() => LocalizationResources.SeoManager.FailToFetchSearchAnalytics);
-                return Result<GetSearchAnalyticsModel>.Failure(message1);
+                return Result<GetSearchAnalyticsModel>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.FailToFetchSearchAnalytics));
             }
             // The client is built from input.Email as given, not from the matched entry.
             service = _googleSearchConsoleServiceFactory.CreateFromServiceAccount(input.Email);
@@ -131,8 +129,7 @@ internal class GoogleSearchAnalyticService : GoogleServiceBase, IGoogleSearchAna
             // A 403 is answered with the not-authorized message and is never retried.
             if (ex.HttpStatusCode == HttpStatusCode.Forbidden)
             {
-                var message1 = _localizationService.Translate(() => LocalizationResources.SeoManager.GscNotAuthorizedMessage);
-                return Result<GetSearchAnalyticsModel>.Failure(message1);
+                return Result<GetSearchAnalyticsModel>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.GscNotAuthorizedMessage));
             }
 
             // The retry applies only in OAuth mode with a loaded connection, and only while retry
@@ -156,7 +153,6 @@ internal class GoogleSearchAnalyticService : GoogleServiceBase, IGoogleSearchAna
 
         // Reached after any logged error not returned above, such as a 400, a 401 with no retry,
         // or a non-API exception.
-        var message = _localizationService.Translate(() => LocalizationResources.SeoManager.FailToFetchSearchAnalytics);
-        return Result<GetSearchAnalyticsModel>.Failure(message);
+        return Result<GetSearchAnalyticsModel>.Failure(_localizationService.Translate(() => LocalizationResources.SeoManager.FailToFetchSearchAnalytics));
     }
 }

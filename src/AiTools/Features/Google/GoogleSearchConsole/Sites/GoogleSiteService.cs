@@ -138,8 +138,7 @@ internal class GoogleSiteService : GoogleServiceBase, IGoogleSiteService
         try
         {
             var service = _googleSearchConsoleServiceFactory.CreateFromAccessToken(connection.AccessToken);
-            IEnumerable<string> properties = await GetPropertiesAsync(service, cancellationToken);
-            return properties;
+            return await GetPropertiesAsync(service, cancellationToken);
         }
         catch (global::Google.GoogleApiException exception)
         {
@@ -152,8 +151,7 @@ internal class GoogleSiteService : GoogleServiceBase, IGoogleSiteService
                 var refreshToken = await _googleConnectionService.RefreshConnectionAsync(connection, cancellationToken);
                 if (string.IsNullOrWhiteSpace(refreshToken))
                 {
-                    IEnumerable<string> properties1 = await GetPropertiesUsingOAuthAsync(connection, cancellationToken);
-                    return properties1;
+                    return await GetPropertiesUsingOAuthAsync(connection, cancellationToken);
                 }
             }
 
@@ -169,9 +167,7 @@ internal class GoogleSiteService : GoogleServiceBase, IGoogleSiteService
         CancellationToken cancellationToken)
     {
         var service = _googleSearchConsoleServiceFactory.CreateFromServiceAccount(clientEmail);
-        var properties = GetPropertiesAsync(service, cancellationToken);
-
-        return properties;
+        return GetPropertiesAsync(service, cancellationToken);
     }
 
     private async Task<IEnumerable<string>> GetPropertiesAsync(

@@ -38,8 +38,7 @@ public class SocialDashboardController : AiToolsApiControllerBase
         var serviceResult = await _socialDashboardService.GetSocialTrafficOverviewAsync(input, cancellationToken);
         // Every action uses this one conversion, so how service outcomes map to HTTP results is
         // changed in a single place.
-        var response = ResponseExtensions.ToActionResult(serviceResult, this);
-        return response;
+        return ResponseExtensions.ToActionResult(serviceResult, this);
     }
 
     [HttpGet]
@@ -48,8 +47,7 @@ public class SocialDashboardController : AiToolsApiControllerBase
         [FromQuery] GetSocialTrafficTrendInput input, CancellationToken cancellationToken)
     {
         var serviceResult = await _socialDashboardService.GetSocialTrafficTrendAsync(input, cancellationToken);
-        var response = ResponseExtensions.ToActionResult(serviceResult, this);
-        return response;
+        return ResponseExtensions.ToActionResult(serviceResult, this);
     }
 
     [HttpGet]
@@ -58,8 +56,7 @@ public class SocialDashboardController : AiToolsApiControllerBase
         [FromQuery] GetSocialTrafficByNetworkInput input, CancellationToken cancellationToken)
     {
         var serviceResult = await _socialDashboardService.GetSocialTrafficByNetworkAsync(input, cancellationToken);
-        var response = ResponseExtensions.ToActionResult(serviceResult, this);
-        return response;
+        return ResponseExtensions.ToActionResult(serviceResult, this);
     }
 
     [HttpGet]
@@ -68,8 +65,7 @@ public class SocialDashboardController : AiToolsApiControllerBase
         [FromQuery] GetTopSocialCampaignsInput input, CancellationToken cancellationToken)
     {
         var serviceResult = await _socialDashboardService.GetTopSocialCampaignsAsync(input, cancellationToken);
-        var response = ResponseExtensions.ToActionResult(serviceResult, this);
-        return response;
+        return ResponseExtensions.ToActionResult(serviceResult, this);
     }
 
     [HttpGet]
@@ -78,8 +74,7 @@ public class SocialDashboardController : AiToolsApiControllerBase
         [FromQuery] GetTopSocialLandingPagesInput input, CancellationToken cancellationToken)
     {
         var serviceResult = await _socialDashboardService.GetTopSocialLandingPagesAsync(input, cancellationToken);
-        var response = ResponseExtensions.ToActionResult(serviceResult, this);
-        return response;
+        return ResponseExtensions.ToActionResult(serviceResult, this);
     }
 
     [HttpGet]
@@ -90,7 +85,6 @@ public class SocialDashboardController : AiToolsApiControllerBase
         // There is no try or catch here, so an exception from the service leaves the action
         // unchanged, as in the other actions.
         var serviceResult = await _socialDashboardService.GetSocialTrafficByDeviceAsync(input, cancellationToken);
-        var response = ResponseExtensions.ToActionResult(serviceResult, this);
-        return response;
+        return ResponseExtensions.ToActionResult(serviceResult, this);
     }
 }
