@@ -58,8 +58,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features
                 return Array.Empty<ContentReference>();
             }
 
-            var contentReferences = await this.SearchDescendantsAndSelfByExactUrl(searchTextOrUrl, siteDefinitionId, cultureInfo);
-            return contentReferences;
+            return await this.SearchDescendantsAndSelfByExactUrl(searchTextOrUrl, siteDefinitionId, cultureInfo);
         }
 
         public async Task<IEnumerable<ContentReference>> SearchDescendantsAndSelfByExactUrl(string searchText, Guid? siteDefinitionId, CultureInfo cultureInfo)

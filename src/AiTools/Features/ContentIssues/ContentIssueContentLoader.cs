@@ -477,9 +477,7 @@ internal class ContentIssueContentLoader(IHttpContextAccessor httpContextAccesso
                     // Convert content links back to page links
                     if (!string.IsNullOrEmpty(permanentLink))
                     {
-                        var contentLinkOrUrl = GetContentLinkOrUrlFromPermanentLink(permanentLink, contentIssue.OwnerContentLanguage);
-
-                        return contentLinkOrUrl;
+                        return GetContentLinkOrUrlFromPermanentLink(permanentLink, contentIssue.OwnerContentLanguage);
                     }
 
                     return new ContentLinkOrUrl

@@ -167,9 +167,7 @@ internal class TextGenerator(
             // is passed here, unlike the batch route, which uses the principal captured when the
             // batch was created.
             var contentIssueWorker = CreateSuggestionTask(contentIssue, saveSuggestedText, shouldPublish, isInteractive, additionalParameters, PrincipalHelpers.GetEmailOrUsername(null), null, cancellationToken);
-            var suggestTextModel = await _contentIssueWorkers.GetOrAdd(guid, contentIssueWorker).Value;
-
-            return suggestTextModel;
+            return await _contentIssueWorkers.GetOrAdd(guid, contentIssueWorker).Value;
         }
         catch (Exception ex)
         {
@@ -944,8 +942,7 @@ internal class TextGenerator(
             errorMessage = localizationService.Translate(() => LocalizationResources.TextGenerator.RateLimitReach) + ". " + localizationService.Translate(() => LocalizationResources.TextGenerator.PleaseTryAgain);
         }
 
-        var result = $"{prefix}: {errorMessage}";
-        return result;
+        return $"{prefix}: {errorMessage}";
     }
 
     /// <summary>

@@ -204,12 +204,10 @@ internal class PerDayGoogleSearchAnalyticSynchronizer : GoogleSearchAnalyticSync
 
             await _syncCheckpointRepository.DeleteManyAsync(siteMapping.Id, dailyFromDate, toSaveCheckPointDay, ServiceType.GoogleSearchConsole, new[] { GscPeriodType.Daily }, cancellationToken);
 
-            string message = CombineMessage(
+            return CombineMessage(
                 errors,
                 siteName,
                 nameof(PerDayGoogleSearchAnalyticSynchronizer));
-
-            return message;
         }
         catch (Exception e)
         {

@@ -36,8 +36,6 @@ public class DelegatingExternalTextPropertyIssueAnalyzer
             return null;
         }
         
-        var result = analyzer.ReportIssue(contentGuid, contentIssueType, language, out itemCount);
-
-        return result;   
+        return analyzer.ReportIssue(contentGuid, contentIssueType, language, out itemCount);
     }    
 }
