@@ -65,12 +65,11 @@ internal static class FaqPropertyPath
             // carried into the returned path.
             if (i == segments.Length - 1)
             {
-                FaqPropertyLocation? location = new FaqPropertyLocation(
+                return new FaqPropertyLocation(
                     owner,
                     string.Join('.', ownerPathSegments),
                     propertyInfo,
                     propertyData);
-                return location;
             }
 
             // The delegate decides what the index means for the value, for example picking an item

@@ -96,7 +96,7 @@ internal partial class GoogleAnalyticsDataService : GoogleServiceBase, IGoogleAn
         FilterExpression baseFilter = CreateTrafficAcquisitionFilter(request.DataStreamId, request.CountryId, request.ChannelGroup);
 
         // Exact source and medium filters from the request; no search text applies to this report.
-        FilterExpression sourceMediumFilter = CombineDimensionFilters(baseFilter, CreateSourceMediumFilter(request.Source, request.Medium, (string?)null));
+        FilterExpression sourceMediumFilter = CombineDimensionFilters(baseFilter, CreateSourceMediumFilter(request.Source, request.Medium, searchText: null));
         global::Google.Analytics.Data.V1Beta.Metric selectedMetric = CreateTrafficPerformanceMetric(request.Metric);
         RunReportRequest topSourceMediumReportRequest = CreateReportRequest(request.PropertyId,
             ["sessionSource", "sessionMedium"],
