@@ -280,19 +280,14 @@ internal abstract partial class RepositoryBase
     /// <returns>StringBuilder</returns>
     protected static StringBuilder BuildSqlWhereNotIn<T>(string columnName, IEnumerable<T> values, out Dictionary<string, object> parameters, string parameterNamePrefix = null)
     {
-        // As with the IN variant, an empty list returns an empty builder and an empty dictionary
-        // instead of " col NOT IN ()".
-        if (values.Any())
-        {
-            return BuildFilterByListItem(
-                columnName,
-                MembershipOperators.NotIn,
-                values,
-                out parameters,
-                parameterNamePrefix);
-        }
-        parameters = new Dictionary<string, object>();
-        return new StringBuilder();
+        // As with the IN variant, an empty list yields an empty builder and an empty dictionary
+        // (from BuildFilterByListItem) instead of " col NOT IN ()".
+        return BuildFilterByListItem(
+            columnName,
+            MembershipOperators.NotIn,
+            values,
+            out parameters,
+            parameterNamePrefix);
     }
 
     private static StringBuilder BuildFilterByListItem<T>(string columnName, MembershipOperators membershipOperator, IEnumerable<T> values, out Dictionary<string, object> parameters, string parameterNamePrefix = null)
@@ -325,6 +320,8 @@ internal abstract partial class RepositoryBase
             parameters[parameterName] = value;
             ++indexBase;
         }
+        // An empty list gives no fragment rather than " col IN ()", which isn't valid SQL.
+        if (indexBase == 0) { return new StringBuilder(); }
         where.Append(')');
         return where;
     }
