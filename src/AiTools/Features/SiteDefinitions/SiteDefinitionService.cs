@@ -35,14 +35,9 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.SiteDefinitions;
 internal class SiteDefinitionService : ISiteDefinitionService
 {
     /// <summary>
-    /// Makes rebuilds run one at a time across all instances and users, so the shared static
-    /// site-id set and content version are read and written by a single caller at a time.
+    /// Makes rebuilds run one at a time across all instances and users.
     /// </summary>
     private static readonly SemaphoreSlim _lockObject = new SemaphoreSlim(1, 1);
-    /// <summary>
-    /// Site ids seen at the last rebuild.
-    /// </summary>
-    private static HashSet<Guid> _siteIds = [];
     /// <summary>
     /// Remembers whether a content type id, within a category, carries any of the attribute types;
     /// filled by HasOneOfAiAttributes.
@@ -62,12 +57,6 @@ internal class SiteDefinitionService : ISiteDefinitionService
     private readonly IContentTypeRepository _contentTypeRepository;
     private readonly ISiteProvider _siteProvider;
     private readonly IContentCacheVersion _contentCacheVersion;
-
-    /// <summary>
-    /// Content cache version at the last rebuild, stored with each cache entry to detect content
-    /// changes.
-    /// </summary>
-    private static long _contentVersion;
 
     public SiteDefinitionService(IContentLoader contentLoader,
         IContentAccessEvaluator contentAccessEvaluator,
@@ -153,10 +142,9 @@ internal class SiteDefinitionService : ISiteDefinitionService
         // or when the content version has moved.
         if (result == null || isSiteSetChanged || versionChanged)
         {
-            // Recorded before scanning, so the next caller compares against the state of this
-            // rebuild.
-            _contentVersion = _contentCacheVersion.Version;
-            _siteIds = incomingSiteIds;
+            // Recorded before scanning and stored with the entry, so the next caller compares
+            // against the state of this rebuild.
+            long contentVersion = _contentCacheVersion.Version;
             List<Site> supportedSites = [];
 
             // The attribute types and the media decision depend only on the category, so they are
@@ -234,7 +222,7 @@ internal class SiteDefinitionService : ISiteDefinitionService
 
             // Stored with an empty eviction policy, so the entry stays current only through the
             // site-id and version checks above.
-            _cache.Insert(cacheKey, Tuple.Create(_contentVersion, incomingSiteIds, result), CacheEvictionPolicy.Empty);
+            _cache.Insert(cacheKey, Tuple.Create(contentVersion, incomingSiteIds, result), CacheEvictionPolicy.Empty);
         }
 
         return result;
