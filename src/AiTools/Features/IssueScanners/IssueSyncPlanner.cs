@@ -25,7 +25,6 @@ internal sealed class IssueSyncPlanner
     /// </summary>
     private readonly HashSet<string> _existingPageKeys = new(StringComparer.Ordinal);
     private readonly Dictionary<string, IssuePage> _existingPagesByKey;
-    private readonly Dictionary<string, ContentIssue> _firstExistingIssueByKey;
     /// <summary>
     /// Pages planned for insert in any batch so far, by key, so links in the same or a later batch
     /// can get the new ids.
@@ -87,8 +86,6 @@ internal sealed class IssueSyncPlanner
             }
             matches.Add(issue);
         }
-
-        _firstExistingIssueByKey = IssueSynchronizer.ToFirstByKey(existingIssues.Values, x => x.ContentKey);
 
         // Repeats are judged by the id pair, not by key, and this check comes before keys are
         // filled in. Three rows for the same page and issue ids leave one kept and two queued for
