@@ -619,8 +619,9 @@ internal class TextGenerator(
 
                 if (siteProfileTask.Status.ErrorMessages.Count > 0)
                 {
-                    // The model's list is replaced by this task's list rather than merged with it.
-                    statusModel.ErrorMessages = siteProfileTask.Status.ErrorMessages;
+                    // The model's list is replaced by a copy of this task's list rather than merged
+                    // with it, so later logs of this language never add to the live task's list.
+                    statusModel.ErrorMessages = [.. siteProfileTask.Status.ErrorMessages];
                 }
             }
             else
