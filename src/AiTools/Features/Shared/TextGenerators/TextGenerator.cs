@@ -206,12 +206,16 @@ internal class TextGenerator(
                 Principal = principal,
                 UserEmailOrUsername = PrincipalHelpers.GetEmailOrUsername(principal)
             };
-            // TryAdd decides between racing callers. Only the caller that adds the task enqueues
-            // it, so each site profile sits in _siteProfileQueue once.
-            if (_siteProfileTasks.TryAdd(siteProfile.Id, siteProfileTask))
+            // GetOrAdd decides between racing callers. Only the caller whose task was added
+            // enqueues it, so each site profile sits in _siteProfileQueue once, and a losing
+            // caller adds its issues to the winner's task.
+            var storedTask = _siteProfileTasks.GetOrAdd(siteProfile.Id, siteProfileTask);
+            if (storedTask == siteProfileTask)
             {
                 _siteProfileQueue.Enqueue(siteProfileTask);
             }
+
+            siteProfileTask = storedTask;
         }
 
         // Issue types in the metadata category are generated only when their current field is
