@@ -76,7 +76,7 @@ public class FaqGadgetRegenerateInput : FaqGadgetGenerationInput
     /// </summary>
     [Required]
     public Guid? FaqId { get; set; }
-    public FaqGenerationPromptType FaqGenerationPromptType { get; set; } = FaqGenerationPromptType.RewriteExisting;
+    public FaqGenerationPromptType FaqGenerationPromptType { get; set; } = FaqGenerationPromptType.GenerateWithExistingRephrased;
 }
 
 public class FaqGadgetSaveDraftInput : FaqGadgetOperationInput

@@ -36,6 +36,26 @@ public class FaqGadgetTests
         Assert.Equal(LicenseService.RefusalMessage, generated.Message);
     }
 
+    [Fact]
+    public async Task Regenerate_with_the_default_prompt_type_reaches_the_ai_call()
+    {
+        var gadget = EditorSite.Start().GetRequiredService<IFaqGadgetService>();
+        var loaded = await gadget.LoadAsync(new FaqGadgetLoadInput { ContextContentId = "5", TargetPropertyPath = "Faqs", Language = "en" });
+        var faq = Assert.Single(loaded.Data.Faqs);
+
+        var rewritten = await gadget.RegenerateAsync(new FaqGadgetRegenerateInput
+        {
+            ContextContentId = "5",
+            TargetPropertyPath = "Faqs",
+            Language = "en",
+            ResolvedContext = new FaqGadgetResolvedContext { Target = loaded.Data.Target, Source = loaded.Data.Source },
+            CurrentFaqs = [faq],
+            FaqId = faq.Id
+        }, CancellationToken.None);
+
+        Assert.Equal(LicenseService.RefusalMessage, rewritten.Message);
+    }
+
     [Theory]
     [InlineData("Faqs[0].Question", "The property Faqs[0].Question could not be found in the content.")]
     [InlineData("Heading", "This property is not configured as an AI FAQ list.")]
