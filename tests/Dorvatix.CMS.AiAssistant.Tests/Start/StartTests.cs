@@ -72,6 +72,19 @@ public class StartTests
     }
 
     /// <summary>
+    /// The CMS makes an assets panel of every [Component] class it scans, so the AI panel is
+    /// declared by one class only (AiAssistantComponent, which hides it when the add-on is off).
+    /// </summary>
+    [Fact]
+    public void The_ai_panel_is_declared_by_one_component_class()
+    {
+        var components = typeof(AiApiControllerBase).Assembly.GetTypes()
+            .Where(t => t.IsDefined(typeof(EPiServer.Shell.ViewComposition.ComponentAttribute), false));
+
+        Assert.Equal(["AiAssistantComponent"], components.Select(t => t.Name));
+    }
+
+    /// <summary>
     /// Starts the host as example/Program.cs does (signed in as the stand-in's admin) and opens the
     /// "AI Assistant" menu item's URL: the add-on's page, its view compiled into the add-on, with the
     /// element the client app starts on, and the language cookie.
