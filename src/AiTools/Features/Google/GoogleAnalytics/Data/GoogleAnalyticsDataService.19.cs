@@ -461,11 +461,11 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                     {
                         PropertyQuota = ToPropertyQuota(response.PropertyQuota),
                         Items = [.. response.Rows
-                            .Where(row => row.DimensionValues.Count >= 2 && row.MetricValues.Count > 0)
+                            .Where(row => row.DimensionValues.Count >= 3 && row.MetricValues.Count > 0)
                             .Select(row => new TrafficAcquisitionSourceMediumDistributionApiItem
                             {
-                                Source = row.DimensionValues[0].Value,
-                                Medium = row.DimensionValues[1].Value,
+                                Source = row.DimensionValues[1].Value,
+                                Medium = row.DimensionValues[2].Value,
                                 Sessions = ParseIntMetric(row.MetricValues[0].Value)
                             })]
                     };
