@@ -274,6 +274,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                         Property = ToProperty(request.PropertyId),
                         Dimensions = { new Dimension { Name = GoogleAnalyticsDataDimensionNames.EventName } },
                         Metrics = { new Metric { Name = metricName } },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
