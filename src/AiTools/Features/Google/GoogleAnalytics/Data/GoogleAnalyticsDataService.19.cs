@@ -920,6 +920,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                             new Dimension { Name = GoogleAnalyticsDataDimensionNames.City }
                         },
                         Metrics = { reportMetrics },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
