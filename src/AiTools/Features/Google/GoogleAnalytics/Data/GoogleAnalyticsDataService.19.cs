@@ -981,6 +981,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                         Property = ToProperty(request.PropertyId),
                         Dimensions = { new Dimension { Name = GoogleAnalyticsDataDimensionNames.LandingPagePlusQueryString } },
                         Metrics = { reportMetrics },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
