@@ -215,6 +215,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                             new Dimension { Name = GoogleAnalyticsDataDimensionNames.City }
                         },
                         Metrics = { reportMetrics },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
@@ -273,6 +274,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                         Property = ToProperty(request.PropertyId),
                         Dimensions = { new Dimension { Name = GoogleAnalyticsDataDimensionNames.EventName } },
                         Metrics = { new Metric { Name = metricName } },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
@@ -461,11 +463,11 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                     {
                         PropertyQuota = ToPropertyQuota(response.PropertyQuota),
                         Items = [.. response.Rows
-                            .Where(row => row.DimensionValues.Count >= 2 && row.MetricValues.Count > 0)
+                            .Where(row => row.DimensionValues.Count >= 3 && row.MetricValues.Count > 0)
                             .Select(row => new TrafficAcquisitionSourceMediumDistributionApiItem
                             {
-                                Source = row.DimensionValues[0].Value,
-                                Medium = row.DimensionValues[1].Value,
+                                Source = row.DimensionValues[1].Value,
+                                Medium = row.DimensionValues[2].Value,
                                 Sessions = ParseIntMetric(row.MetricValues[0].Value)
                             })]
                     };
@@ -596,6 +598,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                         Property = ToProperty(request.PropertyId),
                         Dimensions = { new Dimension { Name = GoogleAnalyticsDataDimensionNames.LandingPagePlusQueryString } },
                         Metrics = { reportMetrics },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
@@ -917,6 +920,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                             new Dimension { Name = GoogleAnalyticsDataDimensionNames.City }
                         },
                         Metrics = { reportMetrics },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
@@ -977,6 +981,7 @@ namespace Dorvatix.CMS.AiAssistant.AiTools.Features.Google.GoogleAnalytics.Data
                         Property = ToProperty(request.PropertyId),
                         Dimensions = { new Dimension { Name = GoogleAnalyticsDataDimensionNames.LandingPagePlusQueryString } },
                         Metrics = { reportMetrics },
+                        MetricAggregations = { MetricAggregation.Total },
                         DimensionFilter = CreateAiTrafficDimensionFilter(request.DataStreamId, request.CountryId),
                         DateRanges = { request.DateRange },
                         Limit = 250000,
