@@ -439,9 +439,11 @@ internal abstract class Repository<TEntity> : RepositoryBase, IRepository<TEntit
         }
 
         // Id is added after the SET list is built, so it only feeds the WHERE clause. TryAdd keeps
-        // an existing Id entry, and the caller's dictionary is changed in place.
-        parameters.TryAdd(nameof(BaseEntity.Id), entityId);
-        var dbParameters = BuildDbParameters(parameters);
+        // an existing Id entry; it goes into a copy, so the caller's dictionary stays as it was and
+        // can be reused for another id.
+        var whereParameters = new Dictionary<string, object>(parameters);
+        whereParameters.TryAdd(nameof(BaseEntity.Id), entityId);
+        var dbParameters = BuildDbParameters(whereParameters);
 
         // Removes the comma after the last assignment.
         sql.Length--;

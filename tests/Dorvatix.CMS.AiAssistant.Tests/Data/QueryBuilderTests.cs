@@ -31,6 +31,20 @@ public class QueryBuilderTests
         db.Commands.ForEach(sql => TSqlSchema.Parse(sql));
     }
 
+    [Fact]
+    public async Task Updates_by_id_leave_the_callers_field_dictionary_as_it_was()
+    {
+        var (executor, db) = RecordingDb.Create();
+        var repository = new PropertySettingRepository(executor);
+        var fields = new Dictionary<string, object> { ["TargetPropertyName"] = "Title" };
+
+        await repository.UpdateByIdAsync(Guid.NewGuid(), fields);
+        await repository.UpdateByIdAsync(Guid.NewGuid(), fields);
+
+        Assert.Equal(["TargetPropertyName"], fields.Keys);
+        Assert.All(db.Commands, sql => Assert.EndsWith("SET [TargetPropertyName]=@TargetPropertyName WHERE Id=@Id", sql));
+    }
+
     [Theory]
     [InlineData("ClicksTotal", "ORDER BY ClicksTotal DESC, Url ASC")]
     [InlineData("url", "ORDER BY Url DESC")]
