@@ -86,6 +86,18 @@ public class QueryBuilderTests
     }
 
     [Fact]
+    public void Periodic_keyword_range_summary_binds_its_period_type_when_held_as_the_base_builder()
+    {
+        GscKeywordSummaryByRangeQueryBuilder builder = new GscKeywordSummaryByRangeQueryBuilderPeriodic(GscPeriodType.Monthly);
+
+        var (sql, parameters) = builder.Build(Guid.NewGuid(), DateTime.Today.AddMonths(-3), DateTime.Today);
+
+        Assert.Contains("pk.PeriodType = @PeriodType", sql);
+        Assert.Equal((int)GscPeriodType.Monthly, parameters["PeriodType"]);
+        TSqlSchema.Parse(sql);
+    }
+
+    [Fact]
     public async Task Sync_checkpoints_filter_several_period_types_with_an_in_list()
     {
         var (executor, db) = RecordingDb.Create();

@@ -33,7 +33,7 @@ internal abstract class GscKeywordSummaryByRangeQueryBuilder
     {
     }
 
-    public (string QueryString, Dictionary<string, object> Parameters) Build(
+    public virtual (string QueryString, Dictionary<string, object> Parameters) Build(
         Guid siteMappingId, DateTime currentFrom,
         DateTime currentTo)
     {

@@ -40,10 +40,10 @@ pk.[{GscConstants.ColumnEndDate}]";
 		sb.AppendLine("    AND pk.PeriodType = @PeriodType");
 
 	/// <summary>
-	/// This hides the base Build rather than overriding it, so PeriodType is added only when Build
-	/// is called through this type. The SQL text itself is taken unchanged from the base.
+	/// This overrides the base Build, so PeriodType is added also when Build is called through the
+	/// base type. The SQL text itself is taken unchanged from the base.
 	/// </summary>
-	public new ValueTuple<string, Dictionary<string, object>> Build(Guid siteMappingId, DateTime currentFrom, DateTime currentTo)
+	public override ValueTuple<string, Dictionary<string, object>> Build(Guid siteMappingId, DateTime currentFrom, DateTime currentTo)
 	{
 		var result = base.Build(siteMappingId, currentFrom, currentTo);
 		var sql = result.Item1;
