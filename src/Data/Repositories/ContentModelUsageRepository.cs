@@ -379,7 +379,7 @@ WHERE
             }
 
             // Recursive CTE of property scope paths. The anchor takes every property definition
-            // whose type is itself a content type and gives it scope '.id.', or '.id(' for list
+            // whose type is the searched block type and gives it scope '.id.', or '.id(' for list
             // properties, at level 0. The recursive part prepends each property that holds such a
             // type. Example: definition 12 gives '.12.'; inside non-list property 7 it becomes
             // '.7.12.', and inside list property 7 it becomes '.7(0).12.'.
@@ -398,6 +398,7 @@ AS
 	INNER JOIN tblContentType AS T1 ON T1.pkID=tblPropertyDefinition.fkContentTypeID
 	INNER JOIN tblPropertyDefinitionType ON tblPropertyDefinitionType.pkID = tblPropertyDefinition.fkPropertyDefinitionTypeID
 	INNER JOIN tblContentType ON tblPropertyDefinitionType.fkContentTypeGUID = tblContentType.ContentTypeGUID
+	WHERE tblContentType.pkID = @contentType
 		
 	UNION ALL
 
@@ -436,8 +437,6 @@ INNER JOIN
 INNER JOIN
     tblLanguageBranch as LanguageBranch ON LanguageBranch.pkID=WorkContent.fkLanguageBranchID
 WHERE
-    WorkContent.fkContentID = @contentType
-AND
     (LanguageBranch.LanguageID = '' OR LanguageBranch.LanguageID = @languageId)
 ");
 
