@@ -278,8 +278,7 @@ AND
             var sql = @"SELECT DISTINCT {0}
     tblWorkContent.fkContentID AS ContentID, 
 	tblWorkContent.pkID AS WorkID,
-	tblLanguageBranch.LanguageID AS LanguageBranch,
-    MAX(tblWorkContent.pkID) OVER () AS LastID
+	tblLanguageBranch.LanguageID AS LanguageBranch
 FROM 
 	tblWorkContentProperty 
 INNER JOIN
@@ -427,8 +426,7 @@ TopRows AS (SELECT DISTINCT ");
             batchQuery.Append(@"
 	WorkContent.fkContentID as ContentID, 
 	WorkContent.pkID as WorkID,
-	LanguageBranch.LanguageID AS LanguageBranch,
-    MAX(WorkContent.pkID) OVER () AS LastID
+	LanguageBranch.LanguageID AS LanguageBranch
 FROM tblWorkContentProperty as Property WITH(INDEX(IDX_tblWorkContentProperty_ScopeName))
 INNER JOIN
     ScopedProperties ON Property.ScopeName LIKE (ScopedProperties.Scope + '%')
@@ -510,7 +508,7 @@ AND
 
         /// <summary>
         /// Batched inline search that filters and orders on tblInlineBlockUsage.pkID, the usage row
-        /// key, and also returns that key in a pkID column.
+        /// key, and also returns that key in a pkID column, whose batch maximum is the LastID.
         /// </summary>
         protected Task<DataTable> ListContentOfBlockTypeInlineBlockAsync(ContentType contentType, string languageId, int? batchSize, int lastId, CancellationToken cancellationToken)
         {
@@ -525,8 +523,7 @@ AND
     tblInlineBlockUsage.pkID,
     tblInlineBlockUsage.fkContentID as ContentID, 
     tblInlineBlockUsage.fkWorkContentID as WorkID,
-    tblLanguageBranch.LanguageID AS LanguageBranch,
-    MAX(tblInlineBlockUsage.pkID) OVER () AS LastID
+    tblLanguageBranch.LanguageID AS LanguageBranch
 FROM tblInlineBlockUsage
 INNER JOIN
     tblWorkContent ON tblInlineBlockUsage.fkWorkContentID = tblWorkContent.pkID
@@ -551,7 +548,7 @@ ORDER BY
 )
 SELECT
     *,
-    MAX(WorkID) OVER () AS LastID
+    MAX(pkID) OVER () AS LastID
 FROM TopRows;");
             }
             else
