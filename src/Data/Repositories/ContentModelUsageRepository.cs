@@ -53,7 +53,8 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
         /// </summary>
         private const string LastID = "LastID";
         /// <summary>
-        /// Rows per query; null turns paging off, so each search runs as one unbatched query.
+        /// Rows per query; null, zero or less turns paging off, so each search runs as one
+        /// unbatched query.
         /// </summary>
         private readonly int? _batchSize;
         /// <summary>
@@ -635,8 +636,8 @@ FROM TopRows;");
         /// <summary>
         /// Paging loop shared by all searches. It starts with cursor 0, yields each mapped row,
         /// then takes the next cursor from LastID. Example: with batchSize 100 and batches of 100,
-        /// 100 and 37 rows, it makes three queries and stops because 37 &lt; 100. With a null
-        /// batchSize, the query runs once.
+        /// 100 and 37 rows, it makes three queries and stops because 37 &lt; 100. With a null,
+        /// zero or negative batchSize, the query runs once.
         /// </summary>
         protected async IAsyncEnumerable<ContentUsage> GetListContentOfContentTypeAsync(Func<ContentType, string, int?, int, CancellationToken, Task<DataTable>> listContentUsageOfContentTypeAsync, ContentType contentType, string languageId, int? batchSize = null, [EnumeratorCancellation] CancellationToken cancellationToken = default)
         {
@@ -690,14 +691,14 @@ FROM TopRows;");
                     lastId = Convert.ToInt32(lastRow[LastID]);
                 }
 
-                // Comparing with a null batchSize is false, so the unbatched case falls through to
-                // the next check.
+                // Comparing with a null, zero or negative batchSize is false, so the unbatched case
+                // falls through to the next check.
                 if (contentUsages.Rows.Count < batchSize)
                 {
                     yield break;
                 }
 
-                if (!batchSize.HasValue)
+                if (!batchSize.HasValue || batchSize <= 0)
                 {
                     yield break;
                 }
