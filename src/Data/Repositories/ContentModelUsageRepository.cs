@@ -53,7 +53,8 @@ namespace Dorvatix.CMS.AiAssistant.Data.Repositories
         /// </summary>
         private const string LastID = "LastID";
         /// <summary>
-        /// Rows per query; null turns paging off, so each search runs as one unbatched query.
+        /// Rows per query; null, zero or less turns paging off, so each search runs as one
+        /// unbatched query.
         /// </summary>
         private readonly int? _batchSize;
         /// <summary>
@@ -278,8 +279,7 @@ AND
             var sql = @"SELECT DISTINCT {0}
     tblWorkContent.fkContentID AS ContentID, 
 	tblWorkContent.pkID AS WorkID,
-	tblLanguageBranch.LanguageID AS LanguageBranch,
-    MAX(tblWorkContent.pkID) OVER () AS LastID
+	tblLanguageBranch.LanguageID AS LanguageBranch
 FROM 
 	tblWorkContentProperty 
 INNER JOIN
@@ -379,7 +379,7 @@ WHERE
             }
 
             // Recursive CTE of property scope paths. The anchor takes every property definition
-            // whose type is itself a content type and gives it scope '.id.', or '.id(' for list
+            // whose type is the searched block type and gives it scope '.id.', or '.id(' for list
             // properties, at level 0. The recursive part prepends each property that holds such a
             // type. Example: definition 12 gives '.12.'; inside non-list property 7 it becomes
             // '.7.12.', and inside list property 7 it becomes '.7(0).12.'.
@@ -398,6 +398,7 @@ AS
 	INNER JOIN tblContentType AS T1 ON T1.pkID=tblPropertyDefinition.fkContentTypeID
 	INNER JOIN tblPropertyDefinitionType ON tblPropertyDefinitionType.pkID = tblPropertyDefinition.fkPropertyDefinitionTypeID
 	INNER JOIN tblContentType ON tblPropertyDefinitionType.fkContentTypeGUID = tblContentType.ContentTypeGUID
+	WHERE tblContentType.pkID = @contentType
 		
 	UNION ALL
 
@@ -426,8 +427,7 @@ TopRows AS (SELECT DISTINCT ");
             batchQuery.Append(@"
 	WorkContent.fkContentID as ContentID, 
 	WorkContent.pkID as WorkID,
-	LanguageBranch.LanguageID AS LanguageBranch,
-    MAX(WorkContent.pkID) OVER () AS LastID
+	LanguageBranch.LanguageID AS LanguageBranch
 FROM tblWorkContentProperty as Property WITH(INDEX(IDX_tblWorkContentProperty_ScopeName))
 INNER JOIN
     ScopedProperties ON Property.ScopeName LIKE (ScopedProperties.Scope + '%')
@@ -436,8 +436,6 @@ INNER JOIN
 INNER JOIN
     tblLanguageBranch as LanguageBranch ON LanguageBranch.pkID=WorkContent.fkLanguageBranchID
 WHERE
-    WorkContent.fkContentID = @contentType
-AND
     (LanguageBranch.LanguageID = '' OR LanguageBranch.LanguageID = @languageId)
 ");
 
@@ -511,7 +509,7 @@ AND
 
         /// <summary>
         /// Batched inline search that filters and orders on tblInlineBlockUsage.pkID, the usage row
-        /// key, and also returns that key in a pkID column.
+        /// key, and also returns that key in a pkID column, whose batch maximum is the LastID.
         /// </summary>
         protected Task<DataTable> ListContentOfBlockTypeInlineBlockAsync(ContentType contentType, string languageId, int? batchSize, int lastId, CancellationToken cancellationToken)
         {
@@ -526,8 +524,7 @@ AND
     tblInlineBlockUsage.pkID,
     tblInlineBlockUsage.fkContentID as ContentID, 
     tblInlineBlockUsage.fkWorkContentID as WorkID,
-    tblLanguageBranch.LanguageID AS LanguageBranch,
-    MAX(tblInlineBlockUsage.pkID) OVER () AS LastID
+    tblLanguageBranch.LanguageID AS LanguageBranch
 FROM tblInlineBlockUsage
 INNER JOIN
     tblWorkContent ON tblInlineBlockUsage.fkWorkContentID = tblWorkContent.pkID
@@ -552,7 +549,7 @@ ORDER BY
 )
 SELECT
     *,
-    MAX(WorkID) OVER () AS LastID
+    MAX(pkID) OVER () AS LastID
 FROM TopRows;");
             }
             else
@@ -639,8 +636,8 @@ FROM TopRows;");
         /// <summary>
         /// Paging loop shared by all searches. It starts with cursor 0, yields each mapped row,
         /// then takes the next cursor from LastID. Example: with batchSize 100 and batches of 100,
-        /// 100 and 37 rows, it makes three queries and stops because 37 &lt; 100. With a null
-        /// batchSize, the query runs once.
+        /// 100 and 37 rows, it makes three queries and stops because 37 &lt; 100. With a null,
+        /// zero or negative batchSize, the query runs once.
         /// </summary>
         protected async IAsyncEnumerable<ContentUsage> GetListContentOfContentTypeAsync(Func<ContentType, string, int?, int, CancellationToken, Task<DataTable>> listContentUsageOfContentTypeAsync, ContentType contentType, string languageId, int? batchSize = null, [EnumeratorCancellation] CancellationToken cancellationToken = default)
         {
@@ -694,14 +691,14 @@ FROM TopRows;");
                     lastId = Convert.ToInt32(lastRow[LastID]);
                 }
 
-                // Comparing with a null batchSize is false, so the unbatched case falls through to
-                // the next check.
+                // Comparing with a null, zero or negative batchSize is false, so the unbatched case
+                // falls through to the next check.
                 if (contentUsages.Rows.Count < batchSize)
                 {
                     yield break;
                 }
 
-                if (!batchSize.HasValue)
+                if (!batchSize.HasValue || batchSize <= 0)
                 {
                     yield break;
                 }

@@ -31,6 +31,20 @@ public class QueryBuilderTests
         db.Commands.ForEach(sql => TSqlSchema.Parse(sql));
     }
 
+    [Fact]
+    public async Task Updates_by_id_leave_the_callers_field_dictionary_as_it_was()
+    {
+        var (executor, db) = RecordingDb.Create();
+        var repository = new PropertySettingRepository(executor);
+        var fields = new Dictionary<string, object> { ["TargetPropertyName"] = "Title" };
+
+        await repository.UpdateByIdAsync(Guid.NewGuid(), fields);
+        await repository.UpdateByIdAsync(Guid.NewGuid(), fields);
+
+        Assert.Equal(["TargetPropertyName"], fields.Keys);
+        Assert.All(db.Commands, sql => Assert.EndsWith("SET [TargetPropertyName]=@TargetPropertyName WHERE Id=@Id", sql));
+    }
+
     [Theory]
     [InlineData("ClicksTotal", "ORDER BY ClicksTotal DESC, Url ASC")]
     [InlineData("url", "ORDER BY Url DESC")]
@@ -69,6 +83,18 @@ public class QueryBuilderTests
             Assert.DoesNotContain("50%_off", sql);
             TSqlSchema.Parse(sql);
         }
+    }
+
+    [Fact]
+    public void Periodic_keyword_range_summary_binds_its_period_type_when_held_as_the_base_builder()
+    {
+        GscKeywordSummaryByRangeQueryBuilder builder = new GscKeywordSummaryByRangeQueryBuilderPeriodic(GscPeriodType.Monthly);
+
+        var (sql, parameters) = builder.Build(Guid.NewGuid(), DateTime.Today.AddMonths(-3), DateTime.Today);
+
+        Assert.Contains("pk.PeriodType = @PeriodType", sql);
+        Assert.Equal((int)GscPeriodType.Monthly, parameters["PeriodType"]);
+        TSqlSchema.Parse(sql);
     }
 
     [Fact]
