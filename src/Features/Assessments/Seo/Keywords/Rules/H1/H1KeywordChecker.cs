@@ -14,7 +14,7 @@ internal class H1KeywordChecker : TargetKeywordIssueCheckerBase
     
     public override ImpactWeight ImpactWeight => ImpactWeight.Moderate;
     
-    public override Task<AssessmentResult?> CheckAsync(KeywordPageAssessmentContext context, int totalMaxScore, double normalizedPercentage)
+    public override Task<AssessmentResult?> CheckAsync(TargetKeywordPageAssessmentContext context, int totalMaxScore, double normalizedPercentage)
     {
         var keywordOccurrences = 0;
 

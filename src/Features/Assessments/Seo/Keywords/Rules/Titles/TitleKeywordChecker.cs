@@ -14,7 +14,7 @@ internal class TitleKeywordChecker : TargetKeywordIssueCheckerBase
     public override string CheckType => TitleKeywordConstants.Existence.CheckType;
     public override ImpactWeight ImpactWeight => ImpactWeight.High;
     
-    public override Task<AssessmentResult?> CheckAsync(KeywordPageAssessmentContext context, int totalMaxScore, double normalizedPercentage)
+    public override Task<AssessmentResult?> CheckAsync(TargetKeywordPageAssessmentContext context, int totalMaxScore, double normalizedPercentage)
     {
         var keywordOccurrences = 0;
 
